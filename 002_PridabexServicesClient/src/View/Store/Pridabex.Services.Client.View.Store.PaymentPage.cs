@@ -1,0 +1,39 @@
+namespace Pridabex.Services.Client.View.Store
+{
+  using Helpers;
+  using System.Windows.Controls;
+  using System.Windows.Navigation;
+  using ViewModel.Store;
+
+  /// <summary>
+  /// Lógica de interacción para PaymentPage.xaml
+  /// </summary>
+  public partial class PaymentPage : Page
+  {
+    public PaymentPage()
+    {
+      // Browser emulation is configured before InitializeComponent creates the WebBrowser, and
+      // only when it is not already set.
+      if (!WebBrowserRegistry.IsBrowserEmulationSet())
+        WebBrowserRegistry.SetBrowserEmulationVersion();
+      this.InitializeComponent();
+    }
+
+    private void WebBrowser_Navigated(object sender, NavigationEventArgs e)
+    {
+      var vm = this.DataContext as PaymentViewModel;
+      if (vm != null)
+      {
+        // This is a prefix match on the path, so these segments must begin it.
+        if (e.Uri.PathAndQuery.StartsWith("/paypal/cancel"))
+        {
+          vm.CancelPurchaseCommand.Execute(null);
+        }
+        else if (e.Uri.PathAndQuery.StartsWith("/paypal/confirmation"))
+        {
+          vm.FinishPurchaseCommand.Execute(null);
+        }
+      }
+    }
+  }
+}
