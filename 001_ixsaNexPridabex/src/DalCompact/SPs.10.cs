@@ -19,7 +19,7 @@ namespace ixsaNex.Pridabex.DalCompact
 	/// Holds only static query methods, and each one opens and disposes its own reader, so calls
 	/// are independent and may run in any order.
 	/// </summary>
-	internal sealed class SPs
+	internal sealed partial class SPs
 	{
 		/// <summary>
 		/// Lists every service line for one client on closed, non-cancelled tickets, one row per

@@ -17,7 +17,7 @@ using ixsaNex.Pridabex.Data.Entities;
 
 namespace ixsaNex.Pridabex.DalCompact
 {
-    sealed class SPs
+    sealed partial class SPs
     {
         /// <summary>
         /// Returns one row per employee who sold on closed, non-cancelled tickets of the given till

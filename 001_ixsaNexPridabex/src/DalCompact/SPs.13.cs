@@ -21,7 +21,7 @@ namespace ixsaNex.Pridabex.DalCompact
     /// Sealed class with only static members. Each method opens its own reader and closes it before
     /// returning, so callers get fully materialized lists and no open cursor.
     /// </summary>
-    sealed class SPs
+    sealed partial class SPs
     {
         #region Cliente
 

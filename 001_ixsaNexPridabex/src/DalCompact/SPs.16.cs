@@ -24,7 +24,7 @@ namespace ixsaNex.Pridabex.DalCompact
     /// Has no fields or instance members; each static method opens its own command and reader, so
     /// the methods share nothing but DatabaseObj.Current.
     /// </summary>
-    sealed class SPs
+    sealed partial class SPs
     {
         #region Fichas de clientes
         /// <summary>

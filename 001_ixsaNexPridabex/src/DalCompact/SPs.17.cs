@@ -23,7 +23,7 @@ namespace ixsaNex.Pridabex.DalCompact
     /// Holds only static query methods, each opening and disposing its own reader, so no instance
     /// state takes part.
     /// </summary>
-    internal sealed class SPs
+    internal sealed partial class SPs
     {
         /// <summary>
         /// Obtiene los servicios pendientes

@@ -22,7 +22,7 @@ namespace ixsaNex.Pridabex.DalCompact
     /// Holds only static query methods, so nothing is ever instantiated from it. Every method
     /// depends on DatabaseObj.Current being configured before the first call.
     /// </summary>
-    internal sealed class SPs
+    internal sealed partial class SPs
     {
         #region VentasServicios
 

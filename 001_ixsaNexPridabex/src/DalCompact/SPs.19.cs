@@ -19,7 +19,7 @@ namespace ixsaNex.Pridabex.DalCompact
     /// <summary>
     /// Stored procedures
     /// </summary>
-    internal sealed class SPs
+    internal sealed partial class SPs
     {
         #region Histórico Venta bonos
 

@@ -22,7 +22,7 @@ namespace ixsaNex.Pridabex.DalCompact
 	/// each SELECT must stay in step with the GetXxx indexes that read it; reordering one without
 	/// the other reads the wrong column or throws a cast exception.
 	/// </summary>
-	internal sealed class SPs
+	internal sealed partial class SPs
 	{
         /// <summary>
         /// Método que retorna los movimientos de puntos de un ticket concreto que se le ha retirado o caducado los puntos

@@ -25,7 +25,7 @@ namespace ixsaNex.Pridabex.DalCompact
 	/// DatabaseObj.Current supplies. Each method builds its own command, binds its own parameters
 	/// and reads the results into a new list that the caller then owns.
 	/// </summary>
-	internal sealed class SPs
+	internal sealed partial class SPs
 	{
 		#region SPs (v2.6.0)
 		

@@ -21,7 +21,7 @@ namespace ixsaNex.Pridabex.DalCompact
     /// Holds only static query methods and no fields; each call builds a fresh command, so nothing
     /// carries over from one report to the next.
     /// </summary>
-    internal sealed class SPs
+    internal sealed partial class SPs
     {
         /// <summary>
         /// Returns voucher sales for closed, uncancelled tickets, one row per ticket timestamp,

@@ -21,7 +21,7 @@ namespace ixsaNex.Pridabex.DalCompact
     /// Holds only static query methods and no fields, so each method stands on its own and nothing
     /// carries over between calls.
     /// </summary>
-    internal sealed class SPs
+    internal sealed partial class SPs
     {
         /// <summary>
         /// Returns a list holding exactly one statistics row for the range. Each inner SELECT is an

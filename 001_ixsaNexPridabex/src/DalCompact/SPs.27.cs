@@ -23,7 +23,7 @@ namespace ixsaNex.Pridabex.DalCompact
     /// Holds only static query methods; nothing is cached between calls, and each call opens its
     /// own reader through DatabaseObj.Current.
     /// </summary>
-    internal sealed class SPs
+    internal sealed partial class SPs
     {
         /// <summary>
         /// Returns the client's newest line from a closed, non-cancelled ticket as a list of at

@@ -21,7 +21,7 @@ namespace ixsaNex.Pridabex.DalCompact
 	/// Static query helpers with no instance state; being internal and sealed, they are reached
 	/// only as SPs.Method calls from within the same assembly.
 	/// </summary>
-	internal sealed class SPs
+	internal sealed partial class SPs
 	{
         /// <summary>
         /// Returns one FacturaLinea per invoice line of the given invoice, each tagged with the

@@ -27,7 +27,7 @@ namespace ixsaNex.Pridabex.DalCompact
     /// in the Compact version of the Pridabex Software.
     /// These SPs are supposed to return a list of the search in the Pridabex App.
     /// </remarks>
-    internal sealed class SPs
+    internal sealed partial class SPs
     {
         /// <summary>
         /// Returns active, non-deleted products filtered by an ID prefix and by LIKE patterns on

@@ -30,7 +30,7 @@ namespace ixsaNex.Pridabex.DalCompact
     /// <summary>
     /// It's a class for execute store procedure on sqlce.
     /// </summary>
-    internal sealed class SPs
+    internal sealed partial class SPs
     {
         #region "Servicios"
         /// <summary>

@@ -22,7 +22,7 @@ namespace ixsaNex.Pridabex.DalCompact
     /// Holds only static query methods that share no fields; every call gets its own command from
     /// DatabaseObj.Current.
     /// </summary>
-    sealed class SPs
+    sealed partial class SPs
     {
         /// <summary>
         /// Returns one entry per generic bono that still has uses pending, summed over all of a
