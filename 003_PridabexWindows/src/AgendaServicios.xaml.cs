@@ -1,10 +1,8 @@
 using ixsaNex.Pridabex.Data.Entities;
-using Pridabex.Source;
 using Pridabex.Windows.Source;
 using Pridabex.Windows.ViewModel;
 using System.Windows;
 using System.Windows.Controls;
-using Pridabex.API.Common.Structs;
 using System.Windows.Input;
 
 namespace Pridabex.Windows

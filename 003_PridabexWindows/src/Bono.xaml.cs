@@ -19,7 +19,7 @@ namespace Pridabex.Windows {
 
             // The cache must be initialised before its tax list is read. Index 0 preselects the
             // first entry.
-            SistemaCache.Init();
+            SistemaCache.Init(null);
             cbImpVenta.ItemsSource = SistemaCache.ImpuestosOnlyIVA;
             cbImpVenta.SelectedIndex = 0;
         }

@@ -7,7 +7,6 @@ using ixsaNex.Pridabex.Data.Entities;
 using Pridabex.Windows.Localization;
 using Pridabex.Windows.Source;
 using Pridabex.Windows.Source.Base;
-using Pridabex.Windows.Source.Printer;
 using System.Collections;
 using Pridabex.Windows.Cache;
 

@@ -1,15 +1,9 @@
-using Pridabex.Data.PridabexDB.SupportClasses;
 using Pridabex.Windows.Controls;
 using Pridabex.Windows.ViewModel;
 using ixsaNex.Pridabex.Data.Entities;
-using ixsaNex.Pridabex.Data.Providers.Dao;
-using ixsaNex.Pridabex.Data.Providers.Enums;
-using ixsaNex.Pridabex.Data.Providers.Filters;
-using ixsaNex.Pridabex.Data.Providers.Interfaces;
 
 using System.Windows;
 using System.Windows.Controls;
-using Pridabex.API.Common.Constants;
 
 namespace Pridabex.Windows
 {

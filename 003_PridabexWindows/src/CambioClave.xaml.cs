@@ -1,5 +1,4 @@
 using Pridabex.Windows.ViewModel;
-using Pridabex.Exceptions;
 using ixsaNex.Pridabex.Data.Entities;
 
 namespace Pridabex.Windows

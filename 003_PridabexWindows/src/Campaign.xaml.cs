@@ -1,9 +1,7 @@
 using Telerik.Windows.Controls;
-using Pridabex.Biz.Utilities;
 using Pridabex.Windows.Controller;
 using Pridabex.Windows.Controls;
 using Pridabex.Windows.Controls.SmithHtmlEditor;
-using Telerik.Windows.Controls.Input;
 using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Win32;
@@ -14,7 +12,6 @@ using System.Reactive.Linq;
 using System.Windows.Controls.Primitives;
 using System.Printing;
 using Microsoft.AppCenter.Crashes;
-using Telerik.Windows.Data;
 using System.Windows.Threading;
 using System.Runtime.CompilerServices;
 using Pridabex.Services.Client;

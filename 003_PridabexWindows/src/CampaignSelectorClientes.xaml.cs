@@ -6,17 +6,13 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media.Animation;
 
-using ixsaNex.Pridabex.Data.Tools;
 using ixsaNex.Pridabex.Data.Entities;
 using Pridabex.Windows.ViewModel;
 using Pridabex.Windows.Extensions;
-using Pridabex.Exceptions;
 using Pridabex.API.Common.Marketing;
 using Pridabex.API.Common.Marketing.DTO;
 using NLog;
-using ixsaNex.Data;
 using System.Data.SqlTypes;
-using ixsaNex.Data.Orm;
 
 namespace Pridabex.Windows
 {

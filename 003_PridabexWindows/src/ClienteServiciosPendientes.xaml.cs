@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 
 using Pridabex.Windows.ViewModel;
-using Pridabex.Exceptions;
 
 namespace Pridabex.Windows
 {

@@ -1,11 +1,6 @@
 using System.Windows;
-using System.Windows.Interactivity; 
 
 using Pridabex.Windows.ViewModel;
-using Pridabex.Windows.DialogResults;
-using Pridabex.Exceptions;
-using Pridabex.API.Common.DTO;
-using Pridabex.Windows.UserControls;
 using Telerik.Windows.Controls;
 
 namespace Pridabex.Windows

@@ -1,7 +1,6 @@
 using System.Windows;
 
 using Pridabex.Windows.ViewModel;
-using Pridabex.Exceptions;
 
 namespace Pridabex.Windows
 {

@@ -3,8 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Reactive.Linq;
 using ixsaNex.Pridabex.Data.Entities;
-using ixsaNex.Pridabex.Data.Bases;
-using Pridabex.Windows.Util;
 using Pridabex.Windows.ViewModel;
 
 namespace Pridabex.Windows

@@ -1,7 +1,6 @@
 using Pridabex.Windows.Controller;
 using Pridabex.Windows.Controls;
 using ixsaNex.Pridabex.Data.Entities;
-using DataGridToExcel;
 using Microsoft.Win32;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using Pridabex.Windows.Controller;
-using ixsaNex.Pridabex.Data.Bases;
 
 namespace Pridabex.Windows
 {

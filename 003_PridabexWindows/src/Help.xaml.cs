@@ -1,9 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using Pridabex.Windows.Controller;
-using ixsaNex.Pridabex.Data.Bases;
 using IOPath = System.IO.Path;
-using ixsaNex.Pridabex.Data.Utils;
 
 namespace Pridabex.Windows
 {

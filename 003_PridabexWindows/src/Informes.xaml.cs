@@ -1,13 +1,10 @@
 using Pridabex.Windows.Controller;
-using Pridabex.Windows.Http;
 using ixsaNex.Pridabex.Data.Entities;
-using DataGridToExcel;
 using Microsoft.Win32;
 using System.Windows;
 using System.Windows.Controls;
 using System.Xml.Serialization;
 using System.Windows.Controls.Primitives;
-using ixsaNex.Pridabex.Data.Bases;
 using Pridabex.Windows.ViewModel;
 using Pridabex.Windows.Controls;
 

@@ -180,7 +180,7 @@ namespace Pridabex.Windows
                 return;
             }
 
-            int value = row.ClienteID;
+            var value = row.ClienteID;
 
             var parameters = new Dictionary<string, object>();
             // The client screen reads its client id under this key.

@@ -3,7 +3,6 @@ using Pridabex.Windows.ViewModel;
 using Pridabex.Windows.Controls;
 using System.Threading;
 using System.Windows.Threading;
-using Pridabex.Services.Models;
 using Pridabex.Windows.Source;
 
 namespace Pridabex.Windows

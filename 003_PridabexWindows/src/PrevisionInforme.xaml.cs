@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using Pridabex.Windows.ViewModel;
 using ixsaNex.Pridabex.Data.Entities;
-using Pridabex.Services.Models;
 
 namespace Pridabex.Windows
 {

@@ -1,5 +1,4 @@
 using ixsaNex.Pridabex.Biz;
-using Pridabex.API.Common;
 
 namespace Pridabex.Windows
 {

@@ -79,10 +79,17 @@ namespace Pridabex.Windows
                             catch (VersionMismatchException)
                             {
                                 splSplashScreen.Close(TimeSpan.Zero);
-                                ShowContactSupportMessage("Para realizar la actualización debe tener una licencia nueva de Pridabex.");
-                                // Each known startup failure shows its message and returns, so the
-                                // main application never starts.
-                                return;
+                                // The update needs a licence of the new version: the registration
+                                // window takes it (or an upgrade code, or starts a new database)
+                                // and the start is run again. Otherwise, as each known startup
+                                // failure, it shows its message and returns, so the main
+                                // application never starts.
+                                if (new ValidarLicencia(Service.Sistema.GetEmpresa()).ShowDialog() != true)
+                                {
+                                    ShowContactSupportMessage("Para realizar la actualización debe tener una licencia nueva de Pridabex.");
+                                    return;
+                                }
+                                Service.Sistema.InitSystem();
                             }
                             catch (VersionObsoleteException exVer)
                             {

@@ -1,16 +1,8 @@
 using ixsaNex.Pridabex.Data.Entities;
-using ixsaNex.Pridabex.Data.Providers;
-using ixsaNex.Pridabex.Data.Providers.Interfaces;
 using Microsoft.AppCenter.Crashes;
 using Pridabex.Biz;
-using Pridabex.API.Common.Contracts;
-using Pridabex.Data.PridabexDB.SupportClasses;
-using Pridabex.Source;
-using Pridabex.Source.Constants;
 using Pridabex.Windows.Controls;
-using Pridabex.Windows.Services;
 using Pridabex.Windows.Source;
-using Pridabex.Windows.Source.Constants;
 using Pridabex.Windows.ViewModel;
 
 using System.Collections.Concurrent;
@@ -21,9 +13,6 @@ using System.Reactive.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using Telerik.Windows.Controls.DragDrop;
-using Telerik.Windows.Controls.FileDialogs;
-using Telerik.Windows.Scheduler;
 
 using UserControl = System.Windows.Controls.UserControl;
 

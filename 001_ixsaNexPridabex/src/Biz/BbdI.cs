@@ -251,7 +251,7 @@ namespace ixsaNex.Pridabex.Biz
         /// page and itemCount make this a paged search. activos is nullable, so an implementation
         /// can tell true, false and null apart.
         /// </summary>
-        List<EmpleadoSearchResult> SearchEmpleado(string nombre, string apellidos, string telefonoFijo, string telefonoMovil, string nif, Nullable<bool> activos, int page, int itemCount);
+        List<EmpleadoSearchResult> SearchEmpleado(string nombre, string apellidos, string telefonoFijo, string telefonoMovil, string nif, Nullable<bool> activos = null, int page = 0, int itemCount = 0);
 
         List<EmpleadoSearchResult> SearchEmpleadoByCode(string codigo);
 

@@ -207,11 +207,11 @@ namespace ixsaNex.Pridabex.Biz
 		/// Loads every employee row and filters in memory: only rows with Activo true and Eliminado
 		/// false are kept, projected to the lighter EmpleadoActivo shape.
 		/// </summary>
-		public List<Data.Entities.EmpleadoActivo> GetEmpleadosActivos()
+		public List<ixsaNex.Pridabex.Data.Entities.EmpleadoActivo> GetEmpleadosActivos()
 		{
 			List<EmpleadoRow> empleadosList = new List<EmpleadoRow>();
 			EmpleadoRowDAL.GetList(empleadosList);
-			return empleadosList.Where(item => item.Activo == true && item.Eliminado == false).Select(item => new Data.Entities.EmpleadoActivo() {
+			return empleadosList.Where(item => item.Activo == true && item.Eliminado == false).Select(item => new ixsaNex.Pridabex.Data.Entities.EmpleadoActivo() {
 				EmpleadoID = item.EmpleadoID, Nombre = item.Nombre, Apellidos = item.Apellidos, Apodo = item.Apodo, Sexo = item.Sexo, Foto = item.Foto
 			}).ToList();
 		}
@@ -420,7 +420,7 @@ namespace ixsaNex.Pridabex.Biz
 			}
 		}
 
-        public List<ixsaNex.Pridabex.Biz.Entity.Agenda> GetEntradasAgendaMod(Data.Entities.EmpleadoRowKey empleadoKey, DateTime fechaInicial, DateTime fechaFin)
+        public List<ixsaNex.Pridabex.Biz.Entity.Agenda> GetEntradasAgendaMod(ixsaNex.Pridabex.Data.Entities.EmpleadoRowKey empleadoKey, DateTime fechaInicial, DateTime fechaFin)
         {
             return SPs.GetEntradasAgendaMod(empleadoKey.EmpleadoID, fechaInicial, fechaFin);
         }
@@ -670,9 +670,9 @@ namespace ixsaNex.Pridabex.Biz
 		/// A stored date supplies its own shift type and description; otherwise the default shift
 		/// type and an empty description are used, with the requested date kept.
 		/// </summary>
-		public Data.Entities.Calendario GetCalendario(CalendarioRowKey calendarioRowKey)
+		public ixsaNex.Pridabex.Data.Entities.Calendario GetCalendario(CalendarioRowKey calendarioRowKey)
 		{
-			Data.Entities.Calendario calendario = new Data.Entities.Calendario();
+			ixsaNex.Pridabex.Data.Entities.Calendario calendario = new ixsaNex.Pridabex.Data.Entities.Calendario();
 
 			TipoHorarioRow tipoHorario;
 			CalendarioRow calendarioRow = new CalendarioRow();
@@ -708,9 +708,9 @@ namespace ixsaNex.Pridabex.Biz
 		/// </summary>
 		/// <param name="year"></param>
 		/// <returns></returns>
-		public List<Data.Entities.Calendario> GetCalendario(Int32 year)
+		public List<ixsaNex.Pridabex.Data.Entities.Calendario> GetCalendario(Int32 year)
 		{
-			List<Data.Entities.Calendario> cal = SPs.GetCalendarioByYear(year);
+			List<ixsaNex.Pridabex.Data.Entities.Calendario> cal = SPs.GetCalendarioByYear(year);
 			TipoHorarioRow defTipoHor = GetTipoHorarioPredeterminado();
 			// The merge relies on SPs returning that year's dates in ascending order, one per day,
 			// at midnight, so index i lines up with day d.
@@ -727,7 +727,7 @@ namespace ixsaNex.Pridabex.Biz
 					if (!cal[i].Fecha.Equals(d))
 					{
 						//Añadimos fecha del dia que no tenia calendario
-						Data.Entities.Calendario calendario = new Data.Entities.Calendario() {
+						ixsaNex.Pridabex.Data.Entities.Calendario calendario = new ixsaNex.Pridabex.Data.Entities.Calendario() {
 							Fecha = d,
 							CalendarioDescripcion = string.Empty,
 							TipoHorarioID = defTipoHor.TipoHorarioID,
@@ -743,7 +743,7 @@ namespace ixsaNex.Pridabex.Biz
 				else
 				{
 					//Añadimos fecha del dia que no tenia calendario
-					Data.Entities.Calendario calendario = new Data.Entities.Calendario() {
+					ixsaNex.Pridabex.Data.Entities.Calendario calendario = new ixsaNex.Pridabex.Data.Entities.Calendario() {
 						Fecha = d,
 						CalendarioDescripcion = string.Empty,
 						TipoHorarioID = defTipoHor.TipoHorarioID,
@@ -770,7 +770,7 @@ namespace ixsaNex.Pridabex.Biz
 		/// <param name="year"></param>
 		/// <param name="month"></param>
 		/// <returns></returns>
-		public List<Data.Entities.Calendario> GetCalendario(Int32 year, Int32 month)
+		public List<ixsaNex.Pridabex.Data.Entities.Calendario> GetCalendario(Int32 year, Int32 month)
 		{
 			return SPs.GetCalendarioByMonth(year, month);
 		}
@@ -939,7 +939,7 @@ namespace ixsaNex.Pridabex.Biz
             return SPs.GetClientesByCumpleaños();
         }
 
-        public Biz.Entity.Agenda GetAgendaById(Data.Entities.AgendaRowKey key)
+        public Biz.Entity.Agenda GetAgendaById(ixsaNex.Pridabex.Data.Entities.AgendaRowKey key)
         {
             return SPs.GetAgendaByID(key);
         }

@@ -13,7 +13,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Transactions;
-using ixsaNex.Pridabex.Biz.Base;
 using ixsaNex.Pridabex.Data.Entities;
 using ixsaNex.Pridabex.Biz.Data;
 using Microsoft.Practices.EnterpriseLibrary.Data;

@@ -42,7 +42,7 @@ namespace ixsaNex.Pridabex.Biz
 		{
 			get
 			{
-				return string.Format(@"{0}\Pridabex.sdf", GetFolderPath);
+				return string.Format(@"{0}\PRIDABEX.sdf", GetFolderPath);
 			}
 		}
 		
@@ -50,7 +50,7 @@ namespace ixsaNex.Pridabex.Biz
 		{
 			get
 			{
-				var _folderPath = string.Format(@"{0}\DataBase", Consts.COMMON_APP_DATA_FOLDER);
+				var _folderPath = Consts.COMMON_DATABASE_APP_DATA;
 				
 				if (!Directory.Exists(_folderPath))
 				{

@@ -14,9 +14,7 @@ using System.Data.SqlServerCe;
 using System.Linq;
 using System.Transactions;
 using ixsaNex.Pridabex.Data.Entities;
-using ixsaNex.Pridabex.Data.Enumerations;
 using ixsaNex.Pridabex.DalCompact;
-using ixsaNex.Pridabex.Services;
 using Pridabex.Biz.Logging;
 
 namespace ixsaNex.Pridabex.Biz

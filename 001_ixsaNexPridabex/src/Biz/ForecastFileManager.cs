@@ -39,7 +39,7 @@ namespace ixsaNex.Pridabex.Biz
         {
             get 
             {
-                return Path.Combine(VSProj.Pridabex.Common.Consts.COMMON_APP_DATA_FOLDER, "Forecast");
+                return Path.Combine(Consts.COMMON_APP_DATA_FOLDER, "Forecast");
             }
         } 
 
@@ -194,7 +194,7 @@ namespace ixsaNex.Pridabex.Biz
                 {
                     // File.Copy without overwrite throws IOException when a file with the same
                     // name is already in the destination; that case is logged and returns false.
-                    File.Copy(filename, Path.Combine(VSProj.Pridabex.Common.Consts.COMMON_FORECAST_APP_DATA, fileInfo.Name));
+                    File.Copy(filename, Path.Combine(Consts.COMMON_FORECAST_APP_DATA, fileInfo.Name));
                     return true;
                 }
                 catch (IOException ex)

@@ -17,15 +17,11 @@ using ixsaNex.Pridabex.Data;
 using System.Transactions;
 using System.Data.SqlServerCe;
 using System.ComponentModel;
-using ixsaNex.Pridabex.Drivers;
-using ixsaNex.Pridabex.Platform.Base;
 using System.Data;
 using System.Management;
-using ixsaNex.Pridabex.Biz.Formatters;
 using Microsoft.Practices.EnterpriseLibrary.Data.SqlCe;
 
 
-using ixsaNex.Pridabex.Biz.AppServices.SalesConnect;
 using ixsaNex.Pridabex.Biz.AppServices.SyncSales;
 using System.Windows.Resources;
 using System.Windows;
@@ -453,7 +449,7 @@ namespace ixsaNex.Pridabex.Biz
         /// Returns the register's latest history row, or null when it has none; a null key is
         /// replaced by a default CajaRowKey.
         /// </summary>
-        public CajaHistoricoRow GetUltimoCajaHistorico(CajaRowKey cajaKey)
+        public CajaHistoricoRow GetUltimoCajaHistorico(CajaRowKey cajaKey = null)
         {
             if (cajaKey == null)
                 cajaKey = new CajaRowKey();
@@ -482,7 +478,7 @@ namespace ixsaNex.Pridabex.Biz
             return SPs.GetClienteFichaTecnicoByCliente(cliente.ClienteID);
         }
 
-        public List<Data.Entities.Comentario> GetTicketComentariosByCliente(ClienteRowKey cliente)
+        public List<ixsaNex.Pridabex.Data.Entities.Comentario> GetTicketComentariosByCliente(ClienteRowKey cliente)
         {
             return SPs.GetTicketComentariosByClienteID(cliente.ClienteID);
         }
@@ -495,7 +491,7 @@ namespace ixsaNex.Pridabex.Biz
         /// <summary>
         /// Both filters are nullable and passed unchanged to SPs.GetClienteComentarios.
         /// </summary>
-        public List<Data.Entities.Comentario> GetClienteComentarios(Guid? clienteID, DateTime? fechaInicial)
+        public List<ixsaNex.Pridabex.Data.Entities.Comentario> GetClienteComentarios(Guid? clienteID, DateTime? fechaInicial)
         {
             return SPs.GetClienteComentarios(clienteID, fechaInicial);
         }

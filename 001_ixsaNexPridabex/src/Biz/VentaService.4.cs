@@ -18,7 +18,6 @@ using System.Data.Common;
 using ixsaNex.Pridabex.Data.Entities;
 using System.Linq;
 using ixsaNex.Pridabex.DalCompact;
-using ixsaNex.Pridabex.XmlUtilities;
 
 namespace ixsaNex.Pridabex.Biz
 {

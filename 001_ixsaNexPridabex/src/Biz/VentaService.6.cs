@@ -13,7 +13,6 @@ using System.Linq;
 
 using ixsaNex.Pridabex.Data;
 using ixsaNex.Pridabex.Data.Entities;
-using ixsaNex.Pridabex.Data.Services;
 using System.Data.SqlClient;
 using ixsaNex.Pridabex.DalCompact;
 
@@ -301,7 +300,7 @@ namespace ixsaNex.Pridabex.Biz
 
 		/// <summary>
 		/// CalculoDeComisiones adds commission entries per line to a shared list. The entries are
-		/// grouped per employee into one balance movement. Its concept lists the ToApply values in
+		/// grouped per employee into one balance movement. Its concept lists the commission amounts in
 		/// ascending order, and its amount is their sum.
 		/// </summary>
 		private void CloseTicket_ApplyComissions(Ticket ticket)
@@ -321,10 +320,11 @@ namespace ixsaNex.Pridabex.Biz
                         EmpleadoID = g.Key,
                         Concepto = String.Format("Comisiones Ticket {0}: {1}",
                         ticket.TicketCode,
-                        string.Join(" ", g.OrderBy(i => i.ToApply).Select(i => i.ToApply.ToString()).ToArray())),
+                        string.Join(" ", g.OrderBy(i => i.Importe).Select(i => i.Importe.ToString()).ToArray())),
                         FechaHora = DateTime.Now,
-                        Importe = g.Sum(e => e.ImporteComision),
-                        TicketID = ticket.TicketID
+                        Importe = g.Sum(e => e.Importe),
+                        TicketID = ticket.TicketID,
+                        EmpleadoSaldoMovimientoConceptoID = (int)EmpleadoSaldoMovimientoConcepto.VentasCorrientes
                     }))
                 {
                     var er = new EmpleadoRow();

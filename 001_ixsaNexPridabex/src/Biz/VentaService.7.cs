@@ -13,11 +13,9 @@ using System.Linq;
 using ixsaNex.Pridabex.Data.Entities;
 using ixsaNex.Pridabex.DalCompact;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using ixsaNex.Pridabex.Data.EntLibAdapters;
 using System.Data;
 using System.Data.Common;
 using ixsaNex.Pridabex.Data;
-using ixsaNex.Pridabex.UtilityNF;
 
 namespace ixsaNex.Pridabex.Biz
 {

@@ -15,7 +15,6 @@ namespace ixsaNex.Pridabex.DalCompact
 	using System.Data;
 	using System.Data.Common;
 	using System.Collections;
-	using ixsaNex.Pridabex.Biz.Core;
 	using ixsaNex.Pridabex.Biz;
 	using ixsaNex.Pridabex.Biz.Data;
 	using ixsaNex.Pridabex.Data.Entities;

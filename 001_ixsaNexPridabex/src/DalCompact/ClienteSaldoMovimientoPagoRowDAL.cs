@@ -64,7 +64,7 @@ namespace ixsaNex.Pridabex.DalCompact
         /// </summary>
         public static void GetList(IList collection)
         {
-            string sqlCommand = "SELECT clienteSaldoMovimientoPagoID, pagoTipoID, importe, cambio FROM ClienteSaldoMovimiento";
+            string sqlCommand = "SELECT clienteSaldoMovimientoPago, pagoTipoID, importe, cambio FROM ClienteSaldoMovimientoPago";
 
             using (DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(sqlCommand))
             {
@@ -109,7 +109,7 @@ namespace ixsaNex.Pridabex.DalCompact
 		/// </summary>
 		public static void Update(ClienteSaldoMovimientoPagoRow obj)
 		{
-			string sqlCommand = "UPDATE ClienteSaldoMovimientoPago SET pagoTipoID = COALESCE(@pagoTipoID,'0'), importe = COALESCE(@importe,''), cambio = COALESCE(@cambio,'') WHERE clientesaldomovimientopagoid = @clientesaldomovimientopagoid";
+			string sqlCommand = "UPDATE ClienteSaldoMovimientoPago SET pagoTipoID = COALESCE(@pagoTipoID,'0'), importe = COALESCE(@importe,''), cambio = COALESCE(@cambio,'') WHERE clientesaldomovimientopago = @clientesaldomovimientopagoid";
 
 			using (DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(sqlCommand))
 			{
@@ -130,7 +130,7 @@ namespace ixsaNex.Pridabex.DalCompact
 
 		public static void Delete(ClienteSaldoMovimientoPagoRowKey objKey)
 		{
-			string sqlCommand = "DELETE FROM ClienteSaldoMovimientoPago WHERE clientesaldomovimientopagoid = @clientesaldomovimientopagoid";
+			string sqlCommand = "DELETE FROM ClienteSaldoMovimientoPago WHERE clientesaldomovimientopago = @clientesaldomovimientopagoid";
 
 			using (DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(sqlCommand))
 			{

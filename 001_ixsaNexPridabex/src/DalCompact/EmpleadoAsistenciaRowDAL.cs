@@ -12,7 +12,6 @@ using System.Data.Common;
 using System.Collections;
 using System.Data.SqlClient;
 using ixsaNex.Pridabex.Data;
-using STRUCTURE_EntityVisit;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using ixsaNex.Pridabex.Data.Entities;
 using ixsaNex.Pridabex.Biz.Data;

@@ -12,8 +12,6 @@ using System.Data.Common;
 
 using ixsaNex.Pridabex.Biz.Data;
 using ixsaNex.Pridabex.Data.Entities;
-using ixsaNex.Pridabex.Data.Entities.Collections;
-using ixsaNex.Pridabex.Data.Entities.Validation;
 
 namespace ixsaNex.Pridabex.DalCompact
 {

@@ -13,7 +13,6 @@ using System.Collections;
 using System.Text;
 using System.Data.SqlClient;
 using ixsaNex.Pridabex.Data;
-using STRUCTURE_EntityVisit;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using ixsaNex.Pridabex.Data.Entities;
 using ixsaNex.Pridabex.Biz.Data;

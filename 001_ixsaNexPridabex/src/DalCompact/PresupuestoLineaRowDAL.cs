@@ -17,7 +17,6 @@ namespace ixsaNex.Pridabex.DalCompact
 	using System.Data.Common;
 	using ixsaNex.Pridabex.Biz.Data;
 	using ixsaNex.Pridabex.Data.Entities;
-	using ixsaNex.Pridabex.Data.Collections;	
 	
 
 	internal class PresupuestoLineaRowDAL

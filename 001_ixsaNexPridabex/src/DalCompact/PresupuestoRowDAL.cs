@@ -16,7 +16,6 @@ namespace ixsaNex.Pridabex.DalCompact
 	using System.Data.Common;
 	using ixsaNex.Pridabex.Biz.Data;
 	using ixsaNex.Pridabex.Data.Entities;
-	using ixsaNex.Pridabex.Data.Collections;	
 	
 
 	internal class PresupuestoRowDAL

@@ -517,7 +517,7 @@ WHERE
 		{
 			List<EmpleadoVacacion> result = new List<EmpleadoVacacion>();
 				
-			DbCommand dboCommand = DatabaseObj.Current.GetSqlStringCommand("SELECT EmpleadoVacacion.empleadoVacacionID,EmpleadoVacacion.empleadoID,EmpleadoVacacion.fechaInicio,EmpleadoVacacion.fechaFin FROM	EmpleadoVacacion WHERE EmpleadoVacacion.fechaInicio > GETDATE() AND EmpleadoVacacion.empleadoID = COALESCE(@empleadoid, EmpleadoVacacion.empleadoID) ORDER BY EmpleadoVacacion.empleadoID,EmpleadoVacacion.fechaInicio");
+			DbCommand dboCommand = DatabaseObj.Current.GetSqlStringCommand("SELECT EmpleadoVacacion.empleadoVacacionID,EmpleadoVacacion.empleadoID,EmpleadoVacacion.fecha,EmpleadoVacacion.fecha FROM	EmpleadoVacacion WHERE EmpleadoVacacion.fecha > GETDATE() AND EmpleadoVacacion.empleadoID = COALESCE(@empleadoid, EmpleadoVacacion.empleadoID) ORDER BY EmpleadoVacacion.empleadoID,EmpleadoVacacion.fecha");
 					
 			DatabaseObj.Current.AddInParameter(dboCommand, "@empleadoid", DbType.Guid, (empleadoID.HasValue) ? (object)empleadoID.Value : DBNull.Value);
 					

@@ -19,8 +19,6 @@ using System.Xml.Serialization;
 using Microsoft.Practices.EnterpriseLibrary.Data.SqlCe;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 
-using ixsaNex.Pridabex.Data.IO;
-using ixsaNex.Pridabex.Data.FormSettings;
 
 using ixsaNex.Pridabex.Data.Entities;
 using ixsaNex.Pridabex.Biz.Data;

@@ -18,7 +18,6 @@ using ixsaNex.Pridabex.Data.Entities;
 using ixsaNex.Pridabex.Biz.Data;
 using ixsaNex.Pridabex.Biz;
 using System.Data.SqlServerCe;
-using ixsaNex.Pridabex.Services.Client;
 
 // Dal class for table: TicketComentario
 namespace ixsaNex.Pridabex.DalCompact

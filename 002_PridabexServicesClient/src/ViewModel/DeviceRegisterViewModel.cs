@@ -9,7 +9,6 @@ using MahApps.Metro.Controls.Dialogs;
 using Pridabex.Services.Client.Service.Exceptions;
 using System.Threading.Tasks;
 using Pridabex.Services.Client.Resources;
-using Pridabex.Services.Client.ViewModel.ViewModelLocator;
 using Pridabex.API.Common.Organization.Services;
 using Pridabex.API.Common.Account.Services;
 using System.Windows;

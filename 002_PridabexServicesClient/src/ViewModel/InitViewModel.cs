@@ -1,4 +1,3 @@
-using MahApps.Metro.IconPacks;
 using Pridabex.Services.Client.Model;
 using Pridabex.Services.Client.Resources;
 using Pridabex.Services.Client.Service.Abstract;

@@ -1,4 +1,3 @@
-using ixsaNex.Pridabex.Data.DataProtocol;
 using ixsaNex.Pridabex.Data.Entities;
 using System;
 using System.Collections.Generic;

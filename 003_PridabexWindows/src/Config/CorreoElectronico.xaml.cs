@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 
-using Service = Pridabex.Services.Client.PridabexServiceClient;
+using Service = Pridabex.Windows.Service;
 
 namespace Pridabex.Windows.Config
 {

@@ -13,7 +13,7 @@ using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using ixsaNex.Pridabex.Data.Entities;
-using MessageBoxPridaBex = Pridabex.Windows.Source.MessageBoxPridaBex;
+using MessageBoxPridaBex = Pridabex.Windows.MessageBoxPridaBex;
 using Pridabex.Windows.Localization;
 
 namespace Pridabex.Windows.Controller
@@ -1414,7 +1414,7 @@ namespace Pridabex.Windows.Controller
 
                     _detailContent.selectHoursWeek.Tarifa = 0;
                     _detailContent.LoadTarifas(_current);
-                    _detailContent.lblTarifasDesactivadas.Visibility = (Source.Parameters.Default.TarifasActivas) ? System.Windows.Visibility.Hidden : System.Windows.Visibility.Visible;
+                    _detailContent.lblTarifasDesactivadas.Visibility = (Parameters.Default.TarifasActivas) ? System.Windows.Visibility.Hidden : System.Windows.Visibility.Visible;
 
                     LstServiciosTemp = Service.Catalogo.SearchServicioFotoTarifa(null, _detailContent.txtSearchNombreServicio.Text, String.Empty,
                                                      String.Empty, String.Empty, null);
@@ -1690,7 +1690,7 @@ namespace Pridabex.Windows.Controller
 
                 _current = new BonoRow
                                {
-                                   DepartamentoID = Source.Parameters.Default.Departamento,
+                                   DepartamentoID = Parameters.Default.Departamento,
                                    ImpuestoID = 1,
                                    BonoPeriodoID = 4,
                                    Activo = true,
@@ -2022,19 +2022,19 @@ namespace Pridabex.Windows.Controller
         }
         private void CheckTarifasEnabled()
         {
-            _detailContent.lblTarifasDesactivadas.Visibility = (Source.Parameters.Default.TarifasActivas) ? System.Windows.Visibility.Hidden : System.Windows.Visibility.Visible;
-            _detailContent.cbTarifa1.IsEnabled = Source.Parameters.Default.TarifasActivas;
-            _detailContent.cbTarifa2.IsEnabled = Source.Parameters.Default.TarifasActivas;
-            _detailContent.cbTarifa3.IsEnabled = Source.Parameters.Default.TarifasActivas;
-            _detailContent.cbTarifa4.IsEnabled = Source.Parameters.Default.TarifasActivas;
-            _detailContent.txtTarifa1.IsEnabled = Source.Parameters.Default.TarifasActivas;
-            _detailContent.txtTarifa2.IsEnabled = Source.Parameters.Default.TarifasActivas;
-            _detailContent.txtTarifa3.IsEnabled = Source.Parameters.Default.TarifasActivas;
-            _detailContent.txtTarifa4.IsEnabled = Source.Parameters.Default.TarifasActivas;
-            _detailContent.tbTarifa1.IsEnabled = Source.Parameters.Default.TarifasActivas;
-            _detailContent.tbTarifa2.IsEnabled = Source.Parameters.Default.TarifasActivas;
-            _detailContent.tbTarifa3.IsEnabled = Source.Parameters.Default.TarifasActivas;
-            _detailContent.tbTarifa4.IsEnabled = Source.Parameters.Default.TarifasActivas;
+            _detailContent.lblTarifasDesactivadas.Visibility = (Parameters.Default.TarifasActivas) ? System.Windows.Visibility.Hidden : System.Windows.Visibility.Visible;
+            _detailContent.cbTarifa1.IsEnabled = Parameters.Default.TarifasActivas;
+            _detailContent.cbTarifa2.IsEnabled = Parameters.Default.TarifasActivas;
+            _detailContent.cbTarifa3.IsEnabled = Parameters.Default.TarifasActivas;
+            _detailContent.cbTarifa4.IsEnabled = Parameters.Default.TarifasActivas;
+            _detailContent.txtTarifa1.IsEnabled = Parameters.Default.TarifasActivas;
+            _detailContent.txtTarifa2.IsEnabled = Parameters.Default.TarifasActivas;
+            _detailContent.txtTarifa3.IsEnabled = Parameters.Default.TarifasActivas;
+            _detailContent.txtTarifa4.IsEnabled = Parameters.Default.TarifasActivas;
+            _detailContent.tbTarifa1.IsEnabled = Parameters.Default.TarifasActivas;
+            _detailContent.tbTarifa2.IsEnabled = Parameters.Default.TarifasActivas;
+            _detailContent.tbTarifa3.IsEnabled = Parameters.Default.TarifasActivas;
+            _detailContent.tbTarifa4.IsEnabled = Parameters.Default.TarifasActivas;
         }
 
         private void ActualizaGoogleSearchText()

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using DotNetProjects.Input;
 using Pridabex.Biz.Logging;
 using Pridabex.Windows.Controller.SearchParam;
 using Pridabex.Windows.Controller.ToolCommand;

@@ -1,24 +1,19 @@
 using ixsaNex.Pridabex.Data.Entities;
-using ixsaNex.Pridabex.Data.Filters;
-using ixsaNex.Reporting;
 using System;
 using System.Windows;
 using System.Xml;
 using Pridabex.Windows.Cache;
 using Pridabex.Windows.Localization;
 using Pridabex.Windows.Source;
-using Pridabex.Windows.UI.Controls;
-using Pridabex.Windows.UI.UserControl;
 using Telerik.Windows.Controls;
 using System.Collections.Generic;
 using System.Windows.Controls;
 using System.Linq;
-using Pridabex.CLI;
-using Pridabex.Windows.Tools;
-using ixsaNex.Library.Common.Collections;
 
 namespace Pridabex.Windows.Controller
 {
+    using Empleado = ixsaNex.Pridabex.Data.Entities.Empleado;
+
     internal partial class InformeController : BaseController
     {
         private class ReportRunData
@@ -31,7 +26,8 @@ namespace Pridabex.Windows.Controller
 
         private class InfEmpleadoHora
         {
-            public Guid EmpleadoID { get; set; }
+            public Guid EmpleadoId { get; set; }
+            public DateTime Fecha { get; set; }
             public DateTime Hora { get; set; }
         }
 
@@ -39,14 +35,15 @@ namespace Pridabex.Windows.Controller
         {
             public DateTime Fecha { get; set; }
             public bool Vacaciones { get;  set; }
-            public List<DateTime> Horas { get; set; }
+            public DateTime[] Horas { get; set; }
             public TimeSpan TotalHoras { get; set; }
         }
 
         public class InfEmpleado
         {
             public string Nombre { get; set; }
-            public List<InfEmpleadoFecha> Fechas { get; set; }
+            public Guid EmpleadoId { get; set; }
+            public InfEmpleadoFecha[] Fechas { get; set; }
             public TimeSpan TotalHoras { get; set; }
         }
 

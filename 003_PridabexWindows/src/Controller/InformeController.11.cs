@@ -1,14 +1,8 @@
 using System.Windows;
 
 using ixsaNex.Pridabex.Data.Entities;
-using ixsaNex.Pridabex.Services;
-using Pridabex.Windows.Dialog;
 using Pridabex.Windows.Source;
 using Pridabex.Windows.View;
-using CommonAPI.Util;
-using ixsaNex.Pridabex.Data.Entities.API;
-using Telerik.Windows.Automation.Peers;
-using Pridabex.Resources.Lang;
 
 namespace Pridabex.Windows.Controller
 {

@@ -2,7 +2,6 @@ using ixsaNex.Pridabex.Data.Entities;
 using Pridabex.Biz;
 using Pridabex.Windows.Localization;
 using Pridabex.Windows.Source;
-using Pridabex.Windows.Source.PimpedPaginator;
 using System;
 using System.Drawing.Printing;
 using System.Management;
@@ -32,10 +31,10 @@ namespace Pridabex.Windows.Controller
 				Typeface type = new Typeface("Tahoma");
 				Typeface typeface = new Typeface(new FontFamily("Tahoma"), FontStyles.Normal, FontWeights.ExtraBold, FontStretches.Condensed);
 				// report and empresa are loaded only on page 1 and reused for later pages, so page
-				// 1 must be drawn first. A report type missing from this switch keeps whatever
-				// report held before.
+				// 1 must be drawn first. A report type missing from this switch gets no title.
 				if (pageNr == 1)
 				{
+					report = string.Empty;
 					switch (_reportType)
 					{
 						case ReportType.BonosPendientes:
@@ -277,7 +276,7 @@ namespace Pridabex.Windows.Controller
 
 		private void GoBackCommandHandler(object sender, ExecutedRoutedEventArgs e)
 		{
-			CargaLoading(cargando: false);
+			CargaLoading(visibility: false);
 			// Going back takes two steps, toggled by vuelve. The first hides the report controls
 			// and the second shows the other controls.
 			if (vuelve)
@@ -287,7 +286,7 @@ namespace Pridabex.Windows.Controller
 			}
 			else
 			{
-				ShowReportControls(visibility: false);
+				ShowReportControls(show: false);
 				vuelve = true;
 			}
 			Informes.FechasButtonsPopup.IsOpen = false;

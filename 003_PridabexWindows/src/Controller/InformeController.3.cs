@@ -1,5 +1,4 @@
 using ixsaNex.Pridabex.Biz;
-using ixsaNex.Pridabex.Biz.Mnt;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,7 +12,6 @@ using System.Xml;
 using System.Xml.Schema;
 using System.Xml.Xsl;
 using System.IO;
-using Nvs.BizLite.Data;
 using Pridabex.Windows.Source;
 using ixsaNex.Pridabex.Data.Entities;
 using System.Threading;
@@ -518,8 +516,9 @@ namespace Pridabex.Windows.Controller
 
         private void GetReportData(ReportRunData data)
         {
-            // Each run gets a new XmlDocument, so nodes from an earlier run are never mixed in. A
-            // report type with no case below leaves this document empty.
+            // Each run gets a new XmlDocument and a zeroed datos count, so nodes and counts from an
+            // earlier run are never mixed in. A report type with no case below leaves this document empty.
+            datos = 0;
             data.Data = new XmlDocument();
             ReportType reportType = data.Type;
             #region Informes de ventas

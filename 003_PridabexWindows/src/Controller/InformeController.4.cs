@@ -1,9 +1,7 @@
 using ixsaNex.Pridabex.Biz;
 using ixsaNex.Pridabex.Data.Entities;
-using Pridabex.Presentation.Screens;
 using Pridabex.Windows.Localization;
 using Pridabex.Windows.Source;
-using Pridabex.Windows.Source.Reports;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -21,29 +19,29 @@ namespace Pridabex.Windows.Controller
         {
             bool devuelve = false;
 
-            XmlNode nodeProcedencia = this.AñadeElemento("ProcedenciaClientes", string.Empty, nodoAbuelo);
+            XmlNode nodeProcedencia = AñadeElemento("ProcedenciaClientes", string.Empty, nodoAbuelo);
 
             // A Procedencia element is written for every origin, even one with no clients in the
             // range.
             foreach (var itemprocedencia  in procedencia)
             {
-                XmlNode nodeProc = this.AñadeElemento("Procedencia", string.Empty, nodeProcedencia);
-                this.AñadeAtributo("NombreProcedencia", string.Format("{0}", itemprocedencia.Nombre), nodeProc);
+                XmlNode nodeProc = AñadeElemento("Procedencia", string.Empty, nodeProcedencia);
+                AñadeAtributo("NombreProcedencia", string.Format("{0}", itemprocedencia.Nombre), nodeProc);
 
-                XmlNode nodeProcClientes = this.AñadeElemento("Clientes", string.Empty, nodeProc);
+                XmlNode nodeProcClientes = AñadeElemento("Clientes", string.Empty, nodeProc);
 
                 foreach (var cliente in Service.Venta.GetClientesProcedencias(itemprocedencia.ClienteProcedenciaID, fechaInicial, fechaFinal))
                 {
-                    XmlNode nodeClientesProcedencias = this.AñadeElemento("Cliente", string.Empty, nodeProcClientes);
-                    this.AñadeAtributo("Creacion", string.Format("{0}", cliente.FechaCreacion), nodeClientesProcedencias);
+                    XmlNode nodeClientesProcedencias = AñadeElemento("Cliente", string.Empty, nodeProcClientes);
+                    AñadeAtributo("Creacion", string.Format("{0}", cliente.FechaCreacion), nodeClientesProcedencias);
                     // A null surname concatenates as an empty string, which leaves a trailing
                     // space after the name.
-                    this.AñadeAtributo("Nombre", cliente.Nombre + " " + cliente.Apellidos, nodeClientesProcedencias);
+                    AñadeAtributo("Nombre", cliente.Nombre + " " + cliente.Apellidos, nodeClientesProcedencias);
                     // Null contact fields become empty attributes so the report still finds the
                     // attribute.
-                    this.AñadeAtributo("Email", cliente.Email ?? "", nodeClientesProcedencias);
-                    this.AñadeAtributo("Telefono", cliente.TelefonoMovil ?? "", nodeClientesProcedencias);
-                    this.AñadeAtributo("Procedencia", itemprocedencia.Nombre ?? "", nodeClientesProcedencias);
+                    AñadeAtributo("Email", cliente.Email ?? "", nodeClientesProcedencias);
+                    AñadeAtributo("Telefono", cliente.TelefonoMovil ?? "", nodeClientesProcedencias);
+                    AñadeAtributo("Procedencia", itemprocedencia.Nombre ?? "", nodeClientesProcedencias);
                     datos++;
                 }
             }
@@ -112,15 +110,15 @@ namespace Pridabex.Windows.Controller
             {
                 // datos is counted once for a non-empty list, not once per opening.
                 this.datos++;
-                XmlNode nodeAperturas = this.AñadeElemento("AperturasCaja", string.Empty, nodoAbuelo);
+                XmlNode nodeAperturas = AñadeElemento("AperturasCaja", string.Empty, nodoAbuelo);
 
                 foreach (CajaHistoricoApertura ape in lista)
                 {
-                    XmlNode nodeApertura = this.AñadeElemento("Apertura", string.Empty, nodeAperturas);
+                    XmlNode nodeApertura = AñadeElemento("Apertura", string.Empty, nodeAperturas);
                     // The date and time are written in the current culture's short formats.
-                    this.AñadeAtributo("Fecha", ape.FechaMov.ToShortDateString() + " " + ape.FechaMov.ToShortTimeString(), nodeApertura);
-                    this.AñadeAtributo("Empleado", ape.Empleado, nodeApertura);
-                    this.AñadeAtributo("Descripcion", ape.Descripcion, nodeApertura);
+                    AñadeAtributo("Fecha", ape.FechaMov.ToShortDateString() + " " + ape.FechaMov.ToShortTimeString(), nodeApertura);
+                    AñadeAtributo("Empleado", ape.Empleado, nodeApertura);
+                    AñadeAtributo("Descripcion", ape.Descripcion, nodeApertura);
                 }
             }
         }
@@ -367,14 +365,14 @@ namespace Pridabex.Windows.Controller
                 // buckets; the Tickets element is then left out.
                 if (tablaTickets.DefaultView.Count > 0)
                 {
-                    XmlNode nodeTickets = this.AñadeElemento("Tickets", string.Empty, nodoAbuelo);
+                    XmlNode nodeTickets = AñadeElemento("Tickets", string.Empty, nodoAbuelo);
 
                     foreach (DataRowView filaTicket in tablaTickets.DefaultView)
                     {
-                        XmlNode nodeTicket = this.AñadeElemento("Ticket", string.Empty, nodeTickets);
-                        this.AñadeAtributo("Hora", filaTicket["Hora"].ToString(), nodeTicket);
-                        this.AñadeAtributo("NumVentas", filaTicket["NumVentas"].ToString(), nodeTicket);
-                        this.AñadeAtributo("Total", Convert.ToDecimal(filaTicket["TotalVentas"]).ToString("c"), nodeTicket);
+                        XmlNode nodeTicket = AñadeElemento("Ticket", string.Empty, nodeTickets);
+                        AñadeAtributo("Hora", filaTicket["Hora"].ToString(), nodeTicket);
+                        AñadeAtributo("NumVentas", filaTicket["NumVentas"].ToString(), nodeTicket);
+                        AñadeAtributo("Total", Convert.ToDecimal(filaTicket["TotalVentas"]).ToString("c"), nodeTicket);
                     }
                 }
             }
@@ -388,28 +386,28 @@ namespace Pridabex.Windows.Controller
             if (mov.Count > 0)
             {
                 this.datos++;
-                XmlNode nodeMovimientos = this.AñadeElemento("Movimientos", string.Empty, nodoAbuelo);
+                XmlNode nodeMovimientos = AñadeElemento("Movimientos", string.Empty, nodoAbuelo);
 
                 foreach (CajaMovimientoEmpleado movimiento in mov)
                 {
-                    XmlNode nodeMovimiento = this.AñadeElemento("Movimiento", string.Empty, nodeMovimientos);
-                    this.AñadeAtributo("Fecha", movimiento.Fecha.ToString(), nodeMovimiento);
-                    this.AñadeAtributo("Empleado", movimiento.EmpleadoApodo, nodeMovimiento);
+                    XmlNode nodeMovimiento = AñadeElemento("Movimiento", string.Empty, nodeMovimientos);
+                    AñadeAtributo("Fecha", movimiento.Fecha.ToString(), nodeMovimiento);
+                    AñadeAtributo("Empleado", movimiento.EmpleadoApodo, nodeMovimiento);
                     // Movements with a conversion factor are shown with the second currency
                     // symbol. Parameters.Default.SegundaMoneda must then be non-null, because
                     // Substring is called on it.
                     if (!movimiento.FactorConversion.HasValue)
                     {
-                        this.AñadeAtributo("Importe", movimiento.Importe.ToString("c"), nodeMovimiento);
+                        AñadeAtributo("Importe", movimiento.Importe.ToString("c"), nodeMovimiento);
                     }
                     else
                     {
                         NumberFormatInfo numberInfo = (NumberFormatInfo)NumberFormatInfo.CurrentInfo.Clone();
                         numberInfo.CurrencySymbol = Parameters.Default.SegundaMoneda.Substring(Parameters.Default.SegundaMoneda.IndexOf("-") + 2);
 
-                        this.AñadeAtributo("Importe", string.Format(numberInfo, "{0:C}", movimiento.Importe), nodeMovimiento);
+                        AñadeAtributo("Importe", string.Format(numberInfo, "{0:C}", movimiento.Importe), nodeMovimiento);
                     }
-                    this.AñadeAtributo("Concepto", movimiento.Concepto, nodeMovimiento);
+                    AñadeAtributo("Concepto", movimiento.Concepto, nodeMovimiento);
                 }
             }
         }
@@ -442,27 +440,27 @@ namespace Pridabex.Windows.Controller
             if (result.Count > 0)
             {
                 this.datos++;
-                XmlNode nodeDatosProduccion = this.AñadeElemento("datosProduccion", string.Empty, nodoAbuelo);
+                XmlNode nodeDatosProduccion = AñadeElemento("datosProduccion", string.Empty, nodoAbuelo);
 
                 foreach (ProduccionHistory item in result)
                 {
-                    XmlNode nodeEmpleado = this.AñadeElemento("Empleado", string.Empty, nodeDatosProduccion);
-                    this.AñadeAtributo("Empleado", item.Empleado, nodeEmpleado);
-                    this.AñadeAtributo("ParticipacionTicket", item.ParticipacionTicket.ToString(), nodeEmpleado);
-                    this.AñadeAtributo("ParticipacionTicketProducto", item.ParticipacionTicketProducto.ToString(), nodeEmpleado);
-                    this.AñadeAtributo("NumProductosVendidos", item.NumProductosVendidos.ToString(), nodeEmpleado);
-                    this.AñadeAtributo("NumServiciosVendidos", item.NumServiciosVendidos.ToString(), nodeEmpleado);
-                    this.AñadeAtributo("NumBonosVendidos", item.NumBonosVendidos.ToString(), nodeEmpleado);
-                    this.AñadeAtributo("SumVentaProductos", item.SumVentaProductos.ToString("c"), nodeEmpleado);
-                    this.AñadeAtributo("SumVentaServicios", item.SumVentaServicios.ToString("c"), nodeEmpleado);
-                    this.AñadeAtributo("SumVentaBonos", item.SumVentaBonos.ToString("c"), nodeEmpleado);
-                    this.AñadeAtributo("SumVentaPeluqueria", item.SumVentaPeluqueria.ToString("c"), nodeEmpleado);
-                    this.AñadeAtributo("SumVentaEstetica", item.SumVentaEstetica.ToString("c"), nodeEmpleado);
-                    this.AñadeAtributo("SumVentaTotal", item.SumVentaTotal.ToString("c"), nodeEmpleado);
+                    XmlNode nodeEmpleado = AñadeElemento("Empleado", string.Empty, nodeDatosProduccion);
+                    AñadeAtributo("Empleado", item.Empleado, nodeEmpleado);
+                    AñadeAtributo("ParticipacionTicket", item.ParticipacionTicket.ToString(), nodeEmpleado);
+                    AñadeAtributo("ParticipacionTicketProducto", item.ParticipacionTicketProducto.ToString(), nodeEmpleado);
+                    AñadeAtributo("NumProductosVendidos", item.NumProductosVendidos.ToString(), nodeEmpleado);
+                    AñadeAtributo("NumServiciosVendidos", item.NumServiciosVendidos.ToString(), nodeEmpleado);
+                    AñadeAtributo("NumBonosVendidos", item.NumBonosVendidos.ToString(), nodeEmpleado);
+                    AñadeAtributo("SumVentaProductos", item.SumVentaProductos.ToString("c"), nodeEmpleado);
+                    AñadeAtributo("SumVentaServicios", item.SumVentaServicios.ToString("c"), nodeEmpleado);
+                    AñadeAtributo("SumVentaBonos", item.SumVentaBonos.ToString("c"), nodeEmpleado);
+                    AñadeAtributo("SumVentaPeluqueria", item.SumVentaPeluqueria.ToString("c"), nodeEmpleado);
+                    AñadeAtributo("SumVentaEstetica", item.SumVentaEstetica.ToString("c"), nodeEmpleado);
+                    AñadeAtributo("SumVentaTotal", item.SumVentaTotal.ToString("c"), nodeEmpleado);
                     // The "p" format multiplies by 100, so these values are fractions: 0.4 is
                     // written as 40 %.
-                    this.AñadeAtributo("PorcServicioHombre", item.PorcServicioHombre.ToString("p"), nodeEmpleado);
-                    this.AñadeAtributo("PorcServicioMujer", item.PorcServicioMujer.ToString("p"), nodeEmpleado);
+                    AñadeAtributo("PorcServicioHombre", item.PorcServicioHombre.ToString("p"), nodeEmpleado);
+                    AñadeAtributo("PorcServicioMujer", item.PorcServicioMujer.ToString("p"), nodeEmpleado);
                 }
             }
         }
@@ -490,7 +488,7 @@ namespace Pridabex.Windows.Controller
                 double totalMujerConIVA = 0;
                 double totalMujerSinIVA = 0;
 
-                XmlNode nodeDatosFacturacion = this.AñadeElemento("datosFacturacion", string.Empty, nodoAbuelo);
+                XmlNode nodeDatosFacturacion = AñadeElemento("datosFacturacion", string.Empty, nodoAbuelo);
 
                 // Each tax rate writes three sibling elements, overall, Pelu and Estet, followed
                 // by the next rate. The totals are added as attributes only after the loop, once
@@ -517,52 +515,52 @@ namespace Pridabex.Windows.Controller
                     totalMujerSinIVA = totalMujerSinIVA + item.FacturacionMujerSinIVA;
 
 
-                    XmlNode nodeTipoImpuesto = this.AñadeElemento("TipoImpuesto", string.Empty, nodeDatosFacturacion);
+                    XmlNode nodeTipoImpuesto = AñadeElemento("TipoImpuesto", string.Empty, nodeDatosFacturacion);
                     // A tax rate with no name is labelled from its percentage, so 21 becomes
                     // "(Imp.) 21%". The same label is used for the overall, hairdressing and
                     // beauty rows of that rate.
                     var nombreImpuesto = string.IsNullOrEmpty(item.NombreImpuesto) ? "(Imp.) " + item.PorcImpuesto.ToString() + "%" : item.NombreImpuesto;
-                    this.AñadeAtributo("porcImpuesto", nombreImpuesto, nodeTipoImpuesto);
-                    this.AñadeAtributo("FacturacionSinIVA", item.FacturacionSinIVA.ToString("c"), nodeTipoImpuesto);
-                    this.AñadeAtributo("FacturacionConIVA", item.FacturacionConIVA.ToString("c"), nodeTipoImpuesto);
-                    this.AñadeAtributo("IVA", item.IVA.ToString("c"), nodeTipoImpuesto);
+                    AñadeAtributo("porcImpuesto", nombreImpuesto, nodeTipoImpuesto);
+                    AñadeAtributo("FacturacionSinIVA", item.FacturacionSinIVA.ToString("c"), nodeTipoImpuesto);
+                    AñadeAtributo("FacturacionConIVA", item.FacturacionConIVA.ToString("c"), nodeTipoImpuesto);
+                    AñadeAtributo("IVA", item.IVA.ToString("c"), nodeTipoImpuesto);
 
-                    XmlNode nodeTipoImpuestoPelu = this.AñadeElemento("TipoImpuesto_Pelu", string.Empty, nodeDatosFacturacion);
+                    XmlNode nodeTipoImpuestoPelu = AñadeElemento("TipoImpuesto_Pelu", string.Empty, nodeDatosFacturacion);
                     var nombreImpuestoPelu = string.IsNullOrEmpty(item.NombreImpuesto) ? "(Imp.) " + item.PorcImpuesto.ToString() + "%" : item.NombreImpuesto;
-                    this.AñadeAtributo("porcImpuesto", nombreImpuestoPelu, nodeTipoImpuestoPelu);
-                    this.AñadeAtributo("FacturacionSinIVA", item.FacturacionPeluqueria.ToString("c"), nodeTipoImpuestoPelu);
-                    this.AñadeAtributo("FacturacionConIVA", (item.FacturacionPeluqueria + item.FacturacionPeluqueriaCuota).ToString("c"), nodeTipoImpuestoPelu);
-                    this.AñadeAtributo("IVA", item.FacturacionPeluqueriaCuota.ToString("c"), nodeTipoImpuestoPelu);
+                    AñadeAtributo("porcImpuesto", nombreImpuestoPelu, nodeTipoImpuestoPelu);
+                    AñadeAtributo("FacturacionSinIVA", item.FacturacionPeluqueria.ToString("c"), nodeTipoImpuestoPelu);
+                    AñadeAtributo("FacturacionConIVA", (item.FacturacionPeluqueria + item.FacturacionPeluqueriaCuota).ToString("c"), nodeTipoImpuestoPelu);
+                    AñadeAtributo("IVA", item.FacturacionPeluqueriaCuota.ToString("c"), nodeTipoImpuestoPelu);
 
-                    XmlNode nodeTipoImpuestoEst = this.AñadeElemento("TipoImpuesto_Estet", string.Empty, nodeDatosFacturacion);
+                    XmlNode nodeTipoImpuestoEst = AñadeElemento("TipoImpuesto_Estet", string.Empty, nodeDatosFacturacion);
                     var nombreImpuestoEst = string.IsNullOrEmpty(item.NombreImpuesto) ? "(Imp.) " + item.PorcImpuesto.ToString() + "%" : item.NombreImpuesto;
-                    this.AñadeAtributo("porcImpuesto", nombreImpuestoEst, nodeTipoImpuestoEst);
-                    this.AñadeAtributo("FacturacionSinIVA", item.FacturacionEstetica.ToString("c"), nodeTipoImpuestoEst);
-                    this.AñadeAtributo("FacturacionConIVA", (item.FacturacionEstetica + item.FacturacionEsteticaCuota).ToString("c"), nodeTipoImpuestoEst);
-                    this.AñadeAtributo("IVA", item.FacturacionEsteticaCuota.ToString("c"), nodeTipoImpuestoEst);
+                    AñadeAtributo("porcImpuesto", nombreImpuestoEst, nodeTipoImpuestoEst);
+                    AñadeAtributo("FacturacionSinIVA", item.FacturacionEstetica.ToString("c"), nodeTipoImpuestoEst);
+                    AñadeAtributo("FacturacionConIVA", (item.FacturacionEstetica + item.FacturacionEsteticaCuota).ToString("c"), nodeTipoImpuestoEst);
+                    AñadeAtributo("IVA", item.FacturacionEsteticaCuota.ToString("c"), nodeTipoImpuestoEst);
                 }
-                this.AñadeAtributo("TotalSinIVA", imponibleTotal.ToString("c"), nodeDatosFacturacion);
-                this.AñadeAtributo("TotalIVA", ivaTotal.ToString("c"), nodeDatosFacturacion);
+                AñadeAtributo("TotalSinIVA", imponibleTotal.ToString("c"), nodeDatosFacturacion);
+                AñadeAtributo("TotalIVA", ivaTotal.ToString("c"), nodeDatosFacturacion);
                 // The total with tax is worked out from the summed base and tax: 100 + 21 = 121.
-                this.AñadeAtributo("TotalConIVA", (imponibleTotal + ivaTotal).ToString("c"), nodeDatosFacturacion);
-                this.AñadeAtributo("TotalDescuentos", descuentosTotal.ToString("c"), nodeDatosFacturacion);
-                this.AñadeAtributo("FacturacionPeluqueria", fPelTotal.ToString("c"), nodeDatosFacturacion);
-                this.AñadeAtributo("FacturacionPeluqueriaCuota", fPelTotalCuota.ToString("c"), nodeDatosFacturacion);
-                this.AñadeAtributo("FacturacionPeluqueriaTotal", totalPelu.ToString("c"), nodeDatosFacturacion);
+                AñadeAtributo("TotalConIVA", (imponibleTotal + ivaTotal).ToString("c"), nodeDatosFacturacion);
+                AñadeAtributo("TotalDescuentos", descuentosTotal.ToString("c"), nodeDatosFacturacion);
+                AñadeAtributo("FacturacionPeluqueria", fPelTotal.ToString("c"), nodeDatosFacturacion);
+                AñadeAtributo("FacturacionPeluqueriaCuota", fPelTotalCuota.ToString("c"), nodeDatosFacturacion);
+                AñadeAtributo("FacturacionPeluqueriaTotal", totalPelu.ToString("c"), nodeDatosFacturacion);
                 // The attribute names contain accented letters, and the report template has to use
                 // exactly the same spelling.
-                this.AñadeAtributo("FacturacionEstética", fEstTotal.ToString("c"), nodeDatosFacturacion);
-                this.AñadeAtributo("FacturacionEstéticaCuota", fEstTotalCuota.ToString("c"), nodeDatosFacturacion);
-                this.AñadeAtributo("FacturacionEstéticaTotal", totalEst.ToString("c"), nodeDatosFacturacion);
+                AñadeAtributo("FacturacionEstética", fEstTotal.ToString("c"), nodeDatosFacturacion);
+                AñadeAtributo("FacturacionEstéticaCuota", fEstTotalCuota.ToString("c"), nodeDatosFacturacion);
+                AñadeAtributo("FacturacionEstéticaTotal", totalEst.ToString("c"), nodeDatosFacturacion);
 
-                this.AñadeAtributo("TotalHombreConIVA", totalHombreConIVA.ToString("c"), nodeDatosFacturacion);
-                this.AñadeAtributo("TotalHombreSinIVA", totalHombreSinIVA.ToString("c"), nodeDatosFacturacion);
+                AñadeAtributo("TotalHombreConIVA", totalHombreConIVA.ToString("c"), nodeDatosFacturacion);
+                AñadeAtributo("TotalHombreSinIVA", totalHombreSinIVA.ToString("c"), nodeDatosFacturacion);
                 // The tax for each gender is derived as the total with tax minus the total without
                 // it: 121 - 100 = 21.
-                this.AñadeAtributo("TotalHombreIVA", (totalHombreConIVA - totalHombreSinIVA).ToString("c"), nodeDatosFacturacion);
-                this.AñadeAtributo("TotalMujerConIVA", totalMujerConIVA.ToString("c"), nodeDatosFacturacion);
-                this.AñadeAtributo("TotalMujerSinIVA", totalMujerSinIVA.ToString("c"), nodeDatosFacturacion);
-                this.AñadeAtributo("TotalMujerIVA", (totalMujerConIVA - totalMujerSinIVA).ToString("c"), nodeDatosFacturacion);
+                AñadeAtributo("TotalHombreIVA", (totalHombreConIVA - totalHombreSinIVA).ToString("c"), nodeDatosFacturacion);
+                AñadeAtributo("TotalMujerConIVA", totalMujerConIVA.ToString("c"), nodeDatosFacturacion);
+                AñadeAtributo("TotalMujerSinIVA", totalMujerSinIVA.ToString("c"), nodeDatosFacturacion);
+                AñadeAtributo("TotalMujerIVA", (totalMujerConIVA - totalMujerSinIVA).ToString("c"), nodeDatosFacturacion);
             }
         }
 

@@ -5,13 +5,14 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Xml;
 using ixsaNex.Pridabex.Data.Entities;
-using Pridabex.Windows.DataSources;
 using Pridabex.Windows.Helpers;
 using Pridabex.Windows.Localization;
 using Pridabex.Windows.Source;
 
 namespace Pridabex.Windows.Controller
 {
+    using Empleado = ixsaNex.Pridabex.Data.Entities.Empleado;
+
     internal partial class InformeController : BaseController
     {
         #region "Informes Detalle"

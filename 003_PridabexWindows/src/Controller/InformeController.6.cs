@@ -1,13 +1,7 @@
-using ixsaNex.Pridabex.Data.Core;
 using ixsaNex.Pridabex.Data.Entities;
-using Pridabex.Windows.Dialogs;
 using Pridabex.Windows.Localization;
-using Pridabex.Windows.ReportesClientes;
-using Pridabex.Windows.ReportesEmpleados;
 using Pridabex.Windows.Source;
 using Pridabex.Windows.Source.Base;
-using Pridabex.Windows.Source.DataBase;
-using Pridabex.Windows.Source.Tools;
 using Pridabex.Windows.View;
 using System;
 using System.Collections.Generic;
@@ -21,6 +15,8 @@ using System.Xml.Serialization;
 
 namespace Pridabex.Windows.Controller
 {
+    using Empleado = ixsaNex.Pridabex.Data.Entities.Empleado;
+
     partial class InformeController : BaseController
     {
         #region Creadores de Informes                     
@@ -51,7 +47,7 @@ namespace Pridabex.Windows.Controller
                 var empleadoNodo = AñadeElemento("Empleado", string.Empty, historialVentasProdEmpleado);
                 AñadeAtributo("NombreEmpleado", $"{empleado.Nombre} {empleado.Apellidos}", empleadoNodo);
 
-                var productos = this.Service.InformesVentasProductoService.GetVentasProductosPorEmpleado(empleado.EmpleadoID, fechaInicial, fechaFinal);
+                var productos = Service.InformesVentasProductoService.GetVentasProductosPorEmpleado(empleado.EmpleadoID, fechaInicial, fechaFinal);
 
                 if (productos.Count > 0)
                 {
@@ -88,7 +84,7 @@ namespace Pridabex.Windows.Controller
                     AñadeAtributo("TotalProd", totalBaseIVAEmpleadoProd.Value.ToString("c"), totalesTotalProductos);
                     AñadeAtributo("TotalBaseProd", totalBaseEmpleadoProd.Value.ToString("c"), totalesTotalProductos);
                 }
-                var servicios = this.Service.InformesVentasProductoService.GetVentasServiciosPorEmpleado(empleado.EmpleadoID, fechaInicial, fechaFinal);
+                var servicios = Service.InformesVentasProductoService.GetVentasServiciosPorEmpleado(empleado.EmpleadoID, fechaInicial, fechaFinal);
                 if (servicios.Count > 0)
                 {
                     datos++;
@@ -113,7 +109,7 @@ namespace Pridabex.Windows.Controller
                     AñadeAtributo("TotalServ", totalBaseIVAEmpleadoServ.Value.ToString("c"), totalesTotalServicios);
                     AñadeAtributo("TotalBaseServ", totalBaseEmpleadoServ.Value.ToString("c"), totalesTotalServicios);
                 }
-                var bonos = this.Service.InformesVentasProductoService.GetVentasBonosPorEmpleados(empleado.EmpleadoID, fechaInicial, fechaFinal);
+                var bonos = Service.InformesVentasProductoService.GetVentasBonosPorEmpleados(empleado.EmpleadoID, fechaInicial, fechaFinal);
                 if (bonos.Count > 0)
                 {
                     datos++;
@@ -144,7 +140,7 @@ namespace Pridabex.Windows.Controller
                 // The overall base is the sum of the three category bases; categories with no rows
                 // contribute their initial 0.
                 AñadeAtributo("TotalBase", (totalBaseEmpleadoProd + totalBaseEmpleadoServ + totalBaseEmpleadoBonos).Value.ToString("c"), totalesTotal);
-                var comisiones = this.Service.InformesVentasProductoService.GetComisionesPorEmpleados(empleado.EmpleadoID, fechaInicial, fechaFinal);
+                var comisiones = Service.InformesVentasProductoService.GetComisionesPorEmpleados(empleado.EmpleadoID, fechaInicial, fechaFinal);
 
                 // A null commission is treated as zero so that .Value below does not throw and the
                 // report shows 0.
@@ -202,7 +198,7 @@ namespace Pridabex.Windows.Controller
                 var empleadoNodo = AñadeElemento("Empleado", string.Empty, historialVentasProdEmpleado);
                 AñadeAtributo("NombreEmpleado", $"{empleado.Nombre} {empleado.Apellidos}", empleadoNodo);
 
-                var productos = this.Service.InformesVentasProductoService.GetVentasProductosPorEmpleadoDesglosado(empleado.EmpleadoID, fechaInicial, fechaFinal);
+                var productos = Service.InformesVentasProductoService.GetVentasProductosPorEmpleadoDesglosado(empleado.EmpleadoID, fechaInicial, fechaFinal);
 
                 if (productos.Count > 0)
                 {
@@ -231,7 +227,7 @@ namespace Pridabex.Windows.Controller
                     AñadeAtributo("TotalProd", totalBaseIVAEmpleadoProd.Value.ToString("c"), totalesTotalProductos);
                     AñadeAtributo("TotalBaseProd", totalBaseEmpleadoProd.Value.ToString("c"), totalesTotalProductos);
                 }
-                var servicios = this.Service.InformesVentasProductoService.GetVentasServiciosPorEmpleadoDesglosado(empleado.EmpleadoID, fechaInicial, fechaFinal);
+                var servicios = Service.InformesVentasProductoService.GetVentasServiciosPorEmpleadoDesglosado(empleado.EmpleadoID, fechaInicial, fechaFinal);
                 if (servicios.Count > 0)
                 {
                     datos++;
@@ -257,7 +253,7 @@ namespace Pridabex.Windows.Controller
                     AñadeAtributo("TotalServ", totalBaseIVAEmpleadoServ.Value.ToString("c"), totalesTotalServicios);
                     AñadeAtributo("TotalBaseServ", totalBaseEmpleadoServ.Value.ToString("c"), totalesTotalServicios);
                 }
-                var bonos = this.Service.InformesVentasProductoService.GetVentasBonosPorEmpleadosDesglosado(empleado.EmpleadoID, fechaInicial, fechaFinal);
+                var bonos = Service.InformesVentasProductoService.GetVentasBonosPorEmpleadosDesglosado(empleado.EmpleadoID, fechaInicial, fechaFinal);
                 if (bonos.Count > 0)
                 {
                     datos++;
@@ -299,7 +295,7 @@ namespace Pridabex.Windows.Controller
                 AñadeAtributo("TotalBase", (totalBaseEmpleadoProd + totalBaseEmpleadoServ + totalBaseEmpleadoBonos).Value.ToString("c"), totalesTotal);
                 // The Comisiones total comes from the service, not from summing the COM values
                 // above, so the two figures are computed independently.
-                var comisiones = this.Service.InformesVentasProductoService.GetComisionesPorEmpleados(empleado.EmpleadoID, fechaInicial, fechaFinal);
+                var comisiones = Service.InformesVentasProductoService.GetComisionesPorEmpleados(empleado.EmpleadoID, fechaInicial, fechaFinal);
 
                 if (comisiones == null)
                 {

@@ -7,10 +7,11 @@ using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Xml;
-using WPF.Framework;
 
 namespace Pridabex.Windows.Controller
 {
+    using Empleado = ixsaNex.Pridabex.Data.Entities.Empleado;
+
     internal partial class InformeController : Pridabex.Windows.Source.BaseController
     {
         #region Private Methods
@@ -21,15 +22,15 @@ namespace Pridabex.Windows.Controller
         /// </summary>
         private void CreaInformePorEmpleado(XmlNode nodoAbuelo, DateTime fechaInicial, DateTime fechaFinal, List<Empleado> empleados)
         {
-            XmlNode nodoInformeEmpleado = this.AñadeElemento("InformeEmpleados", string.Empty, nodoAbuelo);
+            XmlNode nodoInformeEmpleado = AñadeElemento("InformeEmpleados", string.Empty, nodoAbuelo);
 
             foreach (Empleado empleado in empleados)
             {
                 // Running total of TotalLinea, restarted for each employee.
                 decimal? totalVenta = 0;
 
-                XmlNode nodoEmpleado = this.AñadeElemento("Empleado", string.Empty, nodoInformeEmpleado);
-                this.AñadeAtributo("NombreEmpleado", string.Format("{0} {1}", empleado.Nombre, empleado.Apellidos), nodoEmpleado);
+                XmlNode nodoEmpleado = AñadeElemento("Empleado", string.Empty, nodoInformeEmpleado);
+                AñadeAtributo("NombreEmpleado", string.Format("{0} {1}", empleado.Nombre, empleado.Apellidos), nodoEmpleado);
 
                 List<HistorialVentasItem> datosInforme = Service.InformesVentasProductoService.GetVentasPorEmpleadoEnInformeEmpleados(empleado.EmpleadoID, fechaInicial, fechaFinal);
 
@@ -38,28 +39,28 @@ namespace Pridabex.Windows.Controller
                 if (datosInforme.Count > 0)
                 {
                     datos++;                    
-                    XmlNode nodoHistorialVentas = this.AñadeElemento("Ventas", string.Empty, nodoEmpleado);
+                    XmlNode nodoHistorialVentas = AñadeElemento("Ventas", string.Empty, nodoEmpleado);
 
                     foreach (HistorialVentasItem ventaEmpleado in datosInforme)
                     {
-                        XmlNode nodoVentaEmpleado = this.AñadeElemento("Venta", string.Empty, nodoHistorialVentas);
-                        this.AñadeAtributo("Fecha", ventaEmpleado.FechaHora.ToString(), nodoVentaEmpleado);
-                        this.AñadeAtributo("Nombre", ventaEmpleado.Nombre, nodoVentaEmpleado);
-                        this.AñadeAtributo("Cant", ventaEmpleado.Cantidad.ToString(), nodoVentaEmpleado);
-                        this.AñadeAtributo("Tipo", ventaEmpleado.Tipo, nodoVentaEmpleado);
-                        this.AñadeAtributo("Linea", ventaEmpleado.Linea, nodoVentaEmpleado);
+                        XmlNode nodoVentaEmpleado = AñadeElemento("Venta", string.Empty, nodoHistorialVentas);
+                        AñadeAtributo("Fecha", ventaEmpleado.FechaHora.ToString(), nodoVentaEmpleado);
+                        AñadeAtributo("Nombre", ventaEmpleado.Nombre, nodoVentaEmpleado);
+                        AñadeAtributo("Cant", ventaEmpleado.Cantidad.ToString(), nodoVentaEmpleado);
+                        AñadeAtributo("Tipo", ventaEmpleado.Tipo, nodoVentaEmpleado);
+                        AñadeAtributo("Linea", ventaEmpleado.Linea, nodoVentaEmpleado);
                         // The "p" format multiplies by 100 itself, so the stored percentage is
                         // divided first. A stored 15 becomes 0.15 and prints as 15 %, with the
                         // current culture's digits and symbol placement.
-                        this.AñadeAtributo("Porcentaje", (ventaEmpleado.PorcComision / 100).ToString("p"), nodoVentaEmpleado);
-                        this.AñadeAtributo("PVP", ventaEmpleado.Pvp.ToString("c"), nodoVentaEmpleado);
-                        this.AñadeAtributo("TotalPVP", ventaEmpleado.TotalLinea.ToString("c"), nodoVentaEmpleado);
+                        AñadeAtributo("Porcentaje", (ventaEmpleado.PorcComision / 100).ToString("p"), nodoVentaEmpleado);
+                        AñadeAtributo("PVP", ventaEmpleado.Pvp.ToString("c"), nodoVentaEmpleado);
+                        AñadeAtributo("TotalPVP", ventaEmpleado.TotalLinea.ToString("c"), nodoVentaEmpleado);
                         totalVenta += ventaEmpleado.TotalLinea;
                     }
 
-                    XmlNode nodoTotalVentaEmpleado = this.AñadeElemento("TotalVentas", string.Empty, nodoEmpleado);
+                    XmlNode nodoTotalVentaEmpleado = AñadeElemento("TotalVentas", string.Empty, nodoEmpleado);
                     // Currency format follows the current culture.
-                    this.AñadeAtributo("TotalVentas", totalVenta.Value.ToString("c"), nodoTotalVentaEmpleado);
+                    AñadeAtributo("TotalVentas", totalVenta.Value.ToString("c"), nodoTotalVentaEmpleado);
                 }
             }
         }
@@ -101,19 +102,20 @@ namespace Pridabex.Windows.Controller
             // makes Enumerable.Range throw ArgumentOutOfRangeException.
             var listaFecha = Enumerable.Range(0, 1 + fechaFinal.Subtract(fechaInicial).Days).Select(offset => fechaInicial.AddDays(offset)).ToArray();
 
-            var informeEmpleado = this.AñadeElemento("InformeAsistencias", string.Empty, nodoAbuelo);
+            var informeEmpleado = AñadeElemento("InformeAsistencias", string.Empty, nodoAbuelo);
 
             // Each attendance record yields its entry time and, when it has one, its exit time.
             // Days are matched later on Hora.Date, not on Fecha, so an exit after midnight counts
             // on the following day.
-            var listaHora = detAsistencia.Select(u => new InfEmpleadoHora { EmpleadoId = u.UsuarioID, Fecha = u.FechaEntrada, Hora = u.FechaEntrada })
-                .Union(detAsistencia.Where(u => u.FechaSalida.HasValue)
-                .Select(u => new InfEmpleadoHora { EmpleadoId = u.UsuarioID, Fecha = u.FechaEntrada, Hora = (DateTime)u.FechaSalida })).ToList();
+            var listaHora = detAsistencia.Select(u => new InfEmpleadoHora { EmpleadoId = u.EmpleadoID, Fecha = u.HoraEntrada, Hora = u.HoraEntrada })
+                .Union(detAsistencia.Where(u => u.HoraSalida.HasValue)
+                .Select(u => new InfEmpleadoHora { EmpleadoId = u.EmpleadoID, Fecha = u.HoraEntrada, Hora = (DateTime)u.HoraSalida })).ToList();
 
             // Attendance is loaded for everyone, but only active employees are listed, so rows for
             // inactive employees never reach the output.
             var listaEmpleados = listaEmpleado.Where(e => e.Activo).ToList();
 
+            var listaDiasVacaciones = Service.Centro.GetHistorialVacaciones(fechaInicial, fechaFinal);
             var listaFechaEmpleado = listaEmpleados.Select(e => new InfEmpleado {
                 Nombre = e.ToString(),
                 EmpleadoId = e.EmpleadoID,
@@ -121,36 +123,35 @@ namespace Pridabex.Windows.Controller
                 Fechas = listaFecha.Select(f => new InfEmpleadoFecha {
                     Fecha = f,
                     TotalHoras = TimeSpan.Zero,
+                    Vacaciones = listaDiasVacaciones.Any(v => v.EmpleadoID == e.EmpleadoID && v.Fecha.Date == f.Date),
                     Horas = listaHora.Where(h => h.Hora.Date == f.Date && h.EmpleadoId == e.EmpleadoID).Select(h => h.Hora).ToArray(),
                 }).ToArray()
             }).ToList();
 
-            var listaDiasVacaciones = Service.Centro.GetHistorialVacaciones(fechaInicial, fechaFinal);
-
             foreach (InfEmpleado itEmpleadoFecha in listaFechaEmpleado)
             {
                 TimeSpan totalHoras = TimeSpan.Zero;
-                var informeFecha = this.AñadeElemento("Empleado", string.Empty, informeEmpleado);
-                this.AñadeAtributo("NombreEmpleado", itEmpleadoFecha.Nombre, informeFecha);
+                var informeFecha = AñadeElemento("Empleado", string.Empty, informeEmpleado);
+                AñadeAtributo("NombreEmpleado", itEmpleadoFecha.Nombre, informeFecha);
 
                 foreach (InfEmpleadoFecha itFecha in itEmpleadoFecha.Fechas)
                 {
                     TimeSpan totalTime = TimeSpan.Zero;
                     TimeSpan timeExit = TimeSpan.Zero;
-                    var informeFechaHora = this.AñadeElemento("Fecha", string.Empty, informeFecha);
+                    var informeFechaHora = AñadeElemento("Fecha", string.Empty, informeFecha);
                     // Short date, two spaces, a dash and the day name, all in CurrentCulture. The
                     // vacation report takes its day names from CurrentUICulture instead.
-                    this.AñadeAtributo("Dia", string.Format(CultureInfo.CurrentCulture, "{0:d}  -  {1}", itFecha.Fecha.Date, CultureInfo.CurrentCulture.DateTimeFormat.GetDayName(itFecha.Fecha.DayOfWeek)), informeFechaHora);
+                    AñadeAtributo("Dia", string.Format(CultureInfo.CurrentCulture, "{0:d}  -  {1}", itFecha.Fecha.Date, CultureInfo.CurrentCulture.DateTimeFormat.GetDayName(itFecha.Fecha.DayOfWeek)), informeFechaHora);
 
                     // The attribute is written in both branches, so every Fecha element carries
                     // DiaVacaciones, either "V" or empty.
                     if (itFecha.Vacaciones)
                     {
-                        this.AñadeAtributo("DiaVacaciones", "V", informeFechaHora);
+                        AñadeAtributo("DiaVacaciones", "V", informeFechaHora);
                     }
                     else
                     {
-                        this.AñadeAtributo("DiaVacaciones", string.Empty, informeFechaHora);
+                        AñadeAtributo("DiaVacaciones", string.Empty, informeFechaHora);
                     }
                     foreach (var it in itFecha.Horas)
                     {
@@ -171,20 +172,20 @@ namespace Pridabex.Windows.Controller
                                 totalTime += (it.TimeOfDay - timeExit);
                                 timeExit = TimeSpan.Zero;
                             }
-                            var informeHora = this.AñadeElemento("Hora", string.Empty, informeFechaHora);
-                            this.AñadeAtributo("Horario", it.ToString("HH:mm", CultureInfo.CurrentCulture), informeHora);
+                            var informeHora = AñadeElemento("Hora", string.Empty, informeFechaHora);
+                            AñadeAtributo("Horario", it.ToString("HH:mm", CultureInfo.CurrentCulture), informeHora);
                         }
                     }
 
                     itFecha.TotalHoras = totalTime;
                     totalHoras += totalTime;
                     // Hours drops whole days, unlike the employee total below.
-                    this.AñadeAtributo("TotalHorasDia", string.Format(CultureInfo.CurrentCulture, "{0:00}:{1:00}", itFecha.TotalHoras.Hours, itFecha.TotalHoras.Minutes), informeFechaHora);
+                    AñadeAtributo("TotalHorasDia", string.Format(CultureInfo.CurrentCulture, "{0:00}:{1:00}", itFecha.TotalHoras.Hours, itFecha.TotalHoras.Minutes), informeFechaHora);
                 }
                 itEmpleadoFecha.TotalHoras = totalHoras;
                 // Math.Floor(TotalHours) keeps totals past 24 hours. 30 h 15 min prints as
                 // "30:15", where Hours would give "06:15".
-                this.AñadeAtributo("TotalHorasEmpleado", string.Format(CultureInfo.CurrentCulture, "{0:00}:{1:00}", Math.Floor(itEmpleadoFecha.TotalHoras.TotalHours), itEmpleadoFecha.TotalHoras.Minutes), informeFecha);
+                AñadeAtributo("TotalHorasEmpleado", string.Format(CultureInfo.CurrentCulture, "{0:00}:{1:00}", Math.Floor(itEmpleadoFecha.TotalHoras.TotalHours), itEmpleadoFecha.TotalHoras.Minutes), informeFecha);
 
             }
         }
@@ -216,12 +217,12 @@ namespace Pridabex.Windows.Controller
         /// </summary>
         private void CreaListadoHistorialVacaciones(System.Xml.XmlNode nodoAbuelo, System.DateTime fechaInicial, System.DateTime fechaFinal, List<Empleado> empleados)
         {
-            System.Xml.XmlNode nodoInformeEmpleado = this.AñadeElemento("InformeVacaciones", string.Empty, nodoAbuelo);
+            System.Xml.XmlNode nodoInformeEmpleado = AñadeElemento("InformeVacaciones", string.Empty, nodoAbuelo);
 
             foreach (Empleado empleado in empleados)
             {
-                XmlNode nodoEmpleado = this.AñadeElemento("Empleado", string.Empty, nodoInformeEmpleado);
-                this.AñadeAtributo("NombreEmpleado", string.Format("{0} {1}", empleado.Nombre, empleado.Apellidos), nodoEmpleado);
+                XmlNode nodoEmpleado = AñadeElemento("Empleado", string.Empty, nodoInformeEmpleado);
+                AñadeAtributo("NombreEmpleado", string.Format("{0} {1}", empleado.Nombre, empleado.Apellidos), nodoEmpleado);
 
                 List<EmpleadoVacacionRow> datosInforme = Service.Centro.GetEmpleadoVacacionByEmployee(empleado.EmpleadoID, fechaInicial, fechaFinal);
                 
@@ -229,21 +230,21 @@ namespace Pridabex.Windows.Controller
                 if (datosInforme.Count > 0)
                 {
                     datos++;
-                    XmlNode nodoHistorialVacaciones = this.AñadeElemento("Vacaciones", string.Empty, nodoEmpleado);
+                    XmlNode nodoHistorialVacaciones = AñadeElemento("Vacaciones", string.Empty, nodoEmpleado);
 
                     foreach (EmpleadoVacacionRow vacacionEmpleado in datosInforme)
                     {
-                        XmlNode nodoVacacionEmpleado = this.AñadeElemento("Vacacion", string.Empty, nodoHistorialVacaciones);
-                        this.AñadeAtributo("Fecha", vacacionEmpleado.Fecha.Date.ToString("d"), nodoVacacionEmpleado);
+                        XmlNode nodoVacacionEmpleado = AñadeElemento("Vacacion", string.Empty, nodoHistorialVacaciones);
+                        AñadeAtributo("Fecha", vacacionEmpleado.Fecha.Date.ToString("d"), nodoVacacionEmpleado);
                         // The attribute name contains an accented letter, so readers of this XML
                         // must match "Día" exactly. The day name comes from CurrentUICulture and
                         // is padded with one space on each side.
-                        this.AñadeAtributo("Día", string.Format(" {0} ", CultureInfo.CurrentUICulture.DateTimeFormat.GetDayName(vacacionEmpleado.Fecha.DayOfWeek)), nodoVacacionEmpleado);
+                        AñadeAtributo("Día", string.Format(" {0} ", CultureInfo.CurrentUICulture.DateTimeFormat.GetDayName(vacacionEmpleado.Fecha.DayOfWeek)), nodoVacacionEmpleado);
                     }
 
-                    XmlNode nodoTotalVentaEmpleado = this.AñadeElemento("TotalVacaciones", string.Empty, nodoEmpleado);
+                    XmlNode nodoTotalVentaEmpleado = AñadeElemento("TotalVacaciones", string.Empty, nodoEmpleado);
                     // The total is the number of rows returned.
-                    this.AñadeAtributo("TotalVacation", string.Format("{0}", datosInforme.Count), nodoTotalVentaEmpleado);
+                    AñadeAtributo("TotalVacation", string.Format("{0}", datosInforme.Count), nodoTotalVentaEmpleado);
                 }
             }
         }
@@ -278,7 +279,7 @@ namespace Pridabex.Windows.Controller
             var previsionOriginal = Service.Venta.GetCajaInfo(new CajaRowKey() { CajaID = 1 }, fechaInicial, fechaFinal);
             var previsionNueva = Service.Venta.GetCajaInfo(new CajaRowKey() { CajaID = 1 }, fechaInicialDos, fechaFinalDos);
 
-            System.Xml.XmlNode nodoComparar = this.AñadeElemento("CompararPrevisiones", string.Empty, nodoAbuelo);
+            System.Xml.XmlNode nodoComparar = AñadeElemento("CompararPrevisiones", string.Empty, nodoAbuelo);
 
             // FondoCajaInicio is summed over every history row in each period. The sum is shown on
             // its own row and also added to TotalCaja. Two rows of 100 with a TotalCaja of 500
@@ -328,15 +329,15 @@ namespace Pridabex.Windows.Controller
                 });
             foreach (var it in list)
             {
-                System.Xml.XmlNode nodoPreComparar = this.AñadeElemento("Nombre", string.Empty, nodoAbuelo);
-                this.AñadeAtributo("Nombre", $"{it.Nombre}", nodoPreComparar);
-                this.AñadeAtributo("Original", $"{it.OriginalFormatted:0.00}", nodoPreComparar);
-                this.AñadeAtributo("Prevision", $"{it.PrevisionFormatted:0.00}", nodoPreComparar);
-                this.AñadeAtributo("Diferencia", $"{it.DiferenciaFormatted:0.00}", nodoPreComparar);
+                System.Xml.XmlNode nodoPreComparar = AñadeElemento("Nombre", string.Empty, nodoAbuelo);
+                AñadeAtributo("Nombre", $"{it.Nombre}", nodoPreComparar);
+                AñadeAtributo("Original", $"{it.OriginalFormatted:0.00}", nodoPreComparar);
+                AñadeAtributo("Prevision", $"{it.PrevisionFormatted:0.00}", nodoPreComparar);
+                AñadeAtributo("Diferencia", $"{it.DiferenciaFormatted:0.00}", nodoPreComparar);
                 // The % in the custom format multiplies by 100, so a numeric PorcCambio is a
                 // fraction: 0.125 prints as "12.50 %", with the decimal separator of the current
                 // culture.
-                this.AñadeAtributo("PorCambio", $"{it.PorcCambio:0.00 %}", nodoPreComparar);
+                AñadeAtributo("PorCambio", $"{it.PorcCambio:0.00 %}", nodoPreComparar);
             }
         }
 
@@ -366,7 +367,7 @@ namespace Pridabex.Windows.Controller
         /// </summary>
         private void CreaHistorialVentasPorFamilia(System.Xml.XmlNode nodoAbuelo, System.DateTime fechaInicial, System.DateTime fechaFinal)
         {
-            System.Xml.XmlNode nodoHistorialVentas = this.AñadeElemento("HistorialVentasFamiliaServicios", string.Empty, nodoAbuelo);
+            System.Xml.XmlNode nodoHistorialVentas = AñadeElemento("HistorialVentasFamiliaServicios", string.Empty, nodoAbuelo);
 
             int TotalServicesSoldQuantity = 0;
             decimal TotalServicesSoldAmount = 0;
@@ -375,11 +376,11 @@ namespace Pridabex.Windows.Controller
             // not added in. One subcategory query runs per category.
             foreach (VentaFamilia vf in Service.InformesVentasProductoService.GetServicesSalesbyCategory(fechaInicial, fechaFinal))
             {
-                System.Xml.XmlNode nodoVentaFamilia = this.AñadeElemento("Familia", string.Empty, nodoHistorialVentas);
+                System.Xml.XmlNode nodoVentaFamilia = AñadeElemento("Familia", string.Empty, nodoHistorialVentas);
                 // string.Format renders a null category name as an empty string.
-                this.AñadeAtributo("NombreFamilia", string.Format("{0}", vf.Familia), nodoVentaFamilia);
-                this.AñadeAtributo("CantidadFamilia", string.Format("{0}", vf.Cantidad), nodoVentaFamilia);
-                this.AñadeAtributo("VentasFamilia", $"{vf.Ventas.ToString("c")}", nodoVentaFamilia);
+                AñadeAtributo("NombreFamilia", string.Format("{0}", vf.Familia), nodoVentaFamilia);
+                AñadeAtributo("CantidadFamilia", string.Format("{0}", vf.Cantidad), nodoVentaFamilia);
+                AñadeAtributo("VentasFamilia", $"{vf.Ventas.ToString("c")}", nodoVentaFamilia);
 
                 // Quantities are summed as int. In the default unchecked context a sum past
                 // int.MaxValue wraps around.
@@ -393,36 +394,36 @@ namespace Pridabex.Windows.Controller
                 if (listSubCategoryProducts.Count > 0)
                 {
                     datos++;
-                    System.Xml.XmlNode nodoVentaSubFamilias = this.AñadeElemento("SubFamilias", string.Empty, nodoVentaFamilia);
+                    System.Xml.XmlNode nodoVentaSubFamilias = AñadeElemento("SubFamilias", string.Empty, nodoVentaFamilia);
                     foreach (var it in listSubCategoryProducts)
                     {
-                        System.Xml.XmlNode nodoVentaSubFamilia = this.AñadeElemento("SubFamilia", string.Empty, nodoVentaSubFamilias);
-                        this.AñadeAtributo("NombreSubFamilia", it.Familia, nodoVentaSubFamilia);
-                        this.AñadeAtributo("CantidadSubFamilia", it.Cantidad.ToString(), nodoVentaSubFamilia);
-                        this.AñadeAtributo("VentasSubFamilia", it.Ventas.ToString("c"), nodoVentaSubFamilia);
+                        System.Xml.XmlNode nodoVentaSubFamilia = AñadeElemento("SubFamilia", string.Empty, nodoVentaSubFamilias);
+                        AñadeAtributo("NombreSubFamilia", it.Familia, nodoVentaSubFamilia);
+                        AñadeAtributo("CantidadSubFamilia", it.Cantidad.ToString(), nodoVentaSubFamilia);
+                        AñadeAtributo("VentasSubFamilia", it.Ventas.ToString("c"), nodoVentaSubFamilia);
                     }
                 }
             }
 
             // Written even when no categories were returned, with a zero quantity and a zero
             // amount in the current culture's currency format.
-            System.Xml.XmlNode nodoTotalesServicios = this.AñadeElemento("TotalesServ", string.Empty, nodoAbuelo);
-            System.Xml.XmlNode nodoTotalServicios = this.AñadeElemento("TotalServ", string.Empty, nodoTotalesServicios);
-            this.AñadeAtributo("TotalCantidadServ", TotalServicesSoldQuantity.ToString(), nodoTotalServicios);
-            this.AñadeAtributo("TotalServ", TotalServicesSoldAmount.ToString("c"), nodoTotalServicios);
+            System.Xml.XmlNode nodoTotalesServicios = AñadeElemento("TotalesServ", string.Empty, nodoAbuelo);
+            System.Xml.XmlNode nodoTotalServicios = AñadeElemento("TotalServ", string.Empty, nodoTotalesServicios);
+            AñadeAtributo("TotalCantidadServ", TotalServicesSoldQuantity.ToString(), nodoTotalServicios);
+            AñadeAtributo("TotalServ", TotalServicesSoldAmount.ToString("c"), nodoTotalServicios);
 
 
             int TotalProductsSoldQuantity = 0;
             decimal TotalProductsSoldAmount = 0;
             // Same shape and rules as the services block; only the service calls and element names
             // differ.
-            System.Xml.XmlNode nodoHistorialVentasProd = this.AñadeElemento("HistorialVentasFamiliaProductos", string.Empty, nodoAbuelo);
+            System.Xml.XmlNode nodoHistorialVentasProd = AñadeElemento("HistorialVentasFamiliaProductos", string.Empty, nodoAbuelo);
             foreach (VentaFamilia vf in Service.InformesVentasProductoService.GetProductsSalesbyCategory(fechaInicial, fechaFinal))
             {
-                System.Xml.XmlNode nodoVentaFamilia = this.AñadeElemento("Familia", string.Empty, nodoHistorialVentasProd);
-                this.AñadeAtributo("NombreFamilia", string.Format("{0}", vf.Familia), nodoVentaFamilia);
-                this.AñadeAtributo("CantidadFamilia", string.Format("{0}", vf.Cantidad), nodoVentaFamilia);
-                this.AñadeAtributo("VentasFamilia", $"{vf.Ventas.ToString("c")}", nodoVentaFamilia);
+                System.Xml.XmlNode nodoVentaFamilia = AñadeElemento("Familia", string.Empty, nodoHistorialVentasProd);
+                AñadeAtributo("NombreFamilia", string.Format("{0}", vf.Familia), nodoVentaFamilia);
+                AñadeAtributo("CantidadFamilia", string.Format("{0}", vf.Cantidad), nodoVentaFamilia);
+                AñadeAtributo("VentasFamilia", $"{vf.Ventas.ToString("c")}", nodoVentaFamilia);
 
                 TotalProductsSoldQuantity += vf.Cantidad;
                 TotalProductsSoldAmount += vf.Ventas;
@@ -432,33 +433,33 @@ namespace Pridabex.Windows.Controller
                 if (listSubCategoryProducts.Count > 0)
                 {
                     datos++;
-                    System.Xml.XmlNode nodoVentaSubFamilias = this.AñadeElemento("SubFamilias", string.Empty, nodoVentaFamilia);
+                    System.Xml.XmlNode nodoVentaSubFamilias = AñadeElemento("SubFamilias", string.Empty, nodoVentaFamilia);
                     foreach (var it in listSubCategoryProducts)
                     {
-                        System.Xml.XmlNode nodoVentaSubFamilia = this.AñadeElemento("SubFamilia", string.Empty, nodoVentaSubFamilias);
-                        this.AñadeAtributo("NombreSubFamilia", it.Familia, nodoVentaSubFamilia);
-                        this.AñadeAtributo("CantidadSubFamilia", it.Cantidad.ToString(), nodoVentaSubFamilia);
-                        this.AñadeAtributo("VentasSubFamilia", it.Ventas.ToString("c"), nodoVentaSubFamilia);
+                        System.Xml.XmlNode nodoVentaSubFamilia = AñadeElemento("SubFamilia", string.Empty, nodoVentaSubFamilias);
+                        AñadeAtributo("NombreSubFamilia", it.Familia, nodoVentaSubFamilia);
+                        AñadeAtributo("CantidadSubFamilia", it.Cantidad.ToString(), nodoVentaSubFamilia);
+                        AñadeAtributo("VentasSubFamilia", it.Ventas.ToString("c"), nodoVentaSubFamilia);
                     }
                 }
             }
 
-            System.Xml.XmlNode nodoTotalesProductos = this.AñadeElemento("TotalesProd", string.Empty, nodoAbuelo);
-            System.Xml.XmlNode nodoTotalProductos = this.AñadeElemento("TotalProd", string.Empty, nodoTotalesProductos);
-            this.AñadeAtributo("TotalCantidadProd", TotalProductsSoldQuantity.ToString(), nodoTotalProductos);
-            this.AñadeAtributo("TotalProd", TotalProductsSoldAmount.ToString("c"), nodoTotalProductos);
+            System.Xml.XmlNode nodoTotalesProductos = AñadeElemento("TotalesProd", string.Empty, nodoAbuelo);
+            System.Xml.XmlNode nodoTotalProductos = AñadeElemento("TotalProd", string.Empty, nodoTotalesProductos);
+            AñadeAtributo("TotalCantidadProd", TotalProductsSoldQuantity.ToString(), nodoTotalProductos);
+            AñadeAtributo("TotalProd", TotalProductsSoldAmount.ToString("c"), nodoTotalProductos);
 
 
             int TotalBondsSoldQuantity = 0;
             decimal TotalBondsSoldAmount = 0;
             // Same shape and rules as the services block, for vouchers.
-            System.Xml.XmlNode nodoHistorialVentasBonos = this.AñadeElemento("HistorialVentasFamiliaBonos", string.Empty, nodoAbuelo);
+            System.Xml.XmlNode nodoHistorialVentasBonos = AñadeElemento("HistorialVentasFamiliaBonos", string.Empty, nodoAbuelo);
             foreach (VentaFamilia vf in Service.InformesVentasProductoService.GetBondsSalesbyCategory(fechaInicial, fechaFinal))
             {
-                System.Xml.XmlNode nodoVentaFamilia = this.AñadeElemento("Familia", string.Empty, nodoHistorialVentasBonos);
-                this.AñadeAtributo("NombreFamilia", string.Format("{0}", vf.Familia), nodoVentaFamilia);
-                this.AñadeAtributo("CantidadFamilia", string.Format("{0}", vf.Cantidad), nodoVentaFamilia);
-                this.AñadeAtributo("VentasFamilia", $"{vf.Ventas.ToString("c")}", nodoVentaFamilia);
+                System.Xml.XmlNode nodoVentaFamilia = AñadeElemento("Familia", string.Empty, nodoHistorialVentasBonos);
+                AñadeAtributo("NombreFamilia", string.Format("{0}", vf.Familia), nodoVentaFamilia);
+                AñadeAtributo("CantidadFamilia", string.Format("{0}", vf.Cantidad), nodoVentaFamilia);
+                AñadeAtributo("VentasFamilia", $"{vf.Ventas.ToString("c")}", nodoVentaFamilia);
 
                 TotalBondsSoldQuantity += vf.Cantidad;
                 TotalBondsSoldAmount += vf.Ventas;
@@ -468,21 +469,21 @@ namespace Pridabex.Windows.Controller
                 if (listSubCategoryProducts.Count > 0)
                 {
                     datos++;
-                    System.Xml.XmlNode nodoVentaSubFamilias = this.AñadeElemento("SubFamilias", string.Empty, nodoVentaFamilia);
+                    System.Xml.XmlNode nodoVentaSubFamilias = AñadeElemento("SubFamilias", string.Empty, nodoVentaFamilia);
                     foreach (var it in listSubCategoryProducts)
                     {
-                        System.Xml.XmlNode nodoVentaSubFamilia = this.AñadeElemento("SubFamilia", string.Empty, nodoVentaSubFamilias);
-                        this.AñadeAtributo("NombreSubFamilia", it.Familia, nodoVentaSubFamilia);
-                        this.AñadeAtributo("CantidadSubFamilia", it.Cantidad.ToString(), nodoVentaSubFamilia);
-                        this.AñadeAtributo("VentasSubFamilia", it.Ventas.ToString("c"), nodoVentaSubFamilia);
+                        System.Xml.XmlNode nodoVentaSubFamilia = AñadeElemento("SubFamilia", string.Empty, nodoVentaSubFamilias);
+                        AñadeAtributo("NombreSubFamilia", it.Familia, nodoVentaSubFamilia);
+                        AñadeAtributo("CantidadSubFamilia", it.Cantidad.ToString(), nodoVentaSubFamilia);
+                        AñadeAtributo("VentasSubFamilia", it.Ventas.ToString("c"), nodoVentaSubFamilia);
                     }
                 }
             }
 
-            System.Xml.XmlNode nodoTotalesBonos = this.AñadeElemento("TotalesBono", string.Empty, nodoAbuelo);
-            System.Xml.XmlNode nodoTotalBonos = this.AñadeElemento("TotalBono", string.Empty, nodoTotalesBonos);
-            this.AñadeAtributo("TotalCantidadBono", TotalBondsSoldQuantity.ToString(), nodoTotalBonos);
-            this.AñadeAtributo("TotalBono", TotalBondsSoldAmount.ToString("c"), nodoTotalBonos);
+            System.Xml.XmlNode nodoTotalesBonos = AñadeElemento("TotalesBono", string.Empty, nodoAbuelo);
+            System.Xml.XmlNode nodoTotalBonos = AñadeElemento("TotalBono", string.Empty, nodoTotalesBonos);
+            AñadeAtributo("TotalCantidadBono", TotalBondsSoldQuantity.ToString(), nodoTotalBonos);
+            AñadeAtributo("TotalBono", TotalBondsSoldAmount.ToString("c"), nodoTotalBonos);
         }
         #endregion
     }

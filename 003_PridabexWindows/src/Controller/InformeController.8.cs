@@ -1,10 +1,7 @@
-using ixsaNex.commons.Services.Data;
 using ixsaNex.Pridabex.Biz;
 using ixsaNex.Pridabex.Data.Entities;
 using Pridabex.Biz;
-using Pridabex.Windows.Enums;
 using Pridabex.Windows.Source;
-using Pridabex.Windows.Views;
 using System;
 using System.Data;
 using System.Globalization;
@@ -15,7 +12,6 @@ using System.Windows;
 using System.Xml;
 using Telerik.Windows.Controls;
 using Cliente = ixsaNex.Pridabex.Data.Entities.Cliente;
-using Mask = ixsaNex.commons.Services.Masks.Mask;
 
 namespace Pridabex.Windows.Controller
 {

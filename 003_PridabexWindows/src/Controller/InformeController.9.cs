@@ -14,6 +14,8 @@ using Pridabex.Windows.Source;
 
 namespace Pridabex.Windows.Controller
 {
+	using Empleado = ixsaNex.Pridabex.Data.Entities.Empleado;
+
 	/// <summary>
 	/// Controlador de reportes
 	/// </summary>

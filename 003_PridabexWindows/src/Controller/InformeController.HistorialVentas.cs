@@ -1,6 +1,4 @@
 using ixsaNex.Pridabex.Data.Entities;
-using ixsaNex.Pridabex.Service;
-using ixsaNex.Pridabex.Service.Parameter;
 using Pridabex.Windows.Localization;
 using System;
 using System.Collections.Generic;

@@ -10,7 +10,6 @@ using System.Windows.Input;
 using ixsaNex.Pridabex.Data.Entities;
 using Pridabex.Windows.Controller.SearchParam;
 using Pridabex.Windows.Controls;
-using Pridabex.Windows.CrystalReports;
 using Pridabex.Windows.Input;
 using Pridabex.Windows.Localization;
 using Pridabex.Windows.Source;

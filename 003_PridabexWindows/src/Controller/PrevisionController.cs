@@ -16,7 +16,6 @@ using Pridabex.Windows.Controller.SearchParam;
 using Pridabex.Windows.Input;
 using Pridabex.Windows.Localization;
 using Pridabex.Windows.Source;
-using Telerik.Windows.Controls.Input;
 
 namespace Pridabex.Windows.Controller
 {

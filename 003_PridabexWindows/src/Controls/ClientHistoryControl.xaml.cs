@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 
-using Pridabex.Windows.Actions;
 using Pridabex.Biz;
 using Pridabex.Services.Client;
 using Pridabex.API.Common;

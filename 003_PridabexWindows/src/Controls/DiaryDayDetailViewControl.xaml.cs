@@ -18,11 +18,11 @@ namespace Pridabex.Windows.Controls
             this.InitializeComponent();
             // Rounds working hours out to whole hours. For example, HoraInicio 9:45 gives 9:00,
             // and HoraFin 20:30 gives 21:00.
-            _start = new TimeSpan(Properties.Parameters.Default.HoraInicio.Hours, 00, 0);
-            if (Properties.Parameters.Default.HoraFin.Minutes > 0)
-                _end = new TimeSpan(Properties.Parameters.Default.HoraFin.Hours + 1, 00, 0);
+            _start = new TimeSpan(Parameters.Default.HoraInicio.Hours, 00, 0);
+            if (Parameters.Default.HoraFin.Minutes > 0)
+                _end = new TimeSpan(Parameters.Default.HoraFin.Hours + 1, 00, 0);
             else
-                _end = new TimeSpan(Properties.Parameters.Default.HoraFin.Hours, 00, 0);
+                _end = new TimeSpan(Parameters.Default.HoraFin.Hours, 00, 0);
 
             // Until an appointment is bound, the range covers the full day and editing is off.
             tscStart.Minimum = TimeSpan.Zero;

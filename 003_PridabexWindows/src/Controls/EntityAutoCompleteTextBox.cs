@@ -1,5 +1,4 @@
 using ixsaNex.Pridabex.Data.Entities;
-using Pridabex.Windows.Core;
 using System;
 using System.Collections.Generic;
 using System.Reactive.Linq;

@@ -17,7 +17,7 @@ namespace Pridabex.Windows.Controls
     /// <summary>
     /// SelectHoursWeek
     /// </summary>
-    public class SelectHoursWeek : Control, INotifyPropertyChanged
+    public partial class SelectHoursWeek : Control, INotifyPropertyChanged
     {
 
         #region Variables
@@ -194,6 +194,20 @@ namespace Pridabex.Windows.Controls
         #region Constructors
 
         /// <summary>
+        /// The periods shown are read again whenever Tarifa is reported changed, including after
+        /// a click adds or deletes one.
+        /// </summary>
+        public SelectHoursWeek()
+        {
+            InitializeComponent();
+            PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == "Tarifa")
+                    OnPropertyChanged("Dias");
+            };
+        }
+
+        /// <summary>
         /// SelectHoursWeek
         /// </summary>
         static SelectHoursWeek()
@@ -356,6 +370,40 @@ namespace Pridabex.Windows.Controls
 
 
         #region Functions
+
+        /// <summary>
+        /// One column per day in Day0..Day6 order, each with the 24 hours of that day. An hour of
+        /// this Tarifa has Value -1, a free hour -4 and an hour of another tarifa that tarifa's id.
+        /// </summary>
+        public IEnumerable<object> Dias
+        {
+            get
+            {
+                var periodos = Service.Catalogo.GetPeriodosTarifas();
+                var dias = new List<object>();
+                foreach (DayOfWeek day in _days)
+                {
+                    var horas = new List<Source.TarifaPeriodo>();
+                    for (int hora = 0; hora < 24; hora++)
+                    {
+                        var periodo = new Source.TarifaPeriodo { DayOfWeek = day, Hora = new TimeSpan(hora, 0, 0), Value = -4 };
+                        foreach (var row in periodos)
+                        {
+                            if (row.Dia != (int)day || Convert.ToInt32(row.HoraInicial.Substring(0, row.HoraInicial.IndexOf(':'))) != hora)
+                                continue;
+                            periodo.TarifaPeriodoID = row.TarifaPeriodoID;
+                            periodo.TarifaID = row.TarifaID;
+                            periodo.Value = row.TarifaID == Tarifa ? -1 : row.TarifaID;
+                            if (row.TarifaID == Tarifa)
+                                break;
+                        }
+                        horas.Add(periodo);
+                    }
+                    dias.Add(new { Nombre = CultureInfo.CurrentUICulture.DateTimeFormat.GetAbbreviatedDayName(day), Horas = horas });
+                }
+                return dias;
+            }
+        }
 
         /// <summary>
         /// OnPropertyChanged

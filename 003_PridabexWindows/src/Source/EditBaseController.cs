@@ -496,7 +496,7 @@ namespace Pridabex.Windows.Source
                     Size size = new Size((int) (printDialog.PrintQueue.DefaultPrintTicket.PageMediaSize.Width),
                         (int) (printDialog.PrintQueue.DefaultPrintTicket.PageMediaSize.Height));
                     printDialog.PrintTicket.PageMediaSize = printDialog.PrintQueue.DefaultPrintTicket.PageMediaSize;
-                    PrintableListView.DocumentPaginatorExtention dp = new PrintableListView.DocumentPaginatorExtention(print.printListView, new Thickness(5), size);
+                    Controls.PrintableListView.DocumentPaginatorExtention dp = new Controls.PrintableListView.DocumentPaginatorExtention(print.printListView, new Thickness(5), size);
                     try
                     {
                         printDialog.PrintDocument(dp, "Listado");

@@ -210,7 +210,7 @@ namespace Pridabex.Windows.Source
         /// Opens the drawer on the configured connection, then records the opening with the given
         /// reference, type and employee. referenciaID and emplKey may be null.
         /// </summary>
-        public static void AbrirCajon(int? referenciaID, TipoAperturaCajon tipoAperturaCajon, ixsaNex.Pridabex.Data.Entities.EmpleadoRowKey emplKey)
+        public static void AbrirCajon(int? referenciaID, TipoAperturaCajon tipoAperturaCajon, ixsaNex.Pridabex.Data.Entities.EmpleadoRowKey emplKey = null)
         {
             var cajonString = "";
             // ConexionCajon is compared with localized resource texts. The stored value must equal
@@ -311,7 +311,7 @@ namespace Pridabex.Windows.Source
         /// </summary>
         /// <param name="venta">Venta que hay que imprimir</param>
         /// <param name="tipo">indica si el ticket debe ser normal o un duplicado o una rectificativa</param>
-        public void Ticket(TicketItem venta, int tipo)
+        public void Ticket(TicketItem venta, int tipo = 0)
         {
             if (_mDocumento.PrinterSettings.IsValid)
             {

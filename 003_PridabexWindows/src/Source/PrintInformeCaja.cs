@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Printing;
 using ixsaNex.Pridabex.Data.Entities;
-using Pridabex.Windows.General;
 using Pridabex.Windows.Localization;
 
 namespace Pridabex.Windows.Source
@@ -417,7 +416,7 @@ namespace Pridabex.Windows.Source
                 e.Graphics.DrawString(TextResources.EmpleadoInicio, this.fuente, Brushes.Black, rec);
 
                 empleadoRowKey.EmpleadoID = this._hist.EmpleadoInicioID;
-                Empleado emple = Service.Centro.GetEmpleado(empleadoRowKey);
+                var emple = Service.Centro.GetEmpleado(empleadoRowKey);
 
                 e.Graphics.DrawString(emple.Nombre, this.fuente, Brushes.Black, rec, formatostringderecha);
                 rec.Y += 15;
@@ -440,7 +439,7 @@ namespace Pridabex.Windows.Source
                 // The closing employee and closing fund are left blank when they are null.
                 if (this._hist.EmpleadoCierreID != null)
                 {
-                    empleadoRowKey.EmpleadoID = (int)this._hist.EmpleadoCierreID;
+                    empleadoRowKey.EmpleadoID = (Guid)this._hist.EmpleadoCierreID;
                     emple = Service.Centro.GetEmpleado(empleadoRowKey);
 
                     e.Graphics.DrawString(emple.Nombre, fuente, Brushes.Black, rec, formatostringderecha);

@@ -225,7 +225,7 @@ namespace Pridabex.Windows.Source
         private void EnviarMailCanExecuteHandler(object sender, CanExecuteRoutedEventArgs e)
         {
             int resultado = this.ValidateEmail();
-            string mailUser = Properties.Parameters.Default.UserMail;
+            string mailUser = Parameters.Default.UserMail;
             if (resultado == 0 || mailUser.Length == 0)
                 e.CanExecute = false;
             else

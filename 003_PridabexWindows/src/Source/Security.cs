@@ -3,10 +3,11 @@ using Pridabex.Services.Client;
 using System.Text;
 using System.Security.Cryptography;
 using System.Windows.Input;
-using ixsaNex.Pridabex.Data.Entities;
 
 namespace Pridabex.Windows.Source
 {
+  using ixsaNex.Pridabex.Data.Entities;
+
   /// <summary>
   /// Managing the security part
   /// </summary>

@@ -7,7 +7,6 @@ using System.Windows.Data;
 using ixsaNex.Pridabex.Data.Entities;
 using Pridabex.Windows.Cache;
 using Pridabex.Windows.ViewModel;
-using Telerik.Windows.Controls.Navigation;
 
 namespace Pridabex.Windows.Source
 {

@@ -15,7 +15,7 @@ using Pridabex.Windows.Controls;
 using Pridabex.Windows.Extensions;
 using Pridabex.Windows.Input;
 using Pridabex.Windows.Source.Base;
-using Service = Pridabex.Services.Client.Service;
+using Service = Pridabex.Windows.Service;
 using MessageBoxButtons = System.Windows.Forms.MessageBoxButtons;
 using MessageBoxIcon = System.Windows.Forms.MessageBoxIcon;
 
@@ -1300,7 +1300,7 @@ namespace Pridabex.Windows.Source
 				SeleccionEmpleado seleccionEmpleados = new SeleccionEmpleado(false);
 				var resultado = seleccionEmpleados.CustomShowDialog();
 				if (resultado.HasValue && resultado.Value)
-					ticketItemLine.ChangeEmployees(seleccionEmpleados.SeleccionEmpleadoViewModel.SelectedEmpleado);
+					ticketItemLine.ChangeEmployees(seleccionEmpleados.SeleccionEmpleadoViewModel.SelectedEmpleado, null);
 			}
 		}
 

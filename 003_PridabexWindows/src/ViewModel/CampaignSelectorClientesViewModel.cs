@@ -20,8 +20,6 @@ using MessageBoxIcon = System.Windows.Forms.MessageBoxIcon;
 
 namespace Pridabex.Windows.ViewModel
 {
-    using source;
-
     /// <summary>
     /// Dialog for picking a saved customer query (selector), filling in its parameters, previewing
     /// the matching customers, then adding them to or removing them from one campaign, or exporting
@@ -38,7 +36,7 @@ namespace Pridabex.Windows.ViewModel
         private List<CampaignClienteRow> _customersSource;
         private DelegateCommand _testSelectorCommand;
         private DelegateCommand _applySelectorCommand;
-        private DelegateCommand _deleteCustomerCommand;
+        private DelegateCommand<object> _deleteCustomerCommand;
         private DelegateCommand _exportCommand;
         private CollectionView _selectorsView;
         private CollectionView _customersView;
@@ -230,7 +228,7 @@ namespace Pridabex.Windows.ViewModel
                         List<SelectorParametro> parameters = _parameters.Select(item => new SelectorParametro(item.Nombre, item.VisualDescription, item.Tipo, item.Valor)).ToList();
                         // The raw query still holds {…} parameter markers, so ConvertRawToSql
                         // strips each one down to its name before it is sent.
-                        customers = Service.Campaign.ExecuteSelector(ConvertRawToSql(selector.Query), parameters);
+                        customers = Service.Campaign.ExecuteSelector(ConvertRawToSql(selector.TextoRAW), parameters);
                     }
                     catch (Exception)
                     {
@@ -491,7 +489,7 @@ namespace Pridabex.Windows.ViewModel
 
         public ICommand DeleteCustomerCommand
         {
-            get { return _deleteCustomerCommand ?? (_deleteCustomerCommand = new DelegateCommand(DeleteCustomerCommandExecute)); }
+            get { return _deleteCustomerCommand ?? (_deleteCustomerCommand = new DelegateCommand<object>(DeleteCustomerCommandExecute)); }
         }
 
         /// <summary>
@@ -540,7 +538,7 @@ namespace Pridabex.Windows.ViewModel
             string description;
             var selector = _selectorsView.CurrentItem as Selector;
 
-            description = selector != null ? selector.Description : string.Empty;
+            description = selector != null ? selector.Texto : string.Empty;
 
             if (!string.IsNullOrEmpty(description))
             {
@@ -554,7 +552,7 @@ namespace Pridabex.Windows.ViewModel
         {
             var selector = _selectorsView.CurrentItem as Selector;
             // An empty query leaves the parameter list empty.
-            ConvertTextRawToParamlist(selector != null ? selector.Query : string.Empty);
+            ConvertTextRawToParamlist(selector != null ? selector.TextoRAW : string.Empty);
             OnPropertyChanged("SelectorDescription");
             this.Parameters.Refresh();
         }

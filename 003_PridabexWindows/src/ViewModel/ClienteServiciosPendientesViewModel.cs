@@ -6,8 +6,6 @@ using Pridabex.Windows.Source;
 
 namespace Pridabex.Windows.ViewModel
 {
-    using source;
-
     /// <summary>
     /// Lists a customer's pending bonos, normal ones first and then generic ones, and the services
     /// still pending in the selected bono.

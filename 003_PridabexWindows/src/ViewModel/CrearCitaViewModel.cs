@@ -1,12 +1,8 @@
 using ixsaNex.Pridabex.Biz;
 using ixsaNex.Pridabex.Data.Entities;
-using Pridabex.API.Common.Base;
-using Pridabex.API.Common.Services;
 using Pridabex.Windows.Cache;
 using Pridabex.Windows.Source;
 using Pridabex.Windows.Source.Base;
-using Pridabex.Windows.View.Venta;
-using Pridabex.Windows.ViewModel.Venta;
 using System;
 using System.Windows;
 using System.Collections.Generic;
@@ -1229,7 +1225,7 @@ namespace Pridabex.Windows.ViewModel
         {
             get
             {
-                return this._deleteService ?? (this._deleteService = (ICommand)new DelegateCommand(new Action<object>(this.DeleteServiceCommandExecute)));
+                return this._deleteService ?? (this._deleteService = (ICommand)new DelegateCommand<object>(new Action<object>(this.DeleteServiceCommandExecute)));
             }
         }
 
@@ -1268,7 +1264,7 @@ namespace Pridabex.Windows.ViewModel
         {
             get
             {
-                return this._moveServiceUp ?? (this._moveServiceUp = (ICommand)new DelegateCommand(new Action<object>(this.MoveServiceUpCommandExecute)));
+                return this._moveServiceUp ?? (this._moveServiceUp = (ICommand)new DelegateCommand<object>(new Action<object>(this.MoveServiceUpCommandExecute)));
             }
         }
 
@@ -1303,7 +1299,7 @@ namespace Pridabex.Windows.ViewModel
         {
             get
             {
-                return this._moveServiceDown ?? (this._moveServiceDown = (ICommand)new DelegateCommand(new Action<object>(this.MoveServiceDownCommandExecute)));
+                return this._moveServiceDown ?? (this._moveServiceDown = (ICommand)new DelegateCommand<object>(new Action<object>(this.MoveServiceDownCommandExecute)));
             }
         }
 

@@ -1,7 +1,6 @@
 using Microsoft.Win32;
 using NLog;
 using Pridabex.Windows.Controls;
-using Pridabex.Windows.ViewModel.Base;
 using System;
 using System.Collections.ObjectModel;
 using System.Reactive;

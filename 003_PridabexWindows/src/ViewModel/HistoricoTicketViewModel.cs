@@ -480,7 +480,7 @@ namespace Pridabex.Windows.ViewModel
             {
                 if (tL.ProductoID != null)
                 {
-                    Empleado e = Service.Centro.GetEmpleado(new EmpleadoRowKey() { EmpleadoID = tL.EmpleadoID });
+                    var e = Service.Centro.GetEmpleado(new EmpleadoRowKey() { EmpleadoID = tL.EmpleadoID });
 
                     // Every line is added twice, so each (name, employee) pair forms a group of at
                     // least two. The grouping below therefore keeps exactly one entry per distinct
@@ -490,14 +490,14 @@ namespace Pridabex.Windows.ViewModel
                 }
                 else if (tL.ServicioID != null)
                 {
-                    Empleado e = Service.Centro.GetEmpleado(new EmpleadoRowKey() { EmpleadoID = tL.EmpleadoID });
+                    var e = Service.Centro.GetEmpleado(new EmpleadoRowKey() { EmpleadoID = tL.EmpleadoID });
 
                     TicketLinesDetails.Add(new TicketLineDetail() { NameLine = tL.Servicio.Nombre, Empleado = e.NombreCompleto() });
                     TicketLinesDetails.Add(new TicketLineDetail() { NameLine = tL.Servicio.Nombre, Empleado = e.NombreCompleto() });
                 }
                 else if (tL.BonoID != null)
                 {
-                    Empleado e = Service.Centro.GetEmpleado(new EmpleadoRowKey() { EmpleadoID = tL.EmpleadoID });
+                    var e = Service.Centro.GetEmpleado(new EmpleadoRowKey() { EmpleadoID = tL.EmpleadoID });
 
                     TicketLinesDetails.Add(new TicketLineDetail() { NameLine = tL.Bono.Nombre, Empleado = e.NombreCompleto() });
                     TicketLinesDetails.Add(new TicketLineDetail() { NameLine = tL.Bono.Nombre, Empleado = e.NombreCompleto() });

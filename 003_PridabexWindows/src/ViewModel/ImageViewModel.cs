@@ -4,7 +4,6 @@ using System.Reactive;
 using System.Reactive.Linq;
 using System.Windows;
 using System.Windows.Media.Imaging;
-using Pridabex.Windows.ViewModel.Base;
 
 namespace Pridabex.Windows.ViewModel
 {

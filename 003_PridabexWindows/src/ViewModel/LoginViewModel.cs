@@ -1,5 +1,4 @@
 using Pridabex.Windows.Extensions;
-using ixsaNex.Pridabex.Data.Entities;
 using Pridabex.Windows.Cache;
 using Pridabex.Windows.Source;
 using System;
@@ -16,6 +15,8 @@ using LocalResources = Pridabex.Windows.Localization.TextResources;
 
 namespace Pridabex.Windows.ViewModel
 {
+    using ixsaNex.Pridabex.Data.Entities;
+
     public class LoginViewModel
         : ViewModelBase
     {

@@ -29,7 +29,7 @@ namespace Pridabex.Windows.ViewModel
             this._factorConvPuntos = 1;
             if (Service.Sistema.GetParametro<int>(ixsaNex.Pridabex.Biz.Parameters.PuntosModo) == 1)
             {//es dinero, hay factor de conversion
-                this._factorConvPuntos = Pridabex.Windows.Properties.Parameters.Default.ConversionMonedas;
+                this._factorConvPuntos = Parameters.Default.ConversionMonedas;
             }
 
             // For the customer matched by IsClienteVarios, expiry is skipped and the dialog starts
@@ -299,7 +299,7 @@ namespace Pridabex.Windows.ViewModel
 
                 // For example, factor 10 and 125 points are worth 12.5 with decimals and 12
                 // without.
-                if (Properties.Parameters.Default.PuntosPermiteDecimales)
+                if (Parameters.Default.PuntosPermiteDecimales)
                     return Math.Round(Convert.ToDecimal(this._puntosDisponibles / this._factorConvPuntos), 2, MidpointRounding.ToEven);
 
                 return Convert.ToDecimal(Math.Floor(this._puntosDisponibles / this._factorConvPuntos));
@@ -507,7 +507,7 @@ namespace Pridabex.Windows.ViewModel
             if (this._puntosDisponibles <= 0) return;
 
             double puntoUsar = 0;
-            if (Pridabex.Windows.Properties.Parameters.Default.PuntosPermiteDecimales)
+            if (Parameters.Default.PuntosPermiteDecimales)
             {
                 // The points needed are the remaining amount times the factor. With decimals they
                 // are rounded to cents half-to-even, and otherwise rounded up to a whole point.
@@ -530,7 +530,7 @@ namespace Pridabex.Windows.ViewModel
             }
             else
             {
-                if (Pridabex.Windows.Properties.Parameters.Default.PuntosPermiteDecimales)
+                if (Parameters.Default.PuntosPermiteDecimales)
                 {
                     var pendiente = Math.Round(this._puntosDisponibles / this._factorConvPuntos, 2, MidpointRounding.ToEven);
                     this._puntos = Convert.ToDecimal(pendiente);

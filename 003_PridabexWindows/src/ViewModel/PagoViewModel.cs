@@ -13,7 +13,7 @@ using Pridabex.Windows.Source;
 using Pridabex.Windows.Source.Base;
 using Forms = System.Windows.Forms;
 
-using DelegateCommand = System.Windows.Input.DelegateCommand;
+using DelegateCommand = Pridabex.Windows.DelegateCommand;
 
 namespace Pridabex.Windows.ViewModel
 {
@@ -56,7 +56,7 @@ namespace Pridabex.Windows.ViewModel
             _factorConvPuntos = 1;
             if (Service.Sistema.GetParametro<int>(ixsaNex.Pridabex.Biz.Parameters.PuntosModo) == 1)
             {
-                _factorConvPuntos = PridabexWin.Properties.Parameters.Default.ConversionMonedas;
+                _factorConvPuntos = Parameters.Default.ConversionMonedas;
             }
 
             if (!Const.IsClienteVarios(_ticket.Cliente.ClienteID))
@@ -99,8 +99,8 @@ namespace Pridabex.Windows.ViewModel
 
             _liquidar = 0;
 
-            _segundaMoneda = PridabexWin.Properties.Parameters.Default.SegundaMoneda;
-            _factorConversion = PridabexWin.Properties.Parameters.Default.FactorConversion;
+            _segundaMoneda = Parameters.Default.SegundaMoneda;
+            _factorConversion = Parameters.Default.FactorConversion;
 
             // Only when Total <= 0 does a positive credit sum seed _liquidar negatively. Example:
             // credit 20 on a zero ticket starts _liquidar at -20 before the loop adds to it.
@@ -518,7 +518,7 @@ namespace Pridabex.Windows.ViewModel
             {
                 if (_factorConvPuntos <= 0)
                     return 0;
-                if (PridabexWin.Properties.Parameters.Default.PuntosPermiteDecimales)
+                if (Parameters.Default.PuntosPermiteDecimales)
                 {
                     return Math.Round(Convert.ToDecimal(_puntosDisponibles/_factorConvPuntos), 2, MidpointRounding.ToEven);
                 }
@@ -545,7 +545,7 @@ namespace Pridabex.Windows.ViewModel
         {
             get
             {
-                if (!String.IsNullOrEmpty(PridabexWin.Properties.Parameters.Default.SegundaMoneda) && _factorConversion!= 0)
+                if (!String.IsNullOrEmpty(Parameters.Default.SegundaMoneda) && _factorConversion!= 0)
                 {
 
                     if (!IsNegative || _ticket.Compensacion)
@@ -730,7 +730,7 @@ namespace Pridabex.Windows.ViewModel
 
             double totalPuntosPagar = 0;
 
-            if (PridabexWin.Properties.Parameters.Default.PuntosPermiteDecimales)
+            if (Parameters.Default.PuntosPermiteDecimales)
             {
                 totalPuntosPagar = Math.Round(Convert.ToDouble(Pendiente) * _factorConvPuntos, 2, MidpointRounding.ToEven);
             }
@@ -749,7 +749,7 @@ namespace Pridabex.Windows.ViewModel
             }
             else
             {
-                if (PridabexWin.Properties.Parameters.Default.PuntosPermiteDecimales)
+                if (Parameters.Default.PuntosPermiteDecimales)
                 {
                     double pagoPunto = Math.Round(_puntosDisponibles/_factorConvPuntos, 2, MidpointRounding.ToEven);
                     _puntos = Convert.ToDecimal(pagoPunto);
@@ -833,14 +833,14 @@ namespace Pridabex.Windows.ViewModel
 
         #region DoPaymentCommand
 
-        private System.Windows.Input.DelegateCommand<string> _doPaymentCommand;
+        private DelegateCommand<string> _doPaymentCommand;
         public ICommand DoPaymentCommand
         {
             get
             {
                 if (_doPaymentCommand == null)
                 {
-                    _doPaymentCommand = new System.Windows.Input.DelegateCommand<string>(DoPaymentCommandExecute);
+                    _doPaymentCommand = new DelegateCommand<string>(DoPaymentCommandExecute);
                 }
 
                 return _doPaymentCommand;
@@ -892,7 +892,7 @@ namespace Pridabex.Windows.ViewModel
                     TicketRowKey key = new TicketRowKey { TicketID = _ticket.TicketID };
                     // The ticket is read back from the service so the printout shows the payments
                     // just stored.
-                    var ticket = new TicketItem(Service.Venta.GetTicket(key));
+                    var ticket = new TicketItem(Service.Venta.GetTicket(key), null);
                     printer.Ticket(ticket);
                 }
             }

@@ -201,7 +201,7 @@ namespace Pridabex.Windows.ViewModel
             {
                 if (_deleteAppointmentCommand == null)
                 {
-                    _deleteAppointmentCommand = new DelegateCommand(DeleteAppointmentCommandExecute);
+                    _deleteAppointmentCommand = new DelegateCommand<object>(DeleteAppointmentCommandExecute);
                 }
 
                 return _deleteAppointmentCommand;

@@ -1,5 +1,3 @@
-using ixsaNex.Pridabex.BusinessLogic;
-using ixsaNex.Pridabex.BusinessLogic.Services;
 using ixsaNex.Pridabex.Data.Entities;
 using Pridabex.Windows.Localization;
 using System;
@@ -17,7 +15,7 @@ namespace Pridabex.Windows.ViewModel
     {
         #region Fields
 
-        private DelegateCommand _sendEmailCommand;
+        private DelegateCommand<object> _sendEmailCommand;
         private Boolean _isLoading;
         private Boolean? _blnIsDialogClose;
         private Boolean _isSended;
@@ -118,7 +116,7 @@ namespace Pridabex.Windows.ViewModel
             get
             {
                 return _sendEmailCommand ??
-                       (_sendEmailCommand = new DelegateCommand(SendEmailCommandExecute, SendEmailCommandCanExecute));
+                       (_sendEmailCommand = new DelegateCommand<object>(SendEmailCommandExecute, SendEmailCommandCanExecute));
             }
         }
 

@@ -7,6 +7,18 @@ namespace ixsaNex.Pridabex.Data.Entities
 {
     public class Campaign : CampaignRow
     {
+        /// <summary>
+        /// Values of CampaignEstadoID (rows of CampaignEstado). State 4, finished, is set by
+        /// CampaignDaemonService by number.
+        /// </summary>
+        public enum EstadosCampaña : short
+        {
+            EnEdición = 1,
+            Lista = 2,
+            Pendiente = 3,
+            Pausada = 5,
+        }
+
         private string _medio;
         private string _campaignEstado;
 

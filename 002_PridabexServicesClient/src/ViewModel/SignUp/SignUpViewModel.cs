@@ -10,9 +10,7 @@ using System.Windows.Input;
 using Pridabex.Services.Client.ViewModel.Store;
 using Pridabex.API.Common.Account.DTO;
 using Pridabex.Services.Client.Resources;
-using Pridabex.Services.Client.ConnectedService.Exceptions;
 using Pridabex.Services.Client.Validations;
-using Pridabex.API.Common.Billing.DTO;
 using Pridabex.Services.Client.ConnectedService.Extensions;
 using Pridabex.Services.Client.Service.Abstract;
 

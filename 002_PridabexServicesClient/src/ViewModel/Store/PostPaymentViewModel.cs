@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using GalaSoft.MvvmLight.Command;
 using MahApps.Metro.Controls.Dialogs;
-using Pridabex.API.Common.LogInOut.DTO;
 using Pridabex.API.Common.Store.DTO;
 using Pridabex.API.Common.Store.Services;
 using Pridabex.Services.Client.Exceptions;

@@ -8,7 +8,6 @@ using Pridabex.API.Common.Store.DTO;
 using Pridabex.API.Common.Store.Services;
 using Pridabex.Services.Client.ViewModel.Base;
 using Pridabex.Services.Client.Service.Abstract;
-using Pridabex.API.Common.LogInOut.DTO;
 
 namespace Pridabex.Services.Client.ViewModel.Store
 {

@@ -4,7 +4,7 @@ using System.Windows.Data;
 using ixsaNex.Pridabex.Data;
 using Pridabex.Windows.Cache;
 using ixsaNex.Pridabex.Data.Entities;
-using Service = Pridabex.Windows.Services;
+using Service = Pridabex.Windows.Service;
 using Resources = Pridabex.Windows.Localization.TextResources;
 
 namespace Pridabex.Windows.Controller.SearchParam

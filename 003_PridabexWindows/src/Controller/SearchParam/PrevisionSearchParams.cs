@@ -1,7 +1,6 @@
 using Pridabex.Windows.Source;
 using System;
 using ixsaNex.Pridabex.Data;
-using Pridabex.Windows.Services;
 using ixsaNex.Pridabex.Data.Entities;
 using Resources = Pridabex.Windows.Localization.TextResources;
 

@@ -11,7 +11,6 @@ using Pridabex.Windows.Controller.SearchParam;
 using Pridabex.Windows.Source;
 using ixsaNex.Pridabex.Data;
 using ixsaNex.Pridabex.Data.Entities;
-using ixsaNex.Pridabex.Data.Source.Filtering;
 using Application = System.Windows.Application;
 using MessageBox = System.Windows.MessageBox;
 using MessageBoxResult = System.Windows.MessageBoxResult;
@@ -419,7 +418,7 @@ namespace Pridabex.Windows.Controller.ToolCommand
             {
                 CajaHistoricoItem caHistorico = Controller.CurrentSearch;
                 CajaInfo cajaresume = Controller.CurrentSearch.CajaResume;
-                IDictionary<String, String> dictionary = new Dictionary<String, String>();
+                var dictionary = new Dictionary<String, String>();
                 // The keys must match the parameter names used by the CierreCaja XSL template.
                 dictionary.Add("fechaInicio", caHistorico.FechaInicio.ToString("dd/MM/yyyy, HH:mm:ss"));
                 dictionary.Add("fechaCierre", caHistorico.FechaCierre.HasValue ? 

@@ -9,7 +9,7 @@ using Pridabex.Windows.Localization;
 using Pridabex.Windows.Source;
 using Pridabex.Windows.Source.Base;
 using Pridabex.Windows.WordTemplate;
-using Service = Pridabex.Windows.Source.Service;
+using Service = Pridabex.Windows.Service;
 
 namespace Pridabex.Windows.Controller.ToolCommand
 {

@@ -5,9 +5,7 @@ using Pridabex.Windows;
 using Pridabex.Windows.Source;
 using Pridabex.Windows.Source.Base;
 using Pridabex.Windows.Controller;
-using Pridabex.Windows.Controller.Trigger;
 using ixsaNex.Pridabex.Data.Entities;
-using ixsaNex.Pridabex.Data.Support;
 
 namespace Pridabex.Windows.Controller.ToolCommand
 {

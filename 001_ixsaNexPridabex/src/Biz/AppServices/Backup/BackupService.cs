@@ -10,8 +10,6 @@ using System;
 using System.Linq;
 using System.Threading;
 
-using ixsaNex.Pridabex.Utils.Logging;
-using ixsaNex.Pridabex.Utils.ScheduleTimer;
 using System.IO;
 using ixsaNex.Pridabex.Data.Entities;
 using ixsaNex.Pridabex.DalCompact;
@@ -42,13 +40,13 @@ namespace ixsaNex.Pridabex.Biz.AppServices.Backup
 
         private static void DoBackup(string ruta, bool addDate)
         {
-            var sisServ = new Sistema.SistemaService();
+            var sisServ = new SistemaService();
             var parametro = sisServ.GetParametroSistema(62);
             // Any value of parameter 62 other than "1" takes the plain copy; "1" takes the zip
             // branch below.
             if (parametro.Valor != "1")
             {
-                string originalDataFile = Path.Combine(Consts.COMMON_DATABASE_APP_DATA, "Pridabex.sdf");
+                string originalDataFile = Path.Combine(Consts.COMMON_DATABASE_APP_DATA, "PRIDABEX.sdf");
                 string backupDataFile = Path.Combine(ruta, "PRIDABEX.sdf");
                 string backupDataFileOld = Path.Combine(ruta, "PRIDABEX_OLD.sdf");
 
@@ -209,8 +207,8 @@ namespace ixsaNex.Pridabex.Biz.AppServices.Backup
         }
 
         /// <summary>
-        /// A .sdf source is verified and then overwrites Database\Pridabex.sdf under the common
-        /// app-data folder, a .zip is handed to the Zipper, and anything else throws. EndsWith is
+        /// A .sdf source is verified and then overwrites PRIDABEX.sdf in the database
+        /// folder, a .zip is handed to the Zipper, and anything else throws. EndsWith is
         /// case-sensitive here, so a name ending in ".SDF" is rejected.
         /// </summary>
         public static void DoRestoreBackup(string source)
@@ -221,7 +219,7 @@ namespace ixsaNex.Pridabex.Biz.AppServices.Backup
             }
             else if (source.EndsWith(".sdf"))
             {
-                var dest = Path.Combine(Path.Combine(Consts.COMMON_APP_DATA_FOLDER, "Database"), "Pridabex.sdf");
+                var dest = Path.Combine(Consts.COMMON_DATABASE_APP_DATA, "PRIDABEX.sdf");
                 // Verification runs before the copy, so a file that fails it never replaces the
                 // live database.
                 CheckDatabase(source);

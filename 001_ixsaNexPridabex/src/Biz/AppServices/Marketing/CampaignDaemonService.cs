@@ -11,12 +11,9 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 
-using ixsaNex.Pridabex.Utils.Logging;
-using ixsaNex.Pridabex.Utils.ScheduleTimer;
 using ixsaNex.Pridabex.Data.Entities;
 using ixsaNex.Pridabex.DalCompact;
 using ixsaNex.Pridabex.Biz.AppServices.Common;
-using ixsaNex.Pridabex.Utils;
 using System.Net.Mail;
 using System.Text.RegularExpressions;
 using System.Globalization;

@@ -1,0 +1,10 @@
+namespace Pridabex.Services.Client.ViewModel.SignUp
+{
+    internal enum Steps
+    {
+        Info,
+        RegisterPerson,
+        RegisterCompany,
+        FinalStep
+    }
+}

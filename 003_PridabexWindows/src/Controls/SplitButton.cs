@@ -1,0 +1,37 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Markup;
+
+namespace Pridabex.Windows.Controls
+{
+    /// <summary>
+    /// A button with an arrow that drops down a menu. The elements written inside it in XAML are
+    /// the menu items; a click outside the arrow raises the button's Click.
+    /// </summary>
+    [ContentProperty(nameof(Items))]
+    public class SplitButton : Button
+    {
+        private readonly ContextMenu _menu = new ContextMenu();
+
+        public SplitButton()
+        {
+            var arrow = new TextBlock { Text = "\u25BC", Margin = new Thickness(6, 0, 0, 0), VerticalAlignment = VerticalAlignment.Center };
+            arrow.MouseLeftButtonDown += (s, e) =>
+            {
+                _menu.PlacementTarget = this;
+                _menu.Placement = PlacementMode.Bottom;
+                _menu.IsOpen = true;
+                // Handled here, so the button is not pressed and raises no Click.
+                e.Handled = true;
+            };
+            base.Content = arrow;
+            HorizontalContentAlignment = HorizontalAlignment.Right;
+        }
+
+        public ItemCollection Items
+        {
+            get { return _menu.Items; }
+        }
+    }
+}

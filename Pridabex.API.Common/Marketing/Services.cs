@@ -1,0 +1,29 @@
+using Pridabex.API.Common.Marketing.DTO;
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
+namespace Pridabex.API.Common.Marketing.Services
+{
+    public interface ISms
+    {
+        Task<decimal> GetBalanceAsync();
+        /// <summary>
+        /// Sends one SMS, charged to the account's SMS credit.
+        /// </summary>
+        Task SendAsync(SmsMessage message);
+    }
+
+    public interface ISmsTransactions
+    {
+        Task<IList<SmsTransaction>> GetTransactionsAsync(DateTime from, DateTime to);
+    }
+
+    public interface ITemplate
+    {
+    }
+
+    public interface ISelector
+    {
+    }
+}

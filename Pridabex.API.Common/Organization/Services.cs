@@ -1,0 +1,38 @@
+using Pridabex.API.Common.Organization.DTO;
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
+namespace Pridabex.API.Common.Organization.Services
+{
+    public interface ICorporation
+    {
+        Task<Corporation> GetAsync();
+    }
+
+    public interface ICountry
+    {
+        Task<IList<Country>> GetAsync();
+    }
+
+    public interface ICompany
+    {
+        Task<IList<Company>> GetAsync();
+        Task<Company> AddAsync(Company company);
+        Task<Company> AddRegisteredAsync(CompanyRegistered company);
+    }
+
+    public interface IDevice
+    {
+        Task<IList<Device>> GetListAsync();
+        Task<Device> GetAsync(Guid id);
+        Task ActivateAsync(DeviceActivation data);
+        Task UpdateAsync(Device data);
+    }
+
+    public interface ILicense
+    {
+        Task<bool> HasAvailableAsync();
+        Task ApplyAsync(Guid deviceId);
+    }
+}
