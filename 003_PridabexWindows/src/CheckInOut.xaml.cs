@@ -82,6 +82,8 @@ namespace Pridabex.Windows
             else
                 txtCheckInOutMessage.Visibility = System.Windows.Visibility.Collapsed;
 
+            // The view model has cleared the password; the box follows it.
+            txtPassword.Clear();
             Dentro.BeginStoryboard(storyboard);
         }
 
@@ -136,6 +138,14 @@ namespace Pridabex.Windows
             {
                 txtPassword.Focus();
             }
+        }
+
+        /// <summary>
+        /// A PasswordBox cannot be bound, so its text is handed to the view model here.
+        /// </summary>
+        private void TxtPasswordPasswordChanged(object sender, RoutedEventArgs e)
+        {
+            _vm.PasswordString = txtPassword.Password;
         }
     }
 }

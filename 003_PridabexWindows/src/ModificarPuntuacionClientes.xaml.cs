@@ -88,7 +88,7 @@ namespace Pridabex.Windows{
             listVentas = null;
             var keys = new List<Guid>(listOrdenada.Keys);
             listOrdenada.Clear();
-            var division = Convert.ToInt32(keys.Count / 5);
+            var division = Math.Max(1, keys.Count / 5);
             var valueScore = 5;
             var divisionmultiplicator = 1;
             var actualposition = 0;

@@ -66,5 +66,13 @@ namespace Pridabex.Windows
                 this.txtPassword.Focus();
             }
         }
+
+        /// <summary>
+        /// A PasswordBox cannot be bound, so its text is handed to the view model here.
+        /// </summary>
+        private void TxtPasswordPasswordChanged(object sender, RoutedEventArgs e)
+        {
+            SeleccionEmpleadoViewModel.PasswordString = txtPassword.Password;
+        }
     }
 }

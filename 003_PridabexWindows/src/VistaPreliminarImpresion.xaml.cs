@@ -31,6 +31,14 @@ namespace Pridabex.Windows
 
         }
 
+        /// <summary>
+        /// Shows a document given as FlowDocument XAML, as the print templates produce it.
+        /// </summary>
+        internal VistaPreliminarImpresion(string body, string titulo)
+            : this((FlowDocument)System.Windows.Markup.XamlReader.Parse(body), titulo)
+        {
+        }
+
         private void btnAceptar_Click(object sender, RoutedEventArgs e){
             try{
                 PrintDialog printDialog = new PrintDialog();

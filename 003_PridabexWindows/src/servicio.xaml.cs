@@ -12,7 +12,6 @@ using ListBox = System.Windows.Controls.ListBox;
 using Button = System.Windows.Controls.Button;
 using UserControl = System.Windows.Controls.UserControl;
 using Pridabex.Windows.Helpers;
-using Pridabex.Services.Client.FacturaSimpliService.Dtos;
 
 namespace Pridabex.Windows
 {

@@ -1,7 +1,9 @@
 // Stand-in for SQL Server Compact: the SQL Server functions the program's SQL calls, supplied to SQLite
-// (GETDATE, NEWID, DATEPART, DATEADD, CONVERT, CHARINDEX and ROUND with a third argument).
+// (GETDATE, NEWID, DATEPART, DATEADD, CONVERT, CHARINDEX and ROUND with a third argument), and LIKE
+// without regard to case also for letters beyond ASCII, as SQL Server Compact compares.
 using System.Globalization;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Mono.Data.Sqlite;
 
 namespace System.Data.SqlServerCe
@@ -12,7 +14,7 @@ namespace System.Data.SqlServerCe
 
         internal static void Register()
         {
-            foreach (Type type in new[] { typeof(GetDate), typeof(NewId), typeof(DatePart), typeof(DateAdd), typeof(ConvertTo), typeof(CharIndex), typeof(Round) })
+            foreach (Type type in new[] { typeof(GetDate), typeof(NewId), typeof(DatePart), typeof(DateAdd), typeof(ConvertTo), typeof(CharIndex), typeof(Round), typeof(Like) })
                 SqliteFunction.RegisterFunction(type);
         }
 
@@ -135,6 +137,19 @@ namespace System.Data.SqlServerCe
                     return DBNull.Value;
                 double x = Convert.ToDouble(args[0], Inv), scale = Math.Pow(10, Convert.ToInt32(args[1], Inv));
                 return (Convert.ToInt32(args[2], Inv) != 0 ? Math.Truncate(x * scale) : Math.Round(x * scale, MidpointRounding.AwayFromZero)) / scale;
+            }
+        }
+
+        /// <summary>text LIKE pattern, which SQLite calls as LIKE(pattern, text): % any run, _ any one character.</summary>
+        [SqliteFunction(Name = "LIKE", Arguments = 2, FuncType = FunctionType.Scalar)]
+        sealed class Like : SqliteFunction
+        {
+            public override object Invoke(object[] args)
+            {
+                if (AnyNull(args))
+                    return DBNull.Value;
+                string pattern = "^" + Regex.Escape(Convert.ToString(args[0], Inv)).Replace("%", ".*").Replace("_", ".") + "$";
+                return Regex.IsMatch(Convert.ToString(args[1], Inv), pattern, RegexOptions.IgnoreCase | RegexOptions.Singleline | RegexOptions.CultureInvariant) ? 1L : 0L;
             }
         }
     }

@@ -64,11 +64,12 @@ namespace Pridabex.Tests
                 bea.Codigo = "123";
                 ClienteRowDAL.Insert(bea);
 
-                // nombre + ' ' + apellidos LIKE '%' + @term + '%' without regard to case, and
-                // TOP (n) keeps the first n in apellidos order.
+                // nombre + ' ' + apellidos LIKE '%' + @term + '%' without regard to case (accented
+                // letters too), and TOP (n) keeps the first n in apellidos order.
                 Assert.Equal(new[] { "Ana", "Bea" }, SPs.SearchClienteByTerm("ruiz", 0).Select(c => c.Nombre));
                 Assert.Equal("Ana", SPs.SearchClienteByTerm("RUIZ", 1).Single().Nombre);
                 Assert.Equal("Bea", SPs.SearchClienteByTerm("bea ruiz", 0).Single().Nombre);
+                Assert.Equal("Bea", SPs.SearchClienteByTerm("GÓMEZ", 0).Single().Nombre);
                 // CONVERT(nvarchar(30), codigo) LIKE @term
                 Assert.Equal("Bea", SPs.SearchClienteByTerm("123", 0).Single().Nombre);
 
@@ -80,6 +81,32 @@ namespace Pridabex.Tests
                 string codigo;
                 SPs.GetNextTicketCode(out codigo);
                 Assert.Equal(hoy.Year + "/11", codigo);
+            }
+        }
+
+        [Fact]
+        public void UnionAndSortFormsOfTheDialectRun()
+        {
+            using (new TestDatabase())
+            {
+                // IN ((SELECT ...) UNION (SELECT ...)): the categories that the items of a department use.
+                foreach (var categoria in new[] { new CategoriaRow { DepartamentoID = 1, Nombre = "Color" }, new CategoriaRow { DepartamentoID = 2, Nombre = "Uñas" } })
+                {
+                    CategoriaRowDAL.Insert(categoria);
+                    ProductoRowDAL.Insert(new ProductoRow { ProductoID = categoria.CategoriaID, MarcaID = Guid.NewGuid(), Nombre = categoria.Nombre, ImpuestoCompraID = 1, ImpuestoVentaID = 1,
+                                                            DepartamentoID = categoria.DepartamentoID.Value, CategoriaID = categoria.CategoriaID, Activo = true });
+                }
+                Assert.Equal("Color", SPs.GetCategoriaByDepartamento(1).Single().Nombre);
+
+                // ORDER BY a column of both joined tables sorts by the one of the select list.
+                var cliente = NuevoCliente("Ana", "Ruiz");
+                var mechas = new FichaTecnicoConceptoRow { Nombre = "Mechas", Automatico = true };
+                FichaTecnicoConceptoRowDAL.Insert(new FichaTecnicoConceptoRow { Nombre = "Tinte", Automatico = true });
+                FichaTecnicoConceptoRowDAL.Insert(mechas);
+                ClienteFichaTecnicoRowDAL.Insert(new ClienteFichaTecnicoRow { ClienteID = cliente.ClienteID, FichaTecnicoConceptoID = mechas.FichaTecnicoConceptoID, Concepto = "Mechas", Valor = "5.1" });
+                var ficha = SPs.GetClienteFichaTecnicoByCliente(cliente.ClienteID);
+                Assert.Equal(new[] { "Tinte", "Mechas" }, ficha.Select(f => f.Concepto));
+                Assert.Equal(new[] { null, "5.1" }, ficha.Select(f => f.Valor));
             }
         }
 

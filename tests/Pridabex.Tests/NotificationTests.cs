@@ -39,7 +39,7 @@ namespace Pridabex.Tests
 
         // A one-message SMTP server on this machine: it accepts every command and returns the
         // message data it received.
-        static Task<string> ServidorSmtp(out int puerto)
+        internal static Task<string> ServidorSmtp(out int puerto)
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
@@ -72,7 +72,7 @@ namespace Pridabex.Tests
             });
         }
 
-        static string Cuerpo(string mensaje)
+        internal static string Cuerpo(string mensaje)
         {
             mensaje = mensaje.Replace("\r\n", "\n");
             string cuerpo = mensaje.Substring(mensaje.IndexOf("\n\n") + 2).Trim();

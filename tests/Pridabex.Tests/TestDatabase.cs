@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using ixsaNex.Pridabex.Biz;
 using Xunit;
 
@@ -12,7 +14,9 @@ namespace Pridabex.Tests
     // Gives a test a fresh database of its own, made the way the program makes it at start-up:
     // the data folders of Consts (database, backup, log, forecast) and the connection string are
     // pointed at a new temp folder, and DBCEManager.Init creates PRIDABEX.sdf there from the
-    // install scripts. Dispose deletes the folder.
+    // install scripts. The thread runs in the installation's culture (es-ES, as the seeded
+    // language parameter), which the program takes for granted (the sales sync reads its region).
+    // Dispose deletes the folder and gives the thread back its culture.
     //
     //     using (new TestDatabase())
     //     {
@@ -20,8 +24,11 @@ namespace Pridabex.Tests
     //     }
     public sealed class TestDatabase : IDisposable
     {
+        readonly CultureInfo culture = Thread.CurrentThread.CurrentCulture, uiCulture = Thread.CurrentThread.CurrentUICulture;
+
         public TestDatabase()
         {
+            Thread.CurrentThread.CurrentCulture = Thread.CurrentThread.CurrentUICulture = new CultureInfo("es-ES");
             Folder = Path.Combine(Path.GetTempPath(), "pridabex-" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
             Consts.COMMON_DATABASE_APP_DATA = Sub("DataBase");
             Consts.COMMON_BACKUP_APP_DATA = Sub("Backup");
@@ -41,6 +48,8 @@ namespace Pridabex.Tests
 
         public void Dispose()
         {
+            Thread.CurrentThread.CurrentCulture = culture;
+            Thread.CurrentThread.CurrentUICulture = uiCulture;
             // A timer of the program may still be writing there; the folder is then left behind.
             try
             {

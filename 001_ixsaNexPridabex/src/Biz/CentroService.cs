@@ -428,7 +428,8 @@ namespace ixsaNex.Pridabex.Biz
 		#region Empresa
 		public void AddEmpresa(EmpresaRow empresa)
 		{
-			EmpresaRowDAL.Insert(empresa);
+			// The database is created with its company row, so saving the company updates it.
+			EmpresaRowDAL.Update(empresa);
 		}
 		#endregion
 

@@ -32,14 +32,14 @@ namespace ixsaNex.Pridabex.Biz
         #region Main Methods
 
         /// <summary>
-        /// Recomputed on every access by appending a Forecast subfolder to the common application
-        /// data folder; GetForecastPath and the listing both resolve files from it.
+        /// The forecast folder of Consts (COMMON_FORECAST_APP_DATA), read on every access, where
+        /// Import also copies; GetForecastPath and the listing both resolve files from it.
         /// </summary>
         public static string ForecastFolderPath 
         {
             get 
             {
-                return Path.Combine(Consts.COMMON_APP_DATA_FOLDER, "Forecast");
+                return Consts.COMMON_FORECAST_APP_DATA;
             }
         } 
 

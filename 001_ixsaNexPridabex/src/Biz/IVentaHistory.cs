@@ -54,5 +54,6 @@ namespace ixsaNex.Pridabex.Biz
         List<VentaProductoHistory> GetVentasProductos(DateTime fechaInicial, DateTime? fechaFinal);
         List<VentaServicioHistoryDate> GetVentasServicioByServicioID(long? servicioID, Guid? empleadoID, DateTime fechaInicial, DateTime? fechaFinal);
         List<VentaServicioHistory> GetVentasServicios(DateTime fechaInicial, DateTime? fechaFinal);
+        List<VentaTicketHistory> GetVentasTicketInforme(ClienteRowKey clienteID, DateTime fechaInicial, DateTime fechaFinal);
     }
 }

@@ -245,7 +245,7 @@ namespace ixsaNex.Pridabex.Biz
 					ProductoRowKey prk = new ProductoRowKey();
 					ProductoRow pr = new ProductoRow();
 
-					prk.ProductoID = (int)lineaticket.ProductoID;
+					prk.ProductoID = (long)lineaticket.ProductoID;
 					ProductoRowDAL.Get(prk, pr);
 
 					// Writes the value computed from the stock just read, rather than issuing a

@@ -3080,7 +3080,7 @@ namespace Pridabex.Windows.Controller
 
             if (control == _detailContent.cmbProcedencia)
             {
-                string colname = BindingOperations.GetBinding(control, Selector.SelectedValueProperty).Path.Path;
+                string colname = BindingOperations.GetBinding(control, ComboBox.SelectedValueProperty).Path.Path;
 
                 // Origin 0 is the "(Desconocido)" placeholder and is stored as null.
                 if (Current.ClienteProcedenciaID == 0)
@@ -3712,7 +3712,7 @@ namespace Pridabex.Windows.Controller
                 return;
             }
 
-            new HistorialMovsSaldo(_current.ClienteID).CustomShowDialog();
+            new HistorialMovsSaldo(_current.ClienteID, false).CustomShowDialog();
         }
 
         private void HistorialPuntosCommandHandler()

@@ -1,5 +1,6 @@
 using Pridabex.Windows.Cache;
 using Pridabex.Windows.Controls;
+using Pridabex.Windows.Controls.Print;
 using Pridabex.Windows.Input;
 using Pridabex.Windows.Reports;
 using Pridabex.Windows.Source;
@@ -1187,7 +1188,7 @@ namespace Pridabex.Windows.Controller
 
         private void PrintDiaCommandHandler(object sender, ExecutedRoutedEventArgs e)
         {
-            FlowDocument document = null;
+            string document = null;
             List<PridabexAppointment> list = new List<PridabexAppointment>();
             var listB = new List<PridabexAppointment>();
 
@@ -1274,7 +1275,7 @@ namespace Pridabex.Windows.Controller
                 }
             }
 
-            FlowDocument document = null;
+            string document = null;
             
             foreach (PridabexAppointment item in listB)
             {

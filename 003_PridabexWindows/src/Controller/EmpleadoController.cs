@@ -1526,7 +1526,7 @@ namespace Pridabex.Windows.Controller {
                         _detailContent.txtSaldo.Foreground = brush;
                     }
                     _detailContent.phoFoto.IsVisibleEliminarImagen = _currentHasPhoto ? Visibility.Visible : Visibility.Hidden;
-                    var colorSelected = _current.Color != null ? _current.Color : "#82E0AA";
+                    var colorSelected = _current.Color != null ? "#" + _current.Color : "#82E0AA";
                     _detailContent.colorName.SelectedColor = (System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(colorSelected);
                     _detailContent.lbNombreApellido.Content = string.Format("{0}\n{1}", _current.Nombre, _current.Apellidos);
                     _detailContent.txtSexo.Content = _current.Sexo ? Localization.TextResources.Hombre : Localization.TextResources.Mujer;

@@ -14,7 +14,6 @@ using System.Windows.Input;
 using System.Windows.Shapes;
 using Pridabex.Windows.Input;
 using System.Windows.Controls.Primitives;
-using ixsaNex.Pridabex.Data.Helper;
 using System.Collections;
 using MessageBoxButtons = System.Windows.Forms.MessageBoxButtons;
 using MessageBoxIcon = System.Windows.Forms.MessageBoxIcon;

@@ -10,7 +10,6 @@ using Pridabex.Windows.Input;
 using Pridabex.Windows.Source;
 using System.Windows.Documents;
 using ixsaNex.Pridabex.Data.Entities;
-using Pridabex.Biz.Tickets;
 
 namespace Pridabex.Windows.Controller
 {

@@ -5,7 +5,6 @@ using System.Linq;
 using ixsaNex.Pridabex.Data.Entities;
 using Pridabex.Windows.Controller.SearchParam;
 using Pridabex.Windows.Controller.ToolCommand;
-using Pridabex.Windows.Internal;
 using Pridabex.Windows.Localization;
 using Pridabex.Windows.Source;
 using Telerik.Windows.Controls;

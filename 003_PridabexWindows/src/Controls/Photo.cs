@@ -56,6 +56,7 @@ namespace Pridabex.Windows.Controls
     {
       base.OnApplyTemplate();
       _camControl = this.GetTemplateChild("PART_Preview") as PhotoCam;
+      _btnEliminar = this.GetTemplateChild("PART_EliminarImagen") as System.Windows.Controls.Button;
     }
 
     void CamControlCapture( object sender, RoutedEventArgs e )

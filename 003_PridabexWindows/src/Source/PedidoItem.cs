@@ -157,11 +157,11 @@ namespace Pridabex.Windows.Source
         }
 
         /// <summary>
-        /// A null product or supplier product adds nothing.
+        /// A null product adds nothing. Without a supplier product the product's own cost is used.
         /// </summary>
         public void AddLinea(ProductoRow prod, ProveedorProducto provProd, int amount)
         {
-            if (prod == null || provProd == null)
+            if (prod == null)
                 return;
 
             // The header is stored while the order has no lines, so the new line can carry its

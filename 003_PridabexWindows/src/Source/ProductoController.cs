@@ -21,7 +21,6 @@ namespace Pridabex.Windows.Source
     using System.Windows.Media.Imaging;
     using System.Windows.Threading;
     using ixsaNex.Pridabex.Data.Entities;
-    using Pridabex.Service.Entities;
     using Pridabex.Windows.Cache;
     using Pridabex.Windows.Controller;
     using Pridabex.Windows.Controller.SearchParam;
@@ -1804,7 +1803,7 @@ namespace Pridabex.Windows.Source
 
                         if (answer == System.Windows.MessageBoxResult.Yes)
                         {
-                            Pridabex.Service.Common.Update("Producto", "eliminado", 0, "productoID", producto.ProductoID);
+                            Service.Common.Update("Producto", "eliminado", 0, "productoID", producto.ProductoID);
                             this.Search();
                             this.RefreshCurrent(producto.ProductoID);
                             return true;
@@ -1855,7 +1854,7 @@ namespace Pridabex.Windows.Source
                     var answer = MessageBoxPridaBex.Show(question, "Pridabex", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
                     if (answer == System.Windows.MessageBoxResult.Yes)
                     {
-                        Pridabex.Service.Common.Update("Producto", "eliminado", 0, "productoID", prod.ProductoID);
+                        Service.Common.Update("Producto", "eliminado", 0, "productoID", prod.ProductoID);
                         this.Search();
                         this.RefreshCurrent(prod.ProductoID);
                         return true;
@@ -2292,7 +2291,7 @@ namespace Pridabex.Windows.Source
 
                             if (answer == System.Windows.MessageBoxResult.Yes)
                             {
-                                Pridabex.Service.Common.Update("Producto", "eliminado", 0, "productoID", producto.ProductoID);
+                                Service.Common.Update("Producto", "eliminado", 0, "productoID", producto.ProductoID);
                                 this.Search();
                                 this.RefreshCurrent(producto.ProductoID);
                                 return false;
@@ -2313,7 +2312,7 @@ namespace Pridabex.Windows.Source
 
                             if (answer == System.Windows.MessageBoxResult.Yes)
                             {
-                                Pridabex.Service.Common.Update("Servicio", "eliminado", 0, "servicioID", servicio.ServicioID);
+                                Service.Common.Update("Servicio", "eliminado", 0, "servicioID", servicio.ServicioID);
                             }
                         }
 
@@ -2331,7 +2330,7 @@ namespace Pridabex.Windows.Source
                         {
                             if (answer == System.Windows.MessageBoxResult.Yes)
                             {
-                                Pridabex.Service.Common.Update("Bono", "eliminado", 0, "bonoID", bono.BonoID);
+                                Service.Common.Update("Bono", "eliminado", 0, "bonoID", bono.BonoID);
                             }
                         }
 
@@ -2355,7 +2354,7 @@ namespace Pridabex.Windows.Source
                         // On any other constraint error, the item row is put back to the saved ID
                         // and _current follows it, so the screen and the database keep the old
                         // code.
-                        Pridabex.Service.Common.Update("Item", "itemID", this._keySaved.ProductoID, "itemID", valueToUpdate);
+                        Service.Common.Update("Item", "itemID", this._keySaved.ProductoID, "itemID", valueToUpdate);
                         this._current.ProductoID = this._keySaved.ProductoID;
                         MessageBoxPridaBex.Show("No se ha podido cambiar el código porque este servicio está asociado a un Bono o a un Presupuesto.", "Pridabex", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     }
@@ -2389,7 +2388,7 @@ namespace Pridabex.Windows.Source
 
                         if (answer == System.Windows.MessageBoxResult.Yes)
                         {
-                            Pridabex.Service.Common.Update("Producto", "eliminado", 0, "productoID", prod.ProductoID);
+                            Service.Common.Update("Producto", "eliminado", 0, "productoID", prod.ProductoID);
                             this.Search();
                             this.RefreshCurrent(prod.ProductoID);
                         }

@@ -4,7 +4,6 @@ using Pridabex.Windows.Cache;
 using ixsaNex.Pridabex.Data.Entities;
 using Telerik.Windows.Controls;
 
-using Pridabex.Windows.Core;
 
 namespace Pridabex.Windows.Source
 {

@@ -1,18 +1,15 @@
 /*
- * One service booked in an appointment, with the name, price and times of the service.
+ * One service booked in an appointment (its AgendaServicios row), with the name, price and times
+ * of the service.
  */
 using System;
+using ixsaNex.Pridabex.Data.Entities;
 
 namespace ixsaNex.Pridabex.Biz.Entity
 {
 	[Serializable]
-	public class AgendaServicio
+	public class AgendaServicio : AgendaServiciosRow
 	{
-		public int AgendaServicioID { get; set; }
-		public int AgendaID { get; set; }
-		public DateTime HoraInicio { get; set; }
-		public DateTime HoraFin { get; set; }
-		public long ServicioID { get; set; }
 		public string Nombre { get; set; }
 		public decimal Pvp { get; set; }
 

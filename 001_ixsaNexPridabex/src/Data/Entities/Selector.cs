@@ -1,9 +1,9 @@
 /*
  * Describes a selector with an identifier, a display text, a raw text and a list of parameters.
  * Each parameter holds a name, a visible description, a type string and a value. The constructor
- * fixes a parameter's name, description and type, and only Valor can change afterwards. From
- * outside, a Selector's identifier and texts are read-only, and [XmlIgnore] keeps the parameter
- * list out of XML.
+ * fixes a parameter's name, description and type, and only Valor can change afterwards. A
+ * Selector's identifier and texts are read from XML, and [XmlIgnore] keeps the parameter list out
+ * of it.
  */
 using System.Collections.Generic;
 using System.Runtime.Serialization;
@@ -88,6 +88,10 @@ namespace ixsaNex.Pridabex.Data.Entities
             {
                 return _selectorID;
             }
+            set
+            {
+                _selectorID = value;
+            }
         }
 
         [XmlElement("Texto")]
@@ -97,6 +101,10 @@ namespace ixsaNex.Pridabex.Data.Entities
             {
                 return _texto;
             }
+            set
+            {
+                _texto = value;
+            }
         }
 
         [XmlElement("TextoRAW")]
@@ -105,6 +113,10 @@ namespace ixsaNex.Pridabex.Data.Entities
             get
             {
                 return _textoRAW;
+            }
+            set
+            {
+                _textoRAW = value;
             }
         }
         [XmlIgnore]

@@ -1,6 +1,7 @@
 namespace Pridabex.Services.Client.View.Store
 {
   using Helpers;
+  using System.ComponentModel;
   using System.Windows.Controls;
   using System.Windows.Navigation;
   using ViewModel.Store;
@@ -17,6 +18,21 @@ namespace Pridabex.Services.Client.View.Store
       if (!WebBrowserRegistry.IsBrowserEmulationSet())
         WebBrowserRegistry.SetBrowserEmulationVersion();
       this.InitializeComponent();
+      this.DataContextChanged += (s, e) =>
+      {
+        if (e.NewValue is PaymentViewModel vm)
+          vm.PropertyChanged += Vm_PropertyChanged;
+      };
+    }
+
+    /// <summary>
+    /// WebBrowser.Source cannot be bound, so the gateway page is opened here when the view model
+    /// sets UrlToNavigate.
+    /// </summary>
+    private void Vm_PropertyChanged(object sender, PropertyChangedEventArgs e)
+    {
+      if (e.PropertyName == nameof(PaymentViewModel.UrlToNavigate) && sender is PaymentViewModel vm && !string.IsNullOrEmpty(vm.UrlToNavigate))
+        this.browser.Navigate(vm.UrlToNavigate);
     }
 
     private void WebBrowser_Navigated(object sender, NavigationEventArgs e)

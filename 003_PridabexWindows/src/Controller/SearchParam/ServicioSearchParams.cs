@@ -1,5 +1,4 @@
 using ixsaNex.Pridabex.Data.Entities;
-using Pridabex.Windows.Services;
 using Pridabex.Windows.Source;
 
 using Resources = Pridabex.Windows.Localization.TextResources;

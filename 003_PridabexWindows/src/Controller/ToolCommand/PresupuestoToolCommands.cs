@@ -1,5 +1,5 @@
 using ixsaNex.Pridabex.Data.Entities;
-using Pridabex.Windows.Services;
+using static Pridabex.Windows.Service;
 using Pridabex.Windows.Source;
 using System;
 using System.Windows.Forms;

@@ -1,0 +1,85 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using ixsaNex.Pridabex.Biz;
+using ixsaNex.Pridabex.Data.Entities;
+using Xunit;
+
+namespace Pridabex.Tests
+{
+    // The Clientes and Empleados modules of 003, through the 001 services they call, on a fresh
+    // database. (The last manager's profile guard is covered in BizServicesTests.)
+    public class ClientsEmployeesTests
+    {
+        // A new client as ClienteController.OnInitInsert fills it, saved as DoInsert saves it.
+        static ClienteRowKey NuevoCliente(VentaService venta, string nombre)
+        {
+            ClienteRowKey key;
+            venta.AddCliente(new ClienteRow
+            {
+                Nombre = nombre, Apellidos = string.Empty, Nif = string.Empty, TelefonoFijo = string.Empty,
+                TelefonoMovil = string.Empty, Email = string.Empty, Domicilio = string.Empty, Poblacion = string.Empty,
+                Provincia = string.Empty, Cp = string.Empty, Saldo = 0, Puntos = 0, Activo = true,
+                FechaCreacion = DateTime.Now, Puntuacion = 0, EnviarEmail = true, EnviarSMS = true
+            }, out key);
+            return key;
+        }
+
+        [Fact]
+        public void ANewClientIsFoundByTheSearchOfTheClientScreen()
+        {
+            using (new TestDatabase())
+            {
+                var venta = new VentaService();
+                var key = NuevoCliente(venta, "ANA");
+                NuevoCliente(venta, "BEATRIZ");
+
+                // The parameters of ClienteController.OnExecSearch after ClienteSearchParams.Reset.
+                var encontrados = venta.SearchCliente("AN", string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, 0, null, 0, 0);
+
+                Assert.Equal(key.ClienteID, encontrados.Single().ClienteID);
+            }
+        }
+
+        [Fact]
+        public void ATopUpRaisesTheBalanceAndAPaymentThatDoesNotAddUpChangesNothing()
+        {
+            using (new TestDatabase())
+            {
+                var venta = new VentaService();
+                var centro = new CentroService();
+                var key = NuevoCliente(venta, "ANA");
+
+                // As PagoClienteViewModel pays 50 in cash: the movement is the negated total.
+                ClienteSaldoMovimientoRowKey movKey;
+                var pagos = new List<ClienteSaldoMovimientoPagoRow> { new ClienteSaldoMovimientoPagoRow { PagoTipoID = 2, Total = 50, Importe = 60, Cambio = 10 } };
+                centro.AddClienteSaldoMovimiento(new ClienteSaldoMovimientoRow { ClienteID = key.ClienteID, FechaHora = DateTime.Now, Importe = -50, Concepto = "Pago a Cuenta" }, pagos, out movKey);
+
+                Assert.Equal(50m, venta.GetCliente(key).Saldo);
+                Assert.True(centro.ClienteSaldo_HasHistory(key));
+
+                Assert.Throws<ArgumentException>(() => centro.AddClienteSaldoMovimiento(
+                    new ClienteSaldoMovimientoRow { ClienteID = key.ClienteID, FechaHora = DateTime.Now, Importe = -20, Concepto = "Pago a Cuenta" },
+                    new List<ClienteSaldoMovimientoPagoRow> { new ClienteSaldoMovimientoPagoRow { PagoTipoID = 2, Importe = 10, Cambio = 0 } }, out movKey));
+                Assert.Equal(50m, venta.GetCliente(key).Saldo);
+            }
+        }
+
+        [Fact]
+        public void AnEmployeeChecksInAndThenOut()
+        {
+            using (new TestDatabase())
+            {
+                var centro = new CentroService();
+                var empleado = new EmpleadoRowKey { EmpleadoID = centro.GetEmpleados().Single().EmpleadoID };
+
+                // CheckInOutViewModel: true is an entry, false an exit.
+                Assert.True(centro.DoCheckInOut(empleado, false));
+                Assert.Null(centro.GetLastCheckIn(empleado).FechaSalida);
+
+                Assert.False(centro.DoCheckInOut(empleado, false));
+                Assert.NotNull(centro.GetLastCheckIn(empleado).FechaSalida);
+            }
+        }
+    }
+}
