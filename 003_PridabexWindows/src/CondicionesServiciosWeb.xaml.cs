@@ -2,10 +2,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.IO;
 
-using ixsaNex.Data;
 using ixsaNex.Pridabex.Data.Entities;
 using Pridabex.Windows.Properties;
-using Pridabex.Exceptions;
 
 namespace Pridabex.Windows
 {
@@ -15,7 +13,7 @@ namespace Pridabex.Windows
 			this.InitializeComponent();
 			// The RTF resource string is encoded with the system default code page, then loaded
 			// into rtbPrivacidad's current selection.
-			using( MemoryStream stream = new MemoryStream( System.Text.Encoding.Default.GetBytes( Resources.CondicionesServiciosWeb ) ) )
+			using( MemoryStream stream = new MemoryStream( System.Text.Encoding.Default.GetBytes( Properties.Resources.CondicionesServiciosWeb ) ) )
 				rtbPrivacidad.Selection.Load( stream, DataFormats.Rtf );
 		}
 	}

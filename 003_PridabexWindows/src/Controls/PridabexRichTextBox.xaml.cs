@@ -7,7 +7,7 @@ namespace Pridabex.Windows.Controls {
 
         public static RoutedCommand DeleteAllContentCommand = new RoutedCommand();
 
-        private static readonly DependencyProperty DocumentProperty =
+        public static readonly DependencyProperty DocumentProperty =
            DependencyProperty.Register(nameof(Document), typeof(string), typeof(PridabexRichTextBox));
 
          public PridabexRichTextBox() {
