@@ -124,5 +124,17 @@ namespace Pridabex.Tests
                 Assert.Contains(centro.GetEmpleadoNoVacacionesByDay(Dia.AddDays(1)), e => e.EmpleadoID == Admin);
             }
         }
+
+        // CrearCitaClienteRapidoViewModel.DoServiceSearch: the search box shows each result by its text.
+        [Fact]
+        public void TheQuickAppointmentServiceSearchShowsTheServiceName()
+        {
+            using (new TestDatabase())
+            {
+                Servicio("Mechas", 60);
+                var hallado = Assert.Single(new CatalogoService().SearchServicio(null, "Mech", string.Empty, string.Empty, string.Empty, null, null));
+                Assert.Equal("Mechas", hallado.ToString());
+            }
+        }
     }
 }

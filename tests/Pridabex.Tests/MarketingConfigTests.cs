@@ -19,12 +19,7 @@ namespace Pridabex.Tests
         {
             using (new TestDatabase())
             {
-                int puerto;
-                var recibido = NotificationTests.ServidorSmtp(out puerto);
-                var sistema = new SistemaService();
-                sistema.Update("ParametroSistema", "valor", "salon@example.com", "parametroSistemaID", Parameters.UserMail);
-                sistema.Update("ParametroSistema", "valor", "localhost", "parametroSistemaID", Parameters.ServidorSMTP);
-                sistema.Update("ParametroSistema", "valor", puerto.ToString(), "parametroSistemaID", Parameters.PuertoSMTP);
+                var recibido = NotificationTests.CuentaDeCorreo();
 
                 var venta = new VentaService();
                 ClienteRowKey ana, luis;

@@ -72,6 +72,19 @@ namespace Pridabex.Tests
             });
         }
 
+        // The program's mail account (sender salon@example.com) pointed at a ServidorSmtp: the
+        // task gives the one message the program sends next.
+        internal static Task<string> CuentaDeCorreo()
+        {
+            int puerto;
+            var recibido = ServidorSmtp(out puerto);
+            var sistema = new SistemaService();
+            sistema.Update("ParametroSistema", "valor", "salon@example.com", "parametroSistemaID", Parameters.UserMail);
+            sistema.Update("ParametroSistema", "valor", "localhost", "parametroSistemaID", Parameters.ServidorSMTP);
+            sistema.Update("ParametroSistema", "valor", puerto.ToString(), "parametroSistemaID", Parameters.PuertoSMTP);
+            return recibido;
+        }
+
         internal static string Cuerpo(string mensaje)
         {
             mensaje = mensaje.Replace("\r\n", "\n");

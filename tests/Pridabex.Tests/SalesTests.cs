@@ -14,8 +14,8 @@ namespace Pridabex.Tests
     // CajaApertura, CajaCierre, ConsumoProducto) on a fresh database.
     public class SalesTests
     {
-        static readonly EmpleadoRowKey Admin = new EmpleadoRowKey { EmpleadoID = new Guid("825011d8-e8c7-4615-b270-dfb450c9782b") };
-        static readonly CajaRowKey Caja = new CajaRowKey { CajaID = 1 };
+        internal static readonly EmpleadoRowKey Admin = new EmpleadoRowKey { EmpleadoID = new Guid("825011d8-e8c7-4615-b270-dfb450c9782b") };
+        internal static readonly CajaRowKey Caja = new CajaRowKey { CajaID = 1 };
         static readonly Guid ClienteVarios = new Guid("04addd47-af00-4edb-859e-fea1de2d7d4e");
 
         // The program runs under the language of the installation (parameter 6, es-ES); the sales
@@ -25,7 +25,7 @@ namespace Pridabex.Tests
             Thread.CurrentThread.CurrentCulture = Thread.CurrentThread.CurrentUICulture = new CultureInfo("es-ES");
         }
 
-        static long Producto(int stock)
+        internal static long Producto(int stock)
         {
             var p = new ProductoRow { Nombre = "Champú", Pvp = 10m, PvpMin = 0m, PvpMax = 100m, ImpuestoVentaID = 1, ImpuestoCompraID = 1, DepartamentoID = 1, Stock = stock, Activo = true, MarcaID = new Guid("330a3421-67e5-4ffa-aa91-1dadb5ef1108") };
             ProductoRowKey key;
@@ -33,7 +33,7 @@ namespace Pridabex.Tests
             return key.ProductoID;
         }
 
-        static long Servicio()
+        internal static long Servicio()
         {
             var s = new ServicioRow { Nombre = "Corte", Pvp = 20m, PvpMin = 0m, PvpMax = 100m, ImpuestoID = 1, DepartamentoID = 1, Activo = true };
             ServicioRowKey key;
@@ -68,7 +68,7 @@ namespace Pridabex.Tests
             venta.CloseTicket(ticket, Admin, false);
         }
 
-        static TicketRowKey VenderProductoYServicio(VentaService venta, long producto, long servicio)
+        internal static TicketRowKey VenderProductoYServicio(VentaService venta, long producto, long servicio)
         {
             var ticket = NuevoTicket(venta, ClienteVarios);
             Linea(venta, ticket, l => { l.ProductoID = producto; l.Pvp = 10m; });

@@ -13,10 +13,11 @@ namespace Pridabex.Windows.Controls
     public class SplitButton : Button
     {
         private readonly ContextMenu _menu = new ContextMenu();
+        private readonly TextBlock _arrow;
 
         public SplitButton()
         {
-            var arrow = new TextBlock { Text = "\u25BC", Margin = new Thickness(6, 0, 0, 0), VerticalAlignment = VerticalAlignment.Center };
+            var arrow = _arrow = new TextBlock { Text = "\u25BC", Margin = new Thickness(6, 0, 0, 0), VerticalAlignment = VerticalAlignment.Center };
             arrow.MouseLeftButtonDown += (s, e) =>
             {
                 _menu.PlacementTarget = this;
@@ -32,6 +33,17 @@ namespace Pridabex.Windows.Controls
         public ItemCollection Items
         {
             get { return _menu.Items; }
+        }
+
+        /// <summary>
+        /// A caption given as Content is shown before the arrow instead of replacing it, so the
+        /// menu stays reachable.
+        /// </summary>
+        protected override void OnContentChanged(object oldContent, object newContent)
+        {
+            base.OnContentChanged(oldContent, newContent);
+            if (newContent is string caption)
+                Content = new StackPanel { Orientation = Orientation.Horizontal, Children = { new TextBlock { Text = caption }, _arrow } };
         }
     }
 }

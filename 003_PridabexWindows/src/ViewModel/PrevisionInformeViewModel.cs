@@ -145,6 +145,7 @@ namespace Pridabex.Windows.ViewModel
             _isReport = false;
             OnPropertyChanged("ReportVisibility");
             OnPropertyChanged("PrintVisibility");
+            (_nextCommand as DelegateCommand)?.RaiseCanExecuteChanged();
 
             // CancelAsync only requests cancellation, and IsBusy stays true until DoWork returns.
             // A new run therefore starts only when no worker was running at that moment.

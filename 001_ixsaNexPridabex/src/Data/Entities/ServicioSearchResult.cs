@@ -157,6 +157,10 @@ namespace ixsaNex.Pridabex.Data.Entities
         }
         #endregion
 
-
+        // The text the search boxes show for a suggestion and for the picked service.
+        public override string ToString()
+        {
+            return this.Nombre;
+        }
     }
 }

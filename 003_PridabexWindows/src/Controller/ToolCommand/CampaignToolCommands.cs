@@ -158,6 +158,7 @@ namespace Pridabex.Windows.Controller.ToolCommand
 
             _executeCampaignCommand?.RaiseCanExecuteChanged();
             _stopCampaignCommand?.RaiseCanExecuteChanged();
+            _cloneCampaignCommand?.RaiseCanExecuteChanged();
             _createCampaignErrorsCommand?.RaiseCanExecuteChanged();
         }
 
