@@ -94,7 +94,7 @@ namespace Pridabex.Windows
 
         public static DateTime GetEndOfQuarter(int year, int quarter)
         {
-            return GetStartOfQuarter(year, quarter).AddMonths(3).AddMilliseconds(-1);
+            return GetStartOfQuarter(year, quarter).EndOfQuarter();
         }
     }
 

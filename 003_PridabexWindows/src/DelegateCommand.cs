@@ -6,15 +6,20 @@ using System.Windows.Threading;
 namespace Pridabex.Windows
 {
     /// <summary>
-    /// Command that runs a delegate. Bound controls re-query CanExecute when the owner calls
-    /// RaiseCanExecuteChanged.
+    /// Command that runs a delegate, with or without the command parameter. Bound controls
+    /// re-query CanExecute when the owner calls RaiseCanExecuteChanged.
     /// </summary>
     public class DelegateCommand : ICommand
     {
-        private readonly Action _execute;
-        private readonly Func<bool> _canExecute;
+        private readonly Action<object> _execute;
+        private readonly Func<object, bool> _canExecute;
 
         public DelegateCommand(Action execute, Func<bool> canExecute = null)
+            : this(p => execute(), canExecute == null ? (Func<object, bool>)null : p => canExecute())
+        {
+        }
+
+        public DelegateCommand(Action<object> execute, Func<object, bool> canExecute = null)
         {
             _execute = execute;
             _canExecute = canExecute;
@@ -24,12 +29,12 @@ namespace Pridabex.Windows
 
         public bool CanExecute(object parameter)
         {
-            return _canExecute == null || _canExecute();
+            return _canExecute == null || _canExecute(parameter);
         }
 
         public void Execute(object parameter)
         {
-            _execute();
+            _execute(parameter);
         }
 
         public virtual void RaiseCanExecuteChanged()

@@ -19,6 +19,5 @@ namespace Pridabex.API.Common.Account.Services
     public interface IForgotPassword
     {
         Task RequestAsync(string email);
-        Task ResetPasswordAsync(ResetPassword model);
     }
 }

@@ -1,5 +1,4 @@
 using Pridabex.API.Common.Organization.DTO;
-using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
@@ -25,14 +24,11 @@ namespace Pridabex.API.Common.Organization.Services
     public interface IDevice
     {
         Task<IList<Device>> GetListAsync();
-        Task<Device> GetAsync(Guid id);
         Task ActivateAsync(DeviceActivation data);
-        Task UpdateAsync(Device data);
     }
 
     public interface ILicense
     {
         Task<bool> HasAvailableAsync();
-        Task ApplyAsync(Guid deviceId);
     }
 }

@@ -7,7 +7,6 @@ namespace Pridabex.API.Common.Store.Services
 {
     public interface ICatalog
     {
-        Task<IList<Product>> GetProductsAsync();
         Task<IList<ProductTax>> GetProductsAsync(Guid companyId);
         Task<IList<ProductTax>> GetProductsAsync(string countryCode, string postalCode);
     }
@@ -21,8 +20,6 @@ namespace Pridabex.API.Common.Store.Services
 
     public interface IOrderHistory
     {
-        Task<OrderHistory> GetLastAsync();
-        Task<IList<OrderHistory>> GetLastAsync(int count);
         Task<IList<OrderHistory>> GetAsync(DateTime from, DateTime to);
     }
 }

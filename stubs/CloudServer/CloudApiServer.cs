@@ -130,8 +130,8 @@ namespace CloudServer
                 case "org/company": return CompanyApi(method, rest, who, body);
                 case "org/country": return Ok(Countries());
                 case "org/device": return DeviceApi(method, rest, who, body);
-                case "org/license": return LicenseApi(method, rest, who);
-                case "store/catalog": return Ok(rest.Length <= 1 ? (object)Catalog().Select(p => new Product { Name = p.Name, Description = p.Description, SKU = p.SKU, UnitPrice = p.UnitPrice }).ToList() : Catalog());
+                case "org/license": return LicenseApi(method, rest);
+                case "store/catalog": return Ok(Catalog());
                 case "store/order": return OrderApi(method, rest, who, body);
                 case "store/orderhistory": return OrderHistoryApi(rest, who);
                 case "mkt/sms": return method == "GET" ? Ok(0m) : Error("SmsCredit");
@@ -312,20 +312,6 @@ namespace CloudServer
 
             if (method == "GET" && rest.Length == 0)
                 return Ok(visible.Select(d => d.Device).ToList());
-            if (method == "GET" && rest.Length == 1 && Guid.TryParse(rest[0], out var id))
-            {
-                var found = visible.FirstOrDefault(d => d.Device.Id == id);
-                return found == null ? new Reply(404, null) : Ok(found.Device);
-            }
-            if (method == "PUT" && rest.Length == 0)
-            {
-                var data = JsonConvert.DeserializeObject<Device>(body);
-                var found = visible.FirstOrDefault(d => d.Device.Id == data.Id);
-                if (found == null)
-                    return new Reply(404, null);
-                found.Device.FriendlyName = data.FriendlyName;
-                return Ok(null);
-            }
             if (method == "POST" && rest.Length == 1 && rest[0] == "activate")
                 return Activate(JsonConvert.DeserializeObject<DeviceActivation>(body), who, own);
             return new Reply(404, null);
@@ -363,7 +349,7 @@ namespace CloudServer
             return Ok(null);
         }
 
-        private Reply LicenseApi(string method, string[] rest, Principal who)
+        private Reply LicenseApi(string method, string[] rest)
         {
             if (method == "GET" && rest.Length == 1 && rest[0] == "hasavailable")
                 return Ok(false);
@@ -447,10 +433,6 @@ namespace CloudServer
                                  .Select(o => new OrderHistory { OrderNumber = o.Order.OrderNumber, Date = o.Date, Total = o.Order.Total, Status = OrderStatus.PENDING })
                                  .ToList();
 
-            if (rest.Length == 1 && rest[0] == "last")
-                return Ok(history.FirstOrDefault());
-            if (rest.Length == 2 && rest[0] == "last")
-                return Ok(history.Take(int.Parse(rest[1], CultureInfo.InvariantCulture)).ToList());
             if (rest.Length == 2)
             {
                 var from = DateTime.ParseExact(rest[0], "yyyyMMdd", CultureInfo.InvariantCulture);

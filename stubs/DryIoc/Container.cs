@@ -13,7 +13,6 @@ namespace DryIoc
 
     public static class Reuse
     {
-        public static readonly IReuse Transient = null;
         public static readonly IReuse Singleton = new SingletonReuse();
 
         private class SingletonReuse : IReuse
@@ -23,8 +22,7 @@ namespace DryIoc
 
     public enum IfUnresolved
     {
-        Throw,
-        ReturnDefault
+        Throw
     }
 
     public class Container
@@ -35,7 +33,7 @@ namespace DryIoc
         public void UseInstance<T>(T instance)
         {
             lock (_sync)
-                _registrations[typeof(T)] = new Registration { Implementation = instance?.GetType() ?? typeof(T), Instance = instance, HasInstance = true };
+                _registrations[typeof(T)] = new Registration { Instance = instance, HasInstance = true };
         }
 
         public void Register<TService, TImplementation>(IReuse reuse = null) where TImplementation : TService
@@ -51,21 +49,17 @@ namespace DryIoc
 
         public T Resolve<T>(IfUnresolved ifUnresolved = IfUnresolved.Throw)
         {
-            return (T)Resolve(typeof(T), ifUnresolved);
+            return (T)Resolve(typeof(T));
         }
 
-        public object Resolve(Type serviceType, IfUnresolved ifUnresolved = IfUnresolved.Throw)
+        public object Resolve(Type serviceType)
         {
             Registration reg;
             lock (_sync)
                 _registrations.TryGetValue(serviceType, out reg);
 
             if (reg == null)
-            {
-                if (ifUnresolved == IfUnresolved.ReturnDefault)
-                    return null;
                 throw new InvalidOperationException("Unable to resolve " + serviceType);
-            }
 
             if (reg.HasInstance)
                 return reg.Instance;

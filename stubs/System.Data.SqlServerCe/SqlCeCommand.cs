@@ -15,15 +15,10 @@ namespace System.Data.SqlServerCe
             CommandType = CommandType.Text;
         }
 
-        public SqlCeCommand(string commandText)
+        public SqlCeCommand(string commandText, SqlCeConnection connection)
             : this()
         {
             CommandText = commandText;
-        }
-
-        public SqlCeCommand(string commandText, SqlCeConnection connection)
-            : this(commandText)
-        {
             Connection = connection;
         }
 

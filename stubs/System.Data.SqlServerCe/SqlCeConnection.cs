@@ -22,10 +22,6 @@ namespace System.Data.SqlServerCe
             SqlFunctions.Register();
         }
 
-        public SqlCeConnection()
-        {
-        }
-
         public SqlCeConnection(string connectionString)
         {
             ConnectionString = connectionString;

@@ -6,15 +6,6 @@ namespace System.Data.SqlServerCe
 {
     public sealed class SqlCeEngine : IDisposable
     {
-        public SqlCeEngine()
-        {
-        }
-
-        public SqlCeEngine(string connectionString)
-        {
-            LocalConnectionString = connectionString;
-        }
-
         public string LocalConnectionString { get; set; }
 
         /// <summary>Makes a new, empty database file; an existing file is an error.</summary>

@@ -33,7 +33,7 @@ namespace System.Data.SqlServerCe
 
         const string TablesView = "(SELECT name COLLATE NOCASE AS TABLE_NAME, 'TABLE' AS TABLE_TYPE FROM sqlite_master WHERE type = 'table')";
 
-        const string ColumnsView = "(SELECT m.name COLLATE NOCASE AS TABLE_NAME, p.name COLLATE NOCASE AS COLUMN_NAME, p.type AS DATA_TYPE, " +
+        const string ColumnsView = "(SELECT m.name COLLATE NOCASE AS TABLE_NAME, " +
             "CASE WHEN p.pk = 1 AND p.type = 'INTEGER' THEN 1 END AS AUTOINC_INCREMENT FROM sqlite_master m JOIN pragma_table_info(m.name) p WHERE m.type = 'table')";
 
         static readonly string[] TextTypes = { "nvarchar", "nchar", "ntext", "varchar", "char", "text", "uniqueidentifier" };

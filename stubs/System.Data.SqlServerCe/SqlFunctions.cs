@@ -1,5 +1,5 @@
 // Stand-in for SQL Server Compact: the SQL Server functions the program's SQL calls, supplied to SQLite
-// (GETDATE, NEWID, DATEPART, DATEADD, CONVERT, CHARINDEX and ROUND with a third argument), and LIKE
+// (GETDATE, DATEPART, DATEADD, CONVERT, CHARINDEX and ROUND with a third argument), and LIKE
 // without regard to case also for letters beyond ASCII, as SQL Server Compact compares.
 using System.Globalization;
 using System.Linq;
@@ -14,7 +14,7 @@ namespace System.Data.SqlServerCe
 
         internal static void Register()
         {
-            foreach (Type type in new[] { typeof(GetDate), typeof(NewId), typeof(DatePart), typeof(DateAdd), typeof(ConvertTo), typeof(CharIndex), typeof(Round), typeof(Like) })
+            foreach (Type type in new[] { typeof(GetDate), typeof(DatePart), typeof(DateAdd), typeof(ConvertTo), typeof(CharIndex), typeof(Round), typeof(Like) })
                 SqliteFunction.RegisterFunction(type);
         }
 
@@ -34,15 +34,6 @@ namespace System.Data.SqlServerCe
             public override object Invoke(object[] args)
             {
                 return SqlDialect.FormatDate(DateTime.Now);
-            }
-        }
-
-        [SqliteFunction(Name = "NEWID", Arguments = 0, FuncType = FunctionType.Scalar)]
-        sealed class NewId : SqliteFunction
-        {
-            public override object Invoke(object[] args)
-            {
-                return Guid.NewGuid().ToString();
             }
         }
 
@@ -107,8 +98,6 @@ namespace System.Data.SqlServerCe
                     return SqlDialect.FormatDate(style == 103 ? DateTime.ParseExact(Convert.ToString(value, Inv).Trim(), "dd/MM/yyyy", Inv) : Date(value));
                 if (type.Contains("char"))
                     return style == 103 || style == 111 ? Date(value).ToString(style == 103 ? "dd/MM/yyyy" : "yyyy/MM/dd", Inv) : Convert.ToString(value, Inv);
-                if (type.StartsWith("int") || type.StartsWith("bigint") || type.StartsWith("smallint") || type.StartsWith("tinyint") || type.StartsWith("bit"))
-                    return Convert.ToInt64(value, Inv);
                 return Convert.ToDouble(value, Inv);
             }
         }

@@ -16,6 +16,7 @@ using System.Data.SqlServerCe;
 using System.IO;
 using System.Linq;
 using System.Transactions;
+using ixsaNex.Pridabex.Data.Entities;
 using Pridabex.Biz.Logging;
 
 namespace ixsaNex.Pridabex.Biz
@@ -80,11 +81,6 @@ namespace ixsaNex.Pridabex.Biz
             _descLineaMax = descLineaMax;
             _descGlobalInc = descGlobalInc;
             _descGlobalMax = descGlobalMax;
-        }
-
-        public string Name
-        {
-            get { return _name; }
         }
 
         public DateTime StartDate
@@ -278,17 +274,6 @@ namespace ixsaNex.Pridabex.Biz
             return lineas;
         }
 
-        private class Linea
-        {
-            public int ID;
-            public int Unidades;
-            public double Descuento;
-            public decimal Pvp;
-            public double PorcImpuesto;
-            public decimal TotalOriginal;
-            public decimal Total;
-        }
-
         /// <summary>
         /// Changes the chosen lines of one ticket by porc percent, totals the ticket again and
         /// returns how much its total moved.
@@ -296,7 +281,7 @@ namespace ixsaNex.Pridabex.Biz
         private decimal ChangeTicket(SqlCeConnection cnx, int ticketID, Dictionary<int, decimal> elegidas, double porc)
         {
             decimal totalAnterior;
-            double descuentoGeneral;
+            var ticket = new Ticket { Lineas = new List<TicketLinea>() };
             using (var cmd = new SqlCeCommand("SELECT total, descuentoGeneral FROM Ticket WHERE ticketID = @ticketID", cnx))
             {
                 cmd.Parameters.Add(new SqlCeParameter("@ticketID", ticketID));
@@ -304,25 +289,25 @@ namespace ixsaNex.Pridabex.Biz
                 {
                     reader.Read();
                     totalAnterior = reader.GetDecimal(0);
-                    descuentoGeneral = reader.GetDouble(1);
+                    ticket.DescuentoGeneral = reader.GetDouble(1);
                 }
             }
 
-            var lineas = new List<Linea>();
-            using (var cmd = new SqlCeCommand("SELECT ticketLineaID, cantidad - bonificacion, descuento, pvp, porcImpuesto FROM TicketLinea WHERE ticketID = @ticketID ORDER BY ticketLineaID", cnx))
+            List<TicketLinea> lineas = ticket.Lineas;
+            using (var cmd = new SqlCeCommand("SELECT ticketLineaID, cantidad, bonificacion, descuento, pvp, porcImpuesto FROM TicketLinea WHERE ticketID = @ticketID ORDER BY ticketLineaID", cnx))
             {
                 cmd.Parameters.Add(new SqlCeParameter("@ticketID", ticketID));
                 using (SqlCeDataReader reader = cmd.ExecuteReader())
                 {
                     while (reader.Read())
-                        lineas.Add(new Linea { ID = reader.GetInt32(0), Unidades = Convert.ToInt32(reader.GetValue(1)), Descuento = reader.GetDouble(2), Pvp = reader.GetDecimal(3), PorcImpuesto = reader.GetDouble(4) });
+                        lineas.Add(new TicketLinea { TicketLineaID = reader.GetInt32(0), Cantidad = reader.GetInt32(1), Bonificacion = reader.GetInt32(2), Descuento = reader.GetDouble(3), Pvp = reader.GetDecimal(4), PorcImpuesto = reader.GetDouble(5) });
                 }
             }
 
             // A fall the line discounts cannot take is left, weighted by the line totals, for the
             // general discount.
             decimal pendiente = 0;
-            foreach (Linea l in lineas.Where(l => elegidas.ContainsKey(l.ID)))
+            foreach (TicketLinea l in lineas.Where(l => elegidas.ContainsKey(l.TicketLineaID)))
             {
                 if (porc >= 0)
                 {
@@ -333,68 +318,44 @@ namespace ixsaNex.Pridabex.Biz
                 if (_descLineaMax != 0)
                     inc = Math.Max(0, Math.Min(inc, _descLineaMax - l.Descuento));
                 l.Descuento += inc;
-                pendiente += elegidas[l.ID] * (decimal)(-porc - inc);
+                pendiente += elegidas[l.TicketLineaID] * (decimal)(-porc - inc);
             }
-            decimal totalLineas = lineas.Where(l => elegidas.ContainsKey(l.ID)).Sum(l => elegidas[l.ID]);
+            decimal totalLineas = lineas.Where(l => elegidas.ContainsKey(l.TicketLineaID)).Sum(l => elegidas[l.TicketLineaID]);
             if (pendiente > 0 && totalLineas > 0)
             {
                 double inc = Math.Min((double)(pendiente / totalLineas), _descGlobalInc);
                 if (_descGlobalMax != 0)
-                    inc = Math.Max(0, Math.Min(inc, _descGlobalMax - descuentoGeneral));
-                descuentoGeneral += inc;
+                    inc = Math.Max(0, Math.Min(inc, _descGlobalMax - ticket.DescuentoGeneral));
+                ticket.DescuentoGeneral += inc;
             }
 
-            decimal total = Totaliza(lineas, descuentoGeneral);
-            decimal impuesto = 0;
-            foreach (Linea l in lineas)
+            // The ticket is totalled as CloseTicket totals it.
+            new VentaService().CloseTicket_ProcessLines(ticket);
+            foreach (TicketLinea l in lineas)
             {
-                decimal totalImpuesto = decimal.Round(l.Total * (decimal)l.PorcImpuesto / ((decimal)l.PorcImpuesto + 100), 2, MidpointRounding.ToEven);
-                impuesto += totalImpuesto;
                 using (var cmd = new SqlCeCommand("UPDATE TicketLinea SET pvp = @pvp, descuento = @descuento, totalLineaOriginal = @totalLineaOriginal, totalLinea = @totalLinea, totalImpuesto = @totalImpuesto WHERE ticketLineaID = @ticketLineaID", cnx))
                 {
                     cmd.Parameters.Add(new SqlCeParameter("@pvp", l.Pvp));
                     cmd.Parameters.Add(new SqlCeParameter("@descuento", l.Descuento));
-                    cmd.Parameters.Add(new SqlCeParameter("@totalLineaOriginal", l.TotalOriginal));
-                    cmd.Parameters.Add(new SqlCeParameter("@totalLinea", l.Total));
-                    cmd.Parameters.Add(new SqlCeParameter("@totalImpuesto", totalImpuesto));
-                    cmd.Parameters.Add(new SqlCeParameter("@ticketLineaID", l.ID));
+                    cmd.Parameters.Add(new SqlCeParameter("@totalLineaOriginal", l.TotalLineaOriginal));
+                    cmd.Parameters.Add(new SqlCeParameter("@totalLinea", l.TotalLinea));
+                    cmd.Parameters.Add(new SqlCeParameter("@totalImpuesto", l.TotalImpuesto));
+                    cmd.Parameters.Add(new SqlCeParameter("@ticketLineaID", l.TicketLineaID));
                     cmd.ExecuteNonQuery();
                 }
             }
             using (var cmd = new SqlCeCommand("UPDATE Ticket SET total = @total, importeImpuesto = @importeImpuesto, descuentoGeneral = @descuentoGeneral WHERE ticketID = @ticketID", cnx))
             {
-                cmd.Parameters.Add(new SqlCeParameter("@total", total));
-                cmd.Parameters.Add(new SqlCeParameter("@importeImpuesto", impuesto));
-                cmd.Parameters.Add(new SqlCeParameter("@descuentoGeneral", descuentoGeneral));
+                cmd.Parameters.Add(new SqlCeParameter("@total", ticket.Total));
+                cmd.Parameters.Add(new SqlCeParameter("@importeImpuesto", ticket.ImporteImpuesto));
+                cmd.Parameters.Add(new SqlCeParameter("@descuentoGeneral", ticket.DescuentoGeneral));
                 cmd.Parameters.Add(new SqlCeParameter("@ticketID", ticketID));
                 cmd.ExecuteNonQuery();
             }
             if (totalAnterior != 0)
-                AjustaPagos(cnx, ticketID, total / totalAnterior);
+                AjustaPagos(cnx, ticketID, ticket.Total / totalAnterior);
 
-            return total - totalAnterior;
-        }
-
-        /// <summary>
-        /// The line and ticket totals as CloseTicket works them out: line discount on the unit
-        /// price, then the general discount spread over the lines, rounding left on the last one.
-        /// </summary>
-        private static decimal Totaliza(List<Linea> lineas, double descuentoGeneral)
-        {
-            foreach (Linea l in lineas)
-            {
-                l.TotalOriginal = l.Unidades * decimal.Round(l.Pvp * (decimal.One - (decimal)l.Descuento / 100m), 2, MidpointRounding.ToEven);
-                l.Total = l.TotalOriginal;
-            }
-            decimal totalOriginal = lineas.Sum(l => l.TotalOriginal);
-            if (descuentoGeneral == 0 || lineas.Count == 0)
-                return totalOriginal;
-
-            decimal total = totalOriginal - decimal.Round(totalOriginal * (decimal)descuentoGeneral / 100m, 2, MidpointRounding.ToEven);
-            foreach (Linea l in lineas)
-                l.Total = decimal.Round(l.TotalOriginal - l.TotalOriginal * (decimal)descuentoGeneral / 100m, 2, MidpointRounding.ToEven);
-            lineas.Last().Total -= lineas.Sum(l => l.Total) - total;
-            return total;
+            return ticket.Total - totalAnterior;
         }
 
         /// <summary>

@@ -1,11 +1,10 @@
 /*
  * Declares the documents and messages the program builds and sends through Service.Notification:
  * a document made by an XSLT template from named values or from an object, an HTML e-mail over the
- * stored SMTP account, the check and storage of that account, and an SMS through the cloud account.
+ * stored SMTP account, and the check and storage of that account.
  * NotificationService implements them.
  */
 using System.Collections.Generic;
-using System.Threading.Tasks;
 
 namespace ixsaNex.Pridabex.Biz
 {
@@ -16,7 +15,5 @@ namespace ixsaNex.Pridabex.Biz
         string CreateNotificationFromXslString(object data, string xsl);
         void SendHtml(string to, string subject, string html);
         void TestandSaveConfiguration(string user, string user2, string encryptedPassword, string smtpServer, int port, bool ssl);
-        Task SendSMSAsync(string text, string phone);
-        Task SendSMSAsync(string text, string phone, string sender);
     }
 }

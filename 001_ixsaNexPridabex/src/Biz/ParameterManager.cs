@@ -8,8 +8,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using ixsaNex.Pridabex.DalCompact;
-using ixsaNex.Pridabex.Data.Entities;
 
 namespace ixsaNex.Pridabex.Biz
 {
@@ -42,16 +40,14 @@ namespace ixsaNex.Pridabex.Biz
 
         private static string ReadValor(Parameters parametro)
         {
-            var row = new ParametroSistemaRow();
             try
             {
-                ParametroSistemaRowDAL.Get(new ParametroSistemaRowKey { ParametroSistemaID = (int)parametro }, row);
+                return new SistemaService().GetParametroSistema((int)parametro).Valor;
             }
             catch (ArgumentException)
             {
                 return null;
             }
-            return row.Valor;
         }
 
         private static T Convert<T>(string valor)

@@ -494,7 +494,7 @@ namespace ixsaNex.Pridabex.Biz
         /// Works out each line's total and tax, spreads the receipt's general discount over the
         /// lines, and sets the receipt totals. All amounts already include tax.
         /// </summary>
-        private void CloseTicket_ProcessLines(Ticket ticket)
+        internal void CloseTicket_ProcessLines(Ticket ticket)
         {
             //Calculate total without discount
             ticket.Lineas.ForEach(tl => 

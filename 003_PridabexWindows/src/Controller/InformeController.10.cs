@@ -52,7 +52,7 @@ namespace Pridabex.Windows.Controller
         /// summed per product. It returns true only if at least one employee had consumption. The
         /// ConsumoProductoEmpleado node is appended either way.
         /// </summary>
-        private bool CreaConsumosPorEmpleadoAgrupado(XmlNode nodoAbuelo, DateTime fechaInicial, DateTime fechaFinal, List<ixsaNex.Pridabex.Data.Entities.Empleado> empleados)
+        private bool CreaConsumosPorEmpleadoAgrupado(XmlNode nodoAbuelo, DateTime fechaInicial, DateTime fechaFinal, List<Empleado> empleados)
         {
             var creado = false;
             var nodoDatos = AñadeElemento("ConsumoProductosEmpleado", string.Empty, nodoAbuelo);

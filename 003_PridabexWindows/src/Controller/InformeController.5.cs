@@ -472,7 +472,7 @@ namespace Pridabex.Windows.Controller
             this.CreaParametros(body, fechaInicial, fechaFinal);
 
             // Obtengo los empleados activos
-            var empleados = Service.Centro.GetEmpleados().Where(e => e.Activo == true).ToList();
+            List<Empleado> empleados = Service.Centro.GetEmpleados().Where(e => e.Activo == true).ToList();
 
             // Obtengo el historial de ventas de los empleados
              CreaHistorialVentasPorEmpleado(body, fechaInicial, fechaFinal, empleados);
@@ -511,7 +511,7 @@ namespace Pridabex.Windows.Controller
             this.CreaParametros(body, fechaInicial, fechaFinal);
 
             // Obtengo los empleados activos
-            var empleados = Service.Centro.GetEmpleados().Where(e => e.Activo == true).ToList();
+            List<Empleado> empleados = Service.Centro.GetEmpleados().Where(e => e.Activo == true).ToList();
 
             // Obtengo el historial de ventas desglosado de los empleados
             CreaHistorialVentasPorEmpleadoDesglosado(body, fechaInicial, fechaFinal, empleados);

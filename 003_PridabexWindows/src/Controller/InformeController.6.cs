@@ -25,7 +25,7 @@ namespace Pridabex.Windows.Controller
         /// has no sales in the period. Category nodes (Productos, Servicios, Bonos) and their
         /// subtotals appear only for categories with rows. The Totales node is always added.
         /// </summary>
-        private void CreaHistorialVentasPorEmpleado(XmlNode nodoAbuelo, DateTime fechaInicial, DateTime fechaFinal, List<ixsaNex.Pridabex.Data.Entities.Empleado> empleados)
+        private void CreaHistorialVentasPorEmpleado(XmlNode nodoAbuelo, DateTime fechaInicial, DateTime fechaFinal, List<Empleado> empleados)
         {
             // Multiplier that turns the commission-to-sales ratio into a percentage.
             const int BASE_DIVISION = 100;
@@ -177,7 +177,7 @@ namespace Pridabex.Windows.Controller
         /// gets its own COM value. Per-category and per-employee totals follow the same rules as
         /// the summary.
         /// </summary>
-        private void CreaHistorialVentasPorEmpleadoDesglosado(XmlNode nodoAbuelo, DateTime fechaInicial, DateTime fechaFinal, List<ixsaNex.Pridabex.Data.Entities.Empleado> empleados)
+        private void CreaHistorialVentasPorEmpleadoDesglosado(XmlNode nodoAbuelo, DateTime fechaInicial, DateTime fechaFinal, List<Empleado> empleados)
         {
             const int BASE_DIVISION = 100;
             var documento = nodoAbuelo;

@@ -20,11 +20,11 @@ namespace Pridabex.Windows.Controller
         /// Writes one Empleado element per employee passed in, in list order, with each sale line
         /// and the employee's total.
         /// </summary>
-        private void CreaInformePorEmpleado(XmlNode nodoAbuelo, DateTime fechaInicial, DateTime fechaFinal, List<ixsaNex.Pridabex.Data.Entities.Empleado> empleados)
+        private void CreaInformePorEmpleado(XmlNode nodoAbuelo, DateTime fechaInicial, DateTime fechaFinal, List<Empleado> empleados)
         {
             XmlNode nodoInformeEmpleado = AñadeElemento("InformeEmpleados", string.Empty, nodoAbuelo);
 
-            foreach (var empleado in empleados)
+            foreach (Empleado empleado in empleados)
             {
                 // Running total of TotalLinea, restarted for each employee.
                 decimal? totalVenta = 0;
@@ -207,7 +207,7 @@ namespace Pridabex.Windows.Controller
             this.CreaParametros(nodoDatos, fechaInicial, fechaFinal);
 
             // Only active employees are listed.
-            var empleados = Service.Centro.GetEmpleados().Where(e => e.Activo.Equals(true)).ToList();
+            List<Empleado> empleados = Service.Centro.GetEmpleados().Where(e => e.Activo.Equals(true)).ToList();
             this.CreaListadoHistorialVacaciones(nodoDatos, fechaInicial, fechaFinal, empleados);
             xmlnodeDocumento.AppendChild(nodoDatos);
         }
@@ -215,11 +215,11 @@ namespace Pridabex.Windows.Controller
         /// Lists each employee's vacation rows in the range, one Vacacion element per row, followed
         /// by the row count as the total.
         /// </summary>
-        private void CreaListadoHistorialVacaciones(System.Xml.XmlNode nodoAbuelo, System.DateTime fechaInicial, System.DateTime fechaFinal, List<ixsaNex.Pridabex.Data.Entities.Empleado> empleados)
+        private void CreaListadoHistorialVacaciones(System.Xml.XmlNode nodoAbuelo, System.DateTime fechaInicial, System.DateTime fechaFinal, List<Empleado> empleados)
         {
             System.Xml.XmlNode nodoInformeEmpleado = AñadeElemento("InformeVacaciones", string.Empty, nodoAbuelo);
 
-            foreach (var empleado in empleados)
+            foreach (Empleado empleado in empleados)
             {
                 XmlNode nodoEmpleado = AñadeElemento("Empleado", string.Empty, nodoInformeEmpleado);
                 AñadeAtributo("NombreEmpleado", string.Format("{0} {1}", empleado.Nombre, empleado.Apellidos), nodoEmpleado);

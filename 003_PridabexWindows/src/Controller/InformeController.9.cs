@@ -517,12 +517,12 @@ namespace Pridabex.Windows.Controller
 		}
 
 		private bool CreaConsumosPorEmpleado(XmlNode nodoAbuelo, DateTime fechaInicial, DateTime fechaFinal,
-			List<ixsaNex.Pridabex.Data.Entities.Empleado> empleados)
+			List<Empleado> empleados)
 		{
 			bool datosAgregados = false;
 			// The container is always created, even when no employee has consumption in the range.
 			XmlNode nodoConsumos = AñadeElemento("ConsumoProductosEmpleado", string.Empty, nodoAbuelo);
-			foreach (var empleado in empleados)
+			foreach (Empleado empleado in empleados)
 			{
 				decimal calculoCoste = 0;
 				decimal TotalCosteEmpleado = 0;

@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Media.Imaging;
@@ -9,9 +8,6 @@ namespace Pridabex.Windows.Helpers
 {
     public static class BitmapExtensions
     {
-        [DllImport("gdi32.dll")]
-        private static extern bool DeleteObject(IntPtr hObject);
-
         /// <summary>
         /// A frozen WPF copy of the bitmap, so the bitmap may be disposed afterwards.
         /// </summary>
@@ -26,7 +22,7 @@ namespace Pridabex.Windows.Helpers
             }
             finally
             {
-                DeleteObject(hBitmap);
+                Controls.NativeMethods.DeleteObject(hBitmap);
             }
         }
     }

@@ -25,7 +25,7 @@ namespace Pridabex.Windows.Source
         private ObservableCollection<FacturaTicketItem> _tickets;
         private ObservableCollection<FacturaLinea> _lineas;
         private DelegateCommand _getMoreTickets;
-        private DelegateCommand<object> _ticketChecked;
+        private DelegateCommand _ticketChecked;
         private DateTime _minFechaFactura;
         private DateTime _maxFechaTicket;
         private bool _guardarAdmitido;
@@ -733,7 +733,7 @@ namespace Pridabex.Windows.Source
             {
                 if (_ticketChecked == null)
                 {
-                    _ticketChecked = new DelegateCommand<object>(
+                    _ticketChecked = new DelegateCommand(
                         TicketCheckedCommandExecute,
                         TicketCheckedCommandCanExecute);
                 }

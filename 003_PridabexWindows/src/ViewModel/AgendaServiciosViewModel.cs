@@ -271,7 +271,7 @@ namespace Pridabex.Windows.ViewModel
         }
         public ICommand DeleteServiceCommand
         {
-            get { return _deleteServiceCommand ?? (_deleteServiceCommand = new DelegateCommand<object>(DeleteServiceCommandExecute)); }
+            get { return _deleteServiceCommand ?? (_deleteServiceCommand = new DelegateCommand(DeleteServiceCommandExecute)); }
         }
         private void DeleteServiceCommandExecute(object param)
         {
@@ -308,7 +308,7 @@ namespace Pridabex.Windows.ViewModel
         }
         public ICommand MoveServiceUpCommand
         {
-            get { return _moveServiceUp ?? (_moveServiceUp = new DelegateCommand<object>(MoveServiceUpCommandExecute)); }
+            get { return _moveServiceUp ?? (_moveServiceUp = new DelegateCommand(MoveServiceUpCommandExecute)); }
         }
         private void MoveServiceUpCommandExecute(object param)
         {
@@ -344,7 +344,7 @@ namespace Pridabex.Windows.ViewModel
         }
         public ICommand MoveServiceDownCommand
         {
-            get { return _moveServiceDown ?? (_moveServiceDown = new DelegateCommand<object>(MoveServiceDownCommandExecute)); }
+            get { return _moveServiceDown ?? (_moveServiceDown = new DelegateCommand(MoveServiceDownCommandExecute)); }
         }
         private void MoveServiceDownCommandExecute(object param)
         {

@@ -36,7 +36,7 @@ namespace Pridabex.Windows.ViewModel
         private List<CampaignClienteRow> _customersSource;
         private DelegateCommand _testSelectorCommand;
         private DelegateCommand _applySelectorCommand;
-        private DelegateCommand<object> _deleteCustomerCommand;
+        private DelegateCommand _deleteCustomerCommand;
         private DelegateCommand _exportCommand;
         private CollectionView _selectorsView;
         private CollectionView _customersView;
@@ -489,7 +489,7 @@ namespace Pridabex.Windows.ViewModel
 
         public ICommand DeleteCustomerCommand
         {
-            get { return _deleteCustomerCommand ?? (_deleteCustomerCommand = new DelegateCommand<object>(DeleteCustomerCommandExecute)); }
+            get { return _deleteCustomerCommand ?? (_deleteCustomerCommand = new DelegateCommand(DeleteCustomerCommandExecute)); }
         }
 
         /// <summary>

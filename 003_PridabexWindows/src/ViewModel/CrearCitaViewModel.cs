@@ -1225,7 +1225,7 @@ namespace Pridabex.Windows.ViewModel
         {
             get
             {
-                return this._deleteService ?? (this._deleteService = (ICommand)new DelegateCommand<object>(new Action<object>(this.DeleteServiceCommandExecute)));
+                return this._deleteService ?? (this._deleteService = (ICommand)new DelegateCommand(new Action<object>(this.DeleteServiceCommandExecute)));
             }
         }
 
@@ -1264,7 +1264,7 @@ namespace Pridabex.Windows.ViewModel
         {
             get
             {
-                return this._moveServiceUp ?? (this._moveServiceUp = (ICommand)new DelegateCommand<object>(new Action<object>(this.MoveServiceUpCommandExecute)));
+                return this._moveServiceUp ?? (this._moveServiceUp = (ICommand)new DelegateCommand(new Action<object>(this.MoveServiceUpCommandExecute)));
             }
         }
 
@@ -1299,7 +1299,7 @@ namespace Pridabex.Windows.ViewModel
         {
             get
             {
-                return this._moveServiceDown ?? (this._moveServiceDown = (ICommand)new DelegateCommand<object>(new Action<object>(this.MoveServiceDownCommandExecute)));
+                return this._moveServiceDown ?? (this._moveServiceDown = (ICommand)new DelegateCommand(new Action<object>(this.MoveServiceDownCommandExecute)));
             }
         }
 

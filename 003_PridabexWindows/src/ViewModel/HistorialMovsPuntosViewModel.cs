@@ -125,7 +125,7 @@ namespace Pridabex.Windows.ViewModel
 
         public ICommand PuntosReset
         {
-            get { return _puntosReset ?? (_puntosReset = new DelegateCommand<object>(PuntosResetCommandHandler, PuntosResetCanExecuteHandler)); }
+            get { return _puntosReset ?? (_puntosReset = new DelegateCommand(PuntosResetCommandHandler, PuntosResetCanExecuteHandler)); }
         }
 
         /// <summary>
@@ -163,7 +163,7 @@ namespace Pridabex.Windows.ViewModel
 
         public ICommand PuntosModificar
         {
-            get { return _puntosModificar ?? (_puntosModificar = new DelegateCommand<object>(PuntosModificarCommandHandler, PuntosModificarCanExecuteHandler)); }
+            get { return _puntosModificar ?? (_puntosModificar = new DelegateCommand(PuntosModificarCommandHandler, PuntosModificarCanExecuteHandler)); }
         }
 
         private bool PuntosModificarCanExecuteHandler(object arg)

@@ -23,10 +23,10 @@ namespace Pridabex.Windows.ViewModel
         public string Document { get; set; }
         public string ToEmail { get; set; }
         
-        private DelegateCommand<object> _selectAllCommand;
-        private DelegateCommand<object> _unselectAllCommand;
-        private DelegateCommand<object> _sendEmailCommand;
-        private DelegateCommand<object> _stopEmailCommand;
+        private DelegateCommand _selectAllCommand;
+        private DelegateCommand _unselectAllCommand;
+        private DelegateCommand _sendEmailCommand;
+        private DelegateCommand _stopEmailCommand;
         private DelegateCommand<string> _addTemplateDateCommand;
 
         private bool _isSending;
@@ -210,7 +210,7 @@ namespace Pridabex.Windows.ViewModel
             {
                 if (_selectAllCommand == null)
                 {
-                    _selectAllCommand = new DelegateCommand<object>(OnSelectAllCommandExecute);
+                    _selectAllCommand = new DelegateCommand(OnSelectAllCommandExecute);
                 }
 
                 return _selectAllCommand;
@@ -228,7 +228,7 @@ namespace Pridabex.Windows.ViewModel
             {
                 if (_unselectAllCommand == null)
                 {
-                    _unselectAllCommand = new DelegateCommand<object>(OnUnselectAllCommandExecute);
+                    _unselectAllCommand = new DelegateCommand(OnUnselectAllCommandExecute);
                 }
 
                 return _unselectAllCommand;
@@ -244,7 +244,7 @@ namespace Pridabex.Windows.ViewModel
         {
             get
             {
-                return _sendEmailCommand ?? (_sendEmailCommand = new DelegateCommand<object>(SendEmailCommandExecute, SendEmailCommandCanExecute));
+                return _sendEmailCommand ?? (_sendEmailCommand = new DelegateCommand(SendEmailCommandExecute, SendEmailCommandCanExecute));
             }
         }
 
@@ -376,7 +376,7 @@ namespace Pridabex.Windows.ViewModel
         {
             get
             {
-                return _stopEmailCommand ?? (_stopEmailCommand = new DelegateCommand<object>(StopEmailCommandExecute, StopEmailCommandCanExecute));
+                return _stopEmailCommand ?? (_stopEmailCommand = new DelegateCommand(StopEmailCommandExecute, StopEmailCommandCanExecute));
             }
         }
         

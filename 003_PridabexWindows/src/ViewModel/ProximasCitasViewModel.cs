@@ -201,7 +201,7 @@ namespace Pridabex.Windows.ViewModel
             {
                 if (_deleteAppointmentCommand == null)
                 {
-                    _deleteAppointmentCommand = new DelegateCommand<object>(DeleteAppointmentCommandExecute);
+                    _deleteAppointmentCommand = new DelegateCommand(DeleteAppointmentCommandExecute);
                 }
 
                 return _deleteAppointmentCommand;

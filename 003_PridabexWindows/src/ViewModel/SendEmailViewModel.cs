@@ -15,7 +15,7 @@ namespace Pridabex.Windows.ViewModel
     {
         #region Fields
 
-        private DelegateCommand<object> _sendEmailCommand;
+        private DelegateCommand _sendEmailCommand;
         private Boolean _isLoading;
         private Boolean? _blnIsDialogClose;
         private Boolean _isSended;
@@ -116,7 +116,7 @@ namespace Pridabex.Windows.ViewModel
             get
             {
                 return _sendEmailCommand ??
-                       (_sendEmailCommand = new DelegateCommand<object>(SendEmailCommandExecute, SendEmailCommandCanExecute));
+                       (_sendEmailCommand = new DelegateCommand(SendEmailCommandExecute, SendEmailCommandCanExecute));
             }
         }
 

@@ -1,4 +1,4 @@
-using Pridabex.API.Common.Marketing.DTO;
+using ixsaNex.Pridabex.Biz;
 using Pridabex.API.Common.Marketing.Services;
 using Pridabex.Services.Client;
 using Pridabex.Windows.Localization;
@@ -147,9 +147,8 @@ namespace Pridabex.Windows.ViewModel
             {
                 try
                 {
-                    var sms = ConnectedServicesDevice.Instance.Resolve<ISms>();
                     foreach (string numero in Numeros)
-                        await sms.SendAsync(new SmsMessage { Phone = numero, Text = _mensaje });
+                        await new NotificationService().SendSMSAsync(_mensaje, numero);
                 }
                 catch (Exception)
                 {

@@ -6,7 +6,6 @@ namespace Pridabex.Services.Client.ConnectedService.Abstract
     internal interface ITokenProvider
     {
         bool IsAuthenticated { get; }
-        string Token { get; }
         /// <summary>
         /// Sets the bearer header, refreshing the token first when it has expired.
         /// </summary>

@@ -18,8 +18,6 @@ namespace Pridabex.Services.Client.ConnectedService.Base
 
         public bool IsAuthenticated => _token != null && _expireIn > DateTime.UtcNow;
 
-        public string Token => _token;
-
         public async Task ApplyToken(HttpClient httpclient)
         {
             if (!IsAuthenticated)

@@ -1,4 +1,3 @@
-using Pridabex.Services.Client.ConnectedService.Abstract;
 using Pridabex.Services.Client.Model;
 using System.Threading.Tasks;
 
@@ -8,16 +7,12 @@ namespace Pridabex.Services.Client.Service.Abstract
     {
         bool IsPerson { get; }
         PersonAccount Person { get; }
-        bool IsDevice { get; }
         DeviceAccount Device { get; }
         Corporation Corporation { get; }
         Company Company { get; }
         WorkPlace WorkPlace { get; }
         bool IsAuthenticated { get; }
-        ITokenProvider AsDevice();
-        ITokenProvider AsPerson();
         Task InitializeAsync();
         Task ReloadPersonAsync();
-        Task ReloadDeviceAsync();
     }
 }

@@ -8,7 +8,6 @@ namespace Pridabex.Services.Client.Service.Abstract
     {
         void SetMetroWindow(MetroWindow main);
         Task ShowErrorAsync(string title, string message);
-        Task<string> ShowInputAsync(string title, string message, MetroDialogSettings settings = null);
         Task<MessageDialogResult> ShowMessageAsync(string title, string message, MessageDialogStyle style = MessageDialogStyle.Affirmative, MetroDialogSettings settings = null);
     }
 }

@@ -11,10 +11,7 @@ namespace Pridabex.Services.Client.Service.Abstract
         Task NavigateToAsync<TViewModel>() where TViewModel : ViewModelBase;
         Task NavigateToAsync<TViewModel>(object parameter) where TViewModel : ViewModelBase;
         Task NavigateToAsync(Type viewModelType);
-        Task NavigateToAsync(Type viewModelType, object parameter);
         Task<bool> NavigateBackAsync();
-        Task RemoveLastFromStackAsync();
         Task NavigateAsRootAsync<TViewModel>(object navObj = null) where TViewModel : ViewModelBase;
-        Task NavigateAsRootAsync(Type viewModelType, object navObj = null);
     }
 }

@@ -22,7 +22,7 @@ namespace Pridabex.Windows.Controller.SearchParam
         private ClienteFotoSearchResult _selectedCustomer;
         private string _presupuestoCode;
         private IDisposable _observableCustomer;
-        private DelegateCommand<object> _selectedCustomerCommand;
+        private DelegateCommand _selectedCustomerCommand;
         private DateTime? _fechaInicial;
         private DateTime? _fechaFinal;
 
@@ -76,7 +76,7 @@ namespace Pridabex.Windows.Controller.SearchParam
             get
             {
                 if (_selectedCustomerCommand == null)
-                    _selectedCustomerCommand = new DelegateCommand<object>(SelectedCustomerCommandExecute);
+                    _selectedCustomerCommand = new DelegateCommand(SelectedCustomerCommandExecute);
                 return _selectedCustomerCommand;
             }
         }
