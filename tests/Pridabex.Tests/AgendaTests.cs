@@ -119,6 +119,8 @@ namespace Pridabex.Tests
             {
                 var centro = new CentroService();
                 centro.AddEmpleadoVacacion(new EmpleadoVacacionRow { EmpleadoID = Admin, Fecha = Dia });
+                // The same day again is refused (the message of btnAddVacacionesClick).
+                Assert.Throws<System.Data.SqlServerCe.SqlCeException>(() => centro.AddEmpleadoVacacion(new EmpleadoVacacionRow { EmpleadoID = Admin, Fecha = Dia }));
 
                 Assert.DoesNotContain(centro.GetEmpleadoNoVacacionesByDay(Dia.AddHours(16)), e => e.EmpleadoID == Admin);
                 Assert.Contains(centro.GetEmpleadoNoVacacionesByDay(Dia.AddDays(1)), e => e.EmpleadoID == Admin);

@@ -62,6 +62,14 @@ namespace Pridabex.Tests
 
                 // The seeded manager signs in with the empty password new employees get.
                 Assert.True(new SecurityService().Login(new EmpleadoRowKey { EmpleadoID = new Guid("825011d8-e8c7-4615-b270-dfb450c9782b") }, ""));
+
+                // The cancelled state of orders, the company phone of the forecast report, the
+                // observations of the technical sheet and the client origins.
+                Assert.Contains(new CompraService().GetAllPedidoProveedorEstado(), e => e.PedidoProveedorEstadoID == 4);
+                Assert.True(ForecastFileManager.CreatePrevision("Previsión"));
+                Assert.Equal(string.Empty, ForecastReport.GetEmpresaPrevision("Previsión").Telefono);
+                Assert.Equal(10, new VentaService().GetClienteFichaTecnicoObservacionByCliente(new ClienteRowKey { ClienteID = Guid.NewGuid() }).FichaTecnicoConceptoID);
+                Assert.NotEmpty(new VentaService().GetClienteProcedencias());
             }
         }
 
