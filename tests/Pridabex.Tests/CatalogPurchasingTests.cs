@@ -121,6 +121,8 @@ namespace Pridabex.Tests
                 Assert.False(string.IsNullOrEmpty(venta.GetPresupuesto(presupuesto).PresupuestoCode));
                 PresupuestoLineaRowKey linea;
                 venta.AddPresupuestoLinea(new PresupuestoLineaRow { PresupuestoID = presupuesto.PresupuestoID, ServicioID = servicio, Cantidad = 2, Pvp = 20m, PorcImpuesto = 21, TotalLinea = 40m, TotalImpuesto = 6.94m }, out linea);
+                // PresupuestoItem.DescuentoGeneral
+                new SistemaService().Update("Presupuesto", "DescuentoGeneral", 10d, "PresupuestoID", presupuesto.PresupuestoID);
 
                 // PresupuestoToolCommands.CreateTicket through TicketManager.AddTicketFromPresupuesto.
                 var ticketKey = venta.PresupuestoToTicket(presupuesto, Admin, Caja);
@@ -130,6 +132,7 @@ namespace Pridabex.Tests
                 Assert.Equal(cliente.ClienteID, ticket.ClienteID);
                 Assert.Equal(new long?[] { servicio }, ticket.Lineas.Select(l => l.ServicioID));
                 Assert.Equal(2, ticket.Lineas.Single().Cantidad);
+                Assert.Equal(10d, ticket.DescuentoGeneral);
                 Assert.Equal(ticketKey.TicketID, venta.GetPresupuesto(presupuesto).TicketID);
             }
         }

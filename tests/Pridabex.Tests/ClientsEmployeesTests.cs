@@ -81,5 +81,22 @@ namespace Pridabex.Tests
                 Assert.NotNull(centro.GetLastCheckIn(empleado).FechaSalida);
             }
         }
+
+        [Fact]
+        public void TheEmployeeHistorySummaryShowsTheSalesOfTheCurrentTill()
+        {
+            using (new TestDatabase())
+            {
+                var venta = new VentaService();
+                venta.AbrirCaja(SalesTests.Caja, SalesTests.Admin, 0m);
+                SalesTests.VenderProductoYServicio(venta, SalesTests.Producto(5), SalesTests.Servicio());
+
+                // EmpleadoController.CalculaCajaEmpleadoStat over its 7 days, on the current till.
+                var stat = new VentaHistoryService().GetCajaEmpleadoStat(SalesTests.Admin, SalesTests.Caja, DateTime.Today.AddDays(-7), DateTime.Now).Single();
+
+                Assert.Equal(30m, stat.TotalVenta);
+                Assert.Equal(1d, stat.PorcVentas);
+            }
+        }
     }
 }

@@ -171,6 +171,8 @@ namespace Pridabex.Tests
 
                 Assert.Equal(0m, venta.GetTicket(uso).Total);
                 Assert.Equal(4, venta.GetServiciosPendientesByCliente(clienteKey.ClienteID).Single().NumUsosPendientes);
+                // HistoricoTicketViewModel refuses to refund the sale of a voucher with sessions used.
+                Assert.True(venta.HasTicketUsedBond(compra));
             }
         }
 

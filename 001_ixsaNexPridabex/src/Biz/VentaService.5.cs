@@ -289,6 +289,8 @@ namespace ixsaNex.Pridabex.Biz
                 TicketRow ticket = new TicketRow() { CajaID = cajaKey.CajaID, ClienteID = presupuesto.ClienteID, EmpleadoID = empleadoKey.EmpleadoID, Cancelado = false, Cerrado = false, FechaHora = DateTime.Now, FechaHoraCreacion = DateTime.Now, DescuentoGeneral = presupuesto.DescuentoGeneral };
                 TicketRowKey ticketKey = new TicketRowKey();
                 this.AddTicket(ticket, out ticketKey);
+                ticket.DescuentoGeneral = presupuesto.DescuentoGeneral;
+                TicketRowDAL.Update(ticket);
                 foreach (var linea in presupuesto.Lineas)
                 {
                     // Each line's amounts (Pvp, discount, tax rate, TotalLinea, TotalImpuesto) are

@@ -288,7 +288,7 @@ ORDER BY Cliente.nombre, Cliente.apellidos");
             DbCommand cmd = DatabaseObj.Current.GetSqlStringCommand(@"SELECT COUNT(*)
                     FROM 
 	                    ClienteServicioBono
-		                    INNER JOIN TicketLinea ON ClienteServicioBono.TicketLineaID = TicketLinea.ClienteServicioBonoID
+		                    INNER JOIN TicketLinea ON ClienteServicioBono.TicketLineaID = TicketLinea.TicketLineaID
 		                    INNER JOIN Ticket ON TicketLinea.TicketID = Ticket.TicketID
                     WHERE 
 	                    Ticket.TicketID = @ticketid AND ClienteServicioBono.numUsosRealizados > 0");

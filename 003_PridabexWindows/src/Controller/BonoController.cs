@@ -2153,7 +2153,7 @@ namespace Pridabex.Windows.Controller
         {            
             // The bulk price dialog works on the same filters as the last search. A confirmed
             // change reruns the search and reloads the current bono.
-            bool? resultado = Source.ModalWindowExtensions.CustomShowDialog(new ModificarItem(ModificarItem.ItemType.Bonos, _params.BonoID, _params.Nombre, _params.Departamento, _params.Clase, _params.Categoria));
+            bool? resultado = Source.ModalWindowExtensions.CustomShowDialog(new ModificarItem(ModificarItem.ItemType.Bonos, _params.BonoID, _params.Nombre, _params.Departamento, _params.Categoria, _params.Clase));
             if (resultado != null)
             {
                 if ((bool)resultado)

@@ -437,7 +437,7 @@ namespace Pridabex.Windows.Controller
 
                             foreach (EmpleadoActivo activo in Service.Centro.GetEmpleadosActivos())
                             {
-                                if (activo.Nombre.Replace(" ", string.Empty).Equals(resourceName))
+                                if ((activo.Nombre + activo.Apellidos).Replace(" ", string.Empty).Equals(resourceName))
                                 {
                                     emKey.EmpleadoID = activo.EmpleadoID;
                                 }
@@ -1061,7 +1061,7 @@ namespace Pridabex.Windows.Controller
                     ixsaNex.Pridabex.Data.Entities.Cliente nuevoCliente = new ixsaNex.Pridabex.Data.Entities.Cliente();
                     nuevoCliente.Nombre = scheduleEntry.NombreCliente;
                     nuevoCliente.Apellidos = scheduleEntry.ApellidosCliente != null ? scheduleEntry.ApellidosCliente : string.Empty;
-                    nuevoCliente.SexoMujer = row.ClienteID.Equals(Const.ClienteVariosHombre); 
+                    nuevoCliente.SexoMujer = !row.ClienteID.Equals(Const.ClienteVariosHombre); 
                     nuevoCliente.Saldo = 0;
                     nuevoCliente.Puntos = 0;
                     nuevoCliente.Activo = true;

@@ -2351,7 +2351,7 @@ namespace Pridabex.Windows.Controller {
         /// Same window as CheckResult. ControllerKey is null when no employee is loaded.
         /// </summary>
         public void CalculaCajaEmpleadoStat() {
-            ListCajaEmpleadoStat = Service.VentaHistory.GetCajaEmpleadoStat(ControllerKey, null, DateTime.Today.AddDays(-_cantDias), DateTime.Now);
+            ListCajaEmpleadoStat = Service.VentaHistory.GetCajaEmpleadoStat(ControllerKey, CajaManager.Current.Key, DateTime.Today.AddDays(-_cantDias), DateTime.Now);
         }
 
         private void tbControl_SelectionChanged(object sender, SelectionChangedEventArgs e) {

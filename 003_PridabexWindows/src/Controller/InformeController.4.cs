@@ -365,6 +365,7 @@ namespace Pridabex.Windows.Controller
                 // buckets; the Tickets element is then left out.
                 if (tablaTickets.DefaultView.Count > 0)
                 {
+                    this.datos++;
                     XmlNode nodeTickets = AñadeElemento("Tickets", string.Empty, nodoAbuelo);
 
                     foreach (DataRowView filaTicket in tablaTickets.DefaultView)

@@ -2546,7 +2546,7 @@ namespace Pridabex.Windows.Source
         {
             // The bulk price change gets the current search filters, so it acts on the same set of
             // products the list shows.
-            var modificarPrecio = new ModificarItem(ModificarItem.ItemType.Productos, this._params.ProductoID, this._params.Nombre, this._params.Departamento, this._params.Clase, this._params.Categoria);
+            var modificarPrecio = new ModificarItem(ModificarItem.ItemType.Productos, this._params.ProductoID, this._params.Nombre, this._params.Departamento, this._params.Categoria, this._params.Clase);
             var result = modificarPrecio.CustomShowDialog();
 
             if (result.HasValue && result.Value)

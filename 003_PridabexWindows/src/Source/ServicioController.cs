@@ -2148,7 +2148,7 @@ namespace Pridabex.Windows.Source
 
 		private void modificarPrecioCommandHandler(object sender, ExecutedRoutedEventArgs e)
 		{
-			var result = ModalWindowExtensions.CustomShowDialog(new ModificarItem(ModificarItem.ItemType.Servicios, _params.ServicioID, _params.Nombre, _params.Departamento, _params.Clase, _params.Categoria));
+			var result = ModalWindowExtensions.CustomShowDialog(new ModificarItem(ModificarItem.ItemType.Servicios, _params.ServicioID, _params.Nombre, _params.Departamento, _params.Categoria, _params.Clase));
 			if (result.HasValue && result.Value)
 			{
 				Search();

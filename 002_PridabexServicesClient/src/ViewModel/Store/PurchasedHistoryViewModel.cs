@@ -366,13 +366,13 @@ namespace Pridabex.Services.Client.ViewModel.Store
                 // Server and network failures are shown inline with a retry button rather than a
                 // dialog. The icon paths are relative to the view.
                 this.ShowRetryButton = true;
-                this.IconError       = "../Resources/Img/ic_noServer.png";
+                this.IconError       = "../../Resources/Img/ic_noServer.png";
                 this.MessageError    = Pridabex.Services.Client.Resources.Resources.EXCEPTION_HttpRequest_Ex_Message;
             }
             catch (NetworkException ex)
             {
                 this.ShowRetryButton = true;
-                this.IconError       = "../Resources/Img/ic_noWifi.png";
+                this.IconError       = "../../Resources/Img/ic_noWifi.png";
                 this.MessageError    = Pridabex.Services.Client.Resources.Resources.EXCEPTION_Network_Message;
             }
             catch (Exception ex)
