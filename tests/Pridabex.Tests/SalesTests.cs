@@ -152,15 +152,22 @@ namespace Pridabex.Tests
                 BonoLineaRowKey lineaKey;
                 catalogo.AddServiciosBono(new BonoLineaRow { BonoID = bonoKey.BonoID, ServicioID1 = servicio, Cantidad1 = 5 }, out lineaKey);
 
-                var cliente = new ClienteRow { ClienteID = Guid.NewGuid(), Nombre = "Ana", Apellidos = "Ruiz", Activo = true, FechaCreacion = DateTime.Now };
+                var cliente = new ClienteRow { ClienteID = Guid.NewGuid(), Nombre = "Ana", Apellidos = "Ruiz", Activo = true, FechaCreacion = DateTime.Now, Puntos = 0 };
                 ClienteRowKey clienteKey;
                 venta.AddCliente(cliente, out clienteKey);
+
+                // The points page (ConfigPuntosViewModel): conversion mode, one point per 10 of a
+                // hair voucher, so the voucher of 80 earns the client 8 points.
+                var comun = new CommonService();
+                comun.Update("ParametroSistema", "valor", 1, "parametroSistemaID", (int)Parameters.PuntosModo);
+                comun.Update("ParametroSistema", "valor", "10", "parametroSistemaID", (int)Parameters.ConversionPuntosBonoPelu);
 
                 var compra = NuevoTicket(venta, clienteKey.ClienteID);
                 Linea(venta, compra, l => { l.BonoID = bonoKey.BonoID; l.Pvp = 80m; });
                 Cobrar(venta, compra, new TicketPagoRow { PagoTipoID = 2, Importe = 80m, Cambio = 0m });
 
                 Assert.Equal(5, venta.GetServiciosPendientesByCliente(clienteKey.ClienteID).Single().NumUsosPendientes);
+                Assert.Equal(8, venta.GetCliente(clienteKey).Puntos);
 
                 // A session used on the next ticket: TicketItem.AddLinea finds the voucher row of
                 // the service and the line takes it at 100% off.

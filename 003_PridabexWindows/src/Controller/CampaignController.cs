@@ -368,8 +368,6 @@ namespace Pridabex.Windows.Controller
         {
             var tools = (CampaignToolCommands)ToolCommands;
             var panel = new StackPanel { Orientation = Orientation.Horizontal };
-            panel.Children.Add(new ToolBarButton { Text = "Nueva", Command = CampaignCommands.NewCampaign });
-            panel.Children.Add(new ToolBarButton { Text = "Eliminar", Command = CampaignCommands.Eliminar });
             panel.Children.Add(new ToolBarButton { Text = "Ejecutar", Command = tools.ExecuteCampaignCommand });
             panel.Children.Add(new ToolBarButton { Text = "Detener", Command = tools.StopCampaignCommand });
             panel.Children.Add(new ToolBarButton { Text = "Duplicar", Command = tools.CloneCampaignCommand });
@@ -379,8 +377,6 @@ namespace Pridabex.Windows.Controller
 
         private void InitCommands()
         {
-            var tools = (CampaignToolCommands)ToolCommands;
-
             _detailContent.btnAddClientes.Command = CampaignCommands.ConfigurarListaClientes;
             _detailContent.btnListDelete.Command = CampaignCommands.BorrarListaClientes;
             _detailContent.btnListDeleteSelection.Command = CampaignCommands.BorrarSeleccionClientes;
@@ -402,10 +398,6 @@ namespace Pridabex.Windows.Controller
 
             CanExecuteRoutedEventHandler editable = (s, e) => e.CanExecute = IsEditable;
             var bindings = Content.CommandBindings;
-            bindings.Add(new CommandBinding(CampaignCommands.NewCampaign, (s, e) => InitInsert()));
-            bindings.Add(new CommandBinding(CampaignCommands.Eliminar, (s, e) => InitDelete(), (s, e) => e.CanExecute = IsDeleteAllowed));
-            bindings.Add(new CommandBinding(CampaignCommands.Ejecutar, (s, e) => tools.ExecuteCampaignCommand.Execute(null), (s, e) => e.CanExecute = tools.ExecuteCampaignCommand.CanExecute(null)));
-            bindings.Add(new CommandBinding(CampaignCommands.Cancelar, (s, e) => tools.StopCampaignCommand.Execute(null), (s, e) => e.CanExecute = IsReadyForStop));
             bindings.Add(new CommandBinding(CampaignCommands.ConfigurarListaClientes, ConfigurarListaClientesHandler, editable));
             bindings.Add(new CommandBinding(CampaignCommands.BorrarListaClientes, BorrarListaClientesHandler, (s, e) => e.CanExecute = IsEditable && _clientes.Count > 0));
             bindings.Add(new CommandBinding(CampaignCommands.BorrarSeleccionClientes, BorrarSeleccionClientesHandler, (s, e) => e.CanExecute = IsEditable && _detailContent.lstClientes.SelectedItems.Count > 0));

@@ -1530,7 +1530,6 @@ namespace Pridabex.Windows.Controller {
                     _detailContent.colorName.SelectedColor = (System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(colorSelected);
                     _detailContent.lbNombreApellido.Content = string.Format("{0}\n{1}", _current.Nombre, _current.Apellidos);
                     _detailContent.txtSexo.Content = _current.Sexo ? Localization.TextResources.Hombre : Localization.TextResources.Mujer;
-                    _detailContent.colorName.DataContext = _current.Color;
                     // Nobody can change their own profile. A Gerente may change any other
                     // employee's profile; an Encargado only those whose profile is not 1.
                     _detailContent.cmbCategoria.IsEnabled = Security.Current.EmpleadoID != _current.EmpleadoID && (Security.CurrentProfile == SecurityProfile.Gerente || (Security.CurrentProfile == SecurityProfile.Encargado && _current.PerfilSeguridadID != 1));
