@@ -42,6 +42,26 @@ namespace Pridabex.Tests
         }
 
         [Fact]
+        public void AClientIsRecommendedByNeitherHerselfNorHerOwnRecommendee()
+        {
+            using (new TestDatabase())
+            {
+                var venta = new VentaService();
+                var ana = NuevoCliente(venta, "ANA");
+                var beatriz = NuevoCliente(venta, "BEATRIZ");
+
+                // As ClienteController.cmbRecomendadoPor_SelectedItemChanged saves the choice.
+                var comun = new CommonService();
+                Assert.Throws<InvalidOperationException>(() => comun.Update("cliente", "RecomendadoPor", ana.ClienteID, "clienteid", ana.ClienteID));
+                comun.Update("cliente", "RecomendadoPor", beatriz.ClienteID, "clienteid", ana.ClienteID);
+                Assert.Throws<InvalidOperationException>(() => comun.Update("cliente", "RecomendadoPor", ana.ClienteID, "clienteid", beatriz.ClienteID));
+
+                Assert.Equal(beatriz.ClienteID, venta.GetCliente(ana).RecomendadoPor);
+                Assert.Null(venta.GetCliente(beatriz).RecomendadoPor);
+            }
+        }
+
+        [Fact]
         public void ATopUpRaisesTheBalanceAndAPaymentThatDoesNotAddUpChangesNothing()
         {
             using (new TestDatabase())

@@ -54,13 +54,19 @@ namespace Pridabex.Tests
             return d;
         }
 
-        static void Vende(Guid empleado, Guid cliente, long? producto, long? servicio, decimal pvp, int pagoTipo)
+        static void Vende(Guid empleado, Guid cliente, long? producto, long? servicio, decimal pvp, int pagoTipo, TicketLineaRow otra = null)
         {
             var venta = new VentaService();
             TicketRowKey tk;
             venta.AddTicket(new TicketRow { CajaID = 1, ClienteID = cliente, EmpleadoID = empleado, FechaHoraCreacion = DateTime.Now }, out tk);
             TicketLineaRowKey lk;
             venta.AddTicketLinea(new TicketLineaRow { TicketID = tk.TicketID, EmpleadoID = empleado, Cantidad = 1, Pvp = pvp, PorcImpuesto = 21, ProductoID = producto, ServicioID = servicio, PorcComisionEmpPrincipal = 100 }, out lk);
+            if (otra != null)
+            {
+                otra.TicketID = tk.TicketID;
+                venta.AddTicketLinea(otra, out lk);
+                pvp += otra.Pvp;
+            }
             venta.ChangeTicketPayment(tk, new List<TicketPagoRow> { new TicketPagoRow { PagoTipoID = pagoTipo, Importe = pvp } });
             venta.CloseTicket(tk, new EmpleadoRowKey { EmpleadoID = empleado }, false);
         }
@@ -144,7 +150,10 @@ namespace Pridabex.Tests
         {
             using (new TestDatabase())
             {
-                Ventas();
+                var d = Ventas();
+                // A product and a cut on one ticket paid by card.
+                Vende(d.Ana, d.ClienteA, d.Champu, null, 10, (int)EnumPago.TarjetaDebito,
+                    new TicketLineaRow { EmpleadoID = d.Ana, Cantidad = 1, Pvp = 20, PorcImpuesto = 21, ServicioID = d.Corte, PorcComisionEmpPrincipal = 100 });
                 ForecastFileManager.CreatePrevision("Otoño");
                 var copia = new ForecastDataCopy("Otoño", Desde, Hasta);
                 Espera(h => copia.Completed += h, copia.TransferData);
@@ -156,9 +165,20 @@ namespace Pridabex.Tests
                 Assert.Equal(4m, subida.TotalAmount);
                 Assert.Equal(4m, subida.AmountChanged);
                 CajaInfo caja = ForecastReport.GetCajaInfo("Otoño", null, Desde, Hasta);
-                Assert.Equal(44m, caja.TotalServicios);
-                Assert.Equal(10m, caja.TotalProductos);
-                Assert.Equal(54m, caja.TotalVentas);
+                Assert.Equal(64m, caja.TotalServicios);
+                Assert.Equal(20m, caja.TotalProductos);
+                Assert.Equal(84m, caja.TotalVentas);
+
+                // 8 off hair services (12.5%): lines take 10 points, the rest comes off the
+                // services only, the product on the mixed ticket keeps its price.
+                var servicios = new ForecastDataChange("Otoño", Desde, Hasta, ForecastDataChange.Mode.Amount, -8, false, false,
+                    ForecastDataChange.LineaType.Peluqueria, ForecastDataChange.RamaType.Servicios, 10, 20, 10, 0);
+                Espera(h => servicios.Completed += h, servicios.ApplyChangesToPrevision);
+                Assert.Equal(-8m, servicios.TotalAmount);
+                Assert.Equal(-8m, servicios.AmountChanged);
+                caja = ForecastReport.GetCajaInfo("Otoño", null, Desde, Hasta);
+                Assert.Equal(56m, caja.TotalServicios);
+                Assert.Equal(20m, caja.TotalProductos);
 
                 // A fall of 30% on everything: lines take 10 points of discount, the ticket
                 // discount the rest.
@@ -168,7 +188,7 @@ namespace Pridabex.Tests
                 Assert.True(bajada.AmountChanged < 0 && bajada.AmountChanged >= bajada.TotalAmount);
 
                 Assert.True(ForecastDataChange.RevertChanges("Otoño"));
-                Assert.Equal(50m, ForecastReport.GetCajaInfo("Otoño", null, Desde, Hasta).TotalVentas);
+                Assert.Equal(80m, ForecastReport.GetCajaInfo("Otoño", null, Desde, Hasta).TotalVentas);
                 Assert.False(ForecastDataChange.RevertChanges("Otoño"));
             }
         }

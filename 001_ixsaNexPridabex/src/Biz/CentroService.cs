@@ -574,6 +574,8 @@ namespace ixsaNex.Pridabex.Biz
 						pago.ClienteSaldoMovimientoID = clienteSaldoMovimiento.ClienteSaldoMovimientoID;
 						ClienteSaldoMovimientoPagoRowDAL.Insert(pago);
 					}
+					// The points that paid come off the client, as for a ticket paid with points.
+					new VentaService().DescontarPuntosPagados(aux, pagos.Where(p => p.PagoTipoID == 6).Sum(p => p.Importe), null);
 				}
 
 				ts.Complete();

@@ -5,9 +5,9 @@
  * leave out tickets paid by card or on credit. A rise raises the prices of the chosen lines; a fall
  * raises their line discount, by at most the line increment and up to the line maximum, and what the
  * lines cannot take goes to the ticket's general discount, within the global increment and maximum
- * (a maximum of 0 means no limit). Each changed ticket is then totalled as CloseTicket totals it, and
- * its payments follow the new total. Before the first change the forecast file is kept aside, so
- * RevertChanges can bring it back.
+ * (a maximum of 0 means no limit), or to the chosen lines' discount on a ticket that has others.
+ * Each changed ticket is then totalled as CloseTicket totals it, and its payments follow the new
+ * total. Before the first change the forecast file is kept aside, so RevertChanges can bring it back.
  */
 using System;
 using System.Collections.Generic;
@@ -320,13 +320,21 @@ namespace ixsaNex.Pridabex.Biz
                 l.Descuento += inc;
                 pendiente += elegidas[l.TicketLineaID] * (decimal)(-porc - inc);
             }
-            decimal totalLineas = lineas.Where(l => elegidas.ContainsKey(l.TicketLineaID)).Sum(l => elegidas[l.TicketLineaID]);
+            // The general discount moves every line as it comes after its own discount, so it is
+            // sized on those totals and taken only when all the ticket's lines are chosen; else
+            // the chosen lines take the rest in their own discount.
+            bool todas = lineas.All(l => elegidas.ContainsKey(l.TicketLineaID));
+            new VentaService().CloseTicket_ProcessLines(ticket);
+            decimal totalLineas = todas ? lineas.Sum(l => l.TotalLineaOriginal) : lineas.Where(l => elegidas.ContainsKey(l.TicketLineaID)).Sum(l => elegidas[l.TicketLineaID]);
             if (pendiente > 0 && totalLineas > 0)
             {
                 double inc = Math.Min((double)(pendiente / totalLineas), _descGlobalInc);
                 if (_descGlobalMax != 0)
                     inc = Math.Max(0, Math.Min(inc, _descGlobalMax - ticket.DescuentoGeneral));
-                ticket.DescuentoGeneral += inc;
+                if (todas)
+                    ticket.DescuentoGeneral += inc;
+                else
+                    lineas.Where(l => elegidas.ContainsKey(l.TicketLineaID)).ToList().ForEach(l => l.Descuento += inc);
             }
 
             // The ticket is totalled as CloseTicket totals it.

@@ -53,10 +53,22 @@ namespace ixsaNex.Pridabex.Biz
             var transform = new XslCompiledTransform();
             using (var xslReader = XmlReader.Create(new StringReader(xsl)))
                 transform.Load(xslReader);
-            var result = new StringWriter();
+            var result = new Utf8StringWriter();
             using (var xmlReader = XmlReader.Create(new StringReader(xml)))
                 transform.Transform(xmlReader, args, result);
             return result.ToString();
+        }
+
+        /// <summary>
+        /// The output declares the encoding of the writer it goes to, and the mail is sent as
+        /// UTF-8.
+        /// </summary>
+        private class Utf8StringWriter : StringWriter
+        {
+            public override Encoding Encoding
+            {
+                get { return Encoding.UTF8; }
+            }
         }
 
         #endregion

@@ -115,8 +115,18 @@ namespace ixsaNex.Pridabex.Biz
 			}
 
 			// Client point adjust
-			var decPoints = ticket.Pagos.Where(tp => tp.PagoTipoID == 6).Sum(tp => tp.Importe);
+			DescontarPuntosPagados(ticket.Cliente, ticket.Pagos.Where(tp => tp.PagoTipoID == 6).Sum(tp => tp.Importe), ticket);
 
+			// Must run last, because it removes the type 6 payments that the sums above read.
+			CloseTicket_CheckPaymentWithDiscount(ticket);
+		}
+
+		/// <summary>
+		/// Takes off the client the points that paid decPoints, for a ticket or, with a null
+		/// ticket, a balance top-up.
+		/// </summary>
+		internal void DescontarPuntosPagados(ClienteRow cliente, decimal decPoints, Ticket ticket)
+		{
 			if (decPoints != 0)
 			{
 				// Restamos los puntos del movimiento de puntos.
@@ -133,12 +143,9 @@ namespace ixsaNex.Pridabex.Biz
 				else
 					addedpoint = -Math.Round(Convert.ToDouble(decPoints)*(double) currencyvalue, 2, MidpointRounding.ToEven);
 
-				InsertPointMovement(ticket.Cliente, addedpoint, ticket);
+				InsertPointMovement(cliente, addedpoint, ticket);
 
 			}
-
-			// Must run last, because it removes the type 6 payments that the sums above read.
-			CloseTicket_CheckPaymentWithDiscount(ticket);
 		}
 
 		/// <summary>

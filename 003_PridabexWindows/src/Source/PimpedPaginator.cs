@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Markup;
@@ -34,6 +35,9 @@ namespace Pridabex.Windows.Source
 
             public DrawHeaderFooter Footer { get; set; }
 
+            /// <summary>
+            /// A page that starts inside a table, past its first row, shows that row again on top.
+            /// </summary>
             public bool RepeatTableHeaders { get; set; }
 
             internal Size ContentSize
@@ -49,6 +53,7 @@ namespace Pridabex.Windows.Source
 
         private readonly Definition _definition;
         private readonly DocumentPaginator _paginator;
+        private readonly double _altoCabeceras;
 
         public PimpedPaginator(FlowDocument document, Definition definition)
         {
@@ -57,7 +62,16 @@ namespace Pridabex.Windows.Source
             copy.PagePadding = new Thickness(0);
             copy.ColumnWidth = double.PositiveInfinity;
             _paginator = ((IDocumentPaginatorSource)copy).DocumentPaginator;
-            _paginator.PageSize = _definition.ContentSize;
+            // The body keeps free on top the height of the tallest first row of a table.
+            if (_definition.RepeatTableHeaders)
+                foreach (Table tabla in Tablas(copy))
+                    _altoCabeceras = System.Math.Max(_altoCabeceras, Alto(Cabecera(tabla)));
+            _paginator.PageSize = BodySize;
+        }
+
+        private Size BodySize
+        {
+            get { return new Size(_definition.ContentSize.Width, System.Math.Max(1, _definition.ContentSize.Height - _altoCabeceras)); }
         }
 
         /// <summary>
@@ -72,11 +86,19 @@ namespace Pridabex.Windows.Source
             if (_definition.Header != null)
                 page.Children.Add(Draw(_definition.Header, _definition.Margins.Top, _definition.HeaderHeight, width, pageNumber));
 
-            if (_paginator.PageSize != _definition.ContentSize)
-                _paginator.PageSize = _definition.ContentSize;
+            if (_paginator.PageSize != BodySize)
+                _paginator.PageSize = BodySize;
 
-            var body = new ContainerVisual { Transform = new TranslateTransform(_definition.Margins.Left, _definition.Margins.Top + _definition.HeaderHeight) };
-            body.Children.Add(_paginator.GetPage(pageNumber).Visual);
+            DocumentPage pagina = _paginator.GetPage(pageNumber);
+            Table seguida = _altoCabeceras > 0 ? TablaSeguida(pagina) : null;
+            double arriba = _definition.Margins.Top + _definition.HeaderHeight;
+            if (seguida != null)
+            {
+                page.Children.Add(new ContainerVisual { Transform = new TranslateTransform(_definition.Margins.Left, arriba), Children = { Cabecera(seguida) } });
+                arriba += _altoCabeceras;
+            }
+            var body = new ContainerVisual { Transform = new TranslateTransform(_definition.Margins.Left, arriba) };
+            body.Children.Add(pagina.Visual);
             page.Children.Add(body);
 
             if (_definition.Footer != null)
@@ -98,6 +120,64 @@ namespace Pridabex.Windows.Source
             return visual;
         }
 
+        /// <summary>
+        /// How far down a laid out page reaches. The page itself covers its whole size, so only its
+        /// children are measured.
+        /// </summary>
+        private static double Alto(Visual page)
+        {
+            double alto = 0;
+            for (int i = 0; i < VisualTreeHelper.GetChildrenCount(page); i++)
+                alto = System.Math.Max(alto, VisualTreeHelper.GetDescendantBounds((Visual)VisualTreeHelper.GetChild(page, i)).Bottom);
+            return alto;
+        }
+
+        private static IEnumerable<Table> Tablas(DependencyObject parent)
+        {
+            foreach (object child in LogicalTreeHelper.GetChildren(parent))
+            {
+                var tabla = child as Table;
+                if (tabla != null && tabla.RowGroups.Count > 0 && tabla.RowGroups[0].Rows.Count > 0)
+                    yield return tabla;
+                if (child is DependencyObject)
+                    foreach (Table dentro in Tablas((DependencyObject)child))
+                        yield return dentro;
+            }
+        }
+
+        /// <summary>
+        /// The table the page starts in, past its first row; null when it starts elsewhere.
+        /// </summary>
+        private Table TablaSeguida(DocumentPage pagina)
+        {
+            var inicio = ((DynamicDocumentPaginator)_paginator).GetPagePosition(pagina) as TextPointer;
+            for (var element = (inicio == null ? null : inicio.Parent) as TextElement; element != null; element = element.Parent as TextElement)
+            {
+                var tabla = element as Table;
+                if (tabla != null && tabla.RowGroups.Count > 0 && tabla.RowGroups[0].Rows.Count > 0 &&
+                    inicio.CompareTo(tabla.RowGroups[0].Rows[0].ElementEnd) >= 0)
+                    return tabla;
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The table's first row alone, in a table with the same columns, laid out at the body's
+        /// width with the fonts it has in the document.
+        /// </summary>
+        private Visual Cabecera(Table tabla)
+        {
+            TableRow fila = tabla.RowGroups[0].Rows[0];
+            var copia = new Table { CellSpacing = tabla.CellSpacing, Margin = new Thickness(0), FontFamily = fila.FontFamily, FontSize = fila.FontSize, FontStyle = fila.FontStyle, FontWeight = fila.FontWeight, Foreground = fila.Foreground };
+            foreach (TableColumn column in tabla.Columns)
+                copia.Columns.Add(new TableColumn { Width = column.Width, Background = column.Background });
+            copia.RowGroups.Add(new TableRowGroup { Rows = { (TableRow)XamlReader.Parse(XamlWriter.Save(fila)) } });
+            var document = new FlowDocument(copia) { PagePadding = new Thickness(0), ColumnWidth = double.PositiveInfinity };
+            DocumentPaginator paginator = ((IDocumentPaginatorSource)document).DocumentPaginator;
+            paginator.PageSize = BodySize;
+            return paginator.GetPage(0).Visual;
+        }
+
         public override bool IsPageCountValid => _paginator.IsPageCountValid;
 
         public override int PageCount => _paginator.PageCount;
@@ -108,7 +188,7 @@ namespace Pridabex.Windows.Source
             set
             {
                 _definition.PageSize = value;
-                _paginator.PageSize = _definition.ContentSize;
+                _paginator.PageSize = BodySize;
             }
         }
 

@@ -125,6 +125,7 @@ namespace Pridabex.Windows.ViewModel
                 OnPropertyChanged(nameof(this.Pendiente));
                 OnPropertyChanged(nameof(this.PendienteVisibility));
                 OnPropertyChanged(nameof(this.Cambio));
+                OnPropertyChanged(nameof(this.IsPuntosEnabled));
             }
         }
 
