@@ -18,6 +18,7 @@ using System.Windows.Media.Imaging;
 using UserControl = System.Windows.Controls.UserControl;
 using Pridabex.Services.Client;
 using System.Reactive.Disposables;
+using Pridabex.API.Common.Marketing.Services;
 
 namespace Pridabex.Windows
 {
@@ -125,6 +126,9 @@ namespace Pridabex.Windows
                 // Set Pridabex Device ID
                 var deviceId = client.DeviceId;
                 Parameters.Default.DeviceID = deviceId;
+
+                // Marketing client selectors from the cloud, kept in the local cache
+                _ = Service.Campaign.SaveSelectorsAsync(client.Resolve<ISelector>());
             }
 
         }

@@ -25,5 +25,10 @@ namespace Pridabex.API.Common.Marketing.Services
 
     public interface ISelector
     {
+        /// <summary>
+        /// The cloud's client selectors, as the caller's selector type (identifier, text, and SQL
+        /// with its parameters).
+        /// </summary>
+        Task<List<T>> GetAsync<T>();
     }
 }

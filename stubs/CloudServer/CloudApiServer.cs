@@ -3,7 +3,7 @@
 // told: the accounts it registered, their companies and workplaces, devices and their activation
 // (activating with a user code approves the waiting device code), orders and synced sales. As a
 // billing, licence and SMS stand-in it stays plain: an order never becomes PAID, no licence is ever
-// available or applied, and the SMS credit is none.
+// available or applied, and the SMS credit is none. It also serves the marketing client selectors.
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Pridabex.API.Common.Account.DTO;
@@ -136,6 +136,7 @@ namespace CloudServer
                 case "store/orderhistory": return OrderHistoryApi(rest, who);
                 case "mkt/sms": return method == "GET" ? Ok(0m) : Error("SmsCredit");
                 case "mkt/smstransactions": return Ok(new List<SmsTransaction>());
+                case "mkt/selector": return Ok(Selectors());
                 case "salessync/sync": return SyncApi(method, who);
                 case "salessync/registershift":
                 case "salessync/bulksales": return SalesApi(rest, who, body);
@@ -440,6 +441,25 @@ namespace CloudServer
                 return Ok(history.Where(h => h.Date.Date >= from && h.Date.Date <= to).ToList());
             }
             return new Reply(404, null);
+        }
+
+        #endregion
+
+        #region Marketing
+
+        /// <summary>
+        /// Client selectors: plain queries on the program's Cliente table that give clienteID
+        /// first. Each {name;description;type;value} in the SQL is a parameter with its type and
+        /// default value, which the program turns into a typed SQL parameter.
+        /// </summary>
+        private static List<object> Selectors()
+        {
+            return new List<object>
+            {
+                new { SelectorID = 1, Texto = "Clientes activos", TextoRAW = "SELECT clienteID FROM Cliente WHERE activo = 1 AND eliminado = 0" },
+                new { SelectorID = 2, Texto = "Clientes de sexo @sexo (1 hombre, 0 mujer)", TextoRAW = "SELECT clienteID FROM Cliente WHERE activo = 1 AND eliminado = 0 AND sexo = {@sexo;Sexo (1 hombre, 0 mujer);int;0}" },
+                new { SelectorID = 3, Texto = "Clientes que cumplen años en el mes @mes", TextoRAW = "SELECT clienteID FROM Cliente WHERE activo = 1 AND eliminado = 0 AND DATEPART(month, fechaNacimiento) = {@mes;Mes (1 a 12);int;1}" }
+            };
         }
 
         #endregion

@@ -56,7 +56,8 @@ namespace System.Data.SqlServerCe
             if (!File.Exists(path))
                 throw new SqlCeException(string.Format("The database file cannot be found. Check the path to the database. [ Data Source = {0} ]", path), 25046);
 
-            inner = new SqliteConnection("Data Source=" + path + ";Enlist=N");
+            // Write-ahead journal: as in SQL Server Compact, a reader left open does not lock out a writer.
+            inner = new SqliteConnection("Data Source=" + path + ";Enlist=N;Journal Mode=WAL");
             inner.Open();
 
             Transaction ambient = Transaction.Current;
@@ -78,6 +79,8 @@ namespace System.Data.SqlServerCe
             }
             if (inner != null)
             {
+                // What was written goes on into the file itself, which backups copy, also while other connections stay open.
+                Run("PRAGMA wal_checkpoint");
                 inner.Dispose();
                 inner = null;
             }

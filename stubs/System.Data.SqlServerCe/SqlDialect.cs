@@ -477,7 +477,8 @@ namespace System.Data.SqlServerCe
                 case TypeCode.Boolean: return (bool)value ? 1L : 0L;
                 case TypeCode.DateTime: return FormatDate((DateTime)value);
                 case TypeCode.Decimal: case TypeCode.Single: case TypeCode.Double: return Convert.ToDouble(value, CultureInfo.InvariantCulture);
-                case TypeCode.String: return type == DbType.Guid ? new Guid((string)value).ToString() : value;
+                // Text typed for a whole-number parameter (a selector's month) becomes a number, as in SQL Server Compact.
+                case TypeCode.String: return type == DbType.Guid ? new Guid((string)value).ToString() : type == DbType.Int32 ? (object)Convert.ToInt64(value, CultureInfo.CurrentCulture) : value;
                 case TypeCode.Char: return value.ToString();
                 case TypeCode.Object: return value is Guid ? value.ToString() : value;
                 default: return Convert.ToInt64(value, CultureInfo.InvariantCulture);

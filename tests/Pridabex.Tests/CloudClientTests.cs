@@ -1,8 +1,13 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Xml.Serialization;
 using CloudServer;
 using GalaSoft.MvvmLight.Messaging;
+using ixsaNex.Pridabex.Biz;
+using ixsaNex.Pridabex.Data.Entities;
 using Pridabex.API.Common.Account.DTO;
 using Pridabex.API.Common.Organization.DTO;
 using Pridabex.API.Common.Store.DTO;
@@ -128,6 +133,27 @@ namespace Pridabex.Tests
 
             Assert.False(await license.HasAvailableAsync());
             await Assert.ThrowsAsync<BadRequestException>(() => license.ApplyAsync(Guid.NewGuid()));
+        }
+
+        [Fact]
+        public async Task TheClientSelectorsReachTheMarketingCache()
+        {
+            // The program asks as its device; the stand-in gives the selectors to any signed-in account.
+            var person = await SignUpAsync("rosa@example.com");
+            string carpeta = Path.Combine(Path.GetTempPath(), "pridabex-" + Guid.NewGuid().ToString("N"));
+            Consts.COMMON_APP_DATA_CACHE_FOLDER = carpeta;
+            Consts.COMMON_APP_DATA_SELECTOR_FILE = Path.Combine(carpeta, "CampaignSelectors.xml");
+
+            await new CampaignService().SaveSelectorsAsync(new SelectorService(With(person)));
+
+            // Read back as the Marketing screen reads its cache.
+            using (var stream = File.OpenRead(Consts.COMMON_APP_DATA_SELECTOR_FILE))
+            {
+                var selectores = (List<Selector>)new XmlSerializer(typeof(List<Selector>)).Deserialize(stream);
+                Assert.Equal(3, selectores.Count);
+                Assert.All(selectores, s => Assert.True(s.Texto.Length > 0 && s.TextoRAW.StartsWith("SELECT clienteID FROM Cliente")));
+            }
+            Directory.Delete(carpeta, true);
         }
     }
 }

@@ -14,8 +14,12 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
+using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading.Tasks;
+using System.Xml.Serialization;
+using Pridabex.API.Common.Marketing.Services;
 
 namespace ixsaNex.Pridabex.Biz
 {
@@ -244,6 +248,20 @@ namespace ixsaNex.Pridabex.Biz
             }
 
             return aList;
+        }
+
+        /// <summary>
+        /// Guardar en la caché local (CampaignSelectors.xml) los selectores de clientes de la nube
+        /// </summary>
+        /// <param name="selectorService">Servicio de selectores de la nube</param>
+        public async Task SaveSelectorsAsync(ISelector selectorService)
+        {
+            List<Selector> selectors = await selectorService.GetAsync<Selector>().ConfigureAwait(false);
+            Directory.CreateDirectory(Consts.COMMON_APP_DATA_CACHE_FOLDER);
+            using (FileStream stream = File.Create(Consts.COMMON_APP_DATA_SELECTOR_FILE))
+            {
+                new XmlSerializer(typeof(List<Selector>)).Serialize(stream, selectors);
+            }
         }
 
         /// <summary>

@@ -6,8 +6,10 @@
  */
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 
 using ixsaNex.Pridabex.Data.Entities;
+using Pridabex.API.Common.Marketing.Services;
 
 namespace ixsaNex.Pridabex.Biz
 {
@@ -24,6 +26,7 @@ namespace ixsaNex.Pridabex.Biz
         List<MedioRow> GetAllMedios();
 
         List<CampaignClienteRow> ExecuteSelector(String rawSQL, List<SelectorParametro> parameters);
+        Task SaveSelectorsAsync(ISelector selectorService);
         void AddRangeCustomers(CampaignRowKey key, List<ClienteRowKey> listaClientes);
         void RemoveAllCustomers(CampaignRowKey key);
         void RemoveCustomer(CampaignRowKey campaignKey, ClienteRowKey customerKey);

@@ -392,6 +392,7 @@ namespace Pridabex.Windows.Controller
             _detailContent.btnAceptarPlantilla.Command = CampaignCommands.EditPlantilla;
             _detailContent.btnEmail.Click += (s, e) => CambiarMedio(MedioEmail);
             _detailContent.btnSMS.Click += (s, e) => CambiarMedio(MedioSms);
+            _detailContent.btnGuardarPlantilla.Click += (s, e) => new GuardarPlantillaView(_detailContent.Editor.Text) { Title = "Guardar como plantilla" }.CustomShowDialog();
 
             foreach (var param in new[] { Tuple.Create(_detailContent.btnAddNombre, "{c:nombre}"), Tuple.Create(_detailContent.btnAddApellidos, "{c:apellidos}"),
                                           Tuple.Create(_detailContent.btnAddMail, "{c:email}"), Tuple.Create(_detailContent.btnAddMovil, "{c:movil}") })

@@ -2,8 +2,8 @@
  * Describes a selector with an identifier, a display text, a raw text and a list of parameters.
  * Each parameter holds a name, a visible description, a type string and a value. The constructor
  * fixes a parameter's name, description and type, and only Valor can change afterwards. A
- * Selector's identifier and texts are read from XML, and [XmlIgnore] keeps the parameter list out
- * of it.
+ * Selector's identifier and texts are read from XML and, as data members, from the cloud's JSON;
+ * [XmlIgnore] keeps the parameter list out of XML.
  */
 using System.Collections.Generic;
 using System.Runtime.Serialization;
@@ -82,6 +82,7 @@ namespace ixsaNex.Pridabex.Data.Entities
         private List<SelectorParametro> _listaParametros;
 
         [XmlElement("SelectorID")]
+        [DataMember]
         public int SelectorID
         {
             get
@@ -95,6 +96,7 @@ namespace ixsaNex.Pridabex.Data.Entities
         }
 
         [XmlElement("Texto")]
+        [DataMember]
         public string Texto
         {
             get
@@ -108,6 +110,7 @@ namespace ixsaNex.Pridabex.Data.Entities
         }
 
         [XmlElement("TextoRAW")]
+        [DataMember]
         public string TextoRAW
         {
             get
