@@ -127,8 +127,9 @@ namespace Pridabex.Windows
                 var deviceId = client.DeviceId;
                 Parameters.Default.DeviceID = deviceId;
 
-                // Marketing client selectors from the cloud, kept in the local cache
+                // Marketing client selectors and campaign templates from the cloud, kept in the local cache
                 _ = Service.Campaign.SaveSelectorsAsync(client.Resolve<ISelector>());
+                _ = Service.Campaign.SaveTemplatesAsync(client.Resolve<ITemplate>());
             }
 
         }

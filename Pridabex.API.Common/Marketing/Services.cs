@@ -21,6 +21,11 @@ namespace Pridabex.API.Common.Marketing.Services
 
     public interface ITemplate
     {
+        /// <summary>
+        /// The cloud's campaign templates, as the caller's template type (identifier, name,
+        /// description, medium and text).
+        /// </summary>
+        Task<List<T>> GetAsync<T>();
     }
 
     public interface ISelector

@@ -3,7 +3,7 @@
 // told: the accounts it registered, their companies and workplaces, devices and their activation
 // (activating with a user code approves the waiting device code), orders and synced sales. As a
 // billing, licence and SMS stand-in it stays plain: an order never becomes PAID, no licence is ever
-// available or applied, and the SMS credit is none. It also serves the marketing client selectors.
+// available or applied, and the SMS credit is none. It also serves the marketing client selectors and campaign templates.
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Pridabex.API.Common.Account.DTO;
@@ -137,6 +137,7 @@ namespace CloudServer
                 case "mkt/sms": return method == "GET" ? Ok(0m) : Error("SmsCredit");
                 case "mkt/smstransactions": return Ok(new List<SmsTransaction>());
                 case "mkt/selector": return Ok(Selectors());
+                case "mkt/template": return Ok(Templates());
                 case "salessync/sync": return SyncApi(method, who);
                 case "salessync/registershift":
                 case "salessync/bulksales": return SalesApi(rest, who, body);
@@ -459,6 +460,19 @@ namespace CloudServer
                 new { SelectorID = 1, Texto = "Clientes activos", TextoRAW = "SELECT clienteID FROM Cliente WHERE activo = 1 AND eliminado = 0" },
                 new { SelectorID = 2, Texto = "Clientes de sexo @sexo (1 hombre, 0 mujer)", TextoRAW = "SELECT clienteID FROM Cliente WHERE activo = 1 AND eliminado = 0 AND sexo = {@sexo;Sexo (1 hombre, 0 mujer);int;0}" },
                 new { SelectorID = 3, Texto = "Clientes que cumplen años en el mes @mes", TextoRAW = "SELECT clienteID FROM Cliente WHERE activo = 1 AND eliminado = 0 AND DATEPART(month, fechaNacimiento) = {@mes;Mes (1 a 12);int;1}" }
+            };
+        }
+
+        /// <summary>
+        /// Campaign templates, one per medium (1 e-mail in HTML, 2 SMS in plain text), with the
+        /// {c:nombre} placeholder that the program's campaign daemon fills for each client.
+        /// </summary>
+        private static List<object> Templates()
+        {
+            return new List<object>
+            {
+                new { PlantillaID = 1, Nombre = "Saludo por correo", Descripcion = "Saludo al cliente por su nombre", MedioID = 1, PlantillaXML = "<p>Hola {c:nombre},</p><p>Te esperamos en el salón.</p>" },
+                new { PlantillaID = 2, Nombre = "Saludo por SMS", Descripcion = "Saludo al cliente por su nombre", MedioID = 2, PlantillaXML = "Hola {c:nombre}, te esperamos en el salón." }
             };
         }
 

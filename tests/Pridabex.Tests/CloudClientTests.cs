@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Xml.Serialization;
@@ -136,15 +137,17 @@ namespace Pridabex.Tests
         }
 
         [Fact]
-        public async Task TheClientSelectorsReachTheMarketingCache()
+        public async Task TheClientSelectorsAndTemplatesReachTheMarketingCache()
         {
-            // The program asks as its device; the stand-in gives the selectors to any signed-in account.
+            // The program asks as its device; the stand-in gives the selectors and templates to any signed-in account.
             var person = await SignUpAsync("rosa@example.com");
             string carpeta = Path.Combine(Path.GetTempPath(), "pridabex-" + Guid.NewGuid().ToString("N"));
             Consts.COMMON_APP_DATA_CACHE_FOLDER = carpeta;
             Consts.COMMON_APP_DATA_SELECTOR_FILE = Path.Combine(carpeta, "CampaignSelectors.xml");
+            Consts.COMMON_APP_DATA_TEMPLATE_FILE = Path.Combine(carpeta, "CampaignTemplates.xml");
 
             await new CampaignService().SaveSelectorsAsync(new SelectorService(With(person)));
+            await new CampaignService().SaveTemplatesAsync(new TemplateService(With(person)));
 
             // Read back as the Marketing screen reads its cache.
             using (var stream = File.OpenRead(Consts.COMMON_APP_DATA_SELECTOR_FILE))
@@ -152,6 +155,13 @@ namespace Pridabex.Tests
                 var selectores = (List<Selector>)new XmlSerializer(typeof(List<Selector>)).Deserialize(stream);
                 Assert.Equal(3, selectores.Count);
                 Assert.All(selectores, s => Assert.True(s.Texto.Length > 0 && s.TextoRAW.StartsWith("SELECT clienteID FROM Cliente")));
+            }
+            using (var stream = File.OpenRead(Consts.COMMON_APP_DATA_TEMPLATE_FILE))
+            {
+                // One template per medium (1 e-mail, 2 SMS), each naming the client for the campaign daemon to fill.
+                var plantillas = (List<PlantillaRow>)new XmlSerializer(typeof(List<PlantillaRow>)).Deserialize(stream);
+                Assert.Equal(new short[] { 1, 2 }, plantillas.Select(p => p.MedioID).OrderBy(m => m));
+                Assert.All(plantillas, p => Assert.True(p.PlantillaID > 0 && p.Nombre.Length > 0 && p.PlantillaXML.Contains("{c:nombre}")));
             }
             Directory.Delete(carpeta, true);
         }

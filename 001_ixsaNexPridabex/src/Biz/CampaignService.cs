@@ -254,13 +254,27 @@ namespace ixsaNex.Pridabex.Biz
         /// Guardar en la caché local (CampaignSelectors.xml) los selectores de clientes de la nube
         /// </summary>
         /// <param name="selectorService">Servicio de selectores de la nube</param>
-        public async Task SaveSelectorsAsync(ISelector selectorService)
+        public Task SaveSelectorsAsync(ISelector selectorService)
         {
-            List<Selector> selectors = await selectorService.GetAsync<Selector>().ConfigureAwait(false);
+            return SaveCacheAsync(selectorService.GetAsync<Selector>(), Consts.COMMON_APP_DATA_SELECTOR_FILE);
+        }
+
+        /// <summary>
+        /// Guardar en la caché local (CampaignTemplates.xml) las plantillas de campaña de la nube
+        /// </summary>
+        /// <param name="templateService">Servicio de plantillas de la nube</param>
+        public Task SaveTemplatesAsync(ITemplate templateService)
+        {
+            return SaveCacheAsync(templateService.GetAsync<PlantillaRow>(), Consts.COMMON_APP_DATA_TEMPLATE_FILE);
+        }
+
+        private static async Task SaveCacheAsync<T>(Task<List<T>> request, string file)
+        {
+            List<T> list = await request.ConfigureAwait(false);
             Directory.CreateDirectory(Consts.COMMON_APP_DATA_CACHE_FOLDER);
-            using (FileStream stream = File.Create(Consts.COMMON_APP_DATA_SELECTOR_FILE))
+            using (FileStream stream = File.Create(file))
             {
-                new XmlSerializer(typeof(List<Selector>)).Serialize(stream, selectors);
+                new XmlSerializer(typeof(List<T>)).Serialize(stream, list);
             }
         }
 

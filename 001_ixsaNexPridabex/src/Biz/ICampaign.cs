@@ -27,6 +27,7 @@ namespace ixsaNex.Pridabex.Biz
 
         List<CampaignClienteRow> ExecuteSelector(String rawSQL, List<SelectorParametro> parameters);
         Task SaveSelectorsAsync(ISelector selectorService);
+        Task SaveTemplatesAsync(ITemplate templateService);
         void AddRangeCustomers(CampaignRowKey key, List<ClienteRowKey> listaClientes);
         void RemoveAllCustomers(CampaignRowKey key);
         void RemoveCustomer(CampaignRowKey campaignKey, ClienteRowKey customerKey);
