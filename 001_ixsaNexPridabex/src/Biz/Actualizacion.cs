@@ -141,7 +141,8 @@ namespace ixsaNex.Pridabex.Biz
             {
                 conn.Open();
 
-                SqlCeCommand cmd = new SqlCeCommand();
+                using (SqlCeCommand cmd = new SqlCeCommand())
+                {
                 cmd.Connection = conn as SqlCeConnection;
                 cmd.CommandType = CommandType.Text;
                 cmd.CommandText = "SELECT Count(*) FROM INFORMATION_SCHEMA.COLUMNS WHERE AUTOINC_INCREMENT IS NOT NULL AND TABLE_NAME='ParametroSistema'";
@@ -164,6 +165,7 @@ namespace ixsaNex.Pridabex.Biz
                     cmd.CommandText = @"ALTER TABLE [ParametroSistema] ADD CONSTRAINT [PK_parametroSistemaID] PRIMARY KEY ([parametroSistemaID])";
                     cmd.ExecuteNonQuery();
                 }
+                }
             }
         }
 
@@ -177,7 +179,8 @@ namespace ixsaNex.Pridabex.Biz
             using (DbConnection conn = DatabaseObj.Current.CreateConnection())
             {
                 conn.Open();
-                SqlCeCommand cmd = new SqlCeCommand();
+                using (SqlCeCommand cmd = new SqlCeCommand())
+                {
                 cmd.Connection = conn as SqlCeConnection;
                 cmd.CommandType = CommandType.Text;
                 cmd.CommandText = "SELECT Count(*) FROM INFORMATION_SCHEMA.TABLES Tab WHERE Tab.TABLE_TYPE != 'SYSTEM TABLE' AND (Tab.TABLE_NAME LIKE '%_tracking%' OR Tab.TABLE_NAME LIKE '%sync_scope_%')";
@@ -186,6 +189,7 @@ namespace ixsaNex.Pridabex.Biz
                 if (((int)cmd.ExecuteScalar()) > 0)
                 {
                     throw new ExistsSyncScopeProvisioningException();
+                }
                 }
             }
         }
