@@ -2,7 +2,7 @@
  * Copies the local SQL Server Compact database to a backup folder, either as a plain .sdf file or,
  * when system parameter 62 is "1", as a zip that also holds the forecast .sdf files, and restores
  * from either form. A static timer runs a backup as soon as the class is first used and then every
- * 24 hours, and a ManualResetEvent keeps runs from overlapping. Each copy is checked with
+ * 24 hours, and a lock keeps backups and restores from overlapping. Each copy is checked with
  * SqlCeEngine.Verify before the backup counts as done. Without a date, the previous backup is kept
  * as a single _OLD copy; with a date, each backup gets its own timestamped name.
  */
@@ -32,6 +32,10 @@ namespace ixsaNex.Pridabex.Biz.AppServices.Backup
         /// Signalled while no backup is running.
         /// </summary>
         private static ManualResetEvent _waitObject;
+        /// <summary>
+        /// Held while a backup or restore runs.
+        /// </summary>
+        private static readonly object _sync = new object();
 
         private static void DoBackup(string ruta)
         {
@@ -213,6 +217,8 @@ namespace ixsaNex.Pridabex.Biz.AppServices.Backup
         /// </summary>
         public static void DoRestoreBackup(string source)
         {
+            lock (_sync)
+            {
             if (!File.Exists(source))
             {
                 throw new ArgumentException("El archivo de usuario no existe.");
@@ -235,20 +241,22 @@ namespace ixsaNex.Pridabex.Biz.AppServices.Backup
             {
                 throw new ArgumentException("El archivo de usuario no es compatible con Pridabex.");
             }
+            }
         }
 
         private static void CheckDatabase(String path)
         {
             // COMMON_BLANK_CNX is a format string whose {0} receives the file path.
             var cnx = String.Format(Consts.COMMON_BLANK_CNX, path);
-            var eng = new SqlCeEngine() { LocalConnectionString = cnx };
-
+            using (var eng = new SqlCeEngine() { LocalConnectionString = cnx })
+            {
             // A false result from Verify becomes an ApplicationException, which is how every
             // caller learns of a bad file.
             bool verify = eng.Verify();
             if (!verify)
             {
                 throw new ApplicationException("La base de datos no es correcta");
+            }
             }
         }
 
@@ -351,6 +359,8 @@ namespace ixsaNex.Pridabex.Biz.AppServices.Backup
         private static bool DoBackup(bool addDate)
         {
             bool backup = false;
+            lock (_sync)
+            {
             try
             {
                 var backupPath = BackupPath;
@@ -364,6 +374,7 @@ namespace ixsaNex.Pridabex.Biz.AppServices.Backup
             }
             catch (Exception)
             {
+            }
             }
             return backup;
         }
