@@ -57,9 +57,14 @@ namespace ixsaNex.Pridabex.Biz.AppServices.Marketing
         {
             // If a pass holds the event for longer than a minute, WaitOne returns false and this
             // tick is skipped rather than queued.
-            if (_waitObject.WaitOne(new TimeSpan(0, 1, 0)))
+            bool acquired;
+            lock (_waitObject)
             {
-                _waitObject.Reset();
+                acquired = _waitObject.WaitOne(new TimeSpan(0, 1, 0));
+                if (acquired) _waitObject.Reset();
+            }
+            if (acquired)
+            {
                 // Any exception from DoWork is logged in the catch so that Set below is always
                 // reached; otherwise the event would stay reset and every later pass would be
                 // skipped.
