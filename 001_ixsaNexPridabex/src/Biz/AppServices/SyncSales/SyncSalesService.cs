@@ -136,9 +136,9 @@ namespace ixsaNex.Pridabex.Biz.AppServices.SyncSales
 
         public SyncSalesService()
         {
-            // RegionInfo needs a specific culture name such as es-ES; its currency symbol is read
-            // for each receipt payment.
-            this._regionInfo = new RegionInfo(CultureInfo.CurrentUICulture.Name);
+            // RegionInfo follows the regional settings; its currency symbol is read for each
+            // receipt payment.
+            this._regionInfo = RegionInfo.CurrentRegion;
             this._receiptSyncStatus = ReceiptSyncStatus.NotSyncYet;
             // Created signalled, so the first WaitOne in DoProcess returns at once and the first
             // pass runs without any request.
@@ -285,8 +285,13 @@ namespace ixsaNex.Pridabex.Biz.AppServices.SyncSales
                         if (networkErrorTimer < TIMER_CONNECTION_MAX)
                             networkErrorTimer += TIMER_CONNECTION_INC;
                     }
-                    catch (TaskCanceledException)
+                    catch (TaskCanceledException ex)
                     {
+                        Logger.Instance.Error(ex, "SyncSalesServices->DoProcess");
+                        this.CheckTimer(networkErrorTimer);
+
+                        if (networkErrorTimer < TIMER_CONNECTION_MAX)
+                            networkErrorTimer += TIMER_CONNECTION_INC;
                     }
                     catch (Exception ex)
                     {
@@ -914,9 +919,8 @@ namespace ixsaNex.Pridabex.Biz.AppServices.SyncSales
         }
 
         /// <summary>
-        /// Loads every employee on first use and searches the list in memory. An employee added
-        /// after that load is not found, and the ArgumentException ends each pass until the process
-        /// restarts.
+        /// Loads every employee on first use and searches the list in memory. An employee not
+        /// found causes the list to be loaded again before ArgumentException is thrown.
         /// </summary>
         private string ResolveStaffName(Guid staffId)
         {
@@ -927,6 +931,13 @@ namespace ixsaNex.Pridabex.Biz.AppServices.SyncSales
             }
 
             EmpleadoRow staff = this._empleados.FirstOrDefault(s => s.EmpleadoID == staffId);
+            if (staff == null)
+            {
+                var empleados = new List<EmpleadoRow>();
+                EmpleadoRowDAL.GetList(empleados);
+                this._empleados = empleados;
+                staff = empleados.FirstOrDefault(s => s.EmpleadoID == staffId);
+            }
             if (staff == null) throw new ArgumentException(nameof(staffId));
 
             // Empty surname gives just the first name, otherwise "first last".
