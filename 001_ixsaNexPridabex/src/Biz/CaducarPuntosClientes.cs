@@ -53,7 +53,7 @@ namespace ixsaNex.Pridabex.Biz
         /// <summary>
         /// Indica si esta ocupado
         /// </summary>
-        public bool IsBusy { get { return _worker.IsBusy; } }
+        public bool IsBusy { get { return _worker != null && _worker.IsBusy; } }
 
         #region Custom Event
 
@@ -96,7 +96,8 @@ namespace ixsaNex.Pridabex.Biz
         public void Stop()
         {
             // This only sets CancellationPending, so the customer being processed finishes first.
-            _worker.CancelAsync();
+            if (_worker != null)
+                _worker.CancelAsync();
         }
 
         #endregion Public
@@ -110,13 +111,14 @@ namespace ixsaNex.Pridabex.Biz
         private void WorkerRunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             // Set before Completed is raised so handlers can read IsCanceled.
-            _isCanceled = e.Cancelled;
+            _isCanceled = e.Cancelled || e.Error != null;
             OnCompleted(EventArgs.Empty);
         }
 
         private void WorkerDoWork(object sender, DoWorkEventArgs e)
         {
             var sS = new SistemaService();
+            var worker = (BackgroundWorker)sender;
             
             //Obtiene los meses de validez de los puntos
             int meses;
@@ -142,7 +144,7 @@ namespace ixsaNex.Pridabex.Biz
             {
                 i++;
                 //Se ha solicitado la cancelacion del proceso
-                if (_worker.CancellationPending)
+                if (worker.CancellationPending)
                     break;
                 // actualiza los puntos
                 sS.CaducarPuntosByCliente(customer, meses, _soloSiNoActualizadoHoy, _recalcularPuntosCaducados);
@@ -153,7 +155,7 @@ namespace ixsaNex.Pridabex.Biz
             }
 
             //Determina si el proceso ha sido cancelado
-            e.Cancel = _worker.CancellationPending;
+            e.Cancel = worker.CancellationPending;
         }
 
         // Invoke the ProgressChanged event
