@@ -47,6 +47,28 @@ namespace Pridabex.Tests
         }
 
         [Fact]
+        public void RepairCampaignOfTheFailedClientsStartsWithoutMedioInEdition()
+        {
+            using (new TestDatabase())
+            {
+                ClienteRowKey ana;
+                new VentaService().AddCliente(new ClienteRow { Nombre = "ANA", Apellidos = "GARCIA", Activo = true }, out ana);
+                var campaigns = new CampaignService();
+                CampaignRowKey origen, reparar;
+                campaigns.AddCampaign(new CampaignRow { Nombre = "VERANO", CampaignEstadoID = 1, MedioID = 1, PlantillaXML = "<p>Hola</p>", Fechacreacion = DateTime.Now }, out origen);
+                campaigns.AddRangeCustomers(origen, new List<ClienteRowKey> { ana });
+
+                // "Repetir errores" (CampaignToolCommands) with the clients whose send failed.
+                campaigns.CreateCampaignErrors(origen, campaigns.GetCustomersList(origen), out reparar);
+
+                var nueva = campaigns.GetCampaign(reparar);
+                Assert.Null(nueva.MedioID);
+                Assert.Equal((short?)1, nueva.CampaignEstadoID);
+                Assert.Equal(ana.ClienteID, campaigns.GetCustomersList(reparar).Single().ClienteID);
+            }
+        }
+
+        [Fact]
         public void CompanyIsSavedAndAKeyNotMadeForItIsRefused()
         {
             using (new TestDatabase())

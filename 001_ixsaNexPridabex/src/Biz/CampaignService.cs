@@ -391,7 +391,7 @@ namespace ixsaNex.Pridabex.Biz
             CampaignRowDAL.Get(sourceKey, origin);
 
             // Built like the CloneCampaign copy but starting in EnEdición; the medio and template
-            // XML still come from the origin.
+            // are cleared right after the insert.
             CampaignRow newCampaign = new CampaignRow
             {
                 CampaignID = 0,
@@ -408,10 +408,10 @@ namespace ixsaNex.Pridabex.Biz
             };
             CampaignRowDAL.Insert(newCampaign);
             newCampaignKey.CampaignID = newCampaign.CampaignID;
+            ResetCampaignMedio(newCampaignKey);
 
-            // Only the IDs of the error rows are added. AddRangeCustomers then moves the new
-            // campaign to Lista when the copied PlantillaXML is non-empty; otherwise it stays in
-            // EnEdición.
+            // Only the IDs of the error rows are added. With PlantillaXML empty,
+            // AddRangeCustomers leaves the new campaign in EnEdición.
             List<ClienteRowKey> customersInOrigin = customersError.Select(cust => new ClienteRowKey() { ClienteID = cust.ClienteID }).ToList();
             AddRangeCustomers(newCampaignKey, customersInOrigin);
         }
