@@ -1430,7 +1430,7 @@ namespace ixsaNex.Pridabex.Biz
         /// </summary>
         public void AddItemTarifa(ItemTarifaRow itemTarifa, ItemTarifaRowKey itemTarifaKey)
         {
-            itemTarifaKey = new ItemTarifaRowKey();
+            itemTarifaKey = itemTarifaKey ?? new ItemTarifaRowKey();
 
             //Insert data
             ItemTarifaRowDAL.Insert(itemTarifa);
@@ -1449,7 +1449,7 @@ namespace ixsaNex.Pridabex.Biz
         /// </summary>
         public void AddTarifaPeriodo(TarifaPeriodoRow tarifaPeriodo, TarifaPeriodoRowKey tarifaPeriodoKey)
         {
-            tarifaPeriodoKey = new TarifaPeriodoRowKey();
+            tarifaPeriodoKey = tarifaPeriodoKey ?? new TarifaPeriodoRowKey();
 
             //Insert data
             TarifaPeriodoRowDAL.Insert(tarifaPeriodo);
