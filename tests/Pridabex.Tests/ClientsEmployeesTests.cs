@@ -86,6 +86,43 @@ namespace Pridabex.Tests
         }
 
         [Fact]
+        public void AnEmployeeWhoIsAlsoAClientKeepsHerTownOnTheClient()
+        {
+            using (new TestDatabase())
+            {
+                // EmpleadoController.OnInitInsert and DoInsert, with the client box ticked.
+                EmpleadoRowKey key;
+                new CentroService().AddEmpleado(new EmpleadoRow
+                {
+                    Nombre = "LUISA", Apellidos = "PEREZ", Saldo = 0m, Eliminado = false, Activo = true, EsCliente = true,
+                    Municipio = "ALCALA DE HENARES", Provincia = "MADRID"
+                }, out key);
+
+                var cliente = new VentaService().GetCliente(new ClienteRowKey { ClienteID = key.EmpleadoID });
+                Assert.Equal("ALCALA DE HENARES", cliente.Poblacion);
+                Assert.Equal("MADRID", cliente.Provincia);
+            }
+        }
+
+        [Fact]
+        public void AMorningSlotIsAddedBeforeAnAfternoonOneAndAnOverlapIsRefused()
+        {
+            using (new TestDatabase())
+            {
+                var centro = new CentroService();
+                var empleado = centro.GetEmpleados().Single().EmpleadoID;
+                Func<int, int, EmpleadoHorarioRow> franja = (desde, hasta) => new EmpleadoHorarioRow { EmpleadoID = empleado, Dia = 1, HoraInicio = DateTime.Today.AddHours(desde), HoraFin = DateTime.Today.AddHours(hasta) };
+                EmpleadoHorarioRowKey key;
+                centro.AddEmpleadoHorario(franja(15, 19), out key);
+
+                centro.AddEmpleadoHorario(franja(9, 15), out key);
+
+                Assert.Throws<ArgumentException>(() => centro.AddEmpleadoHorario(franja(10, 11), out key));
+                Assert.Equal(2, centro.GetEmpleado(new EmpleadoRowKey { EmpleadoID = empleado }).Horario.Count);
+            }
+        }
+
+        [Fact]
         public void AnEmployeeChecksInAndThenOut()
         {
             using (new TestDatabase())

@@ -66,7 +66,7 @@ namespace ixsaNex.Pridabex.Biz
 						Nif = empleado.Nif,
 						Nombre = empleado.Nombre,
 						Provincia = empleado.Provincia,
-						Poblacion = empleado.Provincia,
+						Poblacion = empleado.Municipio,
 						TelefonoFijo = empleado.TelefonoFijo,
 						TelefonoMovil = empleado.TelefonoMovil
 					};
@@ -121,9 +121,9 @@ namespace ixsaNex.Pridabex.Biz
 				{
 					throw new ArgumentException("Existe un horario que se solapa con el que intenta introducir");
 				}
-				// An existing slot that starts after the new start and ends after the new end:
-				// 10:00–13:00 against a new 9:00–12:00 is rejected.
-				if (hor.HoraInicio > empleadoHorario.HoraInicio && hor.HoraFin > empleadoHorario.HoraInicio && hor.HoraFin > empleadoHorario.HoraFin)
+				// Any existing slot that starts before the new end and ends after the new start:
+				// 10:00–13:00 or 10:00–11:00 against a new 9:00–12:00 is rejected.
+				if (hor.HoraInicio < empleadoHorario.HoraFin && hor.HoraFin > empleadoHorario.HoraInicio)
 				{
 					throw new ArgumentException("Existe un horario que se solapa con el que intenta introducir");
 				}
@@ -519,21 +519,29 @@ namespace ixsaNex.Pridabex.Biz
 		#region Empleado Saldo Movimiento
 		/// <summary>
 		/// Reads the employee's current Saldo, subtracts Importe and writes the result through the
-		/// inherited Update, then inserts the movement row; these steps run without a transaction
-		/// scope of their own.
+		/// inherited Update, then inserts the movement row; these steps run inside one transaction
+		/// scope.
 		/// </summary>
 		public void AddEmpleadoSaldoMovimiento(EmpleadoSaldoMovimientoRow empleadoSaldoMovimiento, EmpleadoSaldoMovimientoRowKey empleadoSaldoMovimientoRowKey)
 		{
 			EmpleadoRow aux = new EmpleadoRow();
 
-			EmpleadoRowDAL.Get(new EmpleadoRowKey() { EmpleadoID = empleadoSaldoMovimiento.EmpleadoID }, aux);
+			using (TransactionScope ts = new TransactionScope(TransactionScopeOption.Required))
+			{
+				EmpleadoRowDAL.Get(new EmpleadoRowKey() { EmpleadoID = empleadoSaldoMovimiento.EmpleadoID }, aux);
 
-			// Balance 100 with Importe 30 gives 70; a negative Importe of -30 gives 130.
-			Update("Empleado", "saldo", aux.Saldo - empleadoSaldoMovimiento.Importe, "empleadoID", aux.EmpleadoID);
+				// Balance 100 with Importe 30 gives 70; a negative Importe of -30 gives 130.
+				Update("Empleado", "saldo", aux.Saldo - empleadoSaldoMovimiento.Importe, "empleadoID", aux.EmpleadoID);
 
-			empleadoSaldoMovimientoRowKey = new EmpleadoSaldoMovimientoRowKey();
-			EmpleadoSaldoMovimientoRowDAL.Insert(empleadoSaldoMovimiento);
-			empleadoSaldoMovimientoRowKey.EmpleadoSaldoMovimientoID = empleadoSaldoMovimiento.EmpleadoSaldoMovimientoID;
+				if (empleadoSaldoMovimientoRowKey == null)
+				{
+					empleadoSaldoMovimientoRowKey = new EmpleadoSaldoMovimientoRowKey();
+				}
+				EmpleadoSaldoMovimientoRowDAL.Insert(empleadoSaldoMovimiento);
+				empleadoSaldoMovimientoRowKey.EmpleadoSaldoMovimientoID = empleadoSaldoMovimiento.EmpleadoSaldoMovimientoID;
+
+				ts.Complete();
+			}
 		}
 		#endregion
 		#region Cliente Saldo Movimiento
@@ -597,7 +605,10 @@ namespace ixsaNex.Pridabex.Biz
 		#region Empleado Saldo Movimiento Concepto
 		public void AddEmpleadoSaldoMovimientoConcepto(EmpleadoSaldoMovimientoConceptoRow empleadoSaldoMovimientoConcepto, EmpleadoSaldoMovimientoConceptoRowKey empleadoSaldoMovimientoConceptoRowKey)
 		{
-			empleadoSaldoMovimientoConceptoRowKey = new EmpleadoSaldoMovimientoConceptoRowKey();
+			if (empleadoSaldoMovimientoConceptoRowKey == null)
+			{
+				empleadoSaldoMovimientoConceptoRowKey = new EmpleadoSaldoMovimientoConceptoRowKey();
+			}
 			EmpleadoSaldoMovimientoConceptoRowDAL.Insert(empleadoSaldoMovimientoConcepto);
 			empleadoSaldoMovimientoConceptoRowKey.EmpleadoSaldoMovimientoConceptoID = empleadoSaldoMovimientoConcepto.EmpleadoSaldoMovimientoConceptoID;
 		}
