@@ -53,6 +53,10 @@ namespace ixsaNex.Pridabex.Biz
                 // execution.
                 DbParameter paramVal = dbCommand.Parameters["@valor"];
                 tableCustomized.PreProcessParameterValue(fieldName, ref paramVal, keyName, key);
+                if (!Object.ReferenceEquals(paramVal, dbCommand.Parameters["@valor"]))
+                {
+                    dbCommand.Parameters["@valor"] = paramVal;
+                }
             }
             try
             {
