@@ -201,14 +201,15 @@ namespace ixsaNex.Pridabex.Biz
 			catch (System.Data.SqlServerCe.SqlCeException ex)
 			{
 				// For native error 25016 the message text decides which exception is thrown.
-				// "PRIMARY KEY" is checked first, and both named constraints map to
-				// DuplicateMainNameConstraintException. Any other message, or any other error
+				// "PRIMARY KEY" is checked first; the name constraint maps to
+				// DuplicateMainNameConstraintException and the key constraint to
+				// PrimaryKeyConstraintException. Any other message, or any other error
 				// code, rethrows the original exception.
 				if (ex.NativeError == 25016)
 				{
 					if (ex.Message.Contains("PRIMARY KEY")) throw new PrimaryKeyConstraintException();
 					if (ex.Message.Contains("Constraint name = UQ_Proveedor_Nombre")) throw new DuplicateMainNameConstraintException();
-					if (ex.Message.Contains("Constraint name = PK_proveedorID")) throw new DuplicateMainNameConstraintException();
+					if (ex.Message.Contains("Constraint name = PK_proveedorID")) throw new PrimaryKeyConstraintException();
 
 					throw;
 				}
