@@ -182,7 +182,11 @@ namespace ixsaNex.Pridabex.Biz
 
 		public static void VerifyDataBase()
 		{
-			CreateConnection();
+			using (var cnx = CreateConnection())
+			{
+				if (cnx == null)
+					throw new DatabaseException("No ha sido posible la conexión con la BBDD");
+			}
 		}
 
 		/// <summary>
