@@ -55,7 +55,7 @@ namespace ixsaNex.Pridabex.Biz
         /// </summary>
         private int _count;
         /// <summary>
-        /// Total of the nine list counts, computed at the end of GetData and used as the
+        /// Total of the eleven list counts, computed at the end of GetData and used as the
         /// denominator of every step-two percentage. It is only set when GetData runs to its end.
         /// </summary>
         private int _dataCount;
@@ -273,14 +273,16 @@ namespace ixsaNex.Pridabex.Biz
                         // Any exception thrown while opening or writing before ts.Complete lands
                         // here and is logged with its stack trace without being rethrown. Complete
                         // has then not run, so the scope rolls back on disposal. The worker
-                        // reports cancelled only if a cancel was also pending.
+                        // then reports cancelled, so the failed run is not taken for a success.
                         Log.Error(ex, string.Format("TransactionScope Error. {0}", ex.Message + Environment.NewLine + ex.StackTrace));
+                        e.Cancel = true;
                     }
                 }
 
             // This value is what RunWorkerCompleted sees as Cancelled. It is true both when the
-            // read phase stopped early and when the writes were discarded because of a cancel.
-            e.Cancel = _worker.CancellationPending;
+            // read phase stopped early and when the writes were discarded because of a cancel or
+            // a failure.
+            e.Cancel = e.Cancel || _worker.CancellationPending;
         }
 
         /// <summary>
@@ -407,7 +409,8 @@ namespace ixsaNex.Pridabex.Biz
             // vouchers, 500 tickets, 20 movements and 14 history rows, the sum is 820. Each
             // step-two percentage is then _count*100/820 with integer division.
             _dataCount = _empresa.Count + _clientes.Count + _empleados.Count + _productos.Count + _servicios.Count + 
-                         _bonos.Count + _tickets.Count + _cajaMovimientos.Count + _cajaHistoricos.Count;
+                         _bonos.Count + _tickets.Count + _ticketLineas.Count + _ticketPagos.Count +
+                         _cajaMovimientos.Count + _cajaHistoricos.Count;
         }
 
         /// <summary>
@@ -718,7 +721,7 @@ namespace ixsaNex.Pridabex.Biz
 
         /// <summary>
         /// Records the copied date range in ForecastCopyData on the open connection. A failure is
-        /// logged but not rethrown, so WorkerDoWork still goes on to set the STATUS value.
+        /// logged and rethrown, so WorkerDoWork does not go on to set the STATUS value.
         /// </summary>
         private void InsertPrevisionLinea(DateTime startDate,  DateTime endDate)
         {
@@ -737,6 +740,7 @@ namespace ixsaNex.Pridabex.Biz
                 catch (Exception ex)
                 {
                     Log.Error(ex, string.Format("InsertPrevisionLinea error. startDate {0}; endDate {1}; {2}", startDate.ToShortDateString(), endDate.ToShortDateString(), ex.Message));
+                    throw;
                 }
             }
         }
