@@ -16,6 +16,7 @@ using ixsaNex.Pridabex.Data.Entities;
 using System.Data.Common;
 using System.Data.SqlServerCe;
 using System.Data;
+using System.Data.SqlTypes;
 
 namespace ixsaNex.Pridabex.Biz
 {
@@ -536,7 +537,7 @@ namespace ixsaNex.Pridabex.Biz
                 {
                     // Only the two dates are parameters here; there is no caja filter.
                     cmd.Parameters.Add("@fechaInicial", fechaInicial);
-                    cmd.Parameters.Add("@fechaFinal", fechaFinal);
+                    cmd.Parameters.Add("@fechaFinal", fechaFinal ?? DateTime.Now);
 
                     SqlCeDataReader reader = cmd.ExecuteReader();
                     while (reader.Read())
@@ -607,8 +608,8 @@ namespace ixsaNex.Pridabex.Biz
 	                    CONVERT(datetime, CONVERT(nvarchar, t.fechaHora, 103), 103)
                     ", cn))
                 {
-                    cmd.Parameters.Add("@fechaInicial", fechaInicial);
-                    cmd.Parameters.Add("@fechaFinal", fechaFinal);
+                    cmd.Parameters.Add("@fechaInicial", fechaInicial ?? SqlDateTime.MinValue.Value);
+                    cmd.Parameters.Add("@fechaFinal", fechaFinal ?? DateTime.Now);
 
                     SqlCeDataReader reader = cmd.ExecuteReader();
                     while (reader.Read())
@@ -764,8 +765,8 @@ namespace ixsaNex.Pridabex.Biz
                     // The tax name comes from the Impuesto row whose porcIVA equals the line's
                     // rate and whose porcRE is 0; a rate with no such row still appears, with a
                     // NULL name.
-                    cmd.Parameters.Add("@fechaInicial", fechaInicial);
-                    cmd.Parameters.Add("@fechaFinal", fechaFinal);
+                    cmd.Parameters.Add("@fechaInicial", fechaInicial ?? SqlDateTime.MinValue.Value);
+                    cmd.Parameters.Add("@fechaFinal", fechaFinal ?? DateTime.Now);
 
                     SqlCeDataReader reader = cmd.ExecuteReader();
                     while (reader.Read())
