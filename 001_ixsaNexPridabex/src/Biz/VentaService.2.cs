@@ -73,9 +73,9 @@ namespace ixsaNex.Pridabex.Biz
                 {
                     // Takes the tax out of a tax-inclusive amount as P/(100+P). For example, Pvp
                     // 30, Cantidad 1 and PorcIVA 21 give 30×21/121 = 5.206, rounded to 5.21. That
-                    // tax is worked out from Pvp but subtracted from the chosen line total.
+                    // tax is worked out from Pvp and subtracted from list price times quantity.
                     IVA = decimal.Round(linea.Pvp * Convert.ToDecimal(linea.Cantidad) * Convert.ToDecimal((iva.PorcIVA / (100 + iva.PorcIVA))), 2, System.MidpointRounding.ToEven);
-                    CalculoBase = (ComisionarDescInvitPagopuntos ? linea.TotalLineaOriginal : linea.TotalLinea) - IVA;
+                    CalculoBase = linea.Pvp * Convert.ToDecimal(linea.Cantidad) - IVA;
                 }
                 else
                 {
