@@ -109,6 +109,26 @@ namespace Pridabex.Tests
         }
 
         [Fact]
+        public void SecondCurrencyMovementsCountConvertedInTheCashExpected()
+        {
+            using (new TestDatabase())
+            {
+                var venta = new VentaService();
+                venta.AbrirCaja(Caja, Admin, 0m);
+                // CajaMovimientoViewModel with the second currency chosen: the amount is in that
+                // currency and the factor of the day is stored with it.
+                foreach (var mov in new[] { Tuple.Create(2, 100m, 2m), Tuple.Create(2, 40m, 4m), Tuple.Create(1, -20m, 2m) })
+                {
+                    CajaMovimientoRowKey key;
+                    venta.AddCajaMovimiento(new CajaMovimientoRow { CajaID = Caja.CajaID, CajaMovimientoConceptoID = mov.Item1, Importe = mov.Item2, FactorConversion = mov.Item3, Concepto = "Moneda", EmpleadoID = Admin.EmpleadoID, Fecha = DateTime.Now }, out key);
+                }
+
+                // 100 / 2 + 40 / 4 - 20 / 2 = 50 in the till's own currency.
+                Assert.Equal(0m, venta.RecuentoCaja(Caja, 50m));
+            }
+        }
+
+        [Fact]
         public void RefundOfASoldTicketGivesBackMoneyAndStock()
         {
             using (new TestDatabase())

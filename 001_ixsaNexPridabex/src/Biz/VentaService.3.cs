@@ -91,25 +91,25 @@ namespace ixsaNex.Pridabex.Biz
                 if (mov.Ingreso)
                 {
                     totalIngreso += mov.Importe.Value;
-                    totalIngresosMonedaOriginal += (totalIngreso / mov.FactorConversion.Value);
+                    totalIngresosMonedaOriginal += (mov.Importe.Value / mov.FactorConversion.Value);
                 }
                 else
                 {
                     if (mov.Importe.Value > 0)
                     {
                         totalRetirada -= mov.Importe.Value;
-                        totalRetiradasMonedaOriginal -= (totalRetirada / mov.FactorConversion.Value);
+                        totalRetiradasMonedaOriginal -= (mov.Importe.Value / mov.FactorConversion.Value);
                     }
                     else
                     {
                         totalRetirada += mov.Importe.Value;
-                        totalRetiradasMonedaOriginal += (totalRetirada / mov.FactorConversion.Value);
+                        totalRetiradasMonedaOriginal += (mov.Importe.Value / mov.FactorConversion.Value);
                     }
                 }
             }
 
             // Only the unconverted sums are exposed here; the expected-cash total further down
-            // mixes in totalIngresosMonedaOriginal and totalRetirada instead.
+            // uses totalIngresosMonedaOriginal and totalRetiradasMonedaOriginal instead.
             cajaInfo.TotalIngresoRetiradaEfectivoSegundaMoneda = totalIngreso + totalRetirada;
             #endregion Ingresos y retiradas de efectivo
 
@@ -222,10 +222,10 @@ namespace ixsaNex.Pridabex.Biz
                 cajaInfo.TotalVentas += (!dr.Total.HasValue ? 0 : dr.Total.Value);
             }
             // Expected cash adds the first query's net movements, the second query's converted
-            // deposits and withdrawal total, and the net cash balance payments to the cash ticket
+            // deposits and withdrawals, and the net cash balance payments to the cash ticket
             // payments already summed. CerrarCaja compares the opening float plus this value with
             // the counted cash.
-            cajaInfo.TotalCaja += totalIngresosSegundaMoneda + totalRetiradasSegundaMoneda + totalIngresosMonedaOriginal + totalRetirada + saldoEfectivo;
+            cajaInfo.TotalCaja += totalIngresosSegundaMoneda + totalRetiradasSegundaMoneda + totalIngresosMonedaOriginal + totalRetiradasMonedaOriginal + saldoEfectivo;
 
             #region Invitaciones Y Puntos
 
@@ -328,7 +328,7 @@ namespace ixsaNex.Pridabex.Biz
                 throw new System.ArgumentException("La caja indicada no existe");
 
             var ultimaCaja = SPs.GetUltimoHistoricoCaja(cajaKey.CajaID);
-            if (ultimaCaja.Count == 0 || ultimaCaja[0].FechaCierre.HasValue)
+            if (ultimaCaja.Count == 0 || (ultimaCaja[0].FechaCierre.HasValue && ultimaCaja[0].FechaCierre.Value.Date != new DateTime(1900, 1, 1)))
                 throw new System.InvalidOperationException("La Caja no está abierta");
 
             CajaHistoricoRow hist = ultimaCaja[0];
@@ -574,9 +574,9 @@ namespace ixsaNex.Pridabex.Biz
             if (cajaKey == null)
                 cajaKey = new CajaRowKey();
             // Uses the latest shift's start and its closing date, or now while the shift is still
-            // open.
+            // open (no closing date or the 1900-01-01 placeholder).
             var ultCaja = this.GetUltimoCajaHistorico(cajaKey);
-            return GetCajaInfo(cajaKey, ultCaja.FechaInicio, ultCaja.FechaCierre.HasValue ? ultCaja.FechaCierre.Value : DateTime.Now);
+            return GetCajaInfo(cajaKey, ultCaja.FechaInicio, ultCaja.FechaCierre.HasValue && ultCaja.FechaCierre.Value.Date != new DateTime(1900, 1, 1) ? ultCaja.FechaCierre.Value : DateTime.Now);
         }
 
     }

@@ -121,14 +121,15 @@ namespace Pridabex.Windows.Controller.ToolCommand
 
 
         /// <summary>
-        /// Enabled only while a register is open, meaning Current exists with no FechaCierre, and a
+        /// Enabled only while a register is open, meaning Current exists with no FechaCierre (or the
+        /// 1900-01-01 placeholder that opening also treats as open), and a
         /// user is logged in. The in-money and close commands use the same rule.
         /// </summary>
         Boolean OutMoneyCommandCanExecute()
         {
             if (Controller.Current != null)
             {
-                if (!Controller.Current.FechaCierre.HasValue)
+                if (!Controller.Current.FechaCierre.HasValue || Controller.Current.FechaCierre.Value.Date == new DateTime(1900, 1, 1))
                 {
                     return Security.Current != null;
                 }
@@ -163,7 +164,7 @@ namespace Pridabex.Windows.Controller.ToolCommand
         {
             if (Controller.Current != null)
             {
-                if (!Controller.Current.FechaCierre.HasValue)
+                if (!Controller.Current.FechaCierre.HasValue || Controller.Current.FechaCierre.Value.Date == new DateTime(1900, 1, 1))
                 {
                     return Security.Current != null;
                 }
@@ -228,7 +229,7 @@ namespace Pridabex.Windows.Controller.ToolCommand
         {
             if (Controller.Current != null)
             {
-                if (!Controller.Current.FechaCierre.HasValue)
+                if (!Controller.Current.FechaCierre.HasValue || Controller.Current.FechaCierre.Value.Date == new DateTime(1900, 1, 1))
                 {
                     return Security.Current != null;
                 }
@@ -277,7 +278,7 @@ namespace Pridabex.Windows.Controller.ToolCommand
                 {
                     return true;
                 }
-                else if (Controller.Current.FechaCierre.HasValue)
+                else if (Controller.Current.FechaCierre.HasValue && Controller.Current.FechaCierre.Value.Date != new DateTime(1900, 1, 1))
                 {
                     return true;
                 }
