@@ -294,12 +294,11 @@ namespace ixsaNex.Pridabex.Biz
 
         /// <summary>
         /// Writes the opening and closing dates back to one history row. A null closing date is
-        /// replaced by the local clock before the update, so saving an open drawer's row with a
-        /// null closing marks that row as closed now.
+        /// written as NULL, so saving an open drawer's row keeps that session open.
         /// </summary>
         public void UpdateFechasCajaHistorico(CajaHistoricoRow cajaHistoricoRow)
         {
-            DateTime? fechaCierre = cajaHistoricoRow.FechaCierre ?? DateTime.Now;
+            object fechaCierre = (object)cajaHistoricoRow.FechaCierre ?? DBNull.Value;
 
             string sqlCommand = "UPDATE CajaHistorico SET fechaInicio=@fechaInicio, fechaCierre=@fechaCierre WHERE cajaHistoricoID=@cajaHistoricoID ";
             DbCommand cmd = DatabaseObj.Current.GetSqlStringCommand(sqlCommand);
@@ -377,7 +376,7 @@ namespace ixsaNex.Pridabex.Biz
         /// <summary>
         /// Returns how far the counted cash differs from what the open drawer session should hold.
         /// A null key becomes a default CajaRowKey. The drawer must have a latest history row with
-        /// no closing date, or InvalidOperationException is thrown.
+        /// no closing date or the 1900-01-01 placeholder, or InvalidOperationException is thrown.
         /// </summary>
         public decimal RecuentoCaja(CajaRowKey cajaKey, decimal fondoActual)
         {
@@ -387,7 +386,7 @@ namespace ixsaNex.Pridabex.Biz
             }
             List<CajaHistoricoRow> cajaHistoricos = SPs.GetUltimoHistoricoCaja(cajaKey.CajaID);
 
-            if (cajaHistoricos.Count == 0 || cajaHistoricos[0].FechaCierre != null)
+            if (cajaHistoricos.Count == 0 || (cajaHistoricos[0].FechaCierre != null && cajaHistoricos[0].FechaCierre.Value.Date != new DateTime(1900, 1, 1)))
             {
                 throw new InvalidOperationException("La Caja no está abierta");
             }
