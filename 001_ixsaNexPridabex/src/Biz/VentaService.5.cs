@@ -421,7 +421,7 @@ namespace ixsaNex.Pridabex.Biz
             mailKeyValues.Add("TotalInvitaciones", info.TotalInvitaciones.ToString("c"));
             mailKeyValues.Add("TotalEntregaCuentaEfectivo", info.TotalEntregaCuentaEfectivo.ToString("c"));
             mailKeyValues.Add("TotalCaja", info.TotalIngresoRetiradaEfectivo.ToString("c"));
-            mailKeyValues.Add("TotalEntregaCuentaTarjeta", info.TotalEntregaCuentaEfectivo.ToString("c"));
+            mailKeyValues.Add("TotalEntregaCuentaTarjeta", info.TotalEntregaCuentaTarjeta.ToString("c"));
             //Ventas
             mailKeyValues.Add("TotalVentas", info.TotalVentas.ToString("c"));
             mailKeyValues.Add("NumTicket", info.NumTicket.ToString());
