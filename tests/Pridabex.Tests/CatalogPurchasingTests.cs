@@ -138,6 +138,32 @@ namespace Pridabex.Tests
         }
 
         [Fact]
+        public void AnInvoiceOfATicketWithALineGivenAwayWhollyFreeIsMade()
+        {
+            using (new TestDatabase())
+            {
+                var venta = new VentaService();
+                venta.AbrirCaja(Caja, Admin, 0m);
+                var servicio = Servicio("CORTE");
+                ClienteRowKey cliente;
+                venta.AddCliente(new ClienteRow { Nombre = "ANA", Apellidos = "GARCIA", Nif = "12345678Z", Domicilio = "MAYOR 1", Cp = "28001", Poblacion = "MADRID", Provincia = "MADRID", Activo = true, FechaCreacion = DateTime.Now }, out cliente);
+                var t = new TicketRow { CajaID = Caja.CajaID, ClienteID = cliente.ClienteID, EmpleadoID = Admin.EmpleadoID, FechaHora = DateTime.Now, FechaHoraCreacion = DateTime.Now };
+                TicketRowKey key;
+                venta.AddTicket(t, out key);
+                TicketLineaRowKey linea;
+                venta.AddTicketLinea(new TicketLineaRow { TicketID = key.TicketID, ServicioID = servicio, Cantidad = 1, Pvp = 20m, PorcImpuesto = 21, PorcComisionEmpPrincipal = 100, EmpleadoID = Admin.EmpleadoID }, out linea);
+                // The second unit is given away: all of its units are bonified.
+                venta.AddTicketLinea(new TicketLineaRow { TicketID = key.TicketID, ServicioID = servicio, Cantidad = 1, Bonificacion = 1, Pvp = 20m, PorcImpuesto = 21, PorcComisionEmpPrincipal = 100, EmpleadoID = Admin.EmpleadoID }, out linea);
+                venta.ChangeTicketPayment(key, new List<TicketPagoRow> { new TicketPagoRow { TicketID = key.TicketID, PagoTipoID = 2, Importe = 20m, Cambio = 0m } });
+                venta.CloseTicket(key, Admin, false);
+
+                var factura = venta.AddFactura(new List<TicketRowKey> { key }, Admin, DateTime.Now);
+
+                Assert.Equal(20m, venta.GetFactura(factura).Total);
+            }
+        }
+
+        [Fact]
         public void AnInvoiceOfTwoTicketsAddsTheirTotalsAndTakesEachTicketOnce()
         {
             using (new TestDatabase())

@@ -396,9 +396,10 @@ namespace ixsaNex.Pridabex.Biz
 					};
 					var emple = new EmpleadoRow();
 					EmpleadoRowDAL.Get(new EmpleadoRowKey { EmpleadoID = emplData.Key }, emple);
-					// The stored balance moves opposite to the movement amount. Example: old
-					// commission 10 and new 12 give a movement of +2, and the saldo column is set
-					// to the current saldo minus 2.
+					// The stored balance moves opposite to the movement amount, as in the
+					// commission movements of a closed ticket. Example: old commission 10 and new
+					// 12 give a movement of +2, and the saldo column is set to the current saldo
+					// minus 2.
 					this.Update("Empleado", "saldo", emple.Saldo - mov.Importe, "empleadoID", emplData.Key);
 					EmpleadoSaldoMovimientoRowDAL.Insert(mov);
 				}
@@ -461,9 +462,9 @@ namespace ixsaNex.Pridabex.Biz
 			// These run after all tickets are added and touch every line in factura.Lineas. The
 			// unit price is the base divided by the paid units, rounded to four places. Example: a
 			// total of 12.10 with tax 2.10, 3 units and 1 free gives 10 / 2 = 5.0000. A line whose
-			// Cantidad equals its Bonificacion throws on the decimal division.
+			// Cantidad equals its Bonificacion gets a unit price of 0.
 			factura.Lineas.ForEach(fl => fl.TotalBase = fl.TotalLinea - fl.TotalImpuesto);
-			factura.Lineas.ForEach(fl => fl.PU = Decimal.Round((fl.TotalLinea - fl.TotalImpuesto) / (decimal)(fl.Cantidad - fl.Bonificacion), 4, MidpointRounding.ToEven));
+			factura.Lineas.ForEach(fl => fl.PU = (decimal)(fl.Cantidad - fl.Bonificacion) == 0 ? 0 : Decimal.Round((fl.TotalLinea - fl.TotalImpuesto) / (decimal)(fl.Cantidad - fl.Bonificacion), 4, MidpointRounding.ToEven));
 		}
 
 		#endregion
