@@ -149,27 +149,29 @@ namespace ixsaNex.Pridabex.DalCompact
 			    ")"
 			    ;
 
-			DbCommand cmdInsert = DatabaseObj.Current.GetSqlStringCommand(insertQuery);
+			using (DbCommand cmdInsert = DatabaseObj.Current.GetSqlStringCommand(insertQuery))
+			{
 
-			DatabaseObj.Current.AddParameter(cmdInsert,"@versioncliente", DbType.String , 25, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.VersionCliente );
-			// The file parameter is sized 1024 * 180 = 184320 bytes, and a null array is sent as
-			// DBNull.Value so the column stores NULL.
-			DatabaseObj.Current.AddParameter(cmdInsert,"@archivocliente", DbType.Binary , 1024 * 180, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, (object)obj.ArchivoCliente ?? DBNull.Value );
-			// A null date is replaced by DBNull.Value; the object cast gives both sides of ?? a
-			// common type.
-			DatabaseObj.Current.AddParameter(cmdInsert,"@fechacliente", DbType.DateTime , 0, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.FechaCliente ?? (object)DBNull.Value  );
-			DatabaseObj.Current.AddParameter(cmdInsert,"@versionservidor", DbType.String , 25, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.VersionServidor );
-			DatabaseObj.Current.AddParameter(cmdInsert,"@fechaservidor", DbType.DateTime , 0, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.FechaServidor ?? (object)DBNull.Value  );
+				DatabaseObj.Current.AddParameter(cmdInsert,"@versioncliente", DbType.String , 25, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.VersionCliente );
+				// The file parameter is sized 1024 * 180 = 184320 bytes, and a null array is sent as
+				// DBNull.Value so the column stores NULL.
+				DatabaseObj.Current.AddParameter(cmdInsert,"@archivocliente", DbType.Binary , 1024 * 180, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, (object)obj.ArchivoCliente ?? DBNull.Value );
+				// A null date is replaced by DBNull.Value; the object cast gives both sides of ?? a
+				// common type.
+				DatabaseObj.Current.AddParameter(cmdInsert,"@fechacliente", DbType.DateTime , 0, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.FechaCliente ?? (object)DBNull.Value  );
+				DatabaseObj.Current.AddParameter(cmdInsert,"@versionservidor", DbType.String , 25, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.VersionServidor );
+				DatabaseObj.Current.AddParameter(cmdInsert,"@fechaservidor", DbType.DateTime , 0, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.FechaServidor ?? (object)DBNull.Value  );
 
-			int result = DatabaseObj.Current.ExecuteNonQuery(cmdInsert);
-			// The key of the new row is read back as the largest ActualizacionID in the table,
-			// which assumes each insert gets the highest key; as int? yields null if the scalar is
-			// not an Int32, and Value would then throw InvalidOperationException.
-			var identResult = DatabaseObj.Current.ExecuteScalar(System.Data.CommandType.Text, "SELECT MAX(ActualizacionID) FROM Actualizacion") as int?;
-			result = identResult.Value;
-			// Writing the key back lets the same object be passed to Update afterwards, because
-			// Update matches on ActualizacionID.
-			obj.ActualizacionID = result;
+				int result = DatabaseObj.Current.ExecuteNonQuery(cmdInsert);
+				// The key of the new row is read back as the largest ActualizacionID in the table,
+				// which assumes each insert gets the highest key; as int? yields null if the scalar is
+				// not an Int32, and Value would then throw InvalidOperationException.
+				var identResult = DatabaseObj.Current.ExecuteScalar(System.Data.CommandType.Text, "SELECT MAX(ActualizacionID) FROM Actualizacion") as int?;
+				result = identResult.Value;
+				// Writing the key back lets the same object be passed to Update afterwards, because
+				// Update matches on ActualizacionID.
+				obj.ActualizacionID = result;
+			}
 		}
 
 		/// <summary>
@@ -181,7 +183,7 @@ namespace ixsaNex.Pridabex.DalCompact
 		{
  			const string updateQuery = 
 			    "UPDATE Actualizacion SET " +
-	            "versioncliente = COALESCE(@versioncliente,'0'), " +
+	            "versioncliente = COALESCE(@versioncliente,''), " +
 	            "archivocliente = @archivocliente, " +
 	            "fechacliente = @fechacliente, " +
 	            "versionservidor = COALESCE(@versionservidor,''), " +
