@@ -113,26 +113,27 @@ namespace ixsaNex.Pridabex.DalCompact {
 			// stores '0' in its place. The second service and quantity may stay NULL. bonoLineaID
 			// is not listed, so the database supplies it.
 			string sqlCmd = "INSERT INTO BonoLinea (bonoid, servicioid1, cantidad1, servicioid2, cantidad2) VALUES (COALESCE(@bonoid, '0'), COALESCE(@servicioid1, '0'), COALESCE(@cantidad1, '0'), @servicioid2, @cantidad2)";
-			DbCommand dbCmd = DatabaseObj.Current.GetSqlStringCommand(sqlCmd);
-			// The Enterprise Library overload takes size, direction, nullability, precision and
-			// scale in that order. Precision 19 covers any Int64 and precision 10 covers any
-			// Int32.
-			DatabaseObj.Current.AddParameter(dbCmd, "@bonoid", DbType.Int64, 0, ParameterDirection.Input, true, 19, 0, null, DataRowVersion.Current, obj.BonoID);
-			DatabaseObj.Current.AddParameter(dbCmd, "@servicioid1", DbType.Int64, 0, ParameterDirection.Input, true, 19, 0, null, DataRowVersion.Current, obj.ServicioID1);
-			DatabaseObj.Current.AddParameter(dbCmd, "@cantidad1", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.Cantidad1);
-			DatabaseObj.Current.AddParameter(dbCmd, "@servicioid2", DbType.Int64, 0, ParameterDirection.Input, true, 19, 0, null, DataRowVersion.Current, obj.ServicioID2.HasValue ? obj.ServicioID2 : (object)DBNull.Value);
-			DatabaseObj.Current.AddParameter(dbCmd, "@cantidad2", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.Cantidad2.HasValue ? obj.Cantidad2 : (object)DBNull.Value);
+			using (DbCommand dbCmd = DatabaseObj.Current.GetSqlStringCommand(sqlCmd)) {
+				// The Enterprise Library overload takes size, direction, nullability, precision and
+				// scale in that order. Precision 19 covers any Int64 and precision 10 covers any
+				// Int32.
+				DatabaseObj.Current.AddParameter(dbCmd, "@bonoid", DbType.Int64, 0, ParameterDirection.Input, true, 19, 0, null, DataRowVersion.Current, obj.BonoID);
+				DatabaseObj.Current.AddParameter(dbCmd, "@servicioid1", DbType.Int64, 0, ParameterDirection.Input, true, 19, 0, null, DataRowVersion.Current, obj.ServicioID1);
+				DatabaseObj.Current.AddParameter(dbCmd, "@cantidad1", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.Cantidad1);
+				DatabaseObj.Current.AddParameter(dbCmd, "@servicioid2", DbType.Int64, 0, ParameterDirection.Input, true, 19, 0, null, DataRowVersion.Current, obj.ServicioID2.HasValue ? obj.ServicioID2 : (object)DBNull.Value);
+				DatabaseObj.Current.AddParameter(dbCmd, "@cantidad2", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.Cantidad2.HasValue ? obj.Cantidad2 : (object)DBNull.Value);
 
-			#endregion
+				#endregion
 
-			int result;
-			// The insert must run before the MAX query below, which would otherwise return the
-			// previous key.
-			result = DatabaseObj.Current.ExecuteNonQuery(dbCmd);
+				int result;
+				// The insert must run before the MAX query below, which would otherwise return the
+				// previous key.
+				result = DatabaseObj.Current.ExecuteNonQuery(dbCmd);
 
-			// get back the primary key value
-			result = (int) DatabaseObj.Current.ExecuteScalar(System.Data.CommandType.Text, "SELECT MAX(BonoLineaID) FROM BonoLinea");
-			obj.BonoLineaID = result;
+				// get back the primary key value
+				result = (int) DatabaseObj.Current.ExecuteScalar(System.Data.CommandType.Text, "SELECT MAX(BonoLineaID) FROM BonoLinea");
+				obj.BonoLineaID = result;
+			}
 		}
 
 		#endregion
