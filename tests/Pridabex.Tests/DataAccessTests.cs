@@ -55,6 +55,21 @@ namespace Pridabex.Tests
         }
 
         [Fact]
+        public void AVoucherSavedWithoutSaleOrderKeepsNoSaleOrder()
+        {
+            using (new TestDatabase())
+            {
+                var bono = new BonoRow { BonoID = 9000001, Nombre = "Bono 5 cortes", Pvp = 80m, ImpuestoID = 1, DepartamentoID = 1, BonoPeriodoID = 4, Activo = true };
+                BonoRowDAL.Insert(bono);
+                BonoRowDAL.Update(bono);
+
+                var leido = new BonoRow();
+                BonoRowDAL.Get(new BonoRowKey { BonoID = bono.BonoID }, leido);
+                Assert.Null(leido.OrdenVenta);
+            }
+        }
+
+        [Fact]
         public void TextFormsOfTheDialectRun()
         {
             using (new TestDatabase())

@@ -147,7 +147,10 @@ namespace ixsaNex.Pridabex.DalCompact
 			DatabaseObj.Current.AddParameter(dbCommand, "@numSesiones", DbType.Int32, 0, ParameterDirection.Input, true, 0xa, 0x0, null, DataRowVersion.Current, obj.NumSesiones.HasValue ? (object)obj.NumSesiones : DBNull.Value);
 
 			// Nothing is read back after the insert; obj keeps the BonoID it was given.
-			DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+			using (dbCommand)
+			{
+				DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+			}
 		
 
 		}
@@ -160,7 +163,7 @@ namespace ixsaNex.Pridabex.DalCompact
 			string sql =
 "UPDATE Bono " +
 	"SET " +
-	"nombre = COALESCE(@nombre,'0'), " +
+	"nombre = COALESCE(@nombre,''), " +
 	"pvp = COALESCE(@pvp,''), " +
 	"impuestoid = COALESCE(@impuestoid,'0'), " +
 	"departamentoid = COALESCE(@departamentoid,'0'), " +
@@ -173,7 +176,7 @@ namespace ixsaNex.Pridabex.DalCompact
 	"activarpuntos = COALESCE(@activarpuntos,'0'), " +
 	"activo = COALESCE(@activo,''), " +
 	"eliminado = COALESCE(@eliminado,''), " +
-	"ordenventa = COALESCE(@ordenventa,'0'), " +
+	"ordenventa = @ordenventa, " +
 	"generico = COALESCE(@generico,''), "+
 	"numSesiones = @numSesiones "+
 	"WHERE bonoid = @bonoid";
