@@ -80,12 +80,13 @@ using ixsaNex.Pridabex.Biz.Data;
         public static void Insert(CabinaRow obj) {
             // Add the new object.
             string sql = @"INSERT INTO Cabina (cabinaid, nombre, marcacomercial, activa) VALUES (COALESCE(@cabinaid, ''), COALESCE(@nombre, ''), COALESCE(@marcacomercial, ''), COALESCE(@activa, ''))";
-            DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(sql);
-            DatabaseObj.Current.AddParameter(dbCommand, "@cabinaid", DbType.Guid, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.CabinaID);
-            DatabaseObj.Current.AddParameter(dbCommand, "@nombre", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Nombre);
-            DatabaseObj.Current.AddParameter(dbCommand, "@marcacomercial", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.MarcaComercial);
-            DatabaseObj.Current.AddParameter(dbCommand, "@activa", DbType.Boolean, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Activa);
-            DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+            using (DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(sql)) {
+                DatabaseObj.Current.AddParameter(dbCommand, "@cabinaid", DbType.Guid, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.CabinaID);
+                DatabaseObj.Current.AddParameter(dbCommand, "@nombre", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Nombre);
+                DatabaseObj.Current.AddParameter(dbCommand, "@marcacomercial", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.MarcaComercial);
+                DatabaseObj.Current.AddParameter(dbCommand, "@activa", DbType.Boolean, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Activa);
+                DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+            }
 		}
 
 		/// <summary>
