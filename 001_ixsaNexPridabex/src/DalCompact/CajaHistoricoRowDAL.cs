@@ -233,37 +233,39 @@ namespace ixsaNex.Pridabex.DalCompact
 				@"INSERT INTO CajaHistorico (cajaid, empleadoinicioid, fechainicio, fondocajainicio, fechacierre, empleadocierreid, totalventas, totaltarjeta, totalefectivo, totalsaldos, totalcaja, fondocajacierre, totalinvitaciones, totalpuntos) " +
 				"VALUES (COALESCE(@cajaid, '0'), COALESCE(@empleadoinicioid, ''), COALESCE(@fechainicio, ''), COALESCE(@fondocajainicio, '0'), @fechacierre, @empleadocierreid, @totalventas, @totaltarjeta, @totalefectivo, @totalsaldos, @totalcaja, @fondocajacierre, @totalinvitaciones, @totalpuntos)";
 
-			var cmd = DatabaseObj.Current.GetSqlStringCommand(SQL);
-			// The positional arguments are: size 0, Input direction, nullable true, then precision
-			// and scale (10,0 for Int32), no source column, and the Current row version. Only the
-			// last argument, the value, differs in meaning from one parameter to the next.
-			DatabaseObj.Current.AddParameter(cmd, "@cajaid", DbType.Int32, 0, System.Data.ParameterDirection.Input, true, ((System.Byte)(10)), ((System.Byte)(0)), null, System.Data.DataRowVersion.Current, obj.CajaID);
-			DatabaseObj.Current.AddParameter(cmd, "@empleadoinicioid", DbType.Guid, 0, System.Data.ParameterDirection.Input, true, ((System.Byte)(0)), ((System.Byte)(0)), null, System.Data.DataRowVersion.Current, obj.EmpleadoInicioID);
-			DatabaseObj.Current.AddParameter(cmd, "@fechainicio", DbType.DateTime, 0, System.Data.ParameterDirection.Input, true, ((System.Byte)(0)), ((System.Byte)(0)), null, System.Data.DataRowVersion.Current, obj.FechaInicio);
-			// Money values are bound as Currency with precision 19 and scale 4, so four decimal
-			// places survive. For example, 12.5 is sent as 12.5000.
-			DatabaseObj.Current.AddParameter(cmd, "@fondocajainicio", DbType.Currency, 0, System.Data.ParameterDirection.Input, true, ((System.Byte)(19)), ((System.Byte)(4)), null, System.Data.DataRowVersion.Current, obj.FondoCajaInicio);
-			// ADO.NET sends SQL NULL only for DBNull.Value, so each nullable property is converted
-			// first. A null FechaCierre becomes DBNull, and a value is boxed as object so both
-			// branches of the conditional have one type.
-			DatabaseObj.Current.AddParameter(cmd, "@fechacierre", DbType.DateTime, 0, System.Data.ParameterDirection.Input, true, ((System.Byte)(0)), ((System.Byte)(0)), null, System.Data.DataRowVersion.Current, obj.FechaCierre == null ? System.DBNull.Value : (Object)obj.FechaCierre);
-			DatabaseObj.Current.AddParameter(cmd, "@empleadocierreid", DbType.Guid, 0, System.Data.ParameterDirection.Input, true, ((System.Byte)(0)), ((System.Byte)(0)), null, System.Data.DataRowVersion.Current, obj.EmpleadoCierreID == null ? System.DBNull.Value : (Object)obj.EmpleadoCierreID);
-			DatabaseObj.Current.AddParameter(cmd, "@totalventas", DbType.Currency, 0, System.Data.ParameterDirection.Input, true, ((System.Byte)(19)), ((System.Byte)(4)), null, System.Data.DataRowVersion.Current, obj.TotalVentas == null ? System.DBNull.Value : (Object)obj.TotalVentas);
-			DatabaseObj.Current.AddParameter(cmd, "@totaltarjeta", DbType.Currency, 0, System.Data.ParameterDirection.Input, true, ((System.Byte)(19)), ((System.Byte)(4)), null, System.Data.DataRowVersion.Current, obj.TotalTarjeta == null ? System.DBNull.Value : (Object)obj.TotalTarjeta);
-			DatabaseObj.Current.AddParameter(cmd, "@totalefectivo", DbType.Currency, 0, System.Data.ParameterDirection.Input, true, ((System.Byte)(19)), ((System.Byte)(4)), null, System.Data.DataRowVersion.Current, obj.TotalEfectivo == null ? System.DBNull.Value : (Object)obj.TotalEfectivo);
-			DatabaseObj.Current.AddParameter(cmd, "@totalsaldos", DbType.Currency, 0, System.Data.ParameterDirection.Input, true, ((System.Byte)(19)), ((System.Byte)(4)), null, System.Data.DataRowVersion.Current, obj.TotalSaldos == null ? System.DBNull.Value : (Object)obj.TotalSaldos);
-			DatabaseObj.Current.AddParameter(cmd, "@totalcaja", DbType.Currency, 0, System.Data.ParameterDirection.Input, true, ((System.Byte)(19)), ((System.Byte)(4)), null, System.Data.DataRowVersion.Current, obj.TotalCaja == null ? System.DBNull.Value : (Object)obj.TotalCaja);
-			DatabaseObj.Current.AddParameter(cmd, "@fondocajacierre", DbType.Currency, 0, System.Data.ParameterDirection.Input, true, ((System.Byte)(19)), ((System.Byte)(4)), null, System.Data.DataRowVersion.Current, obj.FondoCajaCierre == null ? System.DBNull.Value : (Object)obj.FondoCajaCierre);
-			DatabaseObj.Current.AddParameter(cmd, "@totalinvitaciones", DbType.Currency, 0, System.Data.ParameterDirection.Input, true, ((System.Byte)(19)), ((System.Byte)(4)), null, System.Data.DataRowVersion.Current, obj.TotalInvitaciones == null ? System.DBNull.Value : (Object)obj.TotalInvitaciones);
-			DatabaseObj.Current.AddParameter(cmd, "@totalpuntos", DbType.Currency, 0, System.Data.ParameterDirection.Input, true, ((System.Byte)(19)), ((System.Byte)(4)), null, System.Data.DataRowVersion.Current, obj.TotalPuntos == null ? System.DBNull.Value : (Object)obj.TotalPuntos);
+			using (var cmd = DatabaseObj.Current.GetSqlStringCommand(SQL))
+			{
+				// The positional arguments are: size 0, Input direction, nullable true, then precision
+				// and scale (10,0 for Int32), no source column, and the Current row version. Only the
+				// last argument, the value, differs in meaning from one parameter to the next.
+				DatabaseObj.Current.AddParameter(cmd, "@cajaid", DbType.Int32, 0, System.Data.ParameterDirection.Input, true, ((System.Byte)(10)), ((System.Byte)(0)), null, System.Data.DataRowVersion.Current, obj.CajaID);
+				DatabaseObj.Current.AddParameter(cmd, "@empleadoinicioid", DbType.Guid, 0, System.Data.ParameterDirection.Input, true, ((System.Byte)(0)), ((System.Byte)(0)), null, System.Data.DataRowVersion.Current, obj.EmpleadoInicioID);
+				DatabaseObj.Current.AddParameter(cmd, "@fechainicio", DbType.DateTime, 0, System.Data.ParameterDirection.Input, true, ((System.Byte)(0)), ((System.Byte)(0)), null, System.Data.DataRowVersion.Current, obj.FechaInicio);
+				// Money values are bound as Currency with precision 19 and scale 4, so four decimal
+				// places survive. For example, 12.5 is sent as 12.5000.
+				DatabaseObj.Current.AddParameter(cmd, "@fondocajainicio", DbType.Currency, 0, System.Data.ParameterDirection.Input, true, ((System.Byte)(19)), ((System.Byte)(4)), null, System.Data.DataRowVersion.Current, obj.FondoCajaInicio);
+				// ADO.NET sends SQL NULL only for DBNull.Value, so each nullable property is converted
+				// first. A null FechaCierre becomes DBNull, and a value is boxed as object so both
+				// branches of the conditional have one type.
+				DatabaseObj.Current.AddParameter(cmd, "@fechacierre", DbType.DateTime, 0, System.Data.ParameterDirection.Input, true, ((System.Byte)(0)), ((System.Byte)(0)), null, System.Data.DataRowVersion.Current, obj.FechaCierre == null ? System.DBNull.Value : (Object)obj.FechaCierre);
+				DatabaseObj.Current.AddParameter(cmd, "@empleadocierreid", DbType.Guid, 0, System.Data.ParameterDirection.Input, true, ((System.Byte)(0)), ((System.Byte)(0)), null, System.Data.DataRowVersion.Current, obj.EmpleadoCierreID == null ? System.DBNull.Value : (Object)obj.EmpleadoCierreID);
+				DatabaseObj.Current.AddParameter(cmd, "@totalventas", DbType.Currency, 0, System.Data.ParameterDirection.Input, true, ((System.Byte)(19)), ((System.Byte)(4)), null, System.Data.DataRowVersion.Current, obj.TotalVentas == null ? System.DBNull.Value : (Object)obj.TotalVentas);
+				DatabaseObj.Current.AddParameter(cmd, "@totaltarjeta", DbType.Currency, 0, System.Data.ParameterDirection.Input, true, ((System.Byte)(19)), ((System.Byte)(4)), null, System.Data.DataRowVersion.Current, obj.TotalTarjeta == null ? System.DBNull.Value : (Object)obj.TotalTarjeta);
+				DatabaseObj.Current.AddParameter(cmd, "@totalefectivo", DbType.Currency, 0, System.Data.ParameterDirection.Input, true, ((System.Byte)(19)), ((System.Byte)(4)), null, System.Data.DataRowVersion.Current, obj.TotalEfectivo == null ? System.DBNull.Value : (Object)obj.TotalEfectivo);
+				DatabaseObj.Current.AddParameter(cmd, "@totalsaldos", DbType.Currency, 0, System.Data.ParameterDirection.Input, true, ((System.Byte)(19)), ((System.Byte)(4)), null, System.Data.DataRowVersion.Current, obj.TotalSaldos == null ? System.DBNull.Value : (Object)obj.TotalSaldos);
+				DatabaseObj.Current.AddParameter(cmd, "@totalcaja", DbType.Currency, 0, System.Data.ParameterDirection.Input, true, ((System.Byte)(19)), ((System.Byte)(4)), null, System.Data.DataRowVersion.Current, obj.TotalCaja == null ? System.DBNull.Value : (Object)obj.TotalCaja);
+				DatabaseObj.Current.AddParameter(cmd, "@fondocajacierre", DbType.Currency, 0, System.Data.ParameterDirection.Input, true, ((System.Byte)(19)), ((System.Byte)(4)), null, System.Data.DataRowVersion.Current, obj.FondoCajaCierre == null ? System.DBNull.Value : (Object)obj.FondoCajaCierre);
+				DatabaseObj.Current.AddParameter(cmd, "@totalinvitaciones", DbType.Currency, 0, System.Data.ParameterDirection.Input, true, ((System.Byte)(19)), ((System.Byte)(4)), null, System.Data.DataRowVersion.Current, obj.TotalInvitaciones == null ? System.DBNull.Value : (Object)obj.TotalInvitaciones);
+				DatabaseObj.Current.AddParameter(cmd, "@totalpuntos", DbType.Currency, 0, System.Data.ParameterDirection.Input, true, ((System.Byte)(19)), ((System.Byte)(4)), null, System.Data.DataRowVersion.Current, obj.TotalPuntos == null ? System.DBNull.Value : (Object)obj.TotalPuntos);
 
-			int result = DatabaseObj.Current.ExecuteNonQuery(cmd);
-			// The new key is read back as the largest CajaHistoricoID in the table. This query
-			// runs right after the insert, and the cast to int throws if MAX returns NULL.
-			result = (int)DatabaseObj.Current.ExecuteScalar(CommandType.Text, @"SELECT MAX(CajaHistoricoID) FROM CajaHistorico");
-			// Writing the key onto the same object lets the caller pass it straight to Update, or
-			// build a key for Get or Delete, without reloading it.
-			obj.CajaHistoricoID = result;
+				int result = DatabaseObj.Current.ExecuteNonQuery(cmd);
+				// The new key is read back as the largest CajaHistoricoID in the table. This query
+				// runs right after the insert, and the cast to int throws if MAX returns NULL.
+				result = (int)DatabaseObj.Current.ExecuteScalar(CommandType.Text, @"SELECT MAX(CajaHistoricoID) FROM CajaHistorico");
+				// Writing the key onto the same object lets the caller pass it straight to Update, or
+				// build a key for Get or Delete, without reloading it.
+				obj.CajaHistoricoID = result;
+			}
 		}
 
 		#endregion
