@@ -125,22 +125,24 @@ namespace ixsaNex.Pridabex.DalCompact
 			    ")"
 			    ;
 
-			DbCommand cmdInsert = DatabaseObj.Current.GetSqlStringCommand(insertQuery);
+			using (DbCommand cmdInsert = DatabaseObj.Current.GetSqlStringCommand(insertQuery))
+			{
 
-			// Names here may be up to 100 characters, twice the 50 allowed for PagoTipo and
-			// Impuesto names.
-			DatabaseObj.Current.AddParameter(cmdInsert,"@nombre", DbType.String , 100, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.Nombre );
-			DatabaseObj.Current.AddParameter(cmdInsert,"@ingreso", DbType.Boolean , 0, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.Ingreso );
+				// Names here may be up to 100 characters, twice the 50 allowed for PagoTipo and
+				// Impuesto names.
+				DatabaseObj.Current.AddParameter(cmdInsert,"@nombre", DbType.String , 100, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.Nombre );
+				DatabaseObj.Current.AddParameter(cmdInsert,"@ingreso", DbType.Boolean , 0, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.Ingreso );
 
-			int result = DatabaseObj.Current.ExecuteNonQuery(cmdInsert);
-			// The key of the inserted row is taken as the largest CajaMovimientoConceptoID in the
-			// table, which assumes new keys are the highest; Value throws if the scalar is not a
-			// non-null Int32.
-			var identResult = DatabaseObj.Current.ExecuteScalar(System.Data.CommandType.Text, "SELECT MAX(CajaMovimientoConceptoID) FROM CajaMovimientoConcepto") as int?;
-			result = identResult.Value;
-			// The object now carries its database key, which Update and Delete need in order to
-			// find the row.
-			obj.CajaMovimientoConceptoID = result;
+				int result = DatabaseObj.Current.ExecuteNonQuery(cmdInsert);
+				// The key of the inserted row is taken as the largest CajaMovimientoConceptoID in the
+				// table, which assumes new keys are the highest; Value throws if the scalar is not a
+				// non-null Int32.
+				var identResult = DatabaseObj.Current.ExecuteScalar(System.Data.CommandType.Text, "SELECT MAX(CajaMovimientoConceptoID) FROM CajaMovimientoConcepto") as int?;
+				result = identResult.Value;
+				// The object now carries its database key, which Update and Delete need in order to
+				// find the row.
+				obj.CajaMovimientoConceptoID = result;
+			}
 		}
 
 		/// <summary>
@@ -152,7 +154,7 @@ namespace ixsaNex.Pridabex.DalCompact
 		{
  			const string updateQuery = 
 			    "UPDATE CajaMovimientoConcepto SET " +
-	            "nombre = COALESCE(@nombre,'0'), " +
+	            "nombre = COALESCE(@nombre,''), " +
 	            "ingreso = COALESCE(@ingreso,'') " +
 			    "WHERE " +
 			    "cajamovimientoconceptoid = @cajamovimientoconceptoid"
