@@ -109,34 +109,35 @@ namespace ixsaNex.Pridabex.DalCompact
 			// has no fallback and stays NULL when absent.
 			string sql = @"INSERT INTO CajaMovimiento (cajaid, cajamovimientoconceptoid, concepto, importe, fecha, empleadoid, factorConversion) VALUES (COALESCE(@cajaid, '0'), COALESCE(@cajamovimientoconceptoid, '0'), COALESCE(@concepto, ''), COALESCE(@importe, '0'), COALESCE(@fecha, ''), COALESCE(@empleadoid, ''), @factorconversion)";
 
-            DbCommand cmd=DatabaseObj.Current.GetSqlStringCommand(sql);
+            using (DbCommand cmd=DatabaseObj.Current.GetSqlStringCommand(sql))
+            {
 
 
-            DatabaseObj.Current.AddParameter(cmd, "@cajaid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, (obj.CajaID==null?DBNull.Value:(object)obj.CajaID));	
-            DatabaseObj.Current.AddParameter(cmd, "@cajamovimientoconceptoid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, (obj.CajaMovimientoConceptoID==null?DBNull.Value:(object)obj.CajaMovimientoConceptoID));	
-            DatabaseObj.Current.AddParameter(cmd, "@concepto", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.Concepto==null?DBNull.Value:(object)obj.Concepto));	
-            // The amount is sent as DbType.Currency with precision 19 and scale 4, the same typing
-            // used for factorconversion.
-            DatabaseObj.Current.AddParameter(cmd, "@importe", DbType.Currency, 0, ParameterDirection.Input, true, 19, 4, null, DataRowVersion.Current, (obj.Importe==null?DBNull.Value:(object)obj.Importe));	
-            DatabaseObj.Current.AddParameter(cmd, "@fecha", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.Fecha==null?DBNull.Value:(object)obj.Fecha));	
-            DatabaseObj.Current.AddParameter(cmd, "@empleadoid", DbType.Guid, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.EmpleadoID==null?DBNull.Value:(object)obj.EmpleadoID));	
-            // HasValue on the decimal? factor decides the value, so a factor with no value becomes
-            // DBNull and the column is stored as NULL.
-            DatabaseObj.Current.AddParameter(cmd, "@factorconversion", DbType.Currency, 0, ParameterDirection.Input, true, 19, 4, null, DataRowVersion.Current, (obj.FactorConversion.HasValue?(object)obj.FactorConversion:DBNull.Value));	
+                DatabaseObj.Current.AddParameter(cmd, "@cajaid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, (obj.CajaID==null?DBNull.Value:(object)obj.CajaID));	
+                DatabaseObj.Current.AddParameter(cmd, "@cajamovimientoconceptoid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, (obj.CajaMovimientoConceptoID==null?DBNull.Value:(object)obj.CajaMovimientoConceptoID));	
+                DatabaseObj.Current.AddParameter(cmd, "@concepto", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.Concepto==null?DBNull.Value:(object)obj.Concepto));	
+                // The amount is sent as DbType.Currency with precision 19 and scale 4, the same typing
+                // used for factorconversion.
+                DatabaseObj.Current.AddParameter(cmd, "@importe", DbType.Currency, 0, ParameterDirection.Input, true, 19, 4, null, DataRowVersion.Current, (obj.Importe==null?DBNull.Value:(object)obj.Importe));	
+                DatabaseObj.Current.AddParameter(cmd, "@fecha", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.Fecha==null?DBNull.Value:(object)obj.Fecha));	
+                DatabaseObj.Current.AddParameter(cmd, "@empleadoid", DbType.Guid, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.EmpleadoID==null?DBNull.Value:(object)obj.EmpleadoID));	
+                // HasValue on the decimal? factor decides the value, so a factor with no value becomes
+                // DBNull and the column is stored as NULL.
+                DatabaseObj.Current.AddParameter(cmd, "@factorconversion", DbType.Currency, 0, ParameterDirection.Input, true, 19, 4, null, DataRowVersion.Current, (obj.FactorConversion.HasValue?(object)obj.FactorConversion:DBNull.Value));	
 
-			int ret;
-            // The affected-row count is discarded when ret is reassigned below.
-            ret = DatabaseObj.Current.ExecuteNonQuery(cmd);
+				int ret;
+                // The affected-row count is discarded when ret is reassigned below.
+                ret = DatabaseObj.Current.ExecuteNonQuery(cmd);
 
-            // Obtenemos la PK insertada
-            ret = ((int?)DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT MAX(CajaMovimientoID) FROM CajaMovimiento")).Value;
+                // Obtenemos la PK insertada
+                ret = ((int?)DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT MAX(CajaMovimientoID) FROM CajaMovimiento")).Value;
 
 
-            // ret is MAX(CajaMovimientoID) read just after the insert, so with keys up to 41 and
-            // the new movement stored as 42, obj.CajaMovimientoID becomes 42; the direct (int?)
-            // cast throws InvalidCastException if the scalar is DBNull.
-            obj.CajaMovimientoID = ret;
-
+                // ret is MAX(CajaMovimientoID) read just after the insert, so with keys up to 41 and
+                // the new movement stored as 42, obj.CajaMovimientoID becomes 42; the direct (int?)
+                // cast throws InvalidCastException if the scalar is DBNull.
+                obj.CajaMovimientoID = ret;
+            }
         }
 		
 		#endregion
@@ -150,14 +151,14 @@ namespace ixsaNex.Pridabex.DalCompact
 		{
             // factorconversion is assigned without COALESCE, so a movement updated with no factor
             // loses any factor stored before.
-            string sql = @"UPDATE CajaMovimiento SET cajaid = COALESCE(@cajaid,'0'), cajamovimientoconceptoid = COALESCE(@cajamovimientoconceptoid,'0'), concepto = COALESCE(@concepto,'0'), importe = COALESCE(@importe,''), fecha = COALESCE(@fecha,'0'), empleadoid = COALESCE(@empleadoid,''), factorconversion = @factorconversion WHERE cajamovimientoid = @cajamovimientoid";
+            string sql = @"UPDATE CajaMovimiento SET cajaid = COALESCE(@cajaid,'0'), cajamovimientoconceptoid = COALESCE(@cajamovimientoconceptoid,'0'), concepto = COALESCE(@concepto,''), importe = COALESCE(@importe,''), fecha = COALESCE(@fecha,'0'), empleadoid = COALESCE(@empleadoid,''), factorconversion = @factorconversion WHERE cajamovimientoid = @cajamovimientoid";
             
             using (DbCommand cmd = DatabaseObj.Current.GetSqlStringCommand(sql))
 			{
 				DatabaseObj.Current.AddParameter(cmd, "@cajamovimientoid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, (obj.CajaMovimientoID==null?null:(object)obj.CajaMovimientoID));
 				DatabaseObj.Current.AddParameter(cmd, "@cajaid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, (obj.CajaID==null?null:(object)obj.CajaID));
 				DatabaseObj.Current.AddParameter(cmd, "@cajamovimientoconceptoid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, (obj.CajaMovimientoConceptoID==null?null:(object)obj.CajaMovimientoConceptoID));
-				DatabaseObj.Current.AddParameter(cmd, "@concepto", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.Concepto==null?null:(object)obj.Concepto));
+				DatabaseObj.Current.AddParameter(cmd, "@concepto", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.Concepto==null?DBNull.Value:(object)obj.Concepto));
 				DatabaseObj.Current.AddParameter(cmd, "@importe", DbType.Currency, 0, ParameterDirection.Input, true, 19, 4, null, DataRowVersion.Current, (obj.Importe==null?null:(object)obj.Importe));
 				DatabaseObj.Current.AddParameter(cmd, "@fecha", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.Fecha==null?null:(object)obj.Fecha));
 				DatabaseObj.Current.AddParameter(cmd, "@empleadoid", DbType.Guid, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.EmpleadoID==null?null:(object)obj.EmpleadoID));
