@@ -102,26 +102,28 @@ namespace ixsaNex.Pridabex.DalCompact
 			// DBNull; ssid and foto are inserted as given, so null stays NULL.
 			string sql = @"INSERT INTO Caja (nombre, ssid, foto, eliminado) VALUES (COALESCE(@nombre, ''), @ssid, @foto, COALESCE(@eliminado, '0'))";
 
-            DbCommand cmd=DatabaseObj.Current.GetSqlStringCommand(sql);
+            using (DbCommand cmd=DatabaseObj.Current.GetSqlStringCommand(sql))
+            {
 
 
-            DatabaseObj.Current.AddParameter(cmd, "@nombre", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.Nombre==null?DBNull.Value:(object)obj.Nombre));	
-            DatabaseObj.Current.AddParameter(cmd, "@ssid", DbType.String, 50, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.SsID==null?DBNull.Value:(object)obj.SsID));	
-            DatabaseObj.Current.AddParameter(cmd, "@foto", DbType.Binary, 184320, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.Foto==null?DBNull.Value:(object)obj.Foto));	
-            DatabaseObj.Current.AddParameter(cmd, "@eliminado", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, (obj.Eliminado==null?DBNull.Value:(object)obj.Eliminado));	
+                DatabaseObj.Current.AddParameter(cmd, "@nombre", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.Nombre==null?DBNull.Value:(object)obj.Nombre));	
+                DatabaseObj.Current.AddParameter(cmd, "@ssid", DbType.String, 50, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.SsID==null?DBNull.Value:(object)obj.SsID));	
+                DatabaseObj.Current.AddParameter(cmd, "@foto", DbType.Binary, 184320, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.Foto==null?DBNull.Value:(object)obj.Foto));	
+                DatabaseObj.Current.AddParameter(cmd, "@eliminado", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, (obj.Eliminado==null?DBNull.Value:(object)obj.Eliminado));	
 
-			int ret;
-            // The affected-row count in ret is replaced below and is not checked for the insert.
-            ret = DatabaseObj.Current.ExecuteNonQuery(cmd);
+				int ret;
+                // The affected-row count in ret is replaced below and is not checked for the insert.
+                ret = DatabaseObj.Current.ExecuteNonQuery(cmd);
 
-            // Obtenemos la PK insertada
-            ret = (DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT MAX(CajaID) FROM Caja") as int?).Value;
+                // Obtenemos la PK insertada
+                ret = (DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT MAX(CajaID) FROM Caja") as int?).Value;
 
 
-            // ret is MAX(CajaID) read after the insert; with keys 1 to 4 already present and the
-            // new row given 5, obj.CajaID becomes 5, and a DBNull result makes .Value throw
-            // InvalidOperationException.
-            obj.CajaID = ret;
+                // ret is MAX(CajaID) read after the insert; with keys 1 to 4 already present and the
+                // new row given 5, obj.CajaID becomes 5, and a DBNull result makes .Value throw
+                // InvalidOperationException.
+                obj.CajaID = ret;
+            }
 
         }
 		
@@ -135,7 +137,7 @@ namespace ixsaNex.Pridabex.DalCompact
         /// </summary>
         public static void Update(CajaRow obj)
 		{
-            string sql = @"UPDATE Caja SET nombre = COALESCE(@nombre,'0'), ssid = @ssid, foto = @foto, eliminado = COALESCE(@eliminado,'') WHERE cajaid = @cajaid";
+            string sql = @"UPDATE Caja SET nombre = COALESCE(@nombre,''), ssid = @ssid, foto = @foto, eliminado = COALESCE(@eliminado,'0') WHERE cajaid = @cajaid";
             
             using (DbCommand cmd = DatabaseObj.Current.GetSqlStringCommand(sql))
 			{
