@@ -83,16 +83,18 @@ namespace ixsaNex.Pridabex.DalCompact
 		/// </summary>
 		public static void Insert(CalendarioRow obj)
 		{
-			DbCommand cmd = DatabaseObj.Current.GetSqlStringCommand("INSERT INTO Calendario (fecha, tipohorarioid, descripcion, automatico) VALUES (COALESCE(@fecha, ''), COALESCE(@tipohorarioid, '0'), @descripcion, COALESCE(@automatico, ''))");
+			using (DbCommand cmd = DatabaseObj.Current.GetSqlStringCommand("INSERT INTO Calendario (fecha, tipohorarioid, descripcion, automatico) VALUES (COALESCE(@fecha, ''), COALESCE(@tipohorarioid, '0'), @descripcion, COALESCE(@automatico, ''))"))
+			{
 
-			DatabaseObj.Current.AddParameter(cmd, "@fecha", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, System.Data.DataRowVersion.Current, obj.Fecha);
-			DatabaseObj.Current.AddParameter(cmd, "@tipohorarioid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, System.Data.DataRowVersion.Current, obj.TipoHorarioID);
-			// A null Descripcion is sent as DBNull, so the column holds NULL, which Read maps back
-			// to null.
-			DatabaseObj.Current.AddParameter(cmd, "@descripcion", System.Data.DbType.String, 0x3FFFFFFF, System.Data.ParameterDirection.Input, true, (byte) 0, (byte) 0, null, System.Data.DataRowVersion.Current, ((obj.Descripcion == null) ? System.DBNull.Value : (object)obj.Descripcion));
-			DatabaseObj.Current.AddParameter(cmd, "@automatico", DbType.Boolean, 0, ParameterDirection.Input, true, 0, 0, null, System.Data.DataRowVersion.Current, obj.Automatico);
+				DatabaseObj.Current.AddParameter(cmd, "@fecha", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, System.Data.DataRowVersion.Current, obj.Fecha);
+				DatabaseObj.Current.AddParameter(cmd, "@tipohorarioid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, System.Data.DataRowVersion.Current, obj.TipoHorarioID);
+				// A null Descripcion is sent as DBNull, so the column holds NULL, which Read maps back
+				// to null.
+				DatabaseObj.Current.AddParameter(cmd, "@descripcion", System.Data.DbType.String, 0x3FFFFFFF, System.Data.ParameterDirection.Input, true, (byte) 0, (byte) 0, null, System.Data.DataRowVersion.Current, ((obj.Descripcion == null) ? System.DBNull.Value : (object)obj.Descripcion));
+				DatabaseObj.Current.AddParameter(cmd, "@automatico", DbType.Boolean, 0, ParameterDirection.Input, true, 0, 0, null, System.Data.DataRowVersion.Current, obj.Automatico);
 
-			DatabaseObj.Current.ExecuteNonQuery(cmd);
+				DatabaseObj.Current.ExecuteNonQuery(cmd);
+			}
         }
 
 		/// <summary>
