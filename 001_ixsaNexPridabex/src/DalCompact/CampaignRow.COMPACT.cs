@@ -119,33 +119,35 @@ namespace ixsaNex.Pridabex.DalCompact
 		{		
 			string sql = @"INSERT INTO Campaign (nombre, descripcion, medioid, plantillaid, plantillaxml, campaignestadoid, fechacreacion, fechaejecucion, fechafinalizacion, machineid) VALUES (COALESCE(@nombre, ''), @descripcion, @medioid, @plantillaid, @plantillaxml, @campaignestadoid, COALESCE(@fechacreacion, ''), @fechaejecucion, @fechafinalizacion, @machineid)";
 
-			System.Data.Common.DbCommand cm = DatabaseObj.Current.GetSqlStringCommand(sql);
+			using (System.Data.Common.DbCommand cm = DatabaseObj.Current.GetSqlStringCommand(sql))
+			{
 					
-			DatabaseObj.Current.AddParameter(cm, "@nombre", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Nombre);
-			// A null reference is turned into DBNull.Value, because ADO.NET sends a parameter
-			// whose value is null as having no value rather than as SQL NULL. The same pattern
-			// repeats for every nullable field.
-			DatabaseObj.Current.AddParameter(cm, "@descripcion", DbType.String, 500, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.Descripcion == null)? (object) DBNull.Value : (object) obj.Descripcion);
-			// Precision 5 covers the 5 digits of the largest Int16 (32767), and the precision 10
-			// used for Int32 parameters covers the 10 digits of 2147483647.
-			DatabaseObj.Current.AddParameter(cm, "@medioid", DbType.Int16, 0, ParameterDirection.Input, true, 5, 0, null, DataRowVersion.Current, (obj.MedioID == null)? (object) DBNull.Value : (object) obj.MedioID);
-			DatabaseObj.Current.AddParameter(cm, "@plantillaid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, (obj.PlantillaID == null)? (object) DBNull.Value : (object) obj.PlantillaID);
-			DatabaseObj.Current.AddParameter(cm, "@plantillaxml", DbType.String, 1073741823, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.PlantillaXML == null)? (object) DBNull.Value : (object) obj.PlantillaXML);
-			DatabaseObj.Current.AddParameter(cm, "@campaignestadoid", DbType.Int16, 0, ParameterDirection.Input, true, 5, 0, null, DataRowVersion.Current, (obj.CampaignEstadoID == null)? (object) DBNull.Value : (object) obj.CampaignEstadoID);
-			DatabaseObj.Current.AddParameter(cm, "@fechacreacion", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Fechacreacion);
-			DatabaseObj.Current.AddParameter(cm, "@fechaejecucion", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.Fechaejecucion == null)? (object) DBNull.Value : (object) obj.Fechaejecucion);
-			DatabaseObj.Current.AddParameter(cm, "@fechafinalizacion", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.Fechafinalizacion == null)? (object) DBNull.Value : (object) obj.Fechafinalizacion);
-			DatabaseObj.Current.AddParameter(cm, "@machineid", DbType.String, 150, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.MachineID == null)? (object) DBNull.Value : (object) obj.MachineID);
+				DatabaseObj.Current.AddParameter(cm, "@nombre", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Nombre);
+				// A null reference is turned into DBNull.Value, because ADO.NET sends a parameter
+				// whose value is null as having no value rather than as SQL NULL. The same pattern
+				// repeats for every nullable field.
+				DatabaseObj.Current.AddParameter(cm, "@descripcion", DbType.String, 500, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.Descripcion == null)? (object) DBNull.Value : (object) obj.Descripcion);
+				// Precision 5 covers the 5 digits of the largest Int16 (32767), and the precision 10
+				// used for Int32 parameters covers the 10 digits of 2147483647.
+				DatabaseObj.Current.AddParameter(cm, "@medioid", DbType.Int16, 0, ParameterDirection.Input, true, 5, 0, null, DataRowVersion.Current, (obj.MedioID == null)? (object) DBNull.Value : (object) obj.MedioID);
+				DatabaseObj.Current.AddParameter(cm, "@plantillaid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, (obj.PlantillaID == null)? (object) DBNull.Value : (object) obj.PlantillaID);
+				DatabaseObj.Current.AddParameter(cm, "@plantillaxml", DbType.String, 1073741823, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.PlantillaXML == null)? (object) DBNull.Value : (object) obj.PlantillaXML);
+				DatabaseObj.Current.AddParameter(cm, "@campaignestadoid", DbType.Int16, 0, ParameterDirection.Input, true, 5, 0, null, DataRowVersion.Current, (obj.CampaignEstadoID == null)? (object) DBNull.Value : (object) obj.CampaignEstadoID);
+				DatabaseObj.Current.AddParameter(cm, "@fechacreacion", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Fechacreacion);
+				DatabaseObj.Current.AddParameter(cm, "@fechaejecucion", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.Fechaejecucion == null)? (object) DBNull.Value : (object) obj.Fechaejecucion);
+				DatabaseObj.Current.AddParameter(cm, "@fechafinalizacion", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.Fechafinalizacion == null)? (object) DBNull.Value : (object) obj.Fechafinalizacion);
+				DatabaseObj.Current.AddParameter(cm, "@machineid", DbType.String, 150, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.MachineID == null)? (object) DBNull.Value : (object) obj.MachineID);
 		
-			// The affected-row count is kept only until the next line overwrites it, so a zero-row
-			// insert is not detected here.
-			int result = DatabaseObj.Current.ExecuteNonQuery(cm);
+				// The affected-row count is kept only until the next line overwrites it, so a zero-row
+				// insert is not detected here.
+				int result = DatabaseObj.Current.ExecuteNonQuery(cm);
 			
-			// The new number is taken as the largest CampaignID in the table. For example, if the
-			// highest ID after the insert is 8, obj.CampaignID becomes 8. The as int? cast
-			// followed by .Value throws if the scalar is not an int.
-			result = (DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT MAX(CampaignID) FROM Campaign") as int?).Value;
-			obj.CampaignID = result;
+				// The new number is taken as the largest CampaignID in the table. For example, if the
+				// highest ID after the insert is 8, obj.CampaignID becomes 8. The as int? cast
+				// followed by .Value throws if the scalar is not an int.
+				result = (DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT MAX(CampaignID) FROM Campaign") as int?).Value;
+				obj.CampaignID = result;
+			}
 		}
 		
 		#endregion
@@ -159,7 +161,7 @@ namespace ixsaNex.Pridabex.DalCompact
 		/// </summary>
 		public static void Update(CampaignRow obj) 
 		{
-			string sql = @"UPDATE Campaign SET nombre = COALESCE(@nombre,'0'), descripcion = @descripcion, medioid = @medioid, plantillaid = @plantillaid, plantillaxml = @plantillaxml, campaignestadoid = @campaignestadoid, fechacreacion = COALESCE(@fechacreacion,'0'), fechaejecucion = @fechaejecucion, fechafinalizacion = @fechafinalizacion, machineid = @machineid WHERE campaignid = @campaignid";
+			string sql = @"UPDATE Campaign SET nombre = COALESCE(@nombre,''), descripcion = @descripcion, medioid = @medioid, plantillaid = @plantillaid, plantillaxml = @plantillaxml, campaignestadoid = @campaignestadoid, fechacreacion = COALESCE(@fechacreacion,'0'), fechaejecucion = @fechaejecucion, fechafinalizacion = @fechafinalizacion, machineid = @machineid WHERE campaignid = @campaignid";
 			using (System.Data.Common.DbCommand cm = DatabaseObj.Current.GetSqlStringCommand(sql))
 			{
 					
