@@ -88,11 +88,13 @@ namespace ixsaNex.Pridabex.DalCompact
 			text = "INSERT INTO Categoria " +
 				"(departamentoid, nombre, foto) VALUES " +
 				"(@departamentoid, COALESCE(@nombre, ''), @foto)";
-			DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(text);
-			DatabaseObj.Current.AddParameter(dbCommand, "@departamentoid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.DepartamentoID.HasValue ? ((object)obj.DepartamentoID) : System.DBNull.Value);
-			DatabaseObj.Current.AddParameter(dbCommand, "@nombre", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Nombre);
-			DatabaseObj.Current.AddParameter(dbCommand, "@foto", DbType.Binary, 184320, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.Foto == null)?System.DBNull.Value:((object)obj.Foto)   );
-			result=DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+			using (DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(text))
+			{
+				DatabaseObj.Current.AddParameter(dbCommand, "@departamentoid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.DepartamentoID.HasValue ? ((object)obj.DepartamentoID) : System.DBNull.Value);
+				DatabaseObj.Current.AddParameter(dbCommand, "@nombre", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Nombre);
+				DatabaseObj.Current.AddParameter(dbCommand, "@foto", DbType.Binary, 184320, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.Foto == null)?System.DBNull.Value:((object)obj.Foto)   );
+				result=DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+			}
 			// The new key is the highest CategoriaID after the insert, which is the inserted row
 			// only if keys increase with each insert and no other insert intervenes; .Value throws
 			// if the scalar is not a boxed int.
@@ -103,10 +105,9 @@ namespace ixsaNex.Pridabex.DalCompact
 		public static void Update(CategoriaRow obj)
 		{
 			string text;
-			// Here a null name is replaced by the text '0', whereas Insert stores an empty string
-			// for the same input.
+			// A null name is stored as an empty string, as Insert does.
 			text="UPDATE Categoria SET " +
-				"departamentoid = @departamentoid, nombre = COALESCE(@nombre,'0'), foto = @foto " + 
+				"departamentoid = @departamentoid, nombre = COALESCE(@nombre,''), foto = @foto " + 
 				"WHERE (categoriaid = @categoriaid)";
 			using (DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(text))
 			{
