@@ -87,11 +87,13 @@ namespace ixsaNex.Pridabex.DalCompact
 			text = "INSERT INTO Clase " +
 				"(categoriaid, nombre, foto) VALUES " +
 				"(@categoriaid, COALESCE(@nombre, ''), @foto)";
-			DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(text);
-			DatabaseObj.Current.AddParameter(dbCommand, "@categoriaid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.CategoriaID.HasValue ? ((object)obj.CategoriaID) : System.DBNull.Value);
-			DatabaseObj.Current.AddParameter(dbCommand, "@nombre", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Nombre);
-			DatabaseObj.Current.AddParameter(dbCommand, "@foto", DbType.Binary, 184320, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.Foto == null)?System.DBNull.Value:((object)obj.Foto)   );
-			result=DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+			using (DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(text))
+			{
+				DatabaseObj.Current.AddParameter(dbCommand, "@categoriaid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.CategoriaID.HasValue ? ((object)obj.CategoriaID) : System.DBNull.Value);
+				DatabaseObj.Current.AddParameter(dbCommand, "@nombre", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Nombre);
+				DatabaseObj.Current.AddParameter(dbCommand, "@foto", DbType.Binary, 184320, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.Foto == null)?System.DBNull.Value:((object)obj.Foto)   );
+				result=DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+			}
 			// The key is read back as the largest ClaseID, which identifies the new row only if
 			// keys grow with each insert and nothing else inserts in between; a scalar that is not
 			// a boxed int makes .Value throw.
@@ -102,10 +104,9 @@ namespace ixsaNex.Pridabex.DalCompact
 		public static void Update(ClaseRow obj)
 		{
 			string text;
-			// On update a null name is stored as the text '0', not the empty string Insert uses,
-			// so the same null input gives a different stored name on each path.
+			// A null name is stored as an empty string, as Insert does.
 			text="UPDATE Clase SET " +
-				"categoriaid = @categoriaid, nombre = COALESCE(@nombre,'0'), foto = @foto " + 
+				"categoriaid = @categoriaid, nombre = COALESCE(@nombre,''), foto = @foto " + 
 				"WHERE (claseid = @claseid)";
 			using (DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(text))
 			{
