@@ -186,67 +186,69 @@ namespace ixsaNex.Pridabex.DalCompact
 			// columns take NULL directly.
 			string sql = @"INSERT INTO Cliente (clienteid, nombre, apellidos, nif, fechanacimiento, telefonofijo, telefonomovil, email, domicilio, poblacion, cp, provincia, saldo, deseacomunicacion, observaciones, accesoweb, porcdescuentoproducto, porcdescuentoservicio, puntos, codigo, activo, eliminado, sexo, facebookid, facebooklinked, facebookinvitation, twitterid, twitterlinked, twitterinvitation, limitecredito, fechacreacion, puntuacion, clientegrupoid, enviaremail, enviarsms, clienteProcedenciaID, fechaActualizacionPuntos, recomendadoPor) 
 										VALUES (COALESCE(@clienteid, ''), COALESCE(@nombre, ''), COALESCE(@apellidos, ''), COALESCE(@nif, ''), @fechanacimiento, COALESCE(@telefonofijo, ''), COALESCE(@telefonomovil, ''), COALESCE(@email, ''), COALESCE(@domicilio, ''), COALESCE(@poblacion, ''), COALESCE(@cp, ''), COALESCE(@provincia, ''), @saldo, @deseacomunicacion, @observaciones, @accesoweb, @porcdescuentoproducto, @porcdescuentoservicio, @puntos, @codigo, COALESCE(@activo, ''), COALESCE(@eliminado, ''), COALESCE(@sexo, ''), @facebookid, @facebooklinked, @facebookinvitation, @twitterid, @twitterlinked, @twitterinvitation, @limitecredito, COALESCE(@fechacreacion, ''), @puntuacion, @clientegrupoid, COALESCE(@enviaremail, 1), COALESCE(@enviarsms, 1), @clienteProcedenciaID, @fechaactualizacionpuntos, @recomendadoPor)";
-			DbCommand cmd = DatabaseObj.Current.GetSqlStringCommand(sql);
+			using (DbCommand cmd = DatabaseObj.Current.GetSqlStringCommand(sql))
+			{
 				
-			// The key is taken as given from obj.ClienteID, and nothing here generates one, so the
-			// caller sets it before inserting.
-			DatabaseObj.Current.AddParameter(cmd, "@clienteid", DbType.Guid, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.ClienteID);
-			// The sizes, such as 50 for nombre and 100 for apellidos, set the parameter length.
-			// The string is passed without any DBNull conversion, and the empty-string default is
-			// left to COALESCE in the SQL.
-			DatabaseObj.Current.AddParameter(cmd, "@nombre", DbType.String, 50, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Nombre);
-			DatabaseObj.Current.AddParameter(cmd, "@apellidos", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Apellidos);
-			DatabaseObj.Current.AddParameter(cmd, "@nif", DbType.String, 20, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Nif);
-			// Empty nullable value types are sent as DBNull.Value. A null FechaNacimiento binds
-			// NULL, and a date binds that DateTime, boxed to object so both branches of the
-			// conditional share a type.
-			DatabaseObj.Current.AddParameter(cmd, "@fechanacimiento", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.FechaNacimiento.HasValue ?  (object)obj.FechaNacimiento : System.DBNull.Value);
-			DatabaseObj.Current.AddParameter(cmd, "@telefonofijo", DbType.String, 10, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.TelefonoFijo);
-			DatabaseObj.Current.AddParameter(cmd, "@telefonomovil", DbType.String, 10, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.TelefonoMovil);
-			DatabaseObj.Current.AddParameter(cmd, "@email", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Email);
-			DatabaseObj.Current.AddParameter(cmd, "@domicilio", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Domicilio);
-			DatabaseObj.Current.AddParameter(cmd, "@poblacion", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Poblacion);
-			DatabaseObj.Current.AddParameter(cmd, "@cp", DbType.String, 10, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Cp);
-			DatabaseObj.Current.AddParameter(cmd, "@provincia", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Provincia);
-			// Currency with precision 19 and scale 4 carries up to four decimals of the balance,
-			// for example 12.3456.
-			DatabaseObj.Current.AddParameter(cmd, "@saldo", DbType.Currency, 0, ParameterDirection.Input, true, 19, 4, null, DataRowVersion.Current,  obj.Saldo.HasValue ?  (object)obj.Saldo : System.DBNull.Value);
-			DatabaseObj.Current.AddParameter(cmd, "@deseacomunicacion", DbType.Boolean, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.DeseaComunicacion.HasValue ?  (object)obj.DeseaComunicacion : System.DBNull.Value);
-			// Optional reference-type texts use ?? DBNull.Value, so a null Observaciones is stored
-			// as NULL rather than as the empty string the COALESCEd contact fields get. The length
-			// given is very large for the free-text notes.
-			DatabaseObj.Current.AddParameter(cmd, "@observaciones", DbType.String, 1073741823, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (object)(obj.Observaciones ?? (object)DBNull.Value));
-			DatabaseObj.Current.AddParameter(cmd, "@accesoweb", DbType.Boolean, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.AccesoWeb.HasValue ?  (object)obj.AccesoWeb : System.DBNull.Value);
-			DatabaseObj.Current.AddParameter(cmd, "@porcdescuentoproducto", DbType.Double, 0, ParameterDirection.Input, true, 38, 0, null, DataRowVersion.Current, obj.PorcDescuentoProducto.HasValue ?  (object)obj.PorcDescuentoProducto : System.DBNull.Value);
-			DatabaseObj.Current.AddParameter(cmd, "@porcdescuentoservicio", DbType.Double, 0, ParameterDirection.Input, true, 38, 0, null, DataRowVersion.Current, obj.PorcDescuentoServicio.HasValue ?  (object)obj.PorcDescuentoServicio : System.DBNull.Value);
-			DatabaseObj.Current.AddParameter(cmd, "@puntos", DbType.Double, 0, ParameterDirection.Input, true, 38, 0, null, DataRowVersion.Current, obj.Puntos.HasValue ?  (object)obj.Puntos : System.DBNull.Value);
-			DatabaseObj.Current.AddParameter(cmd, "@codigo", DbType.String, 30, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (object)(obj.Codigo ?? (object)DBNull.Value));
-			// Activo, Eliminado and Sexo are plain bool properties, so a value is always bound and
-			// the COALESCE around them never applies for calls from this method.
-			DatabaseObj.Current.AddParameter(cmd, "@activo", DbType.Boolean, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Activo);
-			DatabaseObj.Current.AddParameter(cmd, "@eliminado", DbType.Boolean, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Eliminado);
-			DatabaseObj.Current.AddParameter(cmd, "@sexo", DbType.Boolean, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Sexo);
-			DatabaseObj.Current.AddParameter(cmd, "@facebookid", DbType.String, 50, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (object)(obj.FacebookID ?? (object)DBNull.Value));
-			DatabaseObj.Current.AddParameter(cmd, "@facebooklinked", DbType.Boolean, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.FacebookLinked.HasValue ?  (object)obj.FacebookLinked : System.DBNull.Value);
-			DatabaseObj.Current.AddParameter(cmd, "@facebookinvitation", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.FacebookInvitation.HasValue ?  (object)obj.FacebookInvitation : System.DBNull.Value);
-			DatabaseObj.Current.AddParameter(cmd, "@twitterid", DbType.String, 50, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (object)(obj.TwitterID ?? (object)DBNull.Value));
-			DatabaseObj.Current.AddParameter(cmd, "@twitterlinked", DbType.Boolean, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.TwitterLinked.HasValue ?  (object)obj.TwitterLinked : System.DBNull.Value);
-			DatabaseObj.Current.AddParameter(cmd, "@twitterinvitation", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.TwitterInvitation.HasValue ?  (object)obj.TwitterInvitation : System.DBNull.Value);
-			DatabaseObj.Current.AddParameter(cmd, "@limitecredito", DbType.Decimal, 0, ParameterDirection.Input, true, 18, 0, null, DataRowVersion.Current, obj.LimiteCredito.HasValue ?  (object)obj.LimiteCredito : System.DBNull.Value);
-			DatabaseObj.Current.AddParameter(cmd, "@fechacreacion", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.FechaCreacion);
-			DatabaseObj.Current.AddParameter(cmd, "@puntuacion", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.Puntuacion.HasValue ?  (object)obj.Puntuacion : System.DBNull.Value);
-			DatabaseObj.Current.AddParameter(cmd, "@clientegrupoid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.ClienteGrupoID.HasValue ?  (object)obj.ClienteGrupoID : System.DBNull.Value);
-			// enviarsms and enviaremail are added in the reverse order of the SQL column list.
-			// Parameters are matched by name, so the order of these calls does not change which
-			// column each value reaches.
-			DatabaseObj.Current.AddParameter(cmd, "@enviarsms", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.EnviarSMS.HasValue ?  (object)obj.EnviarSMS : System.DBNull.Value);
-			DatabaseObj.Current.AddParameter(cmd, "@enviaremail", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.EnviarEmail.HasValue ?  (object)obj.EnviarEmail : System.DBNull.Value);
-			DatabaseObj.Current.AddParameter(cmd, "@clienteProcedenciaID", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.ClienteProcedenciaID.HasValue ?  (object)obj.ClienteProcedenciaID : System.DBNull.Value);
-			DatabaseObj.Current.AddParameter(cmd, "@fechaactualizacionpuntos", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.FechaActualizacionPuntos.HasValue ?  (object)obj.FechaActualizacionPuntos : System.DBNull.Value);
-			DatabaseObj.Current.AddParameter(cmd, "@recomendadoPor", DbType.Guid, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (object)obj.RecomendadoPor);
-			// Runs the insert without checking the affected-row count, unlike Update and Delete,
-			// so a failure surfaces only as an exception from the database.
-			DatabaseObj.Current.ExecuteNonQuery(cmd);
+				// The key is taken as given from obj.ClienteID, and nothing here generates one, so the
+				// caller sets it before inserting.
+				DatabaseObj.Current.AddParameter(cmd, "@clienteid", DbType.Guid, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.ClienteID);
+				// The sizes, such as 50 for nombre and 100 for apellidos, set the parameter length.
+				// The string is passed without any DBNull conversion, and the empty-string default is
+				// left to COALESCE in the SQL.
+				DatabaseObj.Current.AddParameter(cmd, "@nombre", DbType.String, 50, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Nombre);
+				DatabaseObj.Current.AddParameter(cmd, "@apellidos", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Apellidos);
+				DatabaseObj.Current.AddParameter(cmd, "@nif", DbType.String, 20, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Nif);
+				// Empty nullable value types are sent as DBNull.Value. A null FechaNacimiento binds
+				// NULL, and a date binds that DateTime, boxed to object so both branches of the
+				// conditional share a type.
+				DatabaseObj.Current.AddParameter(cmd, "@fechanacimiento", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.FechaNacimiento.HasValue ?  (object)obj.FechaNacimiento : System.DBNull.Value);
+				DatabaseObj.Current.AddParameter(cmd, "@telefonofijo", DbType.String, 10, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.TelefonoFijo);
+				DatabaseObj.Current.AddParameter(cmd, "@telefonomovil", DbType.String, 10, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.TelefonoMovil);
+				DatabaseObj.Current.AddParameter(cmd, "@email", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Email);
+				DatabaseObj.Current.AddParameter(cmd, "@domicilio", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Domicilio);
+				DatabaseObj.Current.AddParameter(cmd, "@poblacion", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Poblacion);
+				DatabaseObj.Current.AddParameter(cmd, "@cp", DbType.String, 10, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Cp);
+				DatabaseObj.Current.AddParameter(cmd, "@provincia", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Provincia);
+				// Currency with precision 19 and scale 4 carries up to four decimals of the balance,
+				// for example 12.3456.
+				DatabaseObj.Current.AddParameter(cmd, "@saldo", DbType.Currency, 0, ParameterDirection.Input, true, 19, 4, null, DataRowVersion.Current,  obj.Saldo.HasValue ?  (object)obj.Saldo : System.DBNull.Value);
+				DatabaseObj.Current.AddParameter(cmd, "@deseacomunicacion", DbType.Boolean, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.DeseaComunicacion.HasValue ?  (object)obj.DeseaComunicacion : System.DBNull.Value);
+				// Optional reference-type texts use ?? DBNull.Value, so a null Observaciones is stored
+				// as NULL rather than as the empty string the COALESCEd contact fields get. The length
+				// given is very large for the free-text notes.
+				DatabaseObj.Current.AddParameter(cmd, "@observaciones", DbType.String, 1073741823, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (object)(obj.Observaciones ?? (object)DBNull.Value));
+				DatabaseObj.Current.AddParameter(cmd, "@accesoweb", DbType.Boolean, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.AccesoWeb.HasValue ?  (object)obj.AccesoWeb : System.DBNull.Value);
+				DatabaseObj.Current.AddParameter(cmd, "@porcdescuentoproducto", DbType.Double, 0, ParameterDirection.Input, true, 38, 0, null, DataRowVersion.Current, obj.PorcDescuentoProducto.HasValue ?  (object)obj.PorcDescuentoProducto : System.DBNull.Value);
+				DatabaseObj.Current.AddParameter(cmd, "@porcdescuentoservicio", DbType.Double, 0, ParameterDirection.Input, true, 38, 0, null, DataRowVersion.Current, obj.PorcDescuentoServicio.HasValue ?  (object)obj.PorcDescuentoServicio : System.DBNull.Value);
+				DatabaseObj.Current.AddParameter(cmd, "@puntos", DbType.Double, 0, ParameterDirection.Input, true, 38, 0, null, DataRowVersion.Current, obj.Puntos.HasValue ?  (object)obj.Puntos : System.DBNull.Value);
+				DatabaseObj.Current.AddParameter(cmd, "@codigo", DbType.String, 30, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (object)(obj.Codigo ?? (object)DBNull.Value));
+				// Activo, Eliminado and Sexo are plain bool properties, so a value is always bound and
+				// the COALESCE around them never applies for calls from this method.
+				DatabaseObj.Current.AddParameter(cmd, "@activo", DbType.Boolean, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Activo);
+				DatabaseObj.Current.AddParameter(cmd, "@eliminado", DbType.Boolean, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Eliminado);
+				DatabaseObj.Current.AddParameter(cmd, "@sexo", DbType.Boolean, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Sexo);
+				DatabaseObj.Current.AddParameter(cmd, "@facebookid", DbType.String, 50, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (object)(obj.FacebookID ?? (object)DBNull.Value));
+				DatabaseObj.Current.AddParameter(cmd, "@facebooklinked", DbType.Boolean, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.FacebookLinked.HasValue ?  (object)obj.FacebookLinked : System.DBNull.Value);
+				DatabaseObj.Current.AddParameter(cmd, "@facebookinvitation", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.FacebookInvitation.HasValue ?  (object)obj.FacebookInvitation : System.DBNull.Value);
+				DatabaseObj.Current.AddParameter(cmd, "@twitterid", DbType.String, 50, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (object)(obj.TwitterID ?? (object)DBNull.Value));
+				DatabaseObj.Current.AddParameter(cmd, "@twitterlinked", DbType.Boolean, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.TwitterLinked.HasValue ?  (object)obj.TwitterLinked : System.DBNull.Value);
+				DatabaseObj.Current.AddParameter(cmd, "@twitterinvitation", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.TwitterInvitation.HasValue ?  (object)obj.TwitterInvitation : System.DBNull.Value);
+				DatabaseObj.Current.AddParameter(cmd, "@limitecredito", DbType.Decimal, 0, ParameterDirection.Input, true, 18, 0, null, DataRowVersion.Current, obj.LimiteCredito.HasValue ?  (object)obj.LimiteCredito : System.DBNull.Value);
+				DatabaseObj.Current.AddParameter(cmd, "@fechacreacion", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.FechaCreacion);
+				DatabaseObj.Current.AddParameter(cmd, "@puntuacion", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.Puntuacion.HasValue ?  (object)obj.Puntuacion : System.DBNull.Value);
+				DatabaseObj.Current.AddParameter(cmd, "@clientegrupoid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.ClienteGrupoID.HasValue ?  (object)obj.ClienteGrupoID : System.DBNull.Value);
+				// enviarsms and enviaremail are added in the reverse order of the SQL column list.
+				// Parameters are matched by name, so the order of these calls does not change which
+				// column each value reaches.
+				DatabaseObj.Current.AddParameter(cmd, "@enviarsms", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.EnviarSMS.HasValue ?  (object)obj.EnviarSMS : System.DBNull.Value);
+				DatabaseObj.Current.AddParameter(cmd, "@enviaremail", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.EnviarEmail.HasValue ?  (object)obj.EnviarEmail : System.DBNull.Value);
+				DatabaseObj.Current.AddParameter(cmd, "@clienteProcedenciaID", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.ClienteProcedenciaID.HasValue ?  (object)obj.ClienteProcedenciaID : System.DBNull.Value);
+				DatabaseObj.Current.AddParameter(cmd, "@fechaactualizacionpuntos", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.FechaActualizacionPuntos.HasValue ?  (object)obj.FechaActualizacionPuntos : System.DBNull.Value);
+				DatabaseObj.Current.AddParameter(cmd, "@recomendadoPor", DbType.Guid, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (object)obj.RecomendadoPor);
+				// Runs the insert without checking the affected-row count, unlike Update and Delete,
+				// so a failure surfaces only as an exception from the database.
+				DatabaseObj.Current.ExecuteNonQuery(cmd);
+			}
 
 		}
 
