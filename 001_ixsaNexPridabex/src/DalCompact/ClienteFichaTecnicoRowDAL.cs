@@ -141,17 +141,20 @@ namespace ixsaNex.Pridabex.DalCompact
 				@"INSERT INTO ClienteFichaTecnico (clienteid, fichatecnicoconceptoid, concepto, valor) " +
 				"VALUES (COALESCE(@clienteid, ''), @fichatecnicoconceptoid, COALESCE(@concepto, ''), COALESCE(@valor, ''))";
 
-			var cmd = DatabaseObj.Current.GetSqlStringCommand(SQL);
-			DatabaseObj.Current.AddParameter(cmd, "@clienteid", DbType.Guid, 0, System.Data.ParameterDirection.Input, true, ((System.Byte)(0)), ((System.Byte)(0)), null, System.Data.DataRowVersion.Current, obj.ClienteID);
-			// A null FichaTecnicoConceptoID is converted to DBNull.Value because ADO.NET sends SQL
-			// NULL only for that value.
-			DatabaseObj.Current.AddParameter(cmd, "@fichatecnicoconceptoid", DbType.Int32, 0, System.Data.ParameterDirection.Input, true, ((System.Byte)(10)), ((System.Byte)(0)), null, System.Data.DataRowVersion.Current, obj.FichaTecnicoConceptoID == null ? System.DBNull.Value : (Object)obj.FichaTecnicoConceptoID);
-			// Concepto is declared with size 100 and Valor with 1073741823. These sizes describe
-			// the parameters sent to the provider, not any length check done in this code.
-			DatabaseObj.Current.AddParameter(cmd, "@concepto", DbType.String, 100, System.Data.ParameterDirection.Input, true, ((System.Byte)(0)), ((System.Byte)(0)), null, System.Data.DataRowVersion.Current, obj.Concepto);
-			DatabaseObj.Current.AddParameter(cmd, "@valor", DbType.String, 1073741823, System.Data.ParameterDirection.Input, true, ((System.Byte)(0)), ((System.Byte)(0)), null, System.Data.DataRowVersion.Current, obj.Valor);
+			int result;
+			using (var cmd = DatabaseObj.Current.GetSqlStringCommand(SQL))
+			{
+				DatabaseObj.Current.AddParameter(cmd, "@clienteid", DbType.Guid, 0, System.Data.ParameterDirection.Input, true, ((System.Byte)(0)), ((System.Byte)(0)), null, System.Data.DataRowVersion.Current, obj.ClienteID);
+				// A null FichaTecnicoConceptoID is converted to DBNull.Value because ADO.NET sends SQL
+				// NULL only for that value.
+				DatabaseObj.Current.AddParameter(cmd, "@fichatecnicoconceptoid", DbType.Int32, 0, System.Data.ParameterDirection.Input, true, ((System.Byte)(10)), ((System.Byte)(0)), null, System.Data.DataRowVersion.Current, obj.FichaTecnicoConceptoID == null ? System.DBNull.Value : (Object)obj.FichaTecnicoConceptoID);
+				// Concepto is declared with size 100 and Valor with 1073741823. These sizes describe
+				// the parameters sent to the provider, not any length check done in this code.
+				DatabaseObj.Current.AddParameter(cmd, "@concepto", DbType.String, 100, System.Data.ParameterDirection.Input, true, ((System.Byte)(0)), ((System.Byte)(0)), null, System.Data.DataRowVersion.Current, obj.Concepto);
+				DatabaseObj.Current.AddParameter(cmd, "@valor", DbType.String, 1073741823, System.Data.ParameterDirection.Input, true, ((System.Byte)(0)), ((System.Byte)(0)), null, System.Data.DataRowVersion.Current, obj.Valor);
 
-			int result = DatabaseObj.Current.ExecuteNonQuery(cmd);
+				result = DatabaseObj.Current.ExecuteNonQuery(cmd);
+			}
 			// The new key is taken as the largest ClienteFichaTecnicoID right after the insert and
 			// is written onto obj. That lets the caller pass the object straight to Update, or
 			// build a key for Get or Delete.
@@ -175,7 +178,7 @@ namespace ixsaNex.Pridabex.DalCompact
 				@"UPDATE ClienteFichaTecnico SET " +
 				"clienteid = COALESCE(@clienteid,'0'), " +
 				"fichatecnicoconceptoid = @fichatecnicoconceptoid, " +
-				"concepto = COALESCE(@concepto,'0'), " +
+				"concepto = COALESCE(@concepto,''), " +
 				"valor = COALESCE(@valor,'') " +
 				"WHERE clientefichatecnicoid = @clientefichatecnicoid";
 
