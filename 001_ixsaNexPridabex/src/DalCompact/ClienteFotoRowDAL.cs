@@ -109,25 +109,27 @@ namespace ixsaNex.Pridabex.DalCompact
 			// fallback, so a null photo is stored as NULL.
 			string sql = @"INSERT INTO ClienteFoto (clienteid, fecha, foto) VALUES (COALESCE(@clienteid, ''), COALESCE(@fecha, ''), @foto)";
 
-            DbCommand cmd=DatabaseObj.Current.GetSqlStringCommand(sql);
+            using (DbCommand cmd=DatabaseObj.Current.GetSqlStringCommand(sql))
+            {
 
 
-            DatabaseObj.Current.AddParameter(cmd, "@clienteid", DbType.Guid, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.ClienteID==null?DBNull.Value:(object)obj.ClienteID));	
-            DatabaseObj.Current.AddParameter(cmd, "@fecha", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.Fecha==null?DBNull.Value:(object)obj.Fecha));	
-            DatabaseObj.Current.AddParameter(cmd, "@foto", DbType.Binary, 184320,  ParameterDirection.Input, true, 0, 0, null,DataRowVersion.Current, (obj.Foto==null?DBNull.Value:(object)obj.Foto));	
+                DatabaseObj.Current.AddParameter(cmd, "@clienteid", DbType.Guid, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.ClienteID==null?DBNull.Value:(object)obj.ClienteID));	
+                DatabaseObj.Current.AddParameter(cmd, "@fecha", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.Fecha==null?DBNull.Value:(object)obj.Fecha));	
+                DatabaseObj.Current.AddParameter(cmd, "@foto", DbType.Binary, 184320,  ParameterDirection.Input, true, 0, 0, null,DataRowVersion.Current, (obj.Foto==null?DBNull.Value:(object)obj.Foto));	
 
-			int ret;
-            ret = DatabaseObj.Current.ExecuteNonQuery(cmd);
+				int ret;
+                ret = DatabaseObj.Current.ExecuteNonQuery(cmd);
 
-            // Obtenemos la PK insertada
-            ret = (DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT MAX(ClienteFotoID) FROM ClienteFoto") as int?).Value;
+                // Obtenemos la PK insertada
+                ret = (DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT MAX(ClienteFotoID) FROM ClienteFoto") as int?).Value;
 
 
-            // ret holds the largest ClienteFotoID read right after the insert, so if the table
-            // held keys up to 7 and the new row got 8, obj.ClienteFotoID becomes 8; the as int?
-            // cast gives null for a DBNull result and .Value then throws
-            // InvalidOperationException.
-            obj.ClienteFotoID = ret;
+                // ret holds the largest ClienteFotoID read right after the insert, so if the table
+                // held keys up to 7 and the new row got 8, obj.ClienteFotoID becomes 8; the as int?
+                // cast gives null for a DBNull result and .Value then throws
+                // InvalidOperationException.
+                obj.ClienteFotoID = ret;
+            }
 
         }
 		
