@@ -84,12 +84,19 @@ namespace ixsaNex.Pridabex.DalCompact
 									"VALUES (@clienteProcedenciaID, COALESCE(@nombre, ''))";
 				dbCommand = DatabaseObj.Current.GetSqlStringCommand(sql);
 			
-			DatabaseObj.Current.AddParameter(dbCommand, "@clienteProcedenciaID", DbType.Guid, 0, ParameterDirection.Input, true, 0x0, 0x0, null, DataRowVersion.Current, obj.ClienteProcedenciaID);
+			DatabaseObj.Current.AddParameter(dbCommand, "@clienteProcedenciaID", DbType.Int32, 0, ParameterDirection.Input, true, 0x0, 0x0, null, DataRowVersion.Current, obj.ClienteProcedenciaID);
 			// A null Nombre reaches the SQL as NULL, and COALESCE turns it into an empty string,
 			// so this insert never stores NULL in nombre.
 			DatabaseObj.Current.AddParameter(dbCommand, "@nombre", DbType.String, 1073741823, ParameterDirection.Input, true, 0x0, 0x0, null, DataRowVersion.Current, obj.Nombre);
 			int res;
-			res = DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+			try
+			{
+				res = DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+			}
+			finally
+			{
+				dbCommand.Dispose();
+			}
 				
 				// The new ID is taken as the largest ID in the table after the insert. It
 				// overwrites the row count from the line above and is then written back to obj.
