@@ -89,22 +89,24 @@ namespace ixsaNex.Pridabex.DalCompact
             // flag and the expiry date go in unchanged, so a null there is stored as NULL.
             string sqlCommand = "INSERT INTO ClientePuntosMovimiento (clienteid, fechahora, puntos, ticketID, IsPuntosCaducados, FechaCaducado) VALUES (COALESCE(@clienteid, ''), COALESCE(@fechahora, ''), COALESCE(@puntos, '0'), @ticketid, @ispuntoscaducados, @fechacaducado)";
 
-            DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(sqlCommand);
+            using (DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(sqlCommand))
+            {
 
-            DatabaseObj.Current.AddParameter(dbCommand, "@clienteid", DbType.Guid, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.ClienteID);
-            DatabaseObj.Current.AddParameter(dbCommand, "@fechahora", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.FechaHora);
-            DatabaseObj.Current.AddParameter(dbCommand, "@puntos", DbType.Double, 0, ParameterDirection.Input, true, 38, 0, null, DataRowVersion.Current, obj.Puntos);
-            // Passing DBNull.Value explicitly is what stores NULL; with a ticket of 42, the boxed
-            // value 42 is bound instead.
-            DatabaseObj.Current.AddParameter(dbCommand, "@ticketid", DbType.Int32, 0, ParameterDirection.Input, true, 38, 0, null, DataRowVersion.Current, obj.TicketID.HasValue ? (object)obj.TicketID : DBNull.Value);
-            DatabaseObj.Current.AddParameter(dbCommand, "@ispuntoscaducados", DbType.Boolean, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.IsPuntosCaducados);
-            DatabaseObj.Current.AddParameter(dbCommand, "@fechacaducado", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.FechaCaducado.HasValue ? (object)obj.FechaCaducado.Value : DBNull.Value);
+                DatabaseObj.Current.AddParameter(dbCommand, "@clienteid", DbType.Guid, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.ClienteID);
+                DatabaseObj.Current.AddParameter(dbCommand, "@fechahora", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.FechaHora);
+                DatabaseObj.Current.AddParameter(dbCommand, "@puntos", DbType.Double, 0, ParameterDirection.Input, true, 38, 0, null, DataRowVersion.Current, obj.Puntos);
+                // Passing DBNull.Value explicitly is what stores NULL; with a ticket of 42, the boxed
+                // value 42 is bound instead.
+                DatabaseObj.Current.AddParameter(dbCommand, "@ticketid", DbType.Int32, 0, ParameterDirection.Input, true, 38, 0, null, DataRowVersion.Current, obj.TicketID.HasValue ? (object)obj.TicketID : DBNull.Value);
+                DatabaseObj.Current.AddParameter(dbCommand, "@ispuntoscaducados", DbType.Boolean, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.IsPuntosCaducados);
+                DatabaseObj.Current.AddParameter(dbCommand, "@fechacaducado", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.FechaCaducado.HasValue ? (object)obj.FechaCaducado.Value : DBNull.Value);
 
-            int recordsAffected = DatabaseObj.Current.ExecuteNonQuery(dbCommand);
-            // The new key is read back as the table's largest key, which matches the inserted row
-            // only if keys grow and no other insert happens in between.
-            recordsAffected = (int)DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT MAX(ClientePuntosMovimientoID) FROM ClientePuntosMovimiento");
-            obj.ClientePuntosMovimientoID = recordsAffected;
+                int recordsAffected = DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+                // The new key is read back as the table's largest key, which matches the inserted row
+                // only if keys grow and no other insert happens in between.
+                recordsAffected = (int)DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT MAX(ClientePuntosMovimientoID) FROM ClientePuntosMovimiento");
+                obj.ClientePuntosMovimientoID = recordsAffected;
+            }
 		}
 
 		/// <summary>
