@@ -80,20 +80,22 @@ namespace ixsaNex.Pridabex.DalCompact
 			// DBNull, stored as NULL, and mapped back to null by Read.
 			const string sqlInsert = "INSERT INTO ClienteSaldoMovimiento (clienteid, fechahora, importe, concepto, ticketID) VALUES (COALESCE(@clienteid, ''), COALESCE(@fechahora, ''), COALESCE(@importe, '0'), COALESCE(@concepto, ''), @ticketid)";
 
-			DbCommand cmdInsert = DatabaseObj.Current.GetSqlStringCommand( sqlInsert );
-			DatabaseObj.Current.AddParameter( cmdInsert, "@clienteid", DbType.Guid, 0, ParameterDirection.Input, true, 0, 0, "", DataRowVersion.Current, obj.ClienteID );
-			DatabaseObj.Current.AddParameter( cmdInsert, "@fechahora", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, "", DataRowVersion.Current, obj.FechaHora );
-			// Importe is sent as Currency with precision 19 and scale 4, like the amounts in
-			// TicketPagoRowDAL.
-			DatabaseObj.Current.AddParameter( cmdInsert, "@importe", DbType.Currency, 0, ParameterDirection.Input, true, 19, 4, "", DataRowVersion.Current, obj.Importe );
-			DatabaseObj.Current.AddParameter( cmdInsert, "@concepto", DbType.String, 0, ParameterDirection.Input, true, 19, 4, "", DataRowVersion.Current, obj.Concepto );
-			DatabaseObj.Current.AddParameter( cmdInsert, "@ticketid", DbType.Int32, 0, ParameterDirection.Input, true, 38, 0, "", DataRowVersion.Current,(obj.TicketID==null)?DBNull.Value:(object)obj.TicketID );
-			// The row count from the insert is discarded, and ret is reused for the key.
-			int ret = DatabaseObj.Current.ExecuteNonQuery( cmdInsert);
-			// The new key is the largest ClienteSaldoMovimientoID once the row exists, and it is
-			// assigned back into obj. For example, if that maximum is 120,
-			// obj.ClienteSaldoMovimientoID becomes 120.
-			ret = (int)DatabaseObj.Current.ExecuteScalar(System.Data.CommandType.Text, "SELECT MAX(ClienteSaldoMovimientoID) FROM ClienteSaldoMovimiento");			obj.ClienteSaldoMovimientoID = ret;
+			using( DbCommand cmdInsert = DatabaseObj.Current.GetSqlStringCommand( sqlInsert ) )
+			{
+				DatabaseObj.Current.AddParameter( cmdInsert, "@clienteid", DbType.Guid, 0, ParameterDirection.Input, true, 0, 0, "", DataRowVersion.Current, obj.ClienteID );
+				DatabaseObj.Current.AddParameter( cmdInsert, "@fechahora", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, "", DataRowVersion.Current, obj.FechaHora );
+				// Importe is sent as Currency with precision 19 and scale 4, like the amounts in
+				// TicketPagoRowDAL.
+				DatabaseObj.Current.AddParameter( cmdInsert, "@importe", DbType.Currency, 0, ParameterDirection.Input, true, 19, 4, "", DataRowVersion.Current, obj.Importe );
+				DatabaseObj.Current.AddParameter( cmdInsert, "@concepto", DbType.String, 0, ParameterDirection.Input, true, 19, 4, "", DataRowVersion.Current, obj.Concepto );
+				DatabaseObj.Current.AddParameter( cmdInsert, "@ticketid", DbType.Int32, 0, ParameterDirection.Input, true, 38, 0, "", DataRowVersion.Current,(obj.TicketID==null)?DBNull.Value:(object)obj.TicketID );
+				// The row count from the insert is discarded, and ret is reused for the key.
+				int ret = DatabaseObj.Current.ExecuteNonQuery( cmdInsert);
+				// The new key is the largest ClienteSaldoMovimientoID once the row exists, and it is
+				// assigned back into obj. For example, if that maximum is 120,
+				// obj.ClienteSaldoMovimientoID becomes 120.
+				ret = (int)DatabaseObj.Current.ExecuteScalar(System.Data.CommandType.Text, "SELECT MAX(ClienteSaldoMovimientoID) FROM ClienteSaldoMovimiento");			obj.ClienteSaldoMovimientoID = ret;
+			}
 		}
 
 		/// <summary>
