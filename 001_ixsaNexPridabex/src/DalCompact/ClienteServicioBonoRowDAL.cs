@@ -91,23 +91,25 @@ namespace ixsaNex.Pridabex.DalCompact
             // line go in as given, so their nulls stay NULL.
             string sqlCommand = "INSERT INTO ClienteServicioBono (clienteid, servicioid, bonoid, numusos, numusosrealizados, fechacaducidad, ticketLineaID) VALUES (COALESCE(@clienteid, ''), @servicioid, COALESCE(@bonoid, '0'), COALESCE(@numusos, '0'), COALESCE(@numusosrealizados, '0'), @fechacaducidad, @ticketlineaid)";
 
-            DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(sqlCommand);
+            using (DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(sqlCommand))
+            {
 
-            DatabaseObj.Current.AddParameter(dbCommand, "@clienteid", DbType.Guid, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.ClienteID);
-            // A null ServicioID is sent as DBNull.Value so the column is stored as NULL; a value
-            // such as 5 is boxed and bound as a 64-bit integer.
-            DatabaseObj.Current.AddParameter(dbCommand, "@servicioid", DbType.Int64, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.ServicioID.HasValue ? (object)obj.ServicioID : DBNull.Value);
-            DatabaseObj.Current.AddParameter(dbCommand, "@bonoid", DbType.Int64, 0, ParameterDirection.Input, true, 19, 0, null, DataRowVersion.Current, obj.BonoID);
-            DatabaseObj.Current.AddParameter(dbCommand, "@numusos", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.NumUsos);
-            DatabaseObj.Current.AddParameter(dbCommand, "@numusosrealizados", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.NumUsosRealizados);
-            DatabaseObj.Current.AddParameter(dbCommand, "@fechacaducidad", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.FechaCaducidad.HasValue ? (object)obj.FechaCaducidad : DBNull.Value);
-            DatabaseObj.Current.AddParameter(dbCommand, "@ticketlineaid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.TicketLineaID.HasValue ? (object)obj.TicketLineaID : DBNull.Value);
+                DatabaseObj.Current.AddParameter(dbCommand, "@clienteid", DbType.Guid, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.ClienteID);
+                // A null ServicioID is sent as DBNull.Value so the column is stored as NULL; a value
+                // such as 5 is boxed and bound as a 64-bit integer.
+                DatabaseObj.Current.AddParameter(dbCommand, "@servicioid", DbType.Int64, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.ServicioID.HasValue ? (object)obj.ServicioID : DBNull.Value);
+                DatabaseObj.Current.AddParameter(dbCommand, "@bonoid", DbType.Int64, 0, ParameterDirection.Input, true, 19, 0, null, DataRowVersion.Current, obj.BonoID);
+                DatabaseObj.Current.AddParameter(dbCommand, "@numusos", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.NumUsos);
+                DatabaseObj.Current.AddParameter(dbCommand, "@numusosrealizados", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.NumUsosRealizados);
+                DatabaseObj.Current.AddParameter(dbCommand, "@fechacaducidad", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.FechaCaducidad.HasValue ? (object)obj.FechaCaducidad : DBNull.Value);
+                DatabaseObj.Current.AddParameter(dbCommand, "@ticketlineaid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.TicketLineaID.HasValue ? (object)obj.TicketLineaID : DBNull.Value);
 
-            int recordsAffected = DatabaseObj.Current.ExecuteNonQuery(dbCommand);
-            // The key written back is the table's largest key after the insert, which is the new
-            // voucher's key only if keys grow and no other insert runs in between.
-            recordsAffected = (int)DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT MAX(ClienteServicioBonoID) FROM ClienteServicioBono");
-            obj.ClienteServicioBonoID = recordsAffected;
+                int recordsAffected = DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+                // The key written back is the table's largest key after the insert, which is the new
+                // voucher's key only if keys grow and no other insert runs in between.
+                recordsAffected = (int)DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT MAX(ClienteServicioBonoID) FROM ClienteServicioBono");
+                obj.ClienteServicioBonoID = recordsAffected;
+            }
 		}
 
 		/// <summary>
