@@ -78,17 +78,19 @@ namespace ixsaNex.Pridabex.DalCompact
 			// database to assign.
 			const string sqlInsert = "INSERT INTO ConsumoProducto (empleadoid, fechahora, productoid, cantidad) VALUES (COALESCE(@empleadoid, ''), COALESCE(@fechahora, ''), COALESCE(@productoid, '0'), COALESCE(@cantidad, '0'))";
 
-			DbCommand cmdInsert = DatabaseObj.Current.GetSqlStringCommand( sqlInsert );
-			// The GUID and DateTime parameters carry no size or precision. The Int64 parameter
-			// uses precision 19, the digit count of Int64.MaxValue (9223372036854775807).
-			DatabaseObj.Current.AddParameter( cmdInsert, "@empleadoid", DbType.Guid, 0, ParameterDirection.Input, true, 0, 0, "", DataRowVersion.Current, obj.EmpleadoID );
-			DatabaseObj.Current.AddParameter( cmdInsert, "@fechahora", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, "", DataRowVersion.Current, obj.FechaHora );
-			DatabaseObj.Current.AddParameter( cmdInsert, "@productoid", DbType.Int64, 0, ParameterDirection.Input, true, 19, 0, "", DataRowVersion.Current, obj.ProductoID );
-			DatabaseObj.Current.AddParameter( cmdInsert, "@cantidad", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, "", DataRowVersion.Current, obj.Cantidad );
-			int ret = DatabaseObj.Current.ExecuteNonQuery( cmdInsert);
-			// After the insert, the largest ConsumoProductoID becomes the object's key. For
-			// example, if that maximum is 42, obj.ConsumoProductoID is set to 42.
-			ret = (int)DatabaseObj.Current.ExecuteScalar(System.Data.CommandType.Text, "SELECT MAX(ConsumoProductoID) FROM ConsumoProducto");			obj.ConsumoProductoID = ret;
+			using( DbCommand cmdInsert = DatabaseObj.Current.GetSqlStringCommand( sqlInsert ) )
+			{
+				// The GUID and DateTime parameters carry no size or precision. The Int64 parameter
+				// uses precision 19, the digit count of Int64.MaxValue (9223372036854775807).
+				DatabaseObj.Current.AddParameter( cmdInsert, "@empleadoid", DbType.Guid, 0, ParameterDirection.Input, true, 0, 0, "", DataRowVersion.Current, obj.EmpleadoID );
+				DatabaseObj.Current.AddParameter( cmdInsert, "@fechahora", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, "", DataRowVersion.Current, obj.FechaHora );
+				DatabaseObj.Current.AddParameter( cmdInsert, "@productoid", DbType.Int64, 0, ParameterDirection.Input, true, 19, 0, "", DataRowVersion.Current, obj.ProductoID );
+				DatabaseObj.Current.AddParameter( cmdInsert, "@cantidad", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, "", DataRowVersion.Current, obj.Cantidad );
+				int ret = DatabaseObj.Current.ExecuteNonQuery( cmdInsert);
+				// After the insert, the largest ConsumoProductoID becomes the object's key. For
+				// example, if that maximum is 42, obj.ConsumoProductoID is set to 42.
+				ret = (int)DatabaseObj.Current.ExecuteScalar(System.Data.CommandType.Text, "SELECT MAX(ConsumoProductoID) FROM ConsumoProducto");			obj.ConsumoProductoID = ret;
+			}
 		}
 
 		/// <summary>
