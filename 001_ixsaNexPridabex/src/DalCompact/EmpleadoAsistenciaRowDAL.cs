@@ -120,11 +120,13 @@ namespace ixsaNex.Pridabex.DalCompact
 			
             
             
-            DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(sqlQuery);
-			DatabaseObj.Current.AddParameter(dbCommand, "@empleadoid", DbType.Guid, 0, ParameterDirection.Input, true, 0, 0, "", DataRowVersion.Current, obj.EmpleadoID);
-			DatabaseObj.Current.AddParameter(dbCommand, "@fechaentrada", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, "", DataRowVersion.Current, obj.FechaEntrada);
-			DatabaseObj.Current.AddParameter(dbCommand, "@fechasalida", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, "", DataRowVersion.Current, obj.FechaSalida);
-			DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+            using(DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(sqlQuery))
+			{
+				DatabaseObj.Current.AddParameter(dbCommand, "@empleadoid", DbType.Guid, 0, ParameterDirection.Input, true, 0, 0, "", DataRowVersion.Current, obj.EmpleadoID);
+				DatabaseObj.Current.AddParameter(dbCommand, "@fechaentrada", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, "", DataRowVersion.Current, obj.FechaEntrada);
+				DatabaseObj.Current.AddParameter(dbCommand, "@fechasalida", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, "", DataRowVersion.Current, obj.FechaSalida);
+				DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+			}
 		}
 
 		/// <summary>
