@@ -85,15 +85,17 @@ namespace ixsaNex.Pridabex.DalCompact
             string sql =
                 "INSERT INTO EmpleadoComision (empleadoid, departamentoid, importeminimo, porcproducto, porcservicio) VALUES (COALESCE(@empleadoid, ''), @departamentoid, @importeminimo, @porcproducto, @porcservicio)";
             DbCommand cmd;
-            cmd = DatabaseObj.Current.GetSqlStringCommand(sql);
-            DatabaseObj.Current.AddParameter(cmd, "@empleadoid", DbType.Guid, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.EmpleadoID);
-            DatabaseObj.Current.AddParameter(cmd, "@departamentoid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.DepartamentoID == null ? DBNull.Value : (object) obj.DepartamentoID);
-            // ImporteMinimo is described as Currency with precision 19 and scale 4, meaning up to
-            // 19 digits with 4 after the decimal point.
-            DatabaseObj.Current.AddParameter(cmd, "@importeminimo", DbType.Currency, 0, ParameterDirection.Input, true, 19, 4, null, DataRowVersion.Current, obj.ImporteMinimo == null ? DBNull.Value : (object) obj.ImporteMinimo);
-            DatabaseObj.Current.AddParameter(cmd, "@porcproducto", DbType.Double, 0, ParameterDirection.Input, true, 38, 0, null, DataRowVersion.Current, obj.PorcProducto == null ? DBNull.Value : (object) obj.PorcProducto);
-            DatabaseObj.Current.AddParameter(cmd, "@porcservicio", DbType.Double, 0, ParameterDirection.Input, true, 38, 0, null, DataRowVersion.Current, obj.PorcServicio == null ? DBNull.Value : (object) obj.PorcServicio);
-            var result = DatabaseObj.Current.ExecuteNonQuery(cmd);
+            using (cmd = DatabaseObj.Current.GetSqlStringCommand(sql))
+            {
+                DatabaseObj.Current.AddParameter(cmd, "@empleadoid", DbType.Guid, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.EmpleadoID);
+                DatabaseObj.Current.AddParameter(cmd, "@departamentoid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.DepartamentoID == null ? DBNull.Value : (object) obj.DepartamentoID);
+                // ImporteMinimo is described as Currency with precision 19 and scale 4, meaning up to
+                // 19 digits with 4 after the decimal point.
+                DatabaseObj.Current.AddParameter(cmd, "@importeminimo", DbType.Currency, 0, ParameterDirection.Input, true, 19, 4, null, DataRowVersion.Current, obj.ImporteMinimo == null ? DBNull.Value : (object) obj.ImporteMinimo);
+                DatabaseObj.Current.AddParameter(cmd, "@porcproducto", DbType.Double, 0, ParameterDirection.Input, true, 38, 0, null, DataRowVersion.Current, obj.PorcProducto == null ? DBNull.Value : (object) obj.PorcProducto);
+                DatabaseObj.Current.AddParameter(cmd, "@porcservicio", DbType.Double, 0, ParameterDirection.Input, true, 38, 0, null, DataRowVersion.Current, obj.PorcServicio == null ? DBNull.Value : (object) obj.PorcServicio);
+                var result = DatabaseObj.Current.ExecuteNonQuery(cmd);
+            }
 
             int lastId;
             // Takes the highest EmpleadoComisionID in the table as the new row's key. For example,
