@@ -94,18 +94,19 @@ namespace ixsaNex.Pridabex.DalCompact
         {
             string sql =
                 "INSERT INTO EmpleadoHorario (empleadoid, dia, horainicio, horafin, horainicio2, horafin2) VALUES (@empleadoid, COALESCE(@dia, '0'), COALESCE(@horainicio, ''), COALESCE(@horafin, ''), @horainicio2, @horafin2)";
-            DbCommand cmd;
-            cmd = DatabaseObj.Current.GetSqlStringCommand(sql);
-            // A null EmpleadoID is sent as DBNull.Value because an ADO.NET parameter whose Value
-            // is null is not sent as SQL NULL. The second start and end below use the same
-            // mapping.
-            DatabaseObj.Current.AddParameter(cmd, "@empleadoid", DbType.Guid, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.EmpleadoID == null ? DBNull.Value : (object) obj.EmpleadoID);
-            DatabaseObj.Current.AddParameter(cmd, "@dia", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.Dia);
-            DatabaseObj.Current.AddParameter(cmd, "@horainicio", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.HoraInicio);
-            DatabaseObj.Current.AddParameter(cmd, "@horafin", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.HoraFin);
-            DatabaseObj.Current.AddParameter(cmd, "@horainicio2", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.HoraInicio2 == null ? DBNull.Value : (object) obj.HoraInicio2);
-            DatabaseObj.Current.AddParameter(cmd, "@horafin2", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.HoraFin2 == null ? DBNull.Value : (object) obj.HoraFin2);
-            var result = DatabaseObj.Current.ExecuteNonQuery(cmd);
+            using (DbCommand cmd = DatabaseObj.Current.GetSqlStringCommand(sql))
+            {
+                // A null EmpleadoID is sent as DBNull.Value because an ADO.NET parameter whose Value
+                // is null is not sent as SQL NULL. The second start and end below use the same
+                // mapping.
+                DatabaseObj.Current.AddParameter(cmd, "@empleadoid", DbType.Guid, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.EmpleadoID == null ? DBNull.Value : (object) obj.EmpleadoID);
+                DatabaseObj.Current.AddParameter(cmd, "@dia", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.Dia);
+                DatabaseObj.Current.AddParameter(cmd, "@horainicio", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.HoraInicio);
+                DatabaseObj.Current.AddParameter(cmd, "@horafin", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.HoraFin);
+                DatabaseObj.Current.AddParameter(cmd, "@horainicio2", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.HoraInicio2 == null ? DBNull.Value : (object) obj.HoraInicio2);
+                DatabaseObj.Current.AddParameter(cmd, "@horafin2", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.HoraFin2 == null ? DBNull.Value : (object) obj.HoraFin2);
+                var result = DatabaseObj.Current.ExecuteNonQuery(cmd);
+            }
 
             int lastId;
             // The new key is taken as the table's current maximum ID. For example, if rows 3 and 8
