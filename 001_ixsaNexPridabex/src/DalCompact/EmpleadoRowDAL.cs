@@ -79,10 +79,12 @@ using ixsaNex.Pridabex.Biz.Data;
             obj.Sexo	= dr.GetBoolean(20);
             obj.Activo	= dr.GetBoolean(21);
             obj.Eliminado	= dr.GetBoolean(22);
-            // When the color column is NULL no assignment happens, so obj keeps whatever Color
-            // value it held before the call.
+            // When the color column is NULL, Color is set to null like the other optional
+            // columns.
             if (!dr.IsDBNull(23)) {
             obj.Color	= dr.GetString(23);
+            } else {
+            obj.Color = null;
             }
         }
 
@@ -152,42 +154,43 @@ using ixsaNex.Pridabex.Biz.Data;
             // falls back to the literal given there. The optional columns apodo, fechanacimiento,
             // foto, escliente, saldo, codigo and color take the parameter as is and may be stored
             // as NULL.
-            DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(sql);
-            // Each AddParameter call gives type, size, direction, nullability, precision, scale,
-            // source column, row version and finally the value. Parameters are matched by name,
-            // not by position in the SQL.
-            DatabaseObj.Current.AddParameter(dbCommand, "@empleadoid", DbType.Guid, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.EmpleadoID);
-            DatabaseObj.Current.AddParameter(dbCommand, "@nombre", DbType.String, 50, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Nombre);
-            DatabaseObj.Current.AddParameter(dbCommand, "@apellidos", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Apellidos);
-            // ADO.NET does not send a plain null parameter value as SQL NULL, so each optional
-            // value is converted to DBNull.Value explicitly.
-            DatabaseObj.Current.AddParameter(dbCommand, "@apodo", DbType.String, 50, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.Apodo == null) ? DBNull.Value : (object)obj.Apodo);
-            DatabaseObj.Current.AddParameter(dbCommand, "@nif", DbType.String, 20, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Nif);
-            DatabaseObj.Current.AddParameter(dbCommand, "@numsegsocial", DbType.String, 15, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.NumSegSocial);
-            // The nullable date is cast to object so both branches of the conditional share one
-            // type; a nullable that holds a value boxes to the plain DateTime.
-            DatabaseObj.Current.AddParameter(dbCommand, "@fechanacimiento", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.FechaNacimiento != null) ? (object)obj.FechaNacimiento : DBNull.Value);
-            DatabaseObj.Current.AddParameter(dbCommand, "@telefonofijo", DbType.String, 10, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.TelefonoFijo);
-            DatabaseObj.Current.AddParameter(dbCommand, "@telefonomovil", DbType.String, 10, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.TelefonoMovil);
-            DatabaseObj.Current.AddParameter(dbCommand, "@email", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Email);
-            DatabaseObj.Current.AddParameter(dbCommand, "@domicilio", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Domicilio);
-            DatabaseObj.Current.AddParameter(dbCommand, "@municipio", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Municipio);
-            DatabaseObj.Current.AddParameter(dbCommand, "@cp", DbType.String, 10, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Cp);
-            DatabaseObj.Current.AddParameter(dbCommand, "@provincia", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Provincia);
-            DatabaseObj.Current.AddParameter(dbCommand, "@foto", DbType.Binary, 184320, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.Foto == null) ? DBNull.Value : (object)obj.Foto);
-            DatabaseObj.Current.AddParameter(dbCommand, "@escliente", DbType.Boolean, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.EsCliente != null) ? (object)obj.EsCliente : DBNull.Value);
-            DatabaseObj.Current.AddParameter(dbCommand, "@perfilseguridadid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.PerfilSeguridadID);
-            DatabaseObj.Current.AddParameter(dbCommand, "@password", DbType.String, 255, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Password);
-            // The balance is sent as DbType.Currency with precision 19 and scale 4; a null balance
-            // becomes DBNull and stores NULL.
-            DatabaseObj.Current.AddParameter(dbCommand, "@saldo", DbType.Currency, 0, ParameterDirection.Input, true, 19, 4, null, DataRowVersion.Current, (obj.Saldo != null) ? (object)obj.Saldo : DBNull.Value);
-            DatabaseObj.Current.AddParameter(dbCommand, "@codigo", DbType.String, 30, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.Codigo == null) ? DBNull.Value : (object)obj.Codigo);
-            DatabaseObj.Current.AddParameter(dbCommand, "@sexo", DbType.Boolean, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Sexo);
-            DatabaseObj.Current.AddParameter(dbCommand, "@activo", DbType.Boolean, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Activo);
-            DatabaseObj.Current.AddParameter(dbCommand, "@eliminado", DbType.Boolean, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Eliminado);
-            DatabaseObj.Current.AddParameter(dbCommand, "@color", DbType.String, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Color);
-            // Runs once with no transaction of its own, so each insert stands alone.
-            DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+            using (DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(sql)) {
+                // Each AddParameter call gives type, size, direction, nullability, precision, scale,
+                // source column, row version and finally the value. Parameters are matched by name,
+                // not by position in the SQL.
+                DatabaseObj.Current.AddParameter(dbCommand, "@empleadoid", DbType.Guid, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.EmpleadoID);
+                DatabaseObj.Current.AddParameter(dbCommand, "@nombre", DbType.String, 50, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Nombre);
+                DatabaseObj.Current.AddParameter(dbCommand, "@apellidos", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Apellidos);
+                // ADO.NET does not send a plain null parameter value as SQL NULL, so each optional
+                // value is converted to DBNull.Value explicitly.
+                DatabaseObj.Current.AddParameter(dbCommand, "@apodo", DbType.String, 50, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.Apodo == null) ? DBNull.Value : (object)obj.Apodo);
+                DatabaseObj.Current.AddParameter(dbCommand, "@nif", DbType.String, 20, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Nif);
+                DatabaseObj.Current.AddParameter(dbCommand, "@numsegsocial", DbType.String, 15, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.NumSegSocial);
+                // The nullable date is cast to object so both branches of the conditional share one
+                // type; a nullable that holds a value boxes to the plain DateTime.
+                DatabaseObj.Current.AddParameter(dbCommand, "@fechanacimiento", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.FechaNacimiento != null) ? (object)obj.FechaNacimiento : DBNull.Value);
+                DatabaseObj.Current.AddParameter(dbCommand, "@telefonofijo", DbType.String, 10, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.TelefonoFijo);
+                DatabaseObj.Current.AddParameter(dbCommand, "@telefonomovil", DbType.String, 10, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.TelefonoMovil);
+                DatabaseObj.Current.AddParameter(dbCommand, "@email", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Email);
+                DatabaseObj.Current.AddParameter(dbCommand, "@domicilio", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Domicilio);
+                DatabaseObj.Current.AddParameter(dbCommand, "@municipio", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Municipio);
+                DatabaseObj.Current.AddParameter(dbCommand, "@cp", DbType.String, 10, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Cp);
+                DatabaseObj.Current.AddParameter(dbCommand, "@provincia", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Provincia);
+                DatabaseObj.Current.AddParameter(dbCommand, "@foto", DbType.Binary, 184320, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.Foto == null) ? DBNull.Value : (object)obj.Foto);
+                DatabaseObj.Current.AddParameter(dbCommand, "@escliente", DbType.Boolean, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.EsCliente != null) ? (object)obj.EsCliente : DBNull.Value);
+                DatabaseObj.Current.AddParameter(dbCommand, "@perfilseguridadid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.PerfilSeguridadID);
+                DatabaseObj.Current.AddParameter(dbCommand, "@password", DbType.String, 255, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Password);
+                // The balance is sent as DbType.Currency with precision 19 and scale 4; a null balance
+                // becomes DBNull and stores NULL.
+                DatabaseObj.Current.AddParameter(dbCommand, "@saldo", DbType.Currency, 0, ParameterDirection.Input, true, 19, 4, null, DataRowVersion.Current, (obj.Saldo != null) ? (object)obj.Saldo : DBNull.Value);
+                DatabaseObj.Current.AddParameter(dbCommand, "@codigo", DbType.String, 30, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.Codigo == null) ? DBNull.Value : (object)obj.Codigo);
+                DatabaseObj.Current.AddParameter(dbCommand, "@sexo", DbType.Boolean, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Sexo);
+                DatabaseObj.Current.AddParameter(dbCommand, "@activo", DbType.Boolean, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Activo);
+                DatabaseObj.Current.AddParameter(dbCommand, "@eliminado", DbType.Boolean, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Eliminado);
+                DatabaseObj.Current.AddParameter(dbCommand, "@color", DbType.String, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.Color == null) ? DBNull.Value : (object)obj.Color);
+                // Runs once with no transaction of its own, so each insert stands alone.
+                DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+            }
 		}
 
 		/// <summary>
@@ -228,7 +231,7 @@ using ixsaNex.Pridabex.Biz.Data;
                     DatabaseObj.Current.AddParameter(dbCommand, "@sexo", DbType.Boolean, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Sexo);
                     DatabaseObj.Current.AddParameter(dbCommand, "@activo", DbType.Boolean, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Activo);
                     DatabaseObj.Current.AddParameter(dbCommand, "@eliminado", DbType.Boolean, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Eliminado);
-                    DatabaseObj.Current.AddParameter(dbCommand, "@color", DbType.String, 255, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Color);
+                    DatabaseObj.Current.AddParameter(dbCommand, "@color", DbType.String, 255, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.Color == null) ? DBNull.Value : (object)obj.Color);
                     // Any count other than 1 throws; the using block still disposes the command,
                     // and the caller sees the exception rather than the count.
                     if (DatabaseObj.Current.ExecuteNonQuery(dbCommand) != 1)
