@@ -83,16 +83,18 @@ namespace ixsaNex.Pridabex.DalCompact
 			const string sql = 
 				@"INSERT INTO EmpleadoSaldoMovimientoConcepto (nombre) VALUES (COALESCE(@nombre, ''))";
 
-			DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(sql);
+			using (DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(sql))
+			{
 
-			DatabaseObj.Current.AddParameter(dbCommand, "@nombre", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, System.Data.DataRowVersion.Current, obj.Nombre);
+				DatabaseObj.Current.AddParameter(dbCommand, "@nombre", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, System.Data.DataRowVersion.Current, obj.Nombre);
 
-			int result;
-			result = DatabaseObj.Current.ExecuteNonQuery(dbCommand);
-			// Reads back the new ID as the largest concept ID present. For example, with concepts
-			// 1 to 5 already stored and the new one given 6, MAX yields 6 and obj receives it.
-			result = ((int?)DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT MAX(EmpleadoSaldoMovimientoConceptoID) FROM EmpleadoSaldoMovimientoConcepto")).Value;
-			obj.EmpleadoSaldoMovimientoConceptoID = result;
+				int result;
+				result = DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+				// Reads back the new ID as the largest concept ID present. For example, with concepts
+				// 1 to 5 already stored and the new one given 6, MAX yields 6 and obj receives it.
+				result = ((int?)DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT MAX(EmpleadoSaldoMovimientoConceptoID) FROM EmpleadoSaldoMovimientoConcepto")).Value;
+				obj.EmpleadoSaldoMovimientoConceptoID = result;
+			}
         }
 
 		/// <summary>
@@ -102,7 +104,7 @@ namespace ixsaNex.Pridabex.DalCompact
 		public static void Update(EmpleadoSaldoMovimientoConceptoRow obj)
 		{
 			const string sql = 
-				@"UPDATE EmpleadoSaldoMovimientoConcepto SET nombre = COALESCE(@nombre,'0') WHERE empleadosaldomovimientoconceptoid = @empleadosaldomovimientoconceptoid";
+				@"UPDATE EmpleadoSaldoMovimientoConcepto SET nombre = COALESCE(@nombre,'') WHERE empleadosaldomovimientoconceptoid = @empleadosaldomovimientoconceptoid";
 			using (DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(sql))
 			{
 				DatabaseObj.Current.AddParameter(dbCommand, "@empleadosaldomovimientoconceptoid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, System.Data.DataRowVersion.Current, obj.EmpleadoSaldoMovimientoConceptoID);
