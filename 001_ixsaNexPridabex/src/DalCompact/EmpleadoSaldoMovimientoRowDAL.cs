@@ -95,27 +95,29 @@ namespace ixsaNex.Pridabex.DalCompact
 			const string sql = 
 				@"INSERT INTO EmpleadoSaldoMovimiento (empleadoid, fechahora, importe, basecalculo, empleadosaldomovimientoconceptoid, concepto, ticketID) VALUES (COALESCE(@empleadoid, ''), COALESCE(@fechahora, ''), COALESCE(@importe, '0'), @basecalculo, COALESCE(@empleadosaldomovimientoconceptoid, '0'), COALESCE(@concepto, ''), @ticketID)";
 
-			DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(sql);
+			using (DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(sql))
+			{
 
-			DatabaseObj.Current.AddParameter(dbCommand, "@empleadoid", DbType.Guid, 0, ParameterDirection.Input, true, 0, 0, null, System.Data.DataRowVersion.Current, obj.EmpleadoID);
-			DatabaseObj.Current.AddParameter(dbCommand, "@fechahora", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, System.Data.DataRowVersion.Current, obj.FechaHora);
-			DatabaseObj.Current.AddParameter(dbCommand, "@importe", DbType.Currency, 0, ParameterDirection.Input, true, 19, 4, null, System.Data.DataRowVersion.Current, obj.Importe);
-			// A Basecalculo without a value is sent as DBNull, so the column stores NULL, which
-			// Read turns back into null.
-			DatabaseObj.Current.AddParameter(dbCommand, "@basecalculo", DbType.Currency, 0, ParameterDirection.Input, true, 19, 4, null, System.Data.DataRowVersion.Current, obj.Basecalculo.HasValue ? (object)obj.Basecalculo : System.DBNull.Value);
-			DatabaseObj.Current.AddParameter(dbCommand, "@empleadosaldomovimientoconceptoid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, System.Data.DataRowVersion.Current, obj.EmpleadoSaldoMovimientoConceptoID);
-			DatabaseObj.Current.AddParameter(dbCommand, "@concepto", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, System.Data.DataRowVersion.Current, obj.Concepto);
-			// TicketID follows the same rule: no value means NULL in the table and null again
-			// after Read.
-			DatabaseObj.Current.AddParameter(dbCommand, "@ticketID", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, System.Data.DataRowVersion.Current, obj.TicketID.HasValue ? (object)obj.TicketID.Value : System.DBNull.Value);
+				DatabaseObj.Current.AddParameter(dbCommand, "@empleadoid", DbType.Guid, 0, ParameterDirection.Input, true, 0, 0, null, System.Data.DataRowVersion.Current, obj.EmpleadoID);
+				DatabaseObj.Current.AddParameter(dbCommand, "@fechahora", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, System.Data.DataRowVersion.Current, obj.FechaHora);
+				DatabaseObj.Current.AddParameter(dbCommand, "@importe", DbType.Currency, 0, ParameterDirection.Input, true, 19, 4, null, System.Data.DataRowVersion.Current, obj.Importe);
+				// A Basecalculo without a value is sent as DBNull, so the column stores NULL, which
+				// Read turns back into null.
+				DatabaseObj.Current.AddParameter(dbCommand, "@basecalculo", DbType.Currency, 0, ParameterDirection.Input, true, 19, 4, null, System.Data.DataRowVersion.Current, obj.Basecalculo.HasValue ? (object)obj.Basecalculo : System.DBNull.Value);
+				DatabaseObj.Current.AddParameter(dbCommand, "@empleadosaldomovimientoconceptoid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, System.Data.DataRowVersion.Current, obj.EmpleadoSaldoMovimientoConceptoID);
+				DatabaseObj.Current.AddParameter(dbCommand, "@concepto", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, System.Data.DataRowVersion.Current, obj.Concepto);
+				// TicketID follows the same rule: no value means NULL in the table and null again
+				// after Read.
+				DatabaseObj.Current.AddParameter(dbCommand, "@ticketID", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, System.Data.DataRowVersion.Current, obj.TicketID.HasValue ? (object)obj.TicketID.Value : System.DBNull.Value);
 
-			int result;
-			result = DatabaseObj.Current.ExecuteNonQuery(dbCommand);
-			// The new ID is taken as the highest ID in the table after the insert. For example, if
-			// the largest existing ID was 41 and the new row received 42, MAX returns 42 and that
-			// value is stored on obj.
-			result = ((int?)DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT MAX(EmpleadoSaldoMovimientoID) FROM EmpleadoSaldoMovimiento")).Value;
-			obj.EmpleadoSaldoMovimientoID = result;
+				int result;
+				result = DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+				// The new ID is taken as the highest ID in the table after the insert. For example, if
+				// the largest existing ID was 41 and the new row received 42, MAX returns 42 and that
+				// value is stored on obj.
+				result = ((int?)DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT MAX(EmpleadoSaldoMovimientoID) FROM EmpleadoSaldoMovimiento")).Value;
+				obj.EmpleadoSaldoMovimientoID = result;
+			}
         }
 
 		/// <summary>
@@ -125,7 +127,7 @@ namespace ixsaNex.Pridabex.DalCompact
 		public static void Update(EmpleadoSaldoMovimientoRow obj)
 		{
 			const string sql = 
-				@"UPDATE EmpleadoSaldoMovimiento SET empleadoid = COALESCE(@empleadoid,'0'), fechahora = COALESCE(@fechahora,''), importe = COALESCE(@importe,''), basecalculo = @basecalculo, empleadosaldomovimientoconceptoid = COALESCE(@empleadosaldomovimientoconceptoid,'0'), concepto = COALESCE(@concepto,'0'), ticketID = @ticketID WHERE empleadosaldomovimientoid = @empleadosaldomovimientoid";
+				@"UPDATE EmpleadoSaldoMovimiento SET empleadoid = COALESCE(@empleadoid,'0'), fechahora = COALESCE(@fechahora,''), importe = COALESCE(@importe,''), basecalculo = @basecalculo, empleadosaldomovimientoconceptoid = COALESCE(@empleadosaldomovimientoconceptoid,'0'), concepto = COALESCE(@concepto,''), ticketID = @ticketID WHERE empleadosaldomovimientoid = @empleadosaldomovimientoid";
 			using (DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(sql))
 			{
 				DatabaseObj.Current.AddParameter(dbCommand, "@empleadosaldomovimientoid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, System.Data.DataRowVersion.Current, obj.EmpleadoSaldoMovimientoID);
