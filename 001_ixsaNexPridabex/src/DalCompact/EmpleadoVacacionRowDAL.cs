@@ -55,11 +55,12 @@ namespace ixsaNex.Pridabex.DalCompact
         {
             string sql =
                 "INSERT INTO EmpleadoVacacion (empleadoid, fecha) VALUES (COALESCE(@empleadoid, ''), COALESCE(@fecha, ''))";
-            DbCommand cmd;
-            cmd = DatabaseObj.Current.GetSqlStringCommand(sql);
-            DatabaseObj.Current.AddParameter(cmd, "@empleadoid", DbType.Guid, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.EmpleadoID);
-            DatabaseObj.Current.AddParameter(cmd, "@fecha", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Fecha);
-            var result = DatabaseObj.Current.ExecuteNonQuery(cmd);
+            using (DbCommand cmd = DatabaseObj.Current.GetSqlStringCommand(sql))
+            {
+                DatabaseObj.Current.AddParameter(cmd, "@empleadoid", DbType.Guid, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.EmpleadoID);
+                DatabaseObj.Current.AddParameter(cmd, "@fecha", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Fecha);
+                var result = DatabaseObj.Current.ExecuteNonQuery(cmd);
+            }
 
             int lastId;
             // The table's maximum ID becomes obj's key. For example, if the insert created ID 15
