@@ -121,33 +121,35 @@ namespace ixsaNex.Pridabex.DalCompact
             DbCommand cmd = null;
             const string commandText = @"INSERT INTO Empresa (empresaid, nombre, direccion, poblacion, ciudad, cp, cif, telefono, codigo) VALUES (COALESCE(@empresaid, ''), COALESCE(@nombre, ''), COALESCE(@direccion, ''), COALESCE(@poblacion, ''), COALESCE(@ciudad, ''), COALESCE(@cp, ''), COALESCE(@cif, ''), @telefono, COALESCE(@codigo, ''))";
             
-            cmd = DatabaseObj.Current.GetSqlStringCommand(commandText);
-            DatabaseObj.Current.AddParameter( cmd, "@empresaid", DbType.Guid, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.EmpresaID );
-            // The string parameter sizes are 100 for names and places, 10 for cp and telefono, 20
-            // for cif and 50 for codigo; Update uses the same sizes.
-            DatabaseObj.Current.AddParameter( cmd, "@nombre", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Nombre );
-            DatabaseObj.Current.AddParameter( cmd, "@direccion", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Direccion );
-            DatabaseObj.Current.AddParameter( cmd, "@poblacion", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Poblacion );
-            DatabaseObj.Current.AddParameter( cmd, "@ciudad", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Ciudad );
-            DatabaseObj.Current.AddParameter( cmd, "@cp", DbType.String, 10, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Cp );
-            DatabaseObj.Current.AddParameter( cmd, "@cif", DbType.String, 20, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Cif );
-            
-            // Telefono is the one column sent as NULL when the object holds null, matching the
-            // null check in Read.
-            if ( obj.Telefono == null ) 
+            using (cmd = DatabaseObj.Current.GetSqlStringCommand(commandText))
             {
-                DatabaseObj.Current.AddParameter( cmd, "@telefono", DbType.String, 10, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, DBNull.Value );
-            }
-            else
-            {
-                DatabaseObj.Current.AddParameter( cmd, "@telefono", DbType.String, 10, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Telefono );
-            }
+                DatabaseObj.Current.AddParameter( cmd, "@empresaid", DbType.Guid, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.EmpresaID );
+                // The string parameter sizes are 100 for names and places, 10 for cp and telefono, 20
+                // for cif and 50 for codigo; Update uses the same sizes.
+                DatabaseObj.Current.AddParameter( cmd, "@nombre", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Nombre );
+                DatabaseObj.Current.AddParameter( cmd, "@direccion", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Direccion );
+                DatabaseObj.Current.AddParameter( cmd, "@poblacion", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Poblacion );
+                DatabaseObj.Current.AddParameter( cmd, "@ciudad", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Ciudad );
+                DatabaseObj.Current.AddParameter( cmd, "@cp", DbType.String, 10, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Cp );
+                DatabaseObj.Current.AddParameter( cmd, "@cif", DbType.String, 20, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Cif );
             
-            DatabaseObj.Current.AddParameter( cmd, "@codigo", DbType.String, 50, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Codigo );
+                // Telefono is the one column sent as NULL when the object holds null, matching the
+                // null check in Read.
+                if ( obj.Telefono == null ) 
+                {
+                    DatabaseObj.Current.AddParameter( cmd, "@telefono", DbType.String, 10, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, DBNull.Value );
+                }
+                else
+                {
+                    DatabaseObj.Current.AddParameter( cmd, "@telefono", DbType.String, 10, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Telefono );
+                }
+            
+                DatabaseObj.Current.AddParameter( cmd, "@codigo", DbType.String, 50, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Codigo );
                 
-            // Runs the insert on the shared database; the caller already knows the key, so, unlike
-            // the numeric tables, no MAX query follows.
-            DatabaseObj.Current.ExecuteNonQuery(cmd);
+                // Runs the insert on the shared database; the caller already knows the key, so, unlike
+                // the numeric tables, no MAX query follows.
+                DatabaseObj.Current.ExecuteNonQuery(cmd);
+            }
         }
             
         public static void Update(EmpresaRow obj)
