@@ -100,23 +100,25 @@ namespace ixsaNex.Pridabex.DalCompact
             int lastInserted;            
             const string commandText = @"INSERT INTO FichaTecnicoConcepto (nombre, automatico) VALUES (COALESCE(@nombre, ''), @automatico)";
             
-            cmd = DatabaseObj.Current.GetSqlStringCommand(commandText);
-            DatabaseObj.Current.AddParameter( cmd, "@nombre", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Nombre );
+            using (cmd = DatabaseObj.Current.GetSqlStringCommand(commandText))
+            {
+                DatabaseObj.Current.AddParameter( cmd, "@nombre", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Nombre );
             
-            // A null Automatico is sent as DBNull so the column stores NULL, which Read turns back
-            // into null.
-            if ( obj.Automatico == null ) 
-            {
-                dbObj = DBNull.Value;
-            }
-            else
-            {
-                dbObj = obj.Automatico;
-            }
-            DatabaseObj.Current.AddParameter( cmd, "@automatico", DbType.Boolean, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, dbObj );
+                // A null Automatico is sent as DBNull so the column stores NULL, which Read turns back
+                // into null.
+                if ( obj.Automatico == null ) 
+                {
+                    dbObj = DBNull.Value;
+                }
+                else
+                {
+                    dbObj = obj.Automatico;
+                }
+                DatabaseObj.Current.AddParameter( cmd, "@automatico", DbType.Boolean, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, dbObj );
                 
-            // Ejecutamos y obtenemos nuevo ID
-            DatabaseObj.Current.ExecuteNonQuery(cmd);
+                // Ejecutamos y obtenemos nuevo ID
+                DatabaseObj.Current.ExecuteNonQuery(cmd);
+            }
             // The new key is taken as the largest ID after the insert, so this relies on the new
             // row having the highest ID: with rows 1 and 2 present and a new row 3, MAX returns 3
             // and obj gets 3.
@@ -128,7 +130,7 @@ namespace ixsaNex.Pridabex.DalCompact
             
         public static void Update(FichaTecnicoConceptoRow obj)
         {
-            const string commandText = @"UPDATE FichaTecnicoConcepto SET nombre = COALESCE(@nombre,'0'), automatico = @automatico WHERE fichatecnicoconceptoid = @fichatecnicoconceptoid";
+            const string commandText = @"UPDATE FichaTecnicoConcepto SET nombre = COALESCE(@nombre,''), automatico = @automatico WHERE fichatecnicoconceptoid = @fichatecnicoconceptoid";
             
             using (DbCommand cmd = DatabaseObj.Current.GetSqlStringCommand(commandText))
             {
