@@ -129,21 +129,23 @@ namespace ixsaNex.Pridabex.DalCompact
 			    ")"
 			    ;
 
-			DbCommand cmdInsert = DatabaseObj.Current.GetSqlStringCommand(insertQuery);
+			using (DbCommand cmdInsert = DatabaseObj.Current.GetSqlStringCommand(insertQuery))
+			{
 
-			DatabaseObj.Current.AddParameter(cmdInsert,"@nombre", DbType.String , 50, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.Nombre );
-			// Both percentage parameters carry precision 38 and scale 0, here and in Update.
-			DatabaseObj.Current.AddParameter(cmdInsert,"@porciva", DbType.Double , 0, ParameterDirection.Input, true, ((byte)(38)), ((byte)(0)), null, DataRowVersion.Current, obj.PorcIVA );
-			DatabaseObj.Current.AddParameter(cmdInsert,"@porcre", DbType.Double , 0, ParameterDirection.Input, true, ((byte)(38)), ((byte)(0)), null, DataRowVersion.Current, obj.PorcRE );
+				DatabaseObj.Current.AddParameter(cmdInsert,"@nombre", DbType.String , 50, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.Nombre );
+				// Both percentage parameters carry precision 38 and scale 0, here and in Update.
+				DatabaseObj.Current.AddParameter(cmdInsert,"@porciva", DbType.Double , 0, ParameterDirection.Input, true, ((byte)(38)), ((byte)(0)), null, DataRowVersion.Current, obj.PorcIVA );
+				DatabaseObj.Current.AddParameter(cmdInsert,"@porcre", DbType.Double , 0, ParameterDirection.Input, true, ((byte)(38)), ((byte)(0)), null, DataRowVersion.Current, obj.PorcRE );
 
-			int result = DatabaseObj.Current.ExecuteNonQuery(cmdInsert);
-			// The new key is read back as the largest ImpuestoID, which assumes keys increase with
-			// each insert; Value throws InvalidOperationException if no Int32 comes back.
-			var identResult = DatabaseObj.Current.ExecuteScalar(System.Data.CommandType.Text, "SELECT MAX(ImpuestoID) FROM Impuesto") as int?;
-			result = identResult.Value;
-			// Writing the key back lets this object be used with Update, whose WHERE clause
-			// matches on ImpuestoID.
-			obj.ImpuestoID = result;
+				int result = DatabaseObj.Current.ExecuteNonQuery(cmdInsert);
+				// The new key is read back as the largest ImpuestoID, which assumes keys increase with
+				// each insert; Value throws InvalidOperationException if no Int32 comes back.
+				var identResult = DatabaseObj.Current.ExecuteScalar(System.Data.CommandType.Text, "SELECT MAX(ImpuestoID) FROM Impuesto") as int?;
+				result = identResult.Value;
+				// Writing the key back lets this object be used with Update, whose WHERE clause
+				// matches on ImpuestoID.
+				obj.ImpuestoID = result;
+			}
 		}
 
 		/// <summary>
@@ -155,7 +157,7 @@ namespace ixsaNex.Pridabex.DalCompact
 		{
  			const string updateQuery = 
 			    "UPDATE Impuesto SET " +
-	            "nombre = COALESCE(@nombre,'0'), " +
+	            "nombre = COALESCE(@nombre,''), " +
 	            "porciva = COALESCE(@porciva,''), " +
 	            "porcre = COALESCE(@porcre,'0') " +
 			    "WHERE " +
