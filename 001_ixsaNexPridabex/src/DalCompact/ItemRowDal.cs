@@ -91,14 +91,16 @@ namespace ixsaNex.Pridabex.DalCompact
 			text = "INSERT INTO Item " +
 				"(itemid, productoid, servicioid, bonoid) VALUES " +
 				"(COALESCE(@itemid, '0'), @productoid, @servicioid, @bonoid)";
-			DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(text);
-			DatabaseObj.Current.AddParameter(dbCommand, "@itemid", DbType.Int64, 0, ParameterDirection.Input, true, 19, 0, null, DataRowVersion.Current, obj.ItemID);
-			DatabaseObj.Current.AddParameter(dbCommand, "@productoid", DbType.Int64, 0, ParameterDirection.Input, true, 19, 0, null, DataRowVersion.Current, obj.ProductoID.HasValue ? ((object)obj.ProductoID) : System.DBNull.Value);
-			DatabaseObj.Current.AddParameter(dbCommand, "@servicioid", DbType.Int64, 0, ParameterDirection.Input, true, 19, 0, null, DataRowVersion.Current, obj.ServicioID.HasValue ? ((object)obj.ServicioID) : System.DBNull.Value);
-			DatabaseObj.Current.AddParameter(dbCommand, "@bonoid", DbType.Int64, 0, ParameterDirection.Input, true, 19, 0, null, DataRowVersion.Current, obj.BonoID.HasValue ? ((object)obj.BonoID) : System.DBNull.Value);
-			// The affected-row count is not checked here, unlike Update and Delete, and obj is
-			// left as it was.
-			DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+			using (DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(text))
+			{
+				DatabaseObj.Current.AddParameter(dbCommand, "@itemid", DbType.Int64, 0, ParameterDirection.Input, true, 19, 0, null, DataRowVersion.Current, obj.ItemID);
+				DatabaseObj.Current.AddParameter(dbCommand, "@productoid", DbType.Int64, 0, ParameterDirection.Input, true, 19, 0, null, DataRowVersion.Current, obj.ProductoID.HasValue ? ((object)obj.ProductoID) : System.DBNull.Value);
+				DatabaseObj.Current.AddParameter(dbCommand, "@servicioid", DbType.Int64, 0, ParameterDirection.Input, true, 19, 0, null, DataRowVersion.Current, obj.ServicioID.HasValue ? ((object)obj.ServicioID) : System.DBNull.Value);
+				DatabaseObj.Current.AddParameter(dbCommand, "@bonoid", DbType.Int64, 0, ParameterDirection.Input, true, 19, 0, null, DataRowVersion.Current, obj.BonoID.HasValue ? ((object)obj.BonoID) : System.DBNull.Value);
+				// The affected-row count is not checked here, unlike Update and Delete, and obj is
+				// left as it was.
+				DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+			}
 		}
 
 		public static void Update(ItemRow obj)
