@@ -104,25 +104,26 @@ namespace ixsaNex.Pridabex.DalCompact {
 			// COALESCE stores '0' for any value that arrives as NULL. itemTarifaID is left out so
 			// the database assigns it.
 			string sqlCmd = "INSERT INTO ItemTarifa (itemid, tarifaid, pvp) VALUES (COALESCE(@itemid, '0'), COALESCE(@tarifaid, '0'), COALESCE(@pvp, '0'))";
-			DbCommand dbCmd = DatabaseObj.Current.GetSqlStringCommand(sqlCmd);
-			DatabaseObj.Current.AddParameter(dbCmd, "@itemid", DbType.Int64, 0, ParameterDirection.Input, true, 19, 0, null, DataRowVersion.Current, obj.ItemID);
-			DatabaseObj.Current.AddParameter(dbCmd, "@tarifaid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.TarifaID);
-			// Currency with precision 19 and scale 4 carries the price to four decimal places, so
-			// a price of 12.5 is sent as 12.5000.
-			DatabaseObj.Current.AddParameter(dbCmd, "@pvp", DbType.Currency, 0, ParameterDirection.Input, true, 19, 4, null, DataRowVersion.Current, obj.Pvp);
+			using (DbCommand dbCmd = DatabaseObj.Current.GetSqlStringCommand(sqlCmd)) {
+				DatabaseObj.Current.AddParameter(dbCmd, "@itemid", DbType.Int64, 0, ParameterDirection.Input, true, 19, 0, null, DataRowVersion.Current, obj.ItemID);
+				DatabaseObj.Current.AddParameter(dbCmd, "@tarifaid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.TarifaID);
+				// Currency with precision 19 and scale 4 carries the price to four decimal places, so
+				// a price of 12.5 is sent as 12.5000.
+				DatabaseObj.Current.AddParameter(dbCmd, "@pvp", DbType.Currency, 0, ParameterDirection.Input, true, 19, 4, null, DataRowVersion.Current, obj.Pvp);
 
-			#endregion
+				#endregion
 
-			int result;
-			// The new row must exist before the MAX query below runs, or the previous key would be
-			// read back.
-			result = DatabaseObj.Current.ExecuteNonQuery(dbCmd);
+				int result;
+				// The new row must exist before the MAX query below runs, or the previous key would be
+				// read back.
+				result = DatabaseObj.Current.ExecuteNonQuery(dbCmd);
 
-			// get back the primary key value
-			result = (int) DatabaseObj.Current.ExecuteScalar(System.Data.CommandType.Text, "SELECT MAX(ItemTarifaID) FROM ItemTarifa");
-			// The new key is taken to be the largest in the table. For example, with prices 1 to
-			// 40 stored, the insert creates 41 and that value is set on obj.
-			obj.ItemTarifaID = result;
+				// get back the primary key value
+				result = (int) DatabaseObj.Current.ExecuteScalar(System.Data.CommandType.Text, "SELECT MAX(ItemTarifaID) FROM ItemTarifa");
+				// The new key is taken to be the largest in the table. For example, with prices 1 to
+				// 40 stored, the insert creates 41 and that value is set on obj.
+				obj.ItemTarifaID = result;
+			}
 		}
 
 		#endregion
