@@ -123,7 +123,7 @@ namespace ixsaNex.Pridabex.DalCompact
 		/// </summary>
 		public static void Update( ListadosRow obj )
 		{
-			string sSQL = "UPDATE Listados SET nombremostrar = COALESCE(@nombremostrar,'0'), nombretabla = COALESCE(@nombretabla,'') WHERE listadoid = @listadoid";
+			string sSQL = "UPDATE Listados SET nombremostrar = COALESCE(@nombremostrar,''), nombretabla = COALESCE(@nombretabla,'') WHERE listadoid = @listadoid";
 
 			using ( DbCommand cmd = DatabaseObj.Current.GetSqlStringCommand( sSQL ) )
 			{
