@@ -82,10 +82,11 @@ namespace ixsaNex.Pridabex.DalCompact {
             // Unlike CampaignCliente, the id is part of the INSERT, so the caller chooses MedioID
             // and nothing is read back after the statement runs.
             string commandString = @"INSERT INTO Medio (medioid, nombre) VALUES (COALESCE(@medioid, '0'), COALESCE(@nombre, ''))";
-            DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(commandString);
-            DatabaseObj.Current.AddParameter(dbCommand, "@medioid", DbType.Int16, 0, ParameterDirection.Input, true, 5, 0, null, DataRowVersion.Current, obj.MedioID);
-            DatabaseObj.Current.AddParameter(dbCommand, "@nombre", DbType.String, 50, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Nombre);
-            DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+            using (DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(commandString)) {
+                DatabaseObj.Current.AddParameter(dbCommand, "@medioid", DbType.Int16, 0, ParameterDirection.Input, true, 5, 0, null, DataRowVersion.Current, obj.MedioID);
+                DatabaseObj.Current.AddParameter(dbCommand, "@nombre", DbType.String, 50, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Nombre);
+                DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+            }
         }
 
         /// <summary>
@@ -95,7 +96,7 @@ namespace ixsaNex.Pridabex.DalCompact {
         public static void Update(MedioRow obj) {
             // Only nombre is changed; medioid is the lookup key, so giving a Medio a different id
             // takes a Delete followed by an Insert.
-            string commandString = @"UPDATE Medio SET nombre = COALESCE(@nombre,'0') WHERE medioid = @medioid";
+            string commandString = @"UPDATE Medio SET nombre = COALESCE(@nombre,'') WHERE medioid = @medioid";
             using (DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(commandString)) {
                 DatabaseObj.Current.AddParameter(dbCommand, "@medioid", DbType.Int16, 0, ParameterDirection.Input, true, 5, 0, null, DataRowVersion.Current, obj.MedioID);
                 DatabaseObj.Current.AddParameter(dbCommand, "@nombre", DbType.String, 50, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Nombre);
