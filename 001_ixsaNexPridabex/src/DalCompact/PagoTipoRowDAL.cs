@@ -116,19 +116,21 @@ namespace ixsaNex.Pridabex.DalCompact
 			    ")"
 			    ;
 
-			DbCommand cmdInsert = DatabaseObj.Current.GetSqlStringCommand(insertQuery);
+			using (DbCommand cmdInsert = DatabaseObj.Current.GetSqlStringCommand(insertQuery))
+			{
 
-			// The name parameter is sized to 50 characters.
-			DatabaseObj.Current.AddParameter(cmdInsert,"@nombre", DbType.String , 50, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.Nombre );
+				// The name parameter is sized to 50 characters.
+				DatabaseObj.Current.AddParameter(cmdInsert,"@nombre", DbType.String , 50, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.Nombre );
 
-			int result = DatabaseObj.Current.ExecuteNonQuery(cmdInsert);
-			// The new key is taken as the largest PagoTipoID after the insert, which assumes keys
-			// increase; Value throws if the result is not a non-null Int32.
-			var identResult = DatabaseObj.Current.ExecuteScalar(System.Data.CommandType.Text, "SELECT MAX(PagoTipoID) FROM PagoTipo") as int?;
-			result = identResult.Value;
-			// With its key set, the object can go straight to Update, whose WHERE clause matches
-			// on PagoTipoID.
-			obj.PagoTipoID = result;
+				int result = DatabaseObj.Current.ExecuteNonQuery(cmdInsert);
+				// The new key is taken as the largest PagoTipoID after the insert, which assumes keys
+				// increase; Value throws if the result is not a non-null Int32.
+				var identResult = DatabaseObj.Current.ExecuteScalar(System.Data.CommandType.Text, "SELECT MAX(PagoTipoID) FROM PagoTipo") as int?;
+				result = identResult.Value;
+				// With its key set, the object can go straight to Update, whose WHERE clause matches
+				// on PagoTipoID.
+				obj.PagoTipoID = result;
+			}
 		}
 
 		/// <summary>
@@ -140,7 +142,7 @@ namespace ixsaNex.Pridabex.DalCompact
 		{
  			const string updateQuery = 
 			    "UPDATE PagoTipo SET " +
-	            "nombre = COALESCE(@nombre,'0') " +
+	            "nombre = COALESCE(@nombre,'') " +
 			    "WHERE " +
 			    "pagotipoid = @pagotipoid"
 			    ;
