@@ -97,12 +97,14 @@ namespace ixsaNex.Pridabex.DalCompact
             // the parameter sizes are 50 and 150.
             const string commandText = @"INSERT INTO ParametroSistema (nombre, valor) VALUES (COALESCE(@nombre, ''), COALESCE(@valor, ''))";
             
-            cmd = DatabaseObj.Current.GetSqlStringCommand(commandText);
-            DatabaseObj.Current.AddParameter( cmd, "@nombre", DbType.String, 50, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Nombre );
-            DatabaseObj.Current.AddParameter( cmd, "@valor", DbType.String, 150, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Valor );
+            using (cmd = DatabaseObj.Current.GetSqlStringCommand(commandText))
+            {
+                DatabaseObj.Current.AddParameter( cmd, "@nombre", DbType.String, 50, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Nombre );
+                DatabaseObj.Current.AddParameter( cmd, "@valor", DbType.String, 150, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Valor );
                 
-            // Ejecutamos y obtenemos nuevo ID
-            DatabaseObj.Current.ExecuteNonQuery(cmd);
+                // Ejecutamos y obtenemos nuevo ID
+                DatabaseObj.Current.ExecuteNonQuery(cmd);
+            }
             // Takes the largest ID after the insert as the new key; with rows 4 and 5 plus the new
             // row 6, obj ends up with 6. The cast to int needs MAX to return a number, so the
             // table must hold at least one row at this point.
@@ -118,7 +120,7 @@ namespace ixsaNex.Pridabex.DalCompact
         /// </summary>
         public static void Update(ParametroSistemaRow obj)
         {
-            const string commandText = @"UPDATE ParametroSistema SET nombre = COALESCE(@nombre,'0'), valor = COALESCE(@valor,'') WHERE parametrosistemaid = @parametrosistemaid";
+            const string commandText = @"UPDATE ParametroSistema SET nombre = COALESCE(@nombre,''), valor = COALESCE(@valor,'') WHERE parametrosistemaid = @parametrosistemaid";
             
             using (DbCommand cmd = DatabaseObj.Current.GetSqlStringCommand(commandText))
             {
