@@ -76,19 +76,21 @@ namespace ixsaNex.Pridabex.DalCompact
             DbCommand sqlStringCommand;
             int newID;
             string commandText = "INSERT INTO PedidoProveedorEntradaEstado (estado) VALUES (COALESCE(@estado, ''))";
-            sqlStringCommand = DatabaseObj.Current.GetSqlStringCommand(commandText);
-            DatabaseObj.Current.AddParameter(sqlStringCommand, "@estado", DbType.String, 10, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Estado);
-            newID = DatabaseObj.Current.ExecuteNonQuery(sqlStringCommand);
+            using (sqlStringCommand = DatabaseObj.Current.GetSqlStringCommand(commandText))
+            {
+                DatabaseObj.Current.AddParameter(sqlStringCommand, "@estado", DbType.String, 10, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Estado);
+                newID = DatabaseObj.Current.ExecuteNonQuery(sqlStringCommand);
+            }
             // Reads the largest id back as the new row's key and stores it in obj.
             newID = (DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT MAX(PedidoProveedorEntradaEstadoID) FROM PedidoProveedorEntradaEstado") as int?).Value;
             obj.PedidoProveedorEntradaEstadoID = newID;
         }
         /// <summary>
-        /// A null Estado is replaced here by the text '0'.
+        /// A null Estado is stored as an empty string, as in Insert.
         /// </summary>
         public static void Update(PedidoProveedorEntradaEstadoRow obj)
         {
-            string commandText = "UPDATE PedidoProveedorEntradaEstado SET estado = COALESCE(@estado,'0') WHERE pedidoproveedorentradaestadoid = @pedidoproveedorentradaestadoid";
+            string commandText = "UPDATE PedidoProveedorEntradaEstado SET estado = COALESCE(@estado,'') WHERE pedidoproveedorentradaestadoid = @pedidoproveedorentradaestadoid";
             using (DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(commandText))
             {
                 DatabaseObj.Current.AddParameter(dbCommand, "@pedidoproveedorentradaestadoid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.PedidoProveedorEntradaEstadoID);
