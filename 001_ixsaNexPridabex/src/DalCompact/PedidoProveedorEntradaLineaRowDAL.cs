@@ -121,30 +121,32 @@ namespace ixsaNex.Pridabex.DalCompact
             // The key column is left out so the database assigns it. Each COALESCE replaces a null
             // parameter with the literal '0' before storing it.
             string strInsertCmd = "INSERT INTO PedidoProveedorEntradaLinea (pedidoentradaid, productoid, cantidad, coste, porciva, porcre, descuento, subtotal) VALUES (COALESCE(@pedidoentradaid, '0'), COALESCE(@productoid, '0'), COALESCE(@cantidad, '0'), COALESCE(@coste, '0'), COALESCE(@porciva, '0'), COALESCE(@porcre, '0'), COALESCE(@descuento, '0'), COALESCE(@subtotal, '0'))";
-            insertCmd = ixsaNex.Pridabex.Biz.Data.DatabaseObj.Current.GetSqlStringCommand(strInsertCmd);
+            using (insertCmd = ixsaNex.Pridabex.Biz.Data.DatabaseObj.Current.GetSqlStringCommand(strInsertCmd))
+            {
 
-            // The arguments after the type are size, direction, nullable, precision, scale, source
-            // column, row version and value. The integer IDs use precision 10 and 19, the doubles
-            // 38, and the two Currency values precision 19 with 4 decimal places.
-            ixsaNex.Pridabex.Biz.Data.DatabaseObj.Current.AddParameter(insertCmd, "@pedidoentradaid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.PedidoEntradaID);
-            ixsaNex.Pridabex.Biz.Data.DatabaseObj.Current.AddParameter(insertCmd, "@productoid", DbType.Int64, 0, ParameterDirection.Input, true, 19, 0, null, DataRowVersion.Current, obj.ProductoID);
-            ixsaNex.Pridabex.Biz.Data.DatabaseObj.Current.AddParameter(insertCmd, "@cantidad", DbType.Double, 0, ParameterDirection.Input, true, 38, 0, null, DataRowVersion.Current, obj.Cantidad);
-            ixsaNex.Pridabex.Biz.Data.DatabaseObj.Current.AddParameter(insertCmd, "@coste", DbType.Currency, 0, ParameterDirection.Input, true, 19, 4, null, DataRowVersion.Current, obj.Coste);
-            ixsaNex.Pridabex.Biz.Data.DatabaseObj.Current.AddParameter(insertCmd, "@porciva", DbType.Double, 0, ParameterDirection.Input, true, 38, 0, null, DataRowVersion.Current, obj.PorcIva);
-            ixsaNex.Pridabex.Biz.Data.DatabaseObj.Current.AddParameter(insertCmd, "@porcre", DbType.Double, 0, ParameterDirection.Input, true, 38, 0, null, DataRowVersion.Current, obj.PorcRE);
-            ixsaNex.Pridabex.Biz.Data.DatabaseObj.Current.AddParameter(insertCmd, "@descuento", DbType.Double, 0, ParameterDirection.Input, true, 38, 0, null, DataRowVersion.Current, obj.Descuento);
-            ixsaNex.Pridabex.Biz.Data.DatabaseObj.Current.AddParameter(insertCmd, "@subtotal", DbType.Currency, 0, ParameterDirection.Input, true, 19, 4, null, DataRowVersion.Current, obj.SubTotal);
-            int resultado = ixsaNex.Pridabex.Biz.Data.DatabaseObj.Current.ExecuteNonQuery(insertCmd);
-            // The new key is taken as the largest pedidoEntradaLineaID after the insert. That is
-            // the inserted row's ID only while new IDs are always the highest and no other insert
-            // runs between the two commands. For example, if the highest ID was 41 and the
-            // database gave the new row 42, the query returns 42. The as int? cast followed by
-            // .Value throws if the scalar is not an int.
-            resultado = (ixsaNex.Pridabex.Biz.Data.DatabaseObj.Current.ExecuteScalar(CommandType.Text, @"SELECT MAX(PedidoEntradaLineaID) FROM PedidoProveedorEntradaLinea") as int?).Value;
+                // The arguments after the type are size, direction, nullable, precision, scale, source
+                // column, row version and value. The integer IDs use precision 10 and 19, the doubles
+                // 38, and the two Currency values precision 19 with 4 decimal places.
+                ixsaNex.Pridabex.Biz.Data.DatabaseObj.Current.AddParameter(insertCmd, "@pedidoentradaid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.PedidoEntradaID);
+                ixsaNex.Pridabex.Biz.Data.DatabaseObj.Current.AddParameter(insertCmd, "@productoid", DbType.Int64, 0, ParameterDirection.Input, true, 19, 0, null, DataRowVersion.Current, obj.ProductoID);
+                ixsaNex.Pridabex.Biz.Data.DatabaseObj.Current.AddParameter(insertCmd, "@cantidad", DbType.Double, 0, ParameterDirection.Input, true, 38, 0, null, DataRowVersion.Current, obj.Cantidad);
+                ixsaNex.Pridabex.Biz.Data.DatabaseObj.Current.AddParameter(insertCmd, "@coste", DbType.Currency, 0, ParameterDirection.Input, true, 19, 4, null, DataRowVersion.Current, obj.Coste);
+                ixsaNex.Pridabex.Biz.Data.DatabaseObj.Current.AddParameter(insertCmd, "@porciva", DbType.Double, 0, ParameterDirection.Input, true, 38, 0, null, DataRowVersion.Current, obj.PorcIva);
+                ixsaNex.Pridabex.Biz.Data.DatabaseObj.Current.AddParameter(insertCmd, "@porcre", DbType.Double, 0, ParameterDirection.Input, true, 38, 0, null, DataRowVersion.Current, obj.PorcRE);
+                ixsaNex.Pridabex.Biz.Data.DatabaseObj.Current.AddParameter(insertCmd, "@descuento", DbType.Double, 0, ParameterDirection.Input, true, 38, 0, null, DataRowVersion.Current, obj.Descuento);
+                ixsaNex.Pridabex.Biz.Data.DatabaseObj.Current.AddParameter(insertCmd, "@subtotal", DbType.Currency, 0, ParameterDirection.Input, true, 19, 4, null, DataRowVersion.Current, obj.SubTotal);
+                int resultado = ixsaNex.Pridabex.Biz.Data.DatabaseObj.Current.ExecuteNonQuery(insertCmd);
+                // The new key is taken as the largest pedidoEntradaLineaID after the insert. That is
+                // the inserted row's ID only while new IDs are always the highest and no other insert
+                // runs between the two commands. For example, if the highest ID was 41 and the
+                // database gave the new row 42, the query returns 42. The as int? cast followed by
+                // .Value throws if the scalar is not an int.
+                resultado = (ixsaNex.Pridabex.Biz.Data.DatabaseObj.Current.ExecuteScalar(CommandType.Text, @"SELECT MAX(PedidoEntradaLineaID) FROM PedidoProveedorEntradaLinea") as int?).Value;
 
-            // The key is written back into obj so later Update, Delete or Get calls can address
-            // the stored row.
-            obj.PedidoEntradaLineaID = resultado;
+                // The key is written back into obj so later Update, Delete or Get calls can address
+                // the stored row.
+                obj.PedidoEntradaLineaID = resultado;
+            }
         }
 
         // ---------------------------------------------------------------
