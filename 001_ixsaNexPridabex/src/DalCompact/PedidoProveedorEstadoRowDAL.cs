@@ -104,20 +104,21 @@ namespace ixsaNex.Pridabex.DalCompact
             // Only the state text is inserted, and the database assigns the ID. A null Estado is
             // replaced by the COALESCE fallback.
             string strInsertCmd = "INSERT INTO PedidoProveedorEstado (estado) VALUES (COALESCE(@estado, ''))";
-            insertCmd = ixsaNex.Pridabex.Biz.Data.DatabaseObj.Current.GetSqlStringCommand(strInsertCmd);
+            using (insertCmd = ixsaNex.Pridabex.Biz.Data.DatabaseObj.Current.GetSqlStringCommand(strInsertCmd))
+            {
+                // Size 10 declares the parameter as text of at most ten characters. Precision and
+                // scale are 0 because they do not apply to strings.
+                ixsaNex.Pridabex.Biz.Data.DatabaseObj.Current.AddParameter(insertCmd, "@estado", DbType.String, 10, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Estado);
+                int resultado = ixsaNex.Pridabex.Biz.Data.DatabaseObj.Current.ExecuteNonQuery(insertCmd);
+                // The new ID is read as the table's highest PedidoProveedorEstadoID. That is the
+                // inserted row's ID only while new IDs are always the highest and no other insert runs
+                // in between. .Value throws if the scalar is not an int.
+                resultado = (ixsaNex.Pridabex.Biz.Data.DatabaseObj.Current.ExecuteScalar(CommandType.Text, @"SELECT MAX(PedidoProveedorEstadoID) FROM PedidoProveedorEstado") as int?).Value;
 
-            // Size 10 declares the parameter as text of at most ten characters. Precision and
-            // scale are 0 because they do not apply to strings.
-            ixsaNex.Pridabex.Biz.Data.DatabaseObj.Current.AddParameter(insertCmd, "@estado", DbType.String, 10, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Estado);
-            int resultado = ixsaNex.Pridabex.Biz.Data.DatabaseObj.Current.ExecuteNonQuery(insertCmd);
-            // The new ID is read as the table's highest PedidoProveedorEstadoID. That is the
-            // inserted row's ID only while new IDs are always the highest and no other insert runs
-            // in between. .Value throws if the scalar is not an int.
-            resultado = (ixsaNex.Pridabex.Biz.Data.DatabaseObj.Current.ExecuteScalar(CommandType.Text, @"SELECT MAX(PedidoProveedorEstadoID) FROM PedidoProveedorEstado") as int?).Value;
-
-            // The assigned ID is written back so the object can be used with Get, Update or
-            // Delete.
-            obj.PedidoProveedorEstadoID = resultado;
+                // The assigned ID is written back so the object can be used with Get, Update or
+                // Delete.
+                obj.PedidoProveedorEstadoID = resultado;
+            }
         }
 
         // ---------------------------------------------------------------
@@ -129,8 +130,8 @@ namespace ixsaNex.Pridabex.DalCompact
         public static void Update(ixsaNex.Pridabex.Data.Entities.PedidoProveedorEstadoRow obj)
         {
             // Only estado is changed, and pedidoproveedorestadoid selects the row. A null Estado
-            // is replaced by '0'.
-            string strUpdateCmd = "UPDATE PedidoProveedorEstado SET estado = COALESCE(@estado,'0') WHERE pedidoproveedorestadoid = @pedidoproveedorestadoid";
+            // is stored as an empty string, as in Insert.
+            string strUpdateCmd = "UPDATE PedidoProveedorEstado SET estado = COALESCE(@estado,'') WHERE pedidoproveedorestadoid = @pedidoproveedorestadoid";
 
             using (DbCommand updateCmd = ixsaNex.Pridabex.Biz.Data.DatabaseObj.Current.GetSqlStringCommand(strUpdateCmd))
             {
