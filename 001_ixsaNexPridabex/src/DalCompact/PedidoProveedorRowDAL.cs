@@ -89,26 +89,28 @@ namespace ixsaNex.Pridabex.DalCompact
             // and estado values fall back to '0' through COALESCE, while fechaenvio is inserted as
             // given so that it can stay NULL.
             string commandText = "INSERT INTO PedidoProveedor (proveedorid, fecha, baseimponible, totalimpuesto, total, estado, fechaenvio) VALUES (COALESCE(@proveedorid, ''), COALESCE(@fecha, ''), COALESCE(@baseimponible, '0'), COALESCE(@totalimpuesto, '0'), COALESCE(@total, '0'), COALESCE(@estado, '0'), @fechaenvio)";
-            DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(commandText);
-            DatabaseObj.Current.AddParameter(dbCommand, "@proveedorid", DbType.Guid, 0, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.ProveedorID);
-            DatabaseObj.Current.AddParameter(dbCommand, "@fecha", DbType.DateTime, 0, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.Fecha);
-            // Currency with precision 19 and scale 4 sends the amount with four decimal places;
-            // the same settings are used for the tax and the total.
-            DatabaseObj.Current.AddParameter(dbCommand, "@baseimponible", DbType.Currency, 0, ParameterDirection.Input, true, ((byte)(19)), ((byte)(4)), null, DataRowVersion.Current, obj.BaseImponible);
-            DatabaseObj.Current.AddParameter(dbCommand, "@totalimpuesto", DbType.Currency, 0, ParameterDirection.Input, true, ((byte)(19)), ((byte)(4)), null, DataRowVersion.Current, obj.TotalImpuesto);
-            DatabaseObj.Current.AddParameter(dbCommand, "@total", DbType.Currency, 0, ParameterDirection.Input, true, ((byte)(19)), ((byte)(4)), null, DataRowVersion.Current, obj.Total);
-            DatabaseObj.Current.AddParameter(dbCommand, "@estado", DbType.Int32, 0, ParameterDirection.Input, true, ((byte)(10)), ((byte)(0)), null, DataRowVersion.Current, obj.Estado);
-            // The cast to object lets both branches share a type: a null FechaEnvio becomes
-            // DBNull.Value and is stored as NULL, otherwise the boxed date is sent.
-            DatabaseObj.Current.AddParameter(dbCommand, "@fechaenvio", DbType.DateTime, 0, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.FechaEnvio == null ? (object)System.DBNull.Value : obj.FechaEnvio);
-            int ret = DatabaseObj.Current.ExecuteNonQuery(dbCommand);
-            // The highest PedidoProveedorID in the table is taken as the id of the row just
-            // inserted and written back into obj, so the caller can then pass obj to Update or
-            // build a key for Delete. For example, if the new row received 42 and no higher id
-            // exists, obj.PedidoProveedorID becomes 42. The "as int?" gives null for a result that
-            // is not an Int32, and the cast to int then throws.
-            ret = (int)(DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT MAX(PedidoProveedorID) FROM PedidoProveedor") as int?);
-            obj.PedidoProveedorID = ret;
+            using (DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(commandText))
+            {
+                DatabaseObj.Current.AddParameter(dbCommand, "@proveedorid", DbType.Guid, 0, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.ProveedorID);
+                DatabaseObj.Current.AddParameter(dbCommand, "@fecha", DbType.DateTime, 0, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.Fecha);
+                // Currency with precision 19 and scale 4 sends the amount with four decimal places;
+                // the same settings are used for the tax and the total.
+                DatabaseObj.Current.AddParameter(dbCommand, "@baseimponible", DbType.Currency, 0, ParameterDirection.Input, true, ((byte)(19)), ((byte)(4)), null, DataRowVersion.Current, obj.BaseImponible);
+                DatabaseObj.Current.AddParameter(dbCommand, "@totalimpuesto", DbType.Currency, 0, ParameterDirection.Input, true, ((byte)(19)), ((byte)(4)), null, DataRowVersion.Current, obj.TotalImpuesto);
+                DatabaseObj.Current.AddParameter(dbCommand, "@total", DbType.Currency, 0, ParameterDirection.Input, true, ((byte)(19)), ((byte)(4)), null, DataRowVersion.Current, obj.Total);
+                DatabaseObj.Current.AddParameter(dbCommand, "@estado", DbType.Int32, 0, ParameterDirection.Input, true, ((byte)(10)), ((byte)(0)), null, DataRowVersion.Current, obj.Estado);
+                // The cast to object lets both branches share a type: a null FechaEnvio becomes
+                // DBNull.Value and is stored as NULL, otherwise the boxed date is sent.
+                DatabaseObj.Current.AddParameter(dbCommand, "@fechaenvio", DbType.DateTime, 0, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.FechaEnvio == null ? (object)System.DBNull.Value : obj.FechaEnvio);
+                int ret = DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+                // The highest PedidoProveedorID in the table is taken as the id of the row just
+                // inserted and written back into obj, so the caller can then pass obj to Update or
+                // build a key for Delete. For example, if the new row received 42 and no higher id
+                // exists, obj.PedidoProveedorID becomes 42. The "as int?" gives null for a result that
+                // is not an Int32, and the cast to int then throws.
+                ret = (int)(DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT MAX(PedidoProveedorID) FROM PedidoProveedor") as int?);
+                obj.PedidoProveedorID = ret;
+            }
         }
 
         /// <summary>
