@@ -111,7 +111,7 @@ namespace ixsaNex.Pridabex.DalCompact
 		/// </summary>
 		public static void Update( PerfilSeguridadRow obj )
 		{
-			string sSQL = "UPDATE PerfilSeguridad SET nombre = COALESCE(@nombre,'0') WHERE perfilseguridadid = @perfilseguridadid";
+			string sSQL = "UPDATE PerfilSeguridad SET nombre = COALESCE(@nombre,'') WHERE perfilseguridadid = @perfilseguridadid";
 
 			using ( DbCommand cmd = DatabaseObj.Current.GetSqlStringCommand( sSQL ) )
 			{
