@@ -125,16 +125,18 @@ namespace ixsaNex.Pridabex.DalCompact
 			
             
             
-            DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(sqlQuery);
-			DatabaseObj.Current.AddParameter(dbCommand, "@plantillaid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, "", DataRowVersion.Current, obj.PlantillaID);
-			DatabaseObj.Current.AddParameter(dbCommand, "@nombre", DbType.String, 150, ParameterDirection.Input, true, 0, 0, "", DataRowVersion.Current, obj.Nombre);
-			// A null description is sent as DBNull, while Nombre and PlantillaXML are passed
-			// through unchanged.
-			DatabaseObj.Current.AddParameter(dbCommand, "@descripcion", DbType.String, 500, ParameterDirection.Input, true, 0, 0, "", DataRowVersion.Current, obj.Descripcion == null ? 
-DBNull.Value : (object) obj.Descripcion);
-			DatabaseObj.Current.AddParameter(dbCommand, "@medioid", DbType.Int16, 0, ParameterDirection.Input, true, 5, 0, "", DataRowVersion.Current, obj.MedioID);
-			DatabaseObj.Current.AddParameter(dbCommand, "@plantillaxml", DbType.String, 1073741823, ParameterDirection.Input, true, 0, 0, "", DataRowVersion.Current, obj.PlantillaXML);
-			DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+			using(DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(sqlQuery))
+			{
+				DatabaseObj.Current.AddParameter(dbCommand, "@plantillaid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, "", DataRowVersion.Current, obj.PlantillaID);
+				DatabaseObj.Current.AddParameter(dbCommand, "@nombre", DbType.String, 150, ParameterDirection.Input, true, 0, 0, "", DataRowVersion.Current, obj.Nombre);
+				// A null description is sent as DBNull, while Nombre and PlantillaXML are passed
+				// through unchanged.
+				DatabaseObj.Current.AddParameter(dbCommand, "@descripcion", DbType.String, 500, ParameterDirection.Input, true, 0, 0, "", DataRowVersion.Current, obj.Descripcion == null ? 
+	DBNull.Value : (object) obj.Descripcion);
+				DatabaseObj.Current.AddParameter(dbCommand, "@medioid", DbType.Int16, 0, ParameterDirection.Input, true, 5, 0, "", DataRowVersion.Current, obj.MedioID);
+				DatabaseObj.Current.AddParameter(dbCommand, "@plantillaxml", DbType.String, 1073741823, ParameterDirection.Input, true, 0, 0, "", DataRowVersion.Current, obj.PlantillaXML);
+				DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+			}
 		}
 
 		/// <summary>
@@ -146,10 +148,10 @@ DBNull.Value : (object) obj.Descripcion);
 			// PlantillaID appears only in the WHERE clause, so Update rewrites the name,
 			// description, MedioID and XML of an existing row but cannot change its key.
 			string sqlQuery = "UPDATE Plantilla SET " +
- "nombre = COALESCE(@nombre,'0'), " +
+ "nombre = COALESCE(@nombre,''), " +
  "descripcion = @descripcion, " +
- "medioid = COALESCE(@medioid,''), " +
- "plantillaxml = COALESCE(@plantillaxml,'0') " +
+ "medioid = COALESCE(@medioid,'0'), " +
+ "plantillaxml = COALESCE(@plantillaxml,'') " +
  "WHERE plantillaid = @plantillaid";
 
 
