@@ -82,7 +82,8 @@ namespace ixsaNex.Pridabex.DalCompact
 			// sent.
 			string sqlCommand = "INSERT INTO PresupuestoLinea (presupuestoid, cantidad, bonificacion, descuento, totallinea, totalimpuesto, porcimpuesto, pvp, productoid, servicioid, bonoid) VALUES (@presupuestoid, COALESCE(@cantidad, '0'), COALESCE(@bonificacion, '0'), COALESCE(@descuento, '0'), COALESCE(@totallinea, '0'), COALESCE(@totalimpuesto, '0'), COALESCE(@porcimpuesto, '0'), COALESCE(@pvp, '0'), @productoid, @servicioid, @bonoid)";
 
-			DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(sqlCommand);
+			using (DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(sqlCommand))
+			{
 			// PresupuestoID is sent as it stands, so it must already name the header this line
 			// belongs to.
 			DatabaseObj.Current.AddParameter(dbCommand, "@presupuestoid", DbType.Int32, 0, System.Data.ParameterDirection.Input, true, (Byte)10, (Byte)0, null, DataRowVersion.Current, obj.PresupuestoID);
@@ -106,6 +107,7 @@ namespace ixsaNex.Pridabex.DalCompact
 			// while the line just inserted has the highest key.
 			result = (int)DatabaseObj.Current.ExecuteScalar(System.Data.CommandType.Text, "SELECT MAX(PresupuestoLineaID) FROM PresupuestoLinea");
 			obj.PresupuestoLineaID = result;
+			}
 		}
 		
 		/// <summary>
