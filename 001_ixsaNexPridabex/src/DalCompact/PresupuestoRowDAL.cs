@@ -79,7 +79,8 @@ namespace ixsaNex.Pridabex.DalCompact
 			// parameter is NULL; for example, a null PresupuestoCode is saved as an empty string.
 			string sqlCommand = "INSERT INTO Presupuesto (presupuestoCode, clienteID, empleadoID, fecha, importeImpuesto, total, empleadoTicketID, descuentoGeneral, ticketID) VALUES (COALESCE(@presupuestocode, ''), @clienteid, @empleadoid, @fecha, COALESCE(@importeimpuesto, '0'), COALESCE(@total, '0'), @empleadoticketid, @descuentogeneral, @ticketid)";
 
-			DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(sqlCommand);
+			using (DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(sqlCommand))
+			{
 			// The code parameter is declared with a length of 15.
 			DatabaseObj.Current.AddParameter(dbCommand, "@presupuestocode", DbType.String, 15, System.Data.ParameterDirection.Input, true, (Byte)0, (Byte)0, null, DataRowVersion.Current, obj.PresupuestoCode);
 			DatabaseObj.Current.AddParameter(dbCommand, "@clienteid", DbType.Guid, 0, System.Data.ParameterDirection.Input, true, (Byte)0, (Byte)0, null, DataRowVersion.Current, obj.ClienteID);
@@ -98,6 +99,7 @@ namespace ixsaNex.Pridabex.DalCompact
 			// while the row just inserted has the highest key.
 			result = (int)DatabaseObj.Current.ExecuteScalar(System.Data.CommandType.Text, "SELECT MAX(PresupuestoID) FROM Presupuesto");
 			obj.PresupuestoID = result;
+			}
 		}
 		
 		/// <summary>
