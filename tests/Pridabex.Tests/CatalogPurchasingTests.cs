@@ -64,6 +64,23 @@ namespace Pridabex.Tests
         }
 
         [Fact]
+        public void AProductAndAServiceSavedAgainKeepTheirSalesOrderEmpty()
+        {
+            using (new TestDatabase())
+            {
+                var catalogo = new CatalogoService();
+                var productoKey = new ProductoRowKey { ProductoID = Producto("TINTE RUBIO", 2) };
+                var servicioKey = new ServicioRowKey { ServicioID = Servicio("MECHAS") };
+
+                // A row read and written back unchanged: ordenVenta stays NULL, as Insert stored it.
+                ixsaNex.Pridabex.DalCompact.ProductoRowDAL.Update(catalogo.GetProducto(productoKey));
+                ixsaNex.Pridabex.DalCompact.ServicioRowDAL.Update(catalogo.GetServicio(servicioKey));
+                Assert.Null(catalogo.GetProducto(productoKey).OrdenVenta);
+                Assert.Null(catalogo.GetServicio(servicioKey).OrdenVenta);
+            }
+        }
+
+        [Fact]
         public void ASupplierOrderSentReceivedAndAcceptedRaisesTheStock()
         {
             using (new TestDatabase())
