@@ -88,11 +88,13 @@ namespace ixsaNex.Pridabex.DalCompact
 				"(servicioid, productoid, consumodosis) " +
 				"VALUES " +
 				"(COALESCE(@servicioid, '0'), COALESCE(@productoid, '0'), @consumodosis)";
-			DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(text);
-			DatabaseObj.Current.AddParameter(dbCommand, "@servicioid", DbType.Int64, 0, ParameterDirection.Input, true, 19, 0, null, DataRowVersion.Current, obj.ServicioID);
-			DatabaseObj.Current.AddParameter(dbCommand, "@productoid", DbType.Int64, 0, ParameterDirection.Input, true, 19, 0, null, DataRowVersion.Current, obj.ProductoID);
-			DatabaseObj.Current.AddParameter(dbCommand, "@consumodosis", DbType.Double, 0, ParameterDirection.Input, true, 38, 0, null, DataRowVersion.Current, obj.ConsumoDosis.HasValue ? ((object)obj.ConsumoDosis) : System.DBNull.Value);
-			result=DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+			using (DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(text))
+			{
+				DatabaseObj.Current.AddParameter(dbCommand, "@servicioid", DbType.Int64, 0, ParameterDirection.Input, true, 19, 0, null, DataRowVersion.Current, obj.ServicioID);
+				DatabaseObj.Current.AddParameter(dbCommand, "@productoid", DbType.Int64, 0, ParameterDirection.Input, true, 19, 0, null, DataRowVersion.Current, obj.ProductoID);
+				DatabaseObj.Current.AddParameter(dbCommand, "@consumodosis", DbType.Double, 0, ParameterDirection.Input, true, 38, 0, null, DataRowVersion.Current, obj.ConsumoDosis.HasValue ? ((object)obj.ConsumoDosis) : System.DBNull.Value);
+				result=DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+			}
 			// The new key is taken as the largest ProductosServicioID after the insert, so it
 			// names the inserted row only when keys grow with each insert and no other insert runs
 			// between the two statements; the as int? cast gives null if the scalar is not a boxed
