@@ -98,23 +98,24 @@ namespace ixsaNex.Pridabex.DalCompact
             // Create the command object.
             string sql = @"INSERT INTO ProveedorProducto (proveedorid, productoid, coste, referencia) 
                            VALUES (COALESCE(@proveedorid, ''), COALESCE(@productoid, '0'), @coste, @referencia)";
-            DbCommand cmd = DatabaseObj.Current.GetSqlStringCommand(sql);
+            using (DbCommand cmd = DatabaseObj.Current.GetSqlStringCommand(sql))
+            {
+                // Add parameters to command object.
+                DatabaseObj.Current.AddParameter(cmd, "@proveedorid", DbType.Guid, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.ProveedorID);
+                DatabaseObj.Current.AddParameter(cmd, "@productoid", DbType.Int64, 0, ParameterDirection.Input, true, 19, 0, null, DataRowVersion.Current, obj.ProductoID);
+                // Cost goes as Currency with precision 19 and scale 4; a cost without a value is sent
+                // as DBNull, so the column stores NULL rather than zero.
+                DatabaseObj.Current.AddParameter(cmd, "@coste", DbType.Currency, 0, ParameterDirection.Input, true, 19, 4, null, DataRowVersion.Current, obj.Coste.HasValue ? (object)obj.Coste : DBNull.Value);
+                // Reference is sent with size 15, and a null reference becomes DBNull.
+                DatabaseObj.Current.AddParameter(cmd, "@referencia", DbType.String, 15, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Referencia != null ? (object)obj.Referencia : DBNull.Value);
 
-            // Add parameters to command object.
-            DatabaseObj.Current.AddParameter(cmd, "@proveedorid", DbType.Guid, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.ProveedorID);
-            DatabaseObj.Current.AddParameter(cmd, "@productoid", DbType.Int64, 0, ParameterDirection.Input, true, 19, 0, null, DataRowVersion.Current, obj.ProductoID);
-            // Cost goes as Currency with precision 19 and scale 4; a cost without a value is sent
-            // as DBNull, so the column stores NULL rather than zero.
-            DatabaseObj.Current.AddParameter(cmd, "@coste", DbType.Currency, 0, ParameterDirection.Input, true, 19, 4, null, DataRowVersion.Current, obj.Coste.HasValue ? (object)obj.Coste : DBNull.Value);
-            // Reference is sent with size 15, and a null reference becomes DBNull.
-            DatabaseObj.Current.AddParameter(cmd, "@referencia", DbType.String, 15, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Referencia != null ? (object)obj.Referencia : DBNull.Value);
+                // Execute the command
+                int i = DatabaseObj.Current.ExecuteNonQuery(cmd);
 
-            // Execute the command
-            int i = DatabaseObj.Current.ExecuteNonQuery(cmd);
-
-            // Retrieve the key value of the record just inserted
-            i = (DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT MAX(ProveedorProductoID) FROM ProveedorProducto") as int?).Value;
-            obj.ProveedorProductoID = i;
+                // Retrieve the key value of the record just inserted
+                i = (DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT MAX(ProveedorProductoID) FROM ProveedorProducto") as int?).Value;
+                obj.ProveedorProductoID = i;
+            }
         }
         /// <summary>
         /// Overwrites every non-key column of the row whose key matches obj.ProveedorProductoID
