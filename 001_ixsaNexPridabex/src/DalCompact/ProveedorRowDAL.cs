@@ -115,29 +115,31 @@ namespace ixsaNex.Pridabex.DalCompact
             // those columns non-NULL, which Read's GetString and GetInt32 calls depend on.
             // Observaciones is inserted as given so that it can remain NULL.
             string commandText = "INSERT INTO Proveedor (proveedorid, nombre, contacto, cif, telefonofijo, telefonomovil, fax, web, email, domicilio, municipio, cp, provincia, observaciones, banconombre, bancoccc, eliminado, modoenviopedido) VALUES (COALESCE(@proveedorid, ''), COALESCE(@nombre, ''), COALESCE(@contacto, ''), COALESCE(@cif, ''), COALESCE(@telefonofijo, ''), COALESCE(@telefonomovil, ''), COALESCE(@fax, ''), COALESCE(@web, ''), COALESCE(@email, ''), COALESCE(@domicilio, ''), COALESCE(@municipio, ''), COALESCE(@cp, ''), COALESCE(@provincia, ''), @observaciones, COALESCE(@banconombre, ''), COALESCE(@bancoccc, ''), COALESCE(@eliminado, ''), COALESCE(@modoenviopedido, '0'))";
-            DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(commandText);
-            DatabaseObj.Current.AddParameter(dbCommand, "@proveedorid", DbType.Guid, 0, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.ProveedorID);
-            DatabaseObj.Current.AddParameter(dbCommand, "@nombre", DbType.String, 100, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.Nombre);
-            DatabaseObj.Current.AddParameter(dbCommand, "@contacto", DbType.String, 100, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.Contacto);
-            DatabaseObj.Current.AddParameter(dbCommand, "@cif", DbType.String, 20, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.Cif);
-            DatabaseObj.Current.AddParameter(dbCommand, "@telefonofijo", DbType.String, 10, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.TelefonoFijo);
-            DatabaseObj.Current.AddParameter(dbCommand, "@telefonomovil", DbType.String, 10, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.TelefonoMovil);
-            DatabaseObj.Current.AddParameter(dbCommand, "@fax", DbType.String, 10, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.Fax);
-            DatabaseObj.Current.AddParameter(dbCommand, "@web", DbType.String, 50, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.Web);
-            DatabaseObj.Current.AddParameter(dbCommand, "@email", DbType.String, 100, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.Email);
-            DatabaseObj.Current.AddParameter(dbCommand, "@domicilio", DbType.String, 100, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.Domicilio);
-            DatabaseObj.Current.AddParameter(dbCommand, "@municipio", DbType.String, 100, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.Municipio);
-            DatabaseObj.Current.AddParameter(dbCommand, "@cp", DbType.String, 10, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.Cp);
-            DatabaseObj.Current.AddParameter(dbCommand, "@provincia", DbType.String, 100, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.Provincia);
-            // A null Observaciones is replaced by DBNull.Value, which ADO.NET uses to mean SQL
-            // NULL, so the column receives NULL.
-            DatabaseObj.Current.AddParameter(dbCommand, "@observaciones", DbType.String, 1073741823, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.Observaciones == null ? System.DBNull.Value : (object)obj.Observaciones);
-            DatabaseObj.Current.AddParameter(dbCommand, "@banconombre", DbType.String, 100, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.BancoNombre);
-            DatabaseObj.Current.AddParameter(dbCommand, "@bancoccc", DbType.String, 23, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.BancoCCC);
-            DatabaseObj.Current.AddParameter(dbCommand, "@eliminado", DbType.Boolean, 0, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.Eliminado);
-            DatabaseObj.Current.AddParameter(dbCommand, "@modoenviopedido", DbType.Int32, 0, ParameterDirection.Input, true, ((byte)(10)), ((byte)(0)), null, DataRowVersion.Current, obj.ModoEnvioPedido);
-            // The affected-row count returned here is not checked, unlike in Update and Delete.
-            DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+            using (DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(commandText))
+            {
+                DatabaseObj.Current.AddParameter(dbCommand, "@proveedorid", DbType.Guid, 0, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.ProveedorID);
+                DatabaseObj.Current.AddParameter(dbCommand, "@nombre", DbType.String, 100, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.Nombre);
+                DatabaseObj.Current.AddParameter(dbCommand, "@contacto", DbType.String, 100, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.Contacto);
+                DatabaseObj.Current.AddParameter(dbCommand, "@cif", DbType.String, 20, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.Cif);
+                DatabaseObj.Current.AddParameter(dbCommand, "@telefonofijo", DbType.String, 10, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.TelefonoFijo);
+                DatabaseObj.Current.AddParameter(dbCommand, "@telefonomovil", DbType.String, 10, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.TelefonoMovil);
+                DatabaseObj.Current.AddParameter(dbCommand, "@fax", DbType.String, 10, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.Fax);
+                DatabaseObj.Current.AddParameter(dbCommand, "@web", DbType.String, 50, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.Web);
+                DatabaseObj.Current.AddParameter(dbCommand, "@email", DbType.String, 100, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.Email);
+                DatabaseObj.Current.AddParameter(dbCommand, "@domicilio", DbType.String, 100, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.Domicilio);
+                DatabaseObj.Current.AddParameter(dbCommand, "@municipio", DbType.String, 100, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.Municipio);
+                DatabaseObj.Current.AddParameter(dbCommand, "@cp", DbType.String, 10, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.Cp);
+                DatabaseObj.Current.AddParameter(dbCommand, "@provincia", DbType.String, 100, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.Provincia);
+                // A null Observaciones is replaced by DBNull.Value, which ADO.NET uses to mean SQL
+                // NULL, so the column receives NULL.
+                DatabaseObj.Current.AddParameter(dbCommand, "@observaciones", DbType.String, 1073741823, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.Observaciones == null ? System.DBNull.Value : (object)obj.Observaciones);
+                DatabaseObj.Current.AddParameter(dbCommand, "@banconombre", DbType.String, 100, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.BancoNombre);
+                DatabaseObj.Current.AddParameter(dbCommand, "@bancoccc", DbType.String, 23, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.BancoCCC);
+                DatabaseObj.Current.AddParameter(dbCommand, "@eliminado", DbType.Boolean, 0, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.Eliminado);
+                DatabaseObj.Current.AddParameter(dbCommand, "@modoenviopedido", DbType.Int32, 0, ParameterDirection.Input, true, ((byte)(10)), ((byte)(0)), null, DataRowVersion.Current, obj.ModoEnvioPedido);
+                // The affected-row count returned here is not checked, unlike in Update and Delete.
+                DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+            }
         }
 
         /// <summary>
