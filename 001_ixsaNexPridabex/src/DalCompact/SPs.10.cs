@@ -144,7 +144,7 @@ namespace ixsaNex.Pridabex.DalCompact
 			// serves all four branches.
 			Biz.Data.DatabaseObj.Current.AddInParameter(cmd, "@clienteID", System.Data.DbType.Guid, clienteID);
 			Biz.Data.DatabaseObj.Current.AddInParameter(cmd, "@fechaInicial", System.Data.DbType.DateTime, fechaInicial);
-			Biz.Data.DatabaseObj.Current.AddInParameter(cmd, "@fechaFinal", System.Data.DbType.DateTime, System.DateTime.Now);
+			Biz.Data.DatabaseObj.Current.AddInParameter(cmd, "@fechaFinal", System.Data.DbType.DateTime, fechaFinal);
 			Biz.Data.DatabaseObj.Current.AddInParameter(cmd, "@departamentoID", System.Data.DbType.Int32, departamentoID);
 			Biz.Data.DatabaseObj.Current.AddInParameter(cmd, "@categoriaID", System.Data.DbType.Int32, categoriaID);
 			Biz.Data.DatabaseObj.Current.AddInParameter(cmd, "@claseID", System.Data.DbType.Int32, claseID);
@@ -266,7 +266,7 @@ namespace ixsaNex.Pridabex.DalCompact
 			// The same parameters are bound whichever of the two texts was picked.
 			Biz.Data.DatabaseObj.Current.AddInParameter(cmd, "@clienteID", System.Data.DbType.Guid, clienteID);
 			Biz.Data.DatabaseObj.Current.AddInParameter(cmd, "@fechaInicial", System.Data.DbType.DateTime, fechaInicial);
-			Biz.Data.DatabaseObj.Current.AddInParameter(cmd, "@fechaFinal", System.Data.DbType.DateTime, System.DateTime.Now);
+			Biz.Data.DatabaseObj.Current.AddInParameter(cmd, "@fechaFinal", System.Data.DbType.DateTime, fechaFinal);
 			Biz.Data.DatabaseObj.Current.AddInParameter(cmd, "@departamentoID", System.Data.DbType.Int32, departamentoID);
 			Biz.Data.DatabaseObj.Current.AddInParameter(cmd, "@categoriaID", System.Data.DbType.Int32, categoriaID);
 			Biz.Data.DatabaseObj.Current.AddInParameter(cmd, "@claseID", System.Data.DbType.Int32, claseID);
