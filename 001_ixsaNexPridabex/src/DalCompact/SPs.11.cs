@@ -283,9 +283,9 @@ namespace ixsaNex.Pridabex.DalCompact
 
             // SELECT * is read by ordinal below, so the reads assume the Agenda table's physical
             // column order: id, start, end, resource, client, service, notes, client name,
-            // surname, phone, ticket, recurring id, absence.
-            DbCommand query = DatabaseObj.Current.GetSqlStringCommand("SELECT * FROM Agenda WHERE [fechaInicio] between @fechaInicio AND @fechaFin AND ticketID IS NULL AND ausencia = 0 ORDER BY fechaInicio");
-            DatabaseObj.Current.AddInParameter(query, "@empleadoid", DbType.Guid, empleadoID);
+            // surname, phone, ticket, recurring id, absence. An empty Guid means every employee.
+            DbCommand query = DatabaseObj.Current.GetSqlStringCommand("SELECT * FROM Agenda WHERE (@empleadoid IS NULL OR recursoID = @empleadoid) AND [fechaInicio] between @fechaInicio AND @fechaFin AND ticketID IS NULL AND ausencia = 0 ORDER BY fechaInicio");
+            DatabaseObj.Current.AddInParameter(query, "@empleadoid", DbType.Guid, empleadoID.Equals(Guid.Empty) ? DBNull.Value : (object)empleadoID);
             DatabaseObj.Current.AddInParameter(query, "@fechaInicio", DbType.DateTime, fechaInicio);
             DatabaseObj.Current.AddInParameter(query, "@fechaFin", DbType.DateTime, fechaFin);
             using (IDataReader reader = DatabaseObj.Current.ExecuteReader(query))
