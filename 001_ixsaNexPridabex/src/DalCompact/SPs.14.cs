@@ -655,10 +655,10 @@ FROM
                         JOIN aperturaCajonTipo ON aperturaCajonHistorico.aperturaCajonTipoID = aperturaCajonTipo.AperturaCajonTipoID 
                         LEFT JOIN empleado ON aperturaCajonHistorico.empleadoID = empleado.empleadoID 
                         WHERE aperturaCajonHistorico.fechaHora >= @inicio 
-                        AND aperturaCajonHistorico.fechaHora <= @fin
+                        AND aperturaCajonHistorico.fechaHora <= COALESCE(@fin, aperturaCajonHistorico.fechaHora)
                         ORDER BY aperturaCajonHistorico.fechaHora");
             DatabaseObj.Current.AddInParameter(consultaapertura, "@inicio", DbType.DateTime, from);
-            DatabaseObj.Current.AddInParameter(consultaapertura, "@fin", DbType.DateTime, to);
+            DatabaseObj.Current.AddInParameter(consultaapertura, "@fin", DbType.DateTime, to.HasValue ? (object)to.Value : DBNull.Value);
             using (IDataReader dataReader = DatabaseObj.Current.ExecuteReader(consultaapertura))
             {
                 while (dataReader.Read())
