@@ -370,8 +370,8 @@ namespace ixsaNex.Pridabex.DalCompact
                 // an inner join, so every listed package has one.
                 dbCommand = DatabaseObj.Current.GetSqlStringCommand(@"
                     SELECT Bono.bonoID as bonoID, Bono.nombre as nombre,Departamento.nombre as departamento,Categoria.nombre as categoria, Clase.nombre as clase, bonoPeriodoID, Bono.pvp as pvp FROM Bono INNER JOIN Departamento ON Departamento.departamentoID = Bono.departamentoID LEFT OUTER JOIN Categoria ON Categoria.categoriaID = Bono.categoriaID LEFT OUTER JOIN Clase ON Clase.claseID = Bono.claseID WHERE Bono.eliminado = 0 AND Bono.bonoID = COALESCE(@bonoID, Bono.bonoID) AND Departamento.nombre LIKE @departamento AND (Categoria.nombre LIKE @categoria OR (Categoria.nombre IS NULL AND @categoria = '%'))AND (Clase.nombre LIKE @clase OR (Clase.nombre IS NULL AND @clase = '%')) AND Bono.nombre LIKE @nombre 
-                    AND (Bono.pvp - round(Bono.pvp ,0,1)) >= COALESCE(@precioMin,(Bono.pvp - round(Bono.pvp ,0,1))) 
-                    AND (Bono.pvp - round(Bono.pvp ,0,1)) <= COALESCE(@precioMax,(Bono.pvp - round(Bono.pvp ,0,1)))
+                    AND Bono.pvp >= COALESCE(@precioMin, Bono.pvp) 
+                    AND Bono.pvp <= COALESCE(@precioMax, Bono.pvp)
                     ORDER BY Bono.nombre");
             }
             else
@@ -380,8 +380,8 @@ namespace ixsaNex.Pridabex.DalCompact
                 // finds packages 12, 120 and 1234.
                 dbCommand = DatabaseObj.Current.GetSqlStringCommand(@"
                     SELECT Bono.bonoID as bonoID, Bono.nombre as nombre,Departamento.nombre as departamento,Categoria.nombre as categoria, Clase.nombre as clase, bonoPeriodoID, Bono.pvp as pvp FROM Bono INNER JOIN Departamento ON Departamento.departamentoID = Bono.departamentoID LEFT OUTER JOIN Categoria ON Categoria.categoriaID = Bono.categoriaID LEFT OUTER JOIN Clase ON Clase.claseID = Bono.claseID WHERE Bono.eliminado = 0 AND Bono.bonoID LIKE (CAST(@bonoID as nvarchar(50)) + '%') AND Departamento.nombre LIKE @departamento AND (Categoria.nombre LIKE @categoria OR (Categoria.nombre IS NULL AND @categoria = '%'))AND (Clase.nombre LIKE @clase OR (Clase.nombre IS NULL AND @clase = '%')) AND Bono.nombre LIKE @nombre 
-                    AND (Bono.pvp - round(Bono.pvp ,0,1)) >= COALESCE(@precioMin,(Bono.pvp - round(Bono.pvp ,0,1))) 
-                    AND (Bono.pvp - round(Bono.pvp ,0,1)) <= COALESCE(@precioMax,(Bono.pvp - round(Bono.pvp ,0,1)))
+                    AND Bono.pvp >= COALESCE(@precioMin, Bono.pvp) 
+                    AND Bono.pvp <= COALESCE(@precioMax, Bono.pvp)
                     ORDER BY Bono.nombre");
             }
             DatabaseObj.Current.AddInParameter(dbCommand, "@bonoID", DbType.Int64, bonoID.HasValue ? (object)bonoID.Value : DBNull.Value);
