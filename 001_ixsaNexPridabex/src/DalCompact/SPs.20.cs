@@ -80,7 +80,7 @@ namespace ixsaNex.Pridabex.DalCompact
         /// Lists active, undeleted products together with the name of each supplier linked through
         /// ProveedorProducto, ordered by supplier name and then by product name. A product linked
         /// to several suppliers appears once per supplier. The WHERE clause also keeps only rows
-        /// whose linked supplier is not marked deleted.
+        /// with no linked supplier or whose linked supplier is not marked deleted.
         /// </summary>
         public static List<StockProductoProveedor> GetStockProductoProveedor()
         {
@@ -111,7 +111,7 @@ namespace ixsaNex.Pridabex.DalCompact
                         WHERE 
                             Producto.activo = 1 AND
 	                        Producto.eliminado = 0 AND
-                            Proveedor.eliminado = 0
+                            (Proveedor.ProveedorID IS NULL OR Proveedor.eliminado = 0)
                         ORDER BY 
 	                        COALESCE(Proveedor.nombre, 'zzz'),
                             Producto.nombre");
