@@ -208,6 +208,8 @@ FROM
 		FROM 
 			EmpleadoSaldoMovimiento INNER JOIN	
 			EmpleadoSaldoMovimientoConcepto ON EmpleadoSaldoMovimientoConcepto.empleadoSaldoMovimientoConceptoID = EmpleadoSaldoMovimiento.empleadoSaldoMovimientoConceptoID
+		WHERE
+			EmpleadoSaldoMovimiento.empleadoID = COALESCE(@empleadoid, EmpleadoSaldoMovimiento.empleadoID)
 	)t 
 WHERE 	
 	RowNumber BETWEEN @PageSize * @PageNumber + 1 AND 
@@ -248,7 +250,7 @@ WHERE
 			List<EmpleadoSaldoHistory> movimientos = new List<EmpleadoSaldoHistory>();
 
 			// The CASE prefers the ticket stored on the movement. The left join adds a ticket only
-			// as a fallback, and adds one result row for every matching ticket. For example, a
+			// as a fallback, and keeps only the matching ticket with the lowest ID. For example, a
 			// movement at 12:00:01 matches a ticket created at 12:00:02, because 12:00:01 lies
 			// between 12:00:00 and 12:00:02.
 			DbCommand dboCommand = DatabaseObj.Current.GetSqlStringCommand(@"
@@ -263,9 +265,10 @@ WHERE
                             END ticketID
                         FROM 
                             EmpleadoSaldoMovimiento esm left outer join
-                            ticket t on (t.empleadoID = esm.empleadoID AND esm.fechaHora BETWEEN DATEADD(second, -2, t.fechaHoraCreacion) AND t.fechaHoraCreacion)
+                            ticket t on (esm.ticketID IS NULL AND t.empleadoID = esm.empleadoID AND esm.fechaHora BETWEEN DATEADD(second, -2, t.fechaHoraCreacion) AND t.fechaHoraCreacion)
                         WHERE 
                             esm.empleadoID = @empleadoid and esm.fechaHora >= @fechaInicial 
+                            AND (t.ticketID IS NULL OR NOT EXISTS (SELECT t2.ticketID FROM ticket t2 WHERE t2.empleadoID = esm.empleadoID AND esm.fechaHora BETWEEN DATEADD(second, -2, t2.fechaHoraCreacion) AND t2.fechaHoraCreacion AND t2.ticketID < t.ticketID))
                         ORDER BY esm.fechaHora");
 
 			DatabaseObj.Current.AddInParameter(dboCommand, "@empleadoid", DbType.Guid, (empleadoID.HasValue) ? (object)empleadoID.Value : DBNull.Value);
@@ -441,7 +444,7 @@ WHERE
             // The start date is built by adding month offsets to 1900-01-01. For year 2024, month
             // 3 that is 124 * 12 + 3 - 1 = 1490 months, which gives 2024-03-01.
             fechaInicio = fechaInicio.AddMonths((yearint - 1900) * 12 + monthint - 1);
-            DateTime fechaFin = fechaInicio.AddYears(1).AddSeconds(-1);
+            DateTime fechaFin = fechaInicio.AddMonths(1).AddSeconds(-1);
 										
 			DbCommand dboCommand = DatabaseObj.Current.GetSqlStringCommand(@" SELECT Calendario.fecha,Calendario.descripcion AS calendarioDescripcion,TipoHorario.tipoHorarioID, TipoHorario.descripcion AS tipoHorarioDescripcion,TipoHorario.horaInicio1,TipoHorario.horaFin1,TipoHorario.horaInicio2,TipoHorario.horaFin2, Calendario.automatico FROM Calendario
 					INNER JOIN TipoHorario ON Calendario.tipoHorarioID = TipoHorario.tipoHorarioID WHERE fecha BETWEEN @fechaInicio AND @fechaFin ORDER BY fecha");
