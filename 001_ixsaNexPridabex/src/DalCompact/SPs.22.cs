@@ -35,9 +35,8 @@ namespace ixsaNex.Pridabex.DalCompact
             SqlCeCommand dbCommand = (SqlCeCommand)DatabaseObj.Current.GetSqlStringCommand("SELECT TOP(1) COALESCE(cajaID, 0)  FROM Caja");
             var retorno = DatabaseObj.Current.ExecuteScalar(dbCommand);
             // If Caja is empty, ExecuteScalar returns null, and if the scalar is not boxed as an
-            // Int32 the as-cast also gives null. In both cases .Value throws
-            // InvalidOperationException rather than leaving cajaID at 0.
-            cajaID = (DatabaseObj.Current.ExecuteScalar(dbCommand) as int?).Value;
+            // Int32 the as-cast also gives null. In both cases cajaID is left at 0.
+            cajaID = (DatabaseObj.Current.ExecuteScalar(dbCommand) as int?) ?? 0;
         }
         /// <summary>
         /// Lists price rows filtered by item and price list. Either argument may be null to drop
@@ -220,7 +219,7 @@ namespace ixsaNex.Pridabex.DalCompact
                         TotalLinea = dataReader.GetDecimal(3),
                         TotalImpuesto = dataReader.GetDecimal(4),
                         Base = dataReader.IsDBNull(5) ? (decimal?)null : (decimal?)dataReader.GetDecimal(5),
-                        Departamento = dataReader.GetString(6)
+                        Departamento = (!dataReader.IsDBNull(6) ? dataReader.GetString(6) : string.Empty)
                     };
                     entities.Add(item);
                 }
@@ -284,7 +283,7 @@ namespace ixsaNex.Pridabex.DalCompact
                         TotalLinea = dataReader.GetDecimal(3),
                         TotalImpuesto = dataReader.GetDecimal(4),
                         Base = dataReader.IsDBNull(5) ? (decimal?)null : (decimal?)dataReader.GetDecimal(5),
-                        Departamento = dataReader.GetString(6),
+                        Departamento = (!dataReader.IsDBNull(6) ? dataReader.GetString(6) : string.Empty),
                         FechaHora = dataReader.GetDateTime(7)
                     };
                     entities.Add(item);
