@@ -91,8 +91,8 @@ namespace ixsaNex.Pridabex.DalCompact
             // departments apart.
             var cmd = DatabaseObj.Current.GetSqlStringCommand(@"SELECT 
                     S.nombre,
-                    SUM(TL.cantidad) AS Cantidad,
-                    CONVERT(MONEY, AVG((CASE WHEN TL.cantidad = 0 THEN 0 ELSE TL.totalLinea/TL.cantidad END) * (CASE WHEN E.empleadoID = TL.empleadoID THEN TL.porcComisionEmpPrincipal ELSE (100 - TL.porcComisionEmpPrincipal) END) / 100)) as PVP,
+                    SUM(CASE WHEN @empleadoid IS NULL AND E.empleadoID <> TL.empleadoID THEN 0 ELSE TL.cantidad END) AS Cantidad,
+                    CONVERT(MONEY, AVG(CASE WHEN @empleadoid IS NULL AND E.empleadoID <> TL.empleadoID THEN NULL ELSE (CASE WHEN TL.cantidad = 0 THEN 0 ELSE TL.totalLinea/TL.cantidad END) * (CASE WHEN @empleadoid IS NULL THEN 100 WHEN E.empleadoID = TL.empleadoID THEN TL.porcComisionEmpPrincipal ELSE (100 - TL.porcComisionEmpPrincipal) END) / 100 END)) as PVP,
                     CONVERT(MONEY, SUM(TL.totalLinea * (CASE WHEN E.empleadoID = TL.empleadoID THEN TL.porcComisionEmpPrincipal ELSE (100 - TL.porcComisionEmpPrincipal) END) / 100)) as TotalLinea,	
                     CONVERT(MONEY, SUM(TL.totalImpuesto * (CASE WHEN E.empleadoID = TL.empleadoID THEN TL.porcComisionEmpPrincipal ELSE (100 - TL.porcComisionEmpPrincipal) END) / 100)) AS TotalImpuesto,
                     CONVERT(MONEY, SUM(COALESCE((TL.totalLinea-TL.totalImpuesto) * (CASE WHEN E.empleadoID = TL.empleadoID THEN TL.porcComisionEmpPrincipal ELSE (100 - TL.porcComisionEmpPrincipal) END) / 100, 0))) AS Base,
@@ -156,8 +156,8 @@ namespace ixsaNex.Pridabex.DalCompact
             // the department name.
             var cmd = DatabaseObj.Current.GetSqlStringCommand(@"SELECT 
                     S.nombre,
-                    SUM(TL.cantidad) AS Cantidad,
-                    CONVERT(MONEY, AVG((CASE WHEN TL.cantidad = 0 THEN 0 ELSE TL.totalLinea/TL.cantidad END) * (CASE WHEN E.empleadoID = TL.empleadoID THEN TL.porcComisionEmpPrincipal ELSE (100 - TL.porcComisionEmpPrincipal) END) / 100)) as PVP,
+                    SUM(CASE WHEN @empleadoid IS NULL AND E.empleadoID <> TL.empleadoID THEN 0 ELSE TL.cantidad END) AS Cantidad,
+                    CONVERT(MONEY, AVG(CASE WHEN @empleadoid IS NULL AND E.empleadoID <> TL.empleadoID THEN NULL ELSE (CASE WHEN TL.cantidad = 0 THEN 0 ELSE TL.totalLinea/TL.cantidad END) * (CASE WHEN @empleadoid IS NULL THEN 100 WHEN E.empleadoID = TL.empleadoID THEN TL.porcComisionEmpPrincipal ELSE (100 - TL.porcComisionEmpPrincipal) END) / 100 END)) as PVP,
                     CONVERT(MONEY, SUM(TL.totalLinea * (CASE WHEN E.empleadoID = TL.empleadoID THEN TL.porcComisionEmpPrincipal ELSE (100 - TL.porcComisionEmpPrincipal) END) / 100)) as TotalLinea,	
                     CONVERT(MONEY, SUM(TL.totalImpuesto * (CASE WHEN E.empleadoID = TL.empleadoID THEN TL.porcComisionEmpPrincipal ELSE (100 - TL.porcComisionEmpPrincipal) END) / 100)) AS TotalImpuesto,
                     CONVERT(MONEY, SUM(COALESCE((TL.totalLinea-TL.totalImpuesto) * (CASE WHEN E.empleadoID = TL.empleadoID THEN TL.porcComisionEmpPrincipal ELSE (100 - TL.porcComisionEmpPrincipal) END) / 100, 0))) AS Base,
