@@ -88,7 +88,7 @@ namespace ixsaNex.Pridabex.DalCompact
                         TotalLinea = reader.GetDecimal(3),
                         TotalImpuesto = reader.GetDecimal(4),
                         Base = (reader.IsDBNull(5)) ? new decimal?() : reader.GetDecimal(5),
-                        Departamento = reader.GetString(6),
+                        Departamento = reader.IsDBNull(6) ? null : reader.GetString(6),
                         FechaHora = reader.GetDateTime(7)
 
                     };
@@ -138,11 +138,12 @@ namespace ixsaNex.Pridabex.DalCompact
                                                                         SELECT 
                                                                             Coalesce(SUM(EmpleadoSaldoMovimiento.importe),0) 
                                                                         FROM 
-                                                                            ticketlinea 
-                                                                            INNER JOIN TICKET on ticket.ticketid = ticketlinea.ticketid
-                                                                            INNER JOIN EmpleadoSaldoMovimiento ON EmpleadoSaldoMovimiento.empleadoid=ticketlinea.empleadoid AND EmpleadoSaldoMovimiento.Concepto = ('Ticket Nº ' + Ticket.ticketCode)
+                                                                            EmpleadoSaldoMovimiento 
                                                                         WHERE 
-                                                                            ticketlinea.productoID is not null AND
+                                                                            EXISTS (SELECT 1 FROM ticketlinea 
+                                                                            INNER JOIN TICKET on ticket.ticketid = ticketlinea.ticketid
+                                                                            WHERE ticketlinea.empleadoid = EmpleadoSaldoMovimiento.empleadoid AND EmpleadoSaldoMovimiento.Concepto = ('Ticket Nº ' + Ticket.ticketCode) AND
+                                                                            ticketlinea.productoID is not null) AND
                                                                             EmpleadoSaldoMovimiento.fechaHora BETWEEN @fechaInicial AND @fechaFinal AND 
                                                                             EmpleadoSaldoMovimiento.EmpleadoID = COALESCE(@empleadoid, EmpleadoSaldoMovimiento.EmpleadoID)
                                                                     ");
@@ -169,11 +170,12 @@ namespace ixsaNex.Pridabex.DalCompact
                                                                         SELECT 
                                                                             Coalesce(SUM(EmpleadoSaldoMovimiento.importe),0) 
                                                                         FROM 
-                                                                           ticketlinea 
-                                                                            INNER JOIN TICKET on ticket.ticketid = ticketlinea.ticketid
-                                                                            INNER JOIN EmpleadoSaldoMovimiento ON EmpleadoSaldoMovimiento.empleadoid=ticketlinea.empleadoid AND EmpleadoSaldoMovimiento.Concepto = ('Ticket Nº ' + Ticket.ticketCode)
+                                                                           EmpleadoSaldoMovimiento 
                                                                         WHERE 
-                                                                            ticketlinea.servicioID is not null AND
+                                                                            EXISTS (SELECT 1 FROM ticketlinea 
+                                                                            INNER JOIN TICKET on ticket.ticketid = ticketlinea.ticketid
+                                                                            WHERE ticketlinea.empleadoid = EmpleadoSaldoMovimiento.empleadoid AND EmpleadoSaldoMovimiento.Concepto = ('Ticket Nº ' + Ticket.ticketCode) AND
+                                                                            ticketlinea.servicioID is not null) AND
                                                                             EmpleadoSaldoMovimiento.fechaHora BETWEEN @fechaInicial AND @fechaFinal AND 
                                                                             EmpleadoSaldoMovimiento.EmpleadoID = COALESCE(@empleadoid, EmpleadoSaldoMovimiento.EmpleadoID)
                                                                     ");
@@ -197,11 +199,12 @@ namespace ixsaNex.Pridabex.DalCompact
                                                                         SELECT 
                                                                             Coalesce(SUM(EmpleadoSaldoMovimiento.importe),0) 
                                                                         FROM 
-                                                                            ticketlinea 
-                                                                            INNER JOIN TICKET on ticket.ticketid = ticketlinea.ticketid
-                                                                            INNER JOIN EmpleadoSaldoMovimiento ON EmpleadoSaldoMovimiento.empleadoid=ticketlinea.empleadoid AND EmpleadoSaldoMovimiento.Concepto = ('Ticket Nº ' + Ticket.ticketCode) 
+                                                                            EmpleadoSaldoMovimiento 
                                                                         WHERE 
-                                                                            ticketlinea.bonoID is not null AND
+                                                                            EXISTS (SELECT 1 FROM ticketlinea 
+                                                                            INNER JOIN TICKET on ticket.ticketid = ticketlinea.ticketid
+                                                                            WHERE ticketlinea.empleadoid = EmpleadoSaldoMovimiento.empleadoid AND EmpleadoSaldoMovimiento.Concepto = ('Ticket Nº ' + Ticket.ticketCode) AND
+                                                                            ticketlinea.bonoID is not null) AND
                                                                             EmpleadoSaldoMovimiento.fechaHora BETWEEN @fechaInicial AND @fechaFinal AND 
                                                                             EmpleadoSaldoMovimiento.EmpleadoID = COALESCE(@empleadoid, EmpleadoSaldoMovimiento.EmpleadoID)
                                                                     ");
