@@ -121,6 +121,23 @@ namespace Pridabex.Tests
             }
         }
 
+        // InformeController.8 (sales forecast from the diary): an appointment kept without a client.
+        [Fact]
+        public void TheForecastFromAppointmentsListsOneWithoutAClient()
+        {
+            using (new TestDatabase())
+            {
+                var d = Ventas();
+                AgendaRowKey ak;
+                new CentroService().AddEntradaAgenda(new AgendaRow { FechaInicio = Desde.AddHours(10), FechaFin = Desde.AddHours(11), RecursoID = d.Ana, Observaciones = "" },
+                    new List<AgendaServiciosRow> { new AgendaServiciosRow { ServicioID = d.Corte } }, out ak);
+
+                var cita = Assert.Single(new VentaHistoryService().GetPrevisionVentasByAppointments(Desde, Hasta));
+                Assert.Equal(Guid.Empty, cita.ClienteID);
+                Assert.Equal(20m, cita.PvpTotal);
+            }
+        }
+
         [Fact]
         public void AForecastCopiedFromAPeriodReportsItsSales()
         {

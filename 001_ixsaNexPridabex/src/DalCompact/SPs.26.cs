@@ -38,11 +38,10 @@ namespace ixsaNex.Pridabex.DalCompact
             // A NULL activo counts as active and a NULL eliminado as not deleted. A sexo of 1
             // counts as hombre and any other value as mujer, while a NULL sexo counts only in the
             // totals because both CASE tests fail. Sales and ticket branches take only tickets
-            // with cerrado = 1 and cancelado = 0, filtered on fechaHoraCreacion. The ticketMedio
-            // and ticketMedioHombres branches first total each ticket's lines in the Media
-            // subquery and then average those totals. For example, tickets with lines of 10 + 20
-            // and 50 give ticket totals of 30 and 50, so ticketMedio = 40. The last branch
-            // averages TL.totalLinea over individual lines.
+            // with cerrado = 1 and cancelado = 0, filtered on fechaHoraCreacion. The ticketMedio,
+            // ticketMedioHombres and ticketMedioMujeres branches first total each ticket's lines
+            // in the Media subquery and then average those totals. For example, tickets with
+            // lines of 10 + 20 and 50 give ticket totals of 30 and 50, so ticketMedio = 40.
             sb.Append(@"
                     SELECT
 	                    SUM(aux.totalClientesActivos) totalClientesActivos,
@@ -232,11 +231,20 @@ namespace ixsaNex.Pridabex.DalCompact
                                 0 numTicketsMujeres,
                                 0 ticketMedio,
                                 0 ticketMedioHombres,
-                                AVG(TL.totalLinea) ticketMedioMujeres 
+                                AVG(Media.total) ticketMedioMujeres 
                             FROM 
                                 Ticket		T	INNER JOIN
                                 Cliente		C	ON T.clienteID = C.clienteID INNER JOIN
-                                TicketLinea TL	ON T.ticketID = TL.ticketID
+                                (
+								select 
+									TL.ticketid,
+									SUM(TL.totalLinea) total
+								from
+									TicketLinea TL INNER JOIN Ticket T_aux ON T_aux.ticketid = TL.ticketid
+								GROUP BY
+									TL.ticketid
+
+								)Media    ON Media.ticketid = T.ticketid
                             WHERE
                                 T.fechaHoraCreacion BETWEEN @fechaInicial AND @fechaFinal AND
                                 T.cerrado = 1 AND
@@ -350,7 +358,7 @@ namespace ixsaNex.Pridabex.DalCompact
                     {
                         AgendaID = reader.GetInt32(0),
                         FechaInicio = reader.GetDateTime(1),
-                        ClienteID = reader.GetGuid(4),
+                        ClienteID = !reader.IsDBNull(4) ? reader.GetGuid(4) : Guid.Empty,
                         ClienteNombre = string.Empty,
                         EmpleadoNombre = !reader.IsDBNull(2) ? reader.GetString(2) : null,
                         EmpleadoApellidos = !reader.IsDBNull(3) ? reader.GetString(3) : null,
@@ -400,15 +408,15 @@ namespace ixsaNex.Pridabex.DalCompact
             {
                 while (reader.Read())
                 {
-                    // GetString expects a non-null value, so nombre, apellidos, both phone numbers
-                    // and nif need to be filled for a row to be read.
+                    // GetString expects a non-null value, so nombre and apellidos need to be
+                    // filled for a row to be read. Missing phone numbers and nif are read as null.
                     ClienteSearchResult row = new ClienteSearchResult();
                     row.ClienteID = reader.GetGuid(0);
                     row.Nombre = reader.GetString(1);
                     row.Apellidos = reader.GetString(2);
-                    row.TelefonoFijo = reader.GetString(3);
-                    row.TelefonoMovil = reader.GetString(4);
-                    row.Nif = reader.GetString(5);
+                    row.TelefonoFijo = !reader.IsDBNull(3) ? reader.GetString(3) : null;
+                    row.TelefonoMovil = !reader.IsDBNull(4) ? reader.GetString(4) : null;
+                    row.Nif = !reader.IsDBNull(5) ? reader.GetString(5) : null;
                     row.Codigo = reader.GetString(6);
                     result.Add(row);
                 }
