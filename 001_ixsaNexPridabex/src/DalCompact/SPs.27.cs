@@ -123,16 +123,16 @@ namespace ixsaNex.Pridabex.DalCompact
                 while (dr.Read())
                 {
                     // Reader positions follow the SELECT order: 0 ticket date, 1 item name, 2 line
-                    // total, 3 main employee, 4 ticket key, 5 second employee. Only the date is
-                    // null-checked here; the name and the second employee are already replaced by
-                    // an empty string in SQL when missing.
+                    // total, 3 main employee, 4 ticket key, 5 second employee. The date and the
+                    // main employee are null-checked here; the name and the second employee are
+                    // already replaced by an empty string in SQL when missing.
                     VentaConsumoHistory ventasCliente = new VentaConsumoHistory
                     {
                         ClienteID = clienteID,
                         FechaHora = dr.IsDBNull(0) ? (DateTime?)null : dr.GetDateTime(0),
                         Nombre = dr.GetString(1),
                         Importe = dr.GetDecimal(2),
-                        Empleado1 = dr.GetString(3),
+                        Empleado1 = dr.IsDBNull(3) ? string.Empty : dr.GetString(3),
                         TicketID = dr.GetInt32(4),
                         Empleado2 = dr.GetString(5)
                     };
@@ -250,7 +250,7 @@ namespace ixsaNex.Pridabex.DalCompact
                         FechaHora = dr.IsDBNull(0) ? (DateTime?)null : dr.GetDateTime(0),
                         Nombre = dr.GetString(1),
                         Importe = dr.GetDecimal(2),
-                        Empleado1 = dr.GetString(3),
+                        Empleado1 = dr.IsDBNull(3) ? string.Empty : dr.GetString(3),
                         TicketID = dr.GetInt32(4),
                         Empleado2 = dr.GetString(5)
                     };
