@@ -75,7 +75,7 @@ namespace ixsaNex.Pridabex.DalCompact
             // BETWEEN includes both ends and compares full date-times, so a fechaFinal of 31 May
             // 00:00 leaves out entries clocked in later that day.
             DbCommand cmd = DatabaseObj.Current.GetSqlStringCommand(@"SELECT empleadoID, fechaEntrada, fechaSalida   FROM  EmpleadoAsistencia
-                WHERE fechaEntrada BETWEEN @fechaInicial AND @fechaFinal");
+                WHERE fechaEntrada BETWEEN @fechaInicial AND @fechaFinal AND (@empleadoid IS NULL OR empleadoID = @empleadoid)");
 
             DatabaseObj.Current.AddInParameter(cmd, "@empleadoid", System.Data.DbType.Guid, empleadoID.HasValue ? (object)empleadoID.Value : System.DBNull.Value);
             // A null date goes in as DBNull, and BETWEEN against NULL matches nothing, so the list
@@ -370,7 +370,7 @@ namespace ixsaNex.Pridabex.DalCompact
                 SET referencia = ''
                 WHERE referencia IS NULL");
 
-            DatabaseObj.Current.ExecuteReader(cmd);
+            DatabaseObj.Current.ExecuteReader(cmd).Dispose();
 
         }
         #endregion
