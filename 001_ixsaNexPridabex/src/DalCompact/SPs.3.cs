@@ -203,7 +203,7 @@ namespace ixsaNex.Pridabex.DalCompact
             // COALESCE(@x, column) compares a column with itself when the parameter is null, so
             // that condition is true for any non-null value. TOP (10) combined with ORDER BY
             // fechaHora DESC keeps the newest ten, and fewer come back if fewer tickets qualify.
-            System.Data.Common.DbCommand dbCommand = Biz.Data.DatabaseObj.Current.GetSqlStringCommand(@"SELECT TOP (10) ticketID, cajaID, clienteID, empleadoID, fechaHora, importeImpuesto, total, cerrado, cancelado, ticketCode, fechaHoraCreacion, empleadoCierreID, ticketoriginalID, invitacion, pagoPorPuntos, descuentoGeneral, facturaID FROM Ticket WHERE Cerrado = 1 AND Cancelado = 0 AND (Ticket.clienteID = COALESCE(@clienteID, Ticket.clienteID)) AND (Ticket.empleadoID = COALESCE(@empleadoid, Ticket.empleadoID)) ORDER BY fechaHora DESC");
+            System.Data.Common.DbCommand dbCommand = Biz.Data.DatabaseObj.Current.GetSqlStringCommand(@"SELECT TOP (10) ticketID, cajaID, clienteID, empleadoID, fechaHora, importeImpuesto, total, cerrado, cancelado, ticketCode, fechaHoraCreacion, empleadoCierreID, ticketoriginalID, invitacion, pagoPorPuntos, descuentoGeneral, facturaID FROM Ticket WHERE Cerrado = 1 AND Cancelado = 0 AND (Ticket.cajaID = COALESCE(@cajaID, Ticket.cajaID)) AND (Ticket.clienteID = COALESCE(@clienteID, Ticket.clienteID)) AND (Ticket.empleadoID = COALESCE(@empleadoid, Ticket.empleadoID)) ORDER BY fechaHora DESC");
             
             Biz.Data.DatabaseObj.Current.AddInParameter(dbCommand, "@cajaID", DbType.Int32, cajaIDNull);
             // The parameter names must match the placeholders in the SQL text, @empleadoid and
