@@ -108,7 +108,7 @@ namespace ixsaNex.Pridabex.DalCompact
                         ItemID = reader.GetInt64(0),
                         ItemType = reader.GetInt32(1),
                         Nombre = reader.GetString(2),
-                        DepartamentoID = reader.GetInt32(3),
+                        DepartamentoID = reader.IsDBNull(3) ? 0 : reader.GetInt32(3),
                         CategoriaID = reader.IsDBNull(4) ? 0 : reader.GetInt32(4),
                         ClaseID = reader.IsDBNull(5) ? 0 : reader.GetInt32(5),
                         Pvp = reader.GetDecimal(6),
