@@ -62,8 +62,8 @@ namespace ixsaNex.Pridabex.DalCompact
                 AND (Clase.nombre LIKE @clase OR (Clase.nombre IS NULL AND @clase = '%')) 
                 AND Servicio.nombre LIKE @nombre 
                 AND Servicio.eliminado = 0
-                AND (Servicio.pvp - round(Servicio.pvp ,0,1)) >= COALESCE(@precioMin,(Servicio.pvp - round(Servicio.pvp ,0,1))) 
-                AND (Servicio.pvp - round(Servicio.pvp ,0,1)) <= COALESCE(@precioMax,(Servicio.pvp - round(Servicio.pvp ,0,1)))
+                AND Servicio.pvp >= COALESCE(@precioMin,Servicio.pvp) 
+                AND Servicio.pvp <= COALESCE(@precioMax,Servicio.pvp)
                 ORDER BY Servicio.nombre");
             }else{
             // With an ID, the number is cast to text and matched as a prefix, so 12 finds services
@@ -80,8 +80,8 @@ namespace ixsaNex.Pridabex.DalCompact
                 AND (Clase.nombre LIKE @clase OR (Clase.nombre IS NULL AND @clase = '%')) 
                 AND Servicio.nombre LIKE @nombre 
                 AND Servicio.eliminado = 0
-                AND (Servicio.pvp - round(Servicio.pvp ,0,1)) >= COALESCE(@precioMin,(Servicio.pvp - round(Servicio.pvp ,0,1))) 
-                AND (Servicio.pvp - round(Servicio.pvp ,0,1)) <= COALESCE(@precioMax,(Servicio.pvp - round(Servicio.pvp ,0,1)))
+                AND Servicio.pvp >= COALESCE(@precioMin,Servicio.pvp) 
+                AND Servicio.pvp <= COALESCE(@precioMax,Servicio.pvp)
                 ORDER BY Servicio.nombre");
             }
 
@@ -191,7 +191,7 @@ namespace ixsaNex.Pridabex.DalCompact
             // Only the ID is read from the passed object; its Pvp field is not used, so the update
             // starts from the price stored in the table.
             DatabaseObj.Current.AddInParameter(cmd, "@servicioID", DbType.Int64, servicio.ServicioID);
-            DatabaseObj.Current.AddInParameter(cmd, "@value", DbType.String, value);
+            DatabaseObj.Current.AddInParameter(cmd, "@value", DbType.Decimal, value);
             DatabaseObj.Current.ExecuteNonQuery(cmd);
             
             // The rate rows are updated in a second command after the service; both texts were
@@ -202,7 +202,7 @@ namespace ixsaNex.Pridabex.DalCompact
                 // not carried over.
                 cmd = DatabaseObj.Current.GetSqlStringCommand(valueItemTarifa);
                 DatabaseObj.Current.AddInParameter(cmd, "@servicioID", DbType.Int64, servicio.ServicioID);
-                DatabaseObj.Current.AddInParameter(cmd, "@value", DbType.String, value);
+                DatabaseObj.Current.AddInParameter(cmd, "@value", DbType.Decimal, value);
                 DatabaseObj.Current.ExecuteNonQuery(cmd);
             }
         }
