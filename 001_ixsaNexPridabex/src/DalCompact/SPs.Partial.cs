@@ -371,7 +371,7 @@ namespace ixsaNex.Pridabex.DalCompact
             DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(sqlCommand);
             DatabaseObj.Current.AddInParameter(dbCommand, "@clienteID", DbType.Guid, clienteID);
             DatabaseObj.Current.AddInParameter(dbCommand, "@fechaInicial", DbType.DateTime, fechaInicial);
-            DatabaseObj.Current.AddInParameter(dbCommand, "@fechaFinal", DbType.DateTime, DateTime.Now);
+            DatabaseObj.Current.AddInParameter(dbCommand, "@fechaFinal", DbType.DateTime, fechaFinal);
 
             using (IDataReader reader = DatabaseObj.Current.ExecuteReader(dbCommand))
             {
@@ -482,7 +482,7 @@ namespace ixsaNex.Pridabex.DalCompact
             DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(sqlCommand);
             DatabaseObj.Current.AddInParameter(dbCommand, "@clienteID", DbType.Guid, clienteID);
             DatabaseObj.Current.AddInParameter(dbCommand, "@fechaInicial", DbType.DateTime, fechaInicial);
-            DatabaseObj.Current.AddInParameter(dbCommand, "@fechaFinal", DbType.DateTime, DateTime.Now);
+            DatabaseObj.Current.AddInParameter(dbCommand, "@fechaFinal", DbType.DateTime, fechaFinal);
             DatabaseObj.Current.AddInParameter(dbCommand, "@departamentoID", DbType.Int32, departamentoID);
             DatabaseObj.Current.AddInParameter(dbCommand, "@categoriaID", DbType.Int32, categoriaID);
             DatabaseObj.Current.AddInParameter(dbCommand, "@claseID", DbType.Int32, claseID);
