@@ -284,58 +284,60 @@ namespace ixsaNex.Pridabex.DalCompact
 			// so NULL stays NULL.
 			string sqlCommand = @"INSERT INTO Servicio (servicioid, nombre, pvp, impuestoid, departamentoid, categoriaid, claseid, foto, tiempomedio, descripcion, puntos, comision, porcdescuento, pvpmin, pvpmax, activo, activarpuntos, activarcomision, activargenerico, eliminado, ordenventa, tagServicioCompuestoNombre1, tagServicioCompuestoComision1, tagServicioCompuestoNombre2, ServicioCompuestoActivo, tiempoTransicion) VALUES (
 							COALESCE(@servicioid, '0'), COALESCE(@nombre, ''), COALESCE(@pvp, '0'), COALESCE(@impuestoid, '0'), COALESCE(@departamentoid, '0'), @categoriaid, @claseid, @foto, @tiempomedio, @descripcion, @puntos, @comision, @porcdescuento, @pvpmin, @pvpmax, COALESCE(@activo, ''), COALESCE(@activarpuntos, ''), COALESCE(@activarcomision, ''), COALESCE(@activargenerico, ''), COALESCE(@eliminado, ''), @ordenventa, COALESCE(@tagserviciocompuestonombre1, ''), COALESCE(@tagserviciocompuestocomision1, 0), COALESCE(@tagserviciocompuestonombre2, ''), COALESCE(@serviciocompuestoactivo, 0), @tiempoTransicion)";
-				dbCommand = DatabaseObj.Current.GetSqlStringCommand(sqlCommand);
-				// Each AddParameter call passes, in order: DbType, size, direction, nullable flag,
-				// precision, scale, no source column, DataRowVersion.Current and the value. Only
-				// the value changes the stored data.
-				DatabaseObj.Current.AddParameter(dbCommand, "@servicioid", DbType.Int64, 0, ParameterDirection.Input, true, 19, 0, null, DataRowVersion.Current, obj.ServicioID);
-				DatabaseObj.Current.AddParameter(dbCommand, "@nombre", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Nombre);
-				DatabaseObj.Current.AddParameter(dbCommand, "@pvp", DbType.Currency, 0, ParameterDirection.Input, true, 19, 4, null, DataRowVersion.Current, obj.Pvp);
-				DatabaseObj.Current.AddParameter(dbCommand, "@impuestoid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.ImpuestoID);
-				DatabaseObj.Current.AddParameter(dbCommand, "@departamentoid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.DepartamentoID);
-				// A nullable property without a value is sent as DBNull.Value, which the database
-				// stores as NULL. The cast to object is needed because both branches of the
-				// conditional must have the same type.
-				DatabaseObj.Current.AddParameter(dbCommand, "@categoriaid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, 
-					(obj.CategoriaID == null) ? DBNull.Value : (object)obj.CategoriaID);
-				DatabaseObj.Current.AddParameter(dbCommand, "@claseid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, 
-					(obj.ClaseID == null) ? DBNull.Value : (object)obj.ClaseID);
-				DatabaseObj.Current.AddParameter(dbCommand, "@foto", DbType.Binary, 184320, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, 
-					(obj.Foto == null) ? DBNull.Value : (object)obj.Foto);
-				DatabaseObj.Current.AddParameter(dbCommand, "@tiempomedio", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, 
-					(obj.TiempoMedio == null) ? DBNull.Value : (object)obj.TiempoMedio);
-				DatabaseObj.Current.AddParameter(dbCommand, "@descripcion", DbType.String, 1073741823, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, 
-					(obj.Descripcion == null) ? DBNull.Value : (object)obj.Descripcion);
-				// Here the same null-to-DBNull mapping is written with HasValue instead of a
-				// comparison with null; both forms send NULL for an empty value.
-				DatabaseObj.Current.AddParameter(dbCommand, "@puntos", DbType.Double, 0, ParameterDirection.Input, true, 38, 0, null, DataRowVersion.Current, obj.Puntos.HasValue ? (object)obj.Puntos : System.DBNull.Value);
-				DatabaseObj.Current.AddParameter(dbCommand, "@comision", DbType.Double, 0, ParameterDirection.Input, true, 38, 0, null, DataRowVersion.Current, obj.Comision.HasValue ? (object)obj.Comision : System.DBNull.Value);
-				DatabaseObj.Current.AddParameter(dbCommand, "@porcdescuento", DbType.Double, 0, ParameterDirection.Input, true, 38, 0, null, DataRowVersion.Current, obj.PorcDescuento.HasValue ? (object)obj.PorcDescuento : System.DBNull.Value);
-				DatabaseObj.Current.AddParameter(dbCommand, "@pvpmin", DbType.Currency, 0, ParameterDirection.Input, true, 19, 4, null, DataRowVersion.Current, obj.PvpMin.HasValue ? (object)obj.PvpMin : System.DBNull.Value);
-				DatabaseObj.Current.AddParameter(dbCommand, "@pvpmax", DbType.Currency, 0, ParameterDirection.Input, true, 19, 4, null, DataRowVersion.Current, obj.PvpMax.HasValue ? (object)obj.PvpMax : System.DBNull.Value);
-				// The flags are passed straight through with no null mapping.
-				DatabaseObj.Current.AddParameter(dbCommand, "@activo", DbType.Boolean, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Activo);
-				DatabaseObj.Current.AddParameter(dbCommand, "@activarpuntos", DbType.Boolean, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.ActivarPuntos);
-				DatabaseObj.Current.AddParameter(dbCommand, "@activarcomision", DbType.Boolean, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.ActivarComision);
-				DatabaseObj.Current.AddParameter(dbCommand, "@activargenerico", DbType.Boolean, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.ActivarGenerico);
-				DatabaseObj.Current.AddParameter(dbCommand, "@eliminado", DbType.Boolean, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Eliminado);
-				DatabaseObj.Current.AddParameter(dbCommand, "@ordenventa", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, 
-					(obj.OrdenVenta == null) ? DBNull.Value : (object)obj.OrdenVenta);
-				// The combined-service values are bound as they are. A null name reaches COALESCE
-				// in the SQL and is stored as ''.
-				DatabaseObj.Current.AddParameter(dbCommand, "@tagserviciocompuestonombre1", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.TagServicioCompuestoNombre1);	
-				DatabaseObj.Current.AddParameter(dbCommand, "@tagserviciocompuestocomision1", DbType.Double, 0, ParameterDirection.Input, true, 38, 0, null, DataRowVersion.Current, obj.TagServicioCompuestoComision1);		
-				DatabaseObj.Current.AddParameter(dbCommand, "@tagserviciocompuestonombre2", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.TagServicioCompuestoNombre2);	
-				DatabaseObj.Current.AddParameter(dbCommand, "@serviciocompuestoactivo", DbType.Boolean, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.ServicioCompuestoActivo);	
-				// Sends NULL both when TiempoTransicion has no value and when it equals exactly
-				// 2000-01-01 00:00:00, because adding the ticks of a zero TimeSpan changes
-				// nothing. For example, 2000-01-01 00:15 is stored as it is, 2000-01-01 00:00 is
-				// stored as NULL, and a later Read returns null for it.
-				DatabaseObj.Current.AddParameter(dbCommand, "@tiempoTransicion", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current,
-						(obj.TiempoTransicion.HasValue && !(obj.TiempoTransicion == new DateTime(2000, 01, 01).AddTicks(new TimeSpan(0, 0, 0).Ticks))) ? obj.TiempoTransicion : (object)System.DBNull.Value);
-				// The affected-row count is not checked here, unlike Update and Delete; any
-				// failure comes from the database as an exception.
-				DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+				using(dbCommand = DatabaseObj.Current.GetSqlStringCommand(sqlCommand))
+				{
+					// Each AddParameter call passes, in order: DbType, size, direction, nullable flag,
+					// precision, scale, no source column, DataRowVersion.Current and the value. Only
+					// the value changes the stored data.
+					DatabaseObj.Current.AddParameter(dbCommand, "@servicioid", DbType.Int64, 0, ParameterDirection.Input, true, 19, 0, null, DataRowVersion.Current, obj.ServicioID);
+					DatabaseObj.Current.AddParameter(dbCommand, "@nombre", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Nombre);
+					DatabaseObj.Current.AddParameter(dbCommand, "@pvp", DbType.Currency, 0, ParameterDirection.Input, true, 19, 4, null, DataRowVersion.Current, obj.Pvp);
+					DatabaseObj.Current.AddParameter(dbCommand, "@impuestoid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.ImpuestoID);
+					DatabaseObj.Current.AddParameter(dbCommand, "@departamentoid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.DepartamentoID);
+					// A nullable property without a value is sent as DBNull.Value, which the database
+					// stores as NULL. The cast to object is needed because both branches of the
+					// conditional must have the same type.
+					DatabaseObj.Current.AddParameter(dbCommand, "@categoriaid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, 
+						(obj.CategoriaID == null) ? DBNull.Value : (object)obj.CategoriaID);
+					DatabaseObj.Current.AddParameter(dbCommand, "@claseid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, 
+						(obj.ClaseID == null) ? DBNull.Value : (object)obj.ClaseID);
+					DatabaseObj.Current.AddParameter(dbCommand, "@foto", DbType.Binary, 184320, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, 
+						(obj.Foto == null) ? DBNull.Value : (object)obj.Foto);
+					DatabaseObj.Current.AddParameter(dbCommand, "@tiempomedio", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, 
+						(obj.TiempoMedio == null) ? DBNull.Value : (object)obj.TiempoMedio);
+					DatabaseObj.Current.AddParameter(dbCommand, "@descripcion", DbType.String, 1073741823, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, 
+						(obj.Descripcion == null) ? DBNull.Value : (object)obj.Descripcion);
+					// Here the same null-to-DBNull mapping is written with HasValue instead of a
+					// comparison with null; both forms send NULL for an empty value.
+					DatabaseObj.Current.AddParameter(dbCommand, "@puntos", DbType.Double, 0, ParameterDirection.Input, true, 38, 0, null, DataRowVersion.Current, obj.Puntos.HasValue ? (object)obj.Puntos : System.DBNull.Value);
+					DatabaseObj.Current.AddParameter(dbCommand, "@comision", DbType.Double, 0, ParameterDirection.Input, true, 38, 0, null, DataRowVersion.Current, obj.Comision.HasValue ? (object)obj.Comision : System.DBNull.Value);
+					DatabaseObj.Current.AddParameter(dbCommand, "@porcdescuento", DbType.Double, 0, ParameterDirection.Input, true, 38, 0, null, DataRowVersion.Current, obj.PorcDescuento.HasValue ? (object)obj.PorcDescuento : System.DBNull.Value);
+					DatabaseObj.Current.AddParameter(dbCommand, "@pvpmin", DbType.Currency, 0, ParameterDirection.Input, true, 19, 4, null, DataRowVersion.Current, obj.PvpMin.HasValue ? (object)obj.PvpMin : System.DBNull.Value);
+					DatabaseObj.Current.AddParameter(dbCommand, "@pvpmax", DbType.Currency, 0, ParameterDirection.Input, true, 19, 4, null, DataRowVersion.Current, obj.PvpMax.HasValue ? (object)obj.PvpMax : System.DBNull.Value);
+					// The flags are passed straight through with no null mapping.
+					DatabaseObj.Current.AddParameter(dbCommand, "@activo", DbType.Boolean, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Activo);
+					DatabaseObj.Current.AddParameter(dbCommand, "@activarpuntos", DbType.Boolean, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.ActivarPuntos);
+					DatabaseObj.Current.AddParameter(dbCommand, "@activarcomision", DbType.Boolean, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.ActivarComision);
+					DatabaseObj.Current.AddParameter(dbCommand, "@activargenerico", DbType.Boolean, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.ActivarGenerico);
+					DatabaseObj.Current.AddParameter(dbCommand, "@eliminado", DbType.Boolean, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Eliminado);
+					DatabaseObj.Current.AddParameter(dbCommand, "@ordenventa", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, 
+						(obj.OrdenVenta == null) ? DBNull.Value : (object)obj.OrdenVenta);
+					// The combined-service values are bound as they are. A null name reaches COALESCE
+					// in the SQL and is stored as ''.
+					DatabaseObj.Current.AddParameter(dbCommand, "@tagserviciocompuestonombre1", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.TagServicioCompuestoNombre1);	
+					DatabaseObj.Current.AddParameter(dbCommand, "@tagserviciocompuestocomision1", DbType.Double, 0, ParameterDirection.Input, true, 38, 0, null, DataRowVersion.Current, obj.TagServicioCompuestoComision1);		
+					DatabaseObj.Current.AddParameter(dbCommand, "@tagserviciocompuestonombre2", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.TagServicioCompuestoNombre2);	
+					DatabaseObj.Current.AddParameter(dbCommand, "@serviciocompuestoactivo", DbType.Boolean, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.ServicioCompuestoActivo);	
+					// Sends NULL both when TiempoTransicion has no value and when it equals exactly
+					// 2000-01-01 00:00:00, because adding the ticks of a zero TimeSpan changes
+					// nothing. For example, 2000-01-01 00:15 is stored as it is, 2000-01-01 00:00 is
+					// stored as NULL, and a later Read returns null for it.
+					DatabaseObj.Current.AddParameter(dbCommand, "@tiempoTransicion", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current,
+							(obj.TiempoTransicion.HasValue && !(obj.TiempoTransicion == new DateTime(2000, 01, 01).AddTicks(new TimeSpan(0, 0, 0).Ticks))) ? obj.TiempoTransicion : (object)System.DBNull.Value);
+					// The affected-row count is not checked here, unlike Update and Delete; any
+					// failure comes from the database as an exception.
+					DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+				}
 
 		}
 
@@ -347,11 +349,10 @@ namespace ixsaNex.Pridabex.DalCompact
 		{
 			// Every column except the key is overwritten from obj, so obj should be fully loaded,
 			// for example by Get, before it is changed and passed here. A ServicioRow whose Foto
-			// was left null would clear the stored photo to NULL. Unlike Insert, ordenventa is
-			// wrapped in COALESCE, so a null OrdenVenta is replaced by the fallback instead of
-			// being stored as NULL.
+			// was left null would clear the stored photo to NULL. As in Insert, a null OrdenVenta
+			// is stored as NULL.
 			string sqlCommand = @"UPDATE Servicio SET 
-                            nombre = COALESCE(@nombre,'0'), 
+                            nombre = COALESCE(@nombre,''), 
                             pvp = COALESCE(@pvp,''), 
                             impuestoid = COALESCE(@impuestoid,'0'), 
                             departamentoid = COALESCE(@departamentoid,'0'), 
@@ -370,7 +371,7 @@ namespace ixsaNex.Pridabex.DalCompact
                             activarcomision = COALESCE(@activarcomision,''), 
                             activargenerico = COALESCE(@activargenerico,''), 
                             eliminado = COALESCE(@eliminado,''), 
-                            ordenventa = COALESCE(@ordenventa,'0'),
+                            ordenventa = @ordenventa,
                             tagServicioCompuestoNombre1 = COALESCE(@tagserviciocompuestonombre1,''), 
                             tagServicioCompuestoComision1 = COALESCE(@tagserviciocompuestocomision1,''), 
                             tagServicioCompuestoNombre2 = COALESCE(@tagserviciocompuestonombre2,''), 
