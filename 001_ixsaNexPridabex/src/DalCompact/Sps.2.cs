@@ -460,6 +460,7 @@ namespace ixsaNex.Pridabex.DalCompact
                         Ticket 
                     WHERE 
                         Cerrado = 1 AND 
+                        (Ticket.cajaID = COALESCE(@cajaID, Ticket.cajaID)) AND
                         (Ticket.clienteID = COALESCE(@clienteID, Ticket.clienteID)) AND 
                         (Ticket.empleadoID = COALESCE(@empleadoid, Ticket.empleadoID)) AND 
                         (Ticket.fechaHora between @fechaInicial and @fechaFinal) 
