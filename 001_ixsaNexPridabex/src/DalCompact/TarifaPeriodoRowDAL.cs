@@ -109,26 +109,27 @@ namespace ixsaNex.Pridabex.DalCompact {
 			// A NULL tarifaid or dia is stored as '0', and a NULL hour as an empty string, so the
 			// insert never leaves these columns NULL.
 			string sqlCmd = "INSERT INTO TarifaPeriodo (tarifaid, dia, horainicial, horafinal) VALUES (COALESCE(@tarifaid, '0'), COALESCE(@dia, '0'), COALESCE(@horainicial, ''), COALESCE(@horafinal, ''))";
-			DbCommand dbCmd = DatabaseObj.Current.GetSqlStringCommand(sqlCmd);
-			DatabaseObj.Current.AddParameter(dbCmd, "@tarifaid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.TarifaID);
-			DatabaseObj.Current.AddParameter(dbCmd, "@dia", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.Dia);
-			// The hour parameters are strings limited to size 50. Precision and scale do not apply
-			// to them, hence the zeros.
-			DatabaseObj.Current.AddParameter(dbCmd, "@horainicial", DbType.String, 50, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.HoraInicial);
-			DatabaseObj.Current.AddParameter(dbCmd, "@horafinal", DbType.String, 50, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.HoraFinal);
+			using (DbCommand dbCmd = DatabaseObj.Current.GetSqlStringCommand(sqlCmd)) {
+				DatabaseObj.Current.AddParameter(dbCmd, "@tarifaid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.TarifaID);
+				DatabaseObj.Current.AddParameter(dbCmd, "@dia", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.Dia);
+				// The hour parameters are strings limited to size 50. Precision and scale do not apply
+				// to them, hence the zeros.
+				DatabaseObj.Current.AddParameter(dbCmd, "@horainicial", DbType.String, 50, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.HoraInicial);
+				DatabaseObj.Current.AddParameter(dbCmd, "@horafinal", DbType.String, 50, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.HoraFinal);
 
-			#endregion
+				#endregion
 
-			int result;
-			// The insert must complete before the MAX query below, which would otherwise return
-			// the previous key.
-			result = DatabaseObj.Current.ExecuteNonQuery(dbCmd);
+				int result;
+				// The insert must complete before the MAX query below, which would otherwise return
+				// the previous key.
+				result = DatabaseObj.Current.ExecuteNonQuery(dbCmd);
 
-			// get back the primary key value
-			result = (int) DatabaseObj.Current.ExecuteScalar(System.Data.CommandType.Text, "SELECT MAX(TarifaPeriodoID) FROM TarifaPeriodo");
-			// This relies on the new row holding the largest key. For example, with periods 1 to
-			// 12 stored, the insert creates 13 and obj receives 13.
-			obj.TarifaPeriodoID = result;
+				// get back the primary key value
+				result = (int) DatabaseObj.Current.ExecuteScalar(System.Data.CommandType.Text, "SELECT MAX(TarifaPeriodoID) FROM TarifaPeriodo");
+				// This relies on the new row holding the largest key. For example, with periods 1 to
+				// 12 stored, the insert creates 13 and obj receives 13.
+				obj.TarifaPeriodoID = result;
+			}
 		}
 
 		#endregion
@@ -141,9 +142,8 @@ namespace ixsaNex.Pridabex.DalCompact {
 		/// <param name="obj">The TarifaPeriodoRow object to update.</param>
 		public static void Update(TarifaPeriodoRow obj) {
 			#region SQL
-			// Here a NULL horainicial is stored as '0', while Insert stores an empty string in the
-			// same case. A NULL horafinal becomes an empty string in both.
-			string sqlCmd = "UPDATE TarifaPeriodo SET tarifaid = COALESCE(@tarifaid,'0'), dia = COALESCE(@dia,'0'), horainicial = COALESCE(@horainicial,'0'), horafinal = COALESCE(@horafinal,'') WHERE tarifaperiodoid = @tarifaperiodoid";
+			// As in Insert, a NULL horainicial or horafinal is stored as an empty string.
+			string sqlCmd = "UPDATE TarifaPeriodo SET tarifaid = COALESCE(@tarifaid,'0'), dia = COALESCE(@dia,'0'), horainicial = COALESCE(@horainicial,''), horafinal = COALESCE(@horafinal,'') WHERE tarifaperiodoid = @tarifaperiodoid";
 			using (DbCommand dbCmd = DatabaseObj.Current.GetSqlStringCommand(sqlCmd)) {
 				DatabaseObj.Current.AddParameter(dbCmd, "@tarifaperiodoid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.TarifaPeriodoID);
 				DatabaseObj.Current.AddParameter(dbCmd, "@tarifaid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.TarifaID);
