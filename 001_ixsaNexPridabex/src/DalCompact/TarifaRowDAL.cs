@@ -101,20 +101,21 @@ namespace ixsaNex.Pridabex.DalCompact {
 			// Only activa is supplied. The database assigns tarifaID, which is read back after the
 			// insert.
 			string sqlCmd = "INSERT INTO Tarifa (activa) VALUES (COALESCE(@activa, ''))";
-			DbCommand dbCmd = DatabaseObj.Current.GetSqlStringCommand(sqlCmd);
-			DatabaseObj.Current.AddParameter(dbCmd, "@activa", DbType.Boolean, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Activa);
+			using (DbCommand dbCmd = DatabaseObj.Current.GetSqlStringCommand(sqlCmd)) {
+				DatabaseObj.Current.AddParameter(dbCmd, "@activa", DbType.Boolean, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Activa);
 
-			#endregion
+				#endregion
 
-			int result;
-			// This must run before the MAX query so that the query sees the new price list.
-			result = DatabaseObj.Current.ExecuteNonQuery(dbCmd);
+				int result;
+				// This must run before the MAX query so that the query sees the new price list.
+				result = DatabaseObj.Current.ExecuteNonQuery(dbCmd);
 
-			// get back the primary key value
-			result = (int) DatabaseObj.Current.ExecuteScalar(System.Data.CommandType.Text, "SELECT MAX(TarifaID) FROM Tarifa");
-			// The key is taken as the highest TarifaID. For example, with lists 1 to 3 stored, the
-			// insert creates 4 and obj.TarifaID becomes 4.
-			obj.TarifaID = result;
+				// get back the primary key value
+				result = (int) DatabaseObj.Current.ExecuteScalar(System.Data.CommandType.Text, "SELECT MAX(TarifaID) FROM Tarifa");
+				// The key is taken as the highest TarifaID. For example, with lists 1 to 3 stored, the
+				// insert creates 4 and obj.TarifaID becomes 4.
+				obj.TarifaID = result;
+			}
 		}
 
 		#endregion
