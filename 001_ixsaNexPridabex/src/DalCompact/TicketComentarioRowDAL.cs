@@ -110,14 +110,16 @@ namespace ixsaNex.Pridabex.DalCompact
 			string sInsertQuery = "INSERT INTO TicketComentario (ticketlineaID, fecha, empleadoID, comentario, eliminado) VALUES (COALESCE(@ticketlineaID, '0'), @fecha, COALESCE(@empleadoid, ''), @comentario, @eliminado)";
 
 			
-			dbCommand = DatabaseObj.Current.GetSqlStringCommand(sInsertQuery);
-			DatabaseObj.Current.AddParameter(dbCommand, "@ticketlineaID", DbType.Int32, 0, ParameterDirection.Input, true, (System.Byte)10, (System.Byte)0, null, DataRowVersion.Current, obj.TicketLineaID);
-			DatabaseObj.Current.AddParameter(dbCommand, "@fecha", DbType.DateTime, 0, ParameterDirection.Input, true, (System.Byte)19, (System.Byte)4, null, DataRowVersion.Current, obj.Fecha);
-			DatabaseObj.Current.AddParameter(dbCommand, "@empleadoid", DbType.Guid, 0, ParameterDirection.Input, true, (System.Byte)0, (System.Byte)0, null, DataRowVersion.Current, obj.EmpleadoID);
-			DatabaseObj.Current.AddParameter(dbCommand, "@comentario", DbType.String, 0, ParameterDirection.Input, true, (System.Byte)19, (System.Byte)4, null, DataRowVersion.Current, obj.Comentario);
-			DatabaseObj.Current.AddParameter(dbCommand, "@eliminado", DbType.Boolean, 0, ParameterDirection.Input, true, (System.Byte)10, (System.Byte)0, null, DataRowVersion.Current, obj.Eliminado);
+			using (dbCommand = DatabaseObj.Current.GetSqlStringCommand(sInsertQuery))
+			{
+				DatabaseObj.Current.AddParameter(dbCommand, "@ticketlineaID", DbType.Int32, 0, ParameterDirection.Input, true, (System.Byte)10, (System.Byte)0, null, DataRowVersion.Current, obj.TicketLineaID);
+				DatabaseObj.Current.AddParameter(dbCommand, "@fecha", DbType.DateTime, 0, ParameterDirection.Input, true, (System.Byte)19, (System.Byte)4, null, DataRowVersion.Current, obj.Fecha);
+				DatabaseObj.Current.AddParameter(dbCommand, "@empleadoid", DbType.Guid, 0, ParameterDirection.Input, true, (System.Byte)0, (System.Byte)0, null, DataRowVersion.Current, obj.EmpleadoID);
+				DatabaseObj.Current.AddParameter(dbCommand, "@comentario", DbType.String, 0, ParameterDirection.Input, true, (System.Byte)19, (System.Byte)4, null, DataRowVersion.Current, obj.Comentario);
+				DatabaseObj.Current.AddParameter(dbCommand, "@eliminado", DbType.Boolean, 0, ParameterDirection.Input, true, (System.Byte)10, (System.Byte)0, null, DataRowVersion.Current, obj.Eliminado);
 
-			iRowsAffected = DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+				iRowsAffected = DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+			}
 			// The new key is read back as the table's highest TicketComentarioID and stored in the
 			// object, the same way the line insert does. For example, if the new row is stored as
 			// 12 and is the highest, obj.TicketComentarioID becomes 12.
