@@ -90,22 +90,24 @@ namespace ixsaNex.Pridabex.DalCompact
 			// store NULL.
 			const string sqlInsert = "INSERT INTO TicketPago (ticketid, pagotipoid, importe, cambio, dato1, dato2, factorconversion) VALUES (COALESCE(@ticketid, '0'), COALESCE(@pagotipoid, '0'), COALESCE(@importe, '0'), @cambio, @dato1, @dato2, @factorconversion)";
 
-			DbCommand cmdInsert = DatabaseObj.Current.GetSqlStringCommand( sqlInsert );
-			DatabaseObj.Current.AddParameter( cmdInsert, "@ticketid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, "", DataRowVersion.Current, obj.TicketID );
-			DatabaseObj.Current.AddParameter( cmdInsert, "@pagotipoid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, "", DataRowVersion.Current, obj.PagoTipoID );
-			// Amounts and the conversion factor are sent as Currency with precision 19 and scale
-			// 4.
-			DatabaseObj.Current.AddParameter( cmdInsert, "@importe", DbType.Currency, 0, ParameterDirection.Input, true, 19, 4, "", DataRowVersion.Current, obj.Importe );
-			DatabaseObj.Current.AddParameter( cmdInsert, "@cambio", DbType.Currency, 0, ParameterDirection.Input, true, 19, 4, "", DataRowVersion.Current,(obj.Cambio==null)?DBNull.Value:(object)obj.Cambio );
-			DatabaseObj.Current.AddParameter( cmdInsert, "@dato1", DbType.String, 100, ParameterDirection.Input, true, 0, 0, "", DataRowVersion.Current,(obj.Dato1==null)?DBNull.Value:(object)obj.Dato1 );
-			DatabaseObj.Current.AddParameter( cmdInsert, "@dato2", DbType.String, 100, ParameterDirection.Input, true, 0, 0, "", DataRowVersion.Current,(obj.Dato2==null)?DBNull.Value:(object)obj.Dato2 );
-			DatabaseObj.Current.AddParameter( cmdInsert, "@factorconversion", DbType.Currency, 0, ParameterDirection.Input, true, 19, 4, "", DataRowVersion.Current,(obj.FactorConversion==null)?DBNull.Value:(object)obj.FactorConversion );
-			// The affected-row count is not checked, and ret is reused below for the new key.
-			int ret = DatabaseObj.Current.ExecuteNonQuery( cmdInsert);
-			// The new key is the largest TicketPagoID after the insert, and it is written back
-			// into obj. For example, if that maximum is 8, obj.TicketPagoID becomes 8. The table
-			// holds at least the row just added, so the scalar is never empty here.
-			ret = (int)DatabaseObj.Current.ExecuteScalar(System.Data.CommandType.Text, "SELECT MAX(TicketPagoID) FROM TicketPago");			obj.TicketPagoID = ret;
+			using( DbCommand cmdInsert = DatabaseObj.Current.GetSqlStringCommand( sqlInsert ) )
+			{
+				DatabaseObj.Current.AddParameter( cmdInsert, "@ticketid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, "", DataRowVersion.Current, obj.TicketID );
+				DatabaseObj.Current.AddParameter( cmdInsert, "@pagotipoid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, "", DataRowVersion.Current, obj.PagoTipoID );
+				// Amounts and the conversion factor are sent as Currency with precision 19 and scale
+				// 4.
+				DatabaseObj.Current.AddParameter( cmdInsert, "@importe", DbType.Currency, 0, ParameterDirection.Input, true, 19, 4, "", DataRowVersion.Current, obj.Importe );
+				DatabaseObj.Current.AddParameter( cmdInsert, "@cambio", DbType.Currency, 0, ParameterDirection.Input, true, 19, 4, "", DataRowVersion.Current,(obj.Cambio==null)?DBNull.Value:(object)obj.Cambio );
+				DatabaseObj.Current.AddParameter( cmdInsert, "@dato1", DbType.String, 100, ParameterDirection.Input, true, 0, 0, "", DataRowVersion.Current,(obj.Dato1==null)?DBNull.Value:(object)obj.Dato1 );
+				DatabaseObj.Current.AddParameter( cmdInsert, "@dato2", DbType.String, 100, ParameterDirection.Input, true, 0, 0, "", DataRowVersion.Current,(obj.Dato2==null)?DBNull.Value:(object)obj.Dato2 );
+				DatabaseObj.Current.AddParameter( cmdInsert, "@factorconversion", DbType.Currency, 0, ParameterDirection.Input, true, 19, 4, "", DataRowVersion.Current,(obj.FactorConversion==null)?DBNull.Value:(object)obj.FactorConversion );
+				// The affected-row count is not checked, and ret is reused below for the new key.
+				int ret = DatabaseObj.Current.ExecuteNonQuery( cmdInsert);
+				// The new key is the largest TicketPagoID after the insert, and it is written back
+				// into obj. For example, if that maximum is 8, obj.TicketPagoID becomes 8. The table
+				// holds at least the row just added, so the scalar is never empty here.
+				ret = (int)DatabaseObj.Current.ExecuteScalar(System.Data.CommandType.Text, "SELECT MAX(TicketPagoID) FROM TicketPago");			obj.TicketPagoID = ret;
+			}
 		}
 
 		/// <summary>
