@@ -110,37 +110,37 @@ namespace ixsaNex.Pridabex.DalCompact
                 (cajaid, clienteid, empleadoid, fechahora, importeimpuesto, total, cerrado, cancelado, ticketcode, fechahoracreacion, empleadocierreid, ticketoriginalID, invitacion, pagoPorPuntos, descuentoGeneral, facturaID) 
 			VALUES (COALESCE(@cajaid, '0'), COALESCE(@clienteid, ''), COALESCE(@empleadoid, ''), COALESCE(@fechahora, ''), COALESCE(@importeimpuesto, '0'), COALESCE(@total, '0'), COALESCE(@cerrado, ''), COALESCE(@cancelado, ''), COALESCE(@ticketcode, ''), COALESCE(@fechahoracreacion, ''), @empleadocierreid, @ticketoriginalID, @invitacion, @pagoporpuntos, @descuentogeneral, @facturaid)"; 
 		 
-			DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(strSql);
+			using (DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(strSql))
+			{
 			
+				// These Enterprise Library arguments are, in order: size, direction, nullable,
+				// precision, scale, source column, row version and value. For example, Currency
+				// parameters use precision 19 and scale 4, and ticketcode has size 15.
+				DatabaseObj.Current.AddParameter(dbCommand, "@cajaid", DbType.Int32, 0, ParameterDirection.Input, true, ((System.Byte)(10)), ((System.Byte)(0)), null, DataRowVersion.Current, obj.CajaID);
+				DatabaseObj.Current.AddParameter(dbCommand, "@clienteid", DbType.Guid, 0, ParameterDirection.Input, true, ((System.Byte)(0)), ((System.Byte)(0)), null, DataRowVersion.Current, obj.ClienteID);
+				DatabaseObj.Current.AddParameter(dbCommand, "@empleadoid", DbType.Guid, 0, ParameterDirection.Input, true, ((System.Byte)(0)), ((System.Byte)(0)), null, DataRowVersion.Current, obj.EmpleadoID);
+				DatabaseObj.Current.AddParameter(dbCommand, "@fechahora", DbType.DateTime, 0, ParameterDirection.Input, true, ((System.Byte)(0)), ((System.Byte)(0)), null, DataRowVersion.Current, obj.FechaHora);
+				DatabaseObj.Current.AddParameter(dbCommand, "@importeimpuesto", DbType.Currency, 0, ParameterDirection.Input, true, (System.Byte)19, (System.Byte)4, null, DataRowVersion.Current, obj.ImporteImpuesto);
+				DatabaseObj.Current.AddParameter(dbCommand, "@total", DbType.Currency, 0, ParameterDirection.Input, true, (System.Byte)19, (System.Byte)4, null, DataRowVersion.Current, obj.Total);
+				DatabaseObj.Current.AddParameter(dbCommand, "@cerrado", DbType.Boolean, 0, ParameterDirection.Input, true, ((System.Byte)(0)), ((System.Byte)(0)), null, DataRowVersion.Current, obj.Cerrado);
+				DatabaseObj.Current.AddParameter(dbCommand, "@cancelado", DbType.Boolean, 0, ParameterDirection.Input, true, ((System.Byte)(0)), ((System.Byte)(0)), null, DataRowVersion.Current, obj.Cancelado);
+				DatabaseObj.Current.AddParameter(dbCommand, "@ticketcode", DbType.String, 15, ParameterDirection.Input, true, ((System.Byte)(0)), ((System.Byte)(0)), null, DataRowVersion.Current, obj.TicketCode);
+				DatabaseObj.Current.AddParameter(dbCommand, "@fechahoracreacion", DbType.DateTime, 0, ParameterDirection.Input, true, ((System.Byte)(0)), ((System.Byte)(0)), null, DataRowVersion.Current, obj.FechaHoraCreacion);
+				// A null EmpleadoCierreID is turned into DBNull.Value here so the provider receives an
+				// explicit database null.
+				DatabaseObj.Current.AddParameter(dbCommand, "@empleadocierreid", DbType.Guid, 0, ParameterDirection.Input, true, ((System.Byte)(0)), ((System.Byte)(0)), null, DataRowVersion.Current, (object)obj.EmpleadoCierreID ?? DBNull.Value );
+				DatabaseObj.Current.AddParameter(dbCommand, "@ticketoriginalID", DbType.Int32, 0, ParameterDirection.Input, true, ((System.Byte)(10)), ((System.Byte)(0)), null, DataRowVersion.Current, obj.TicketOriginalID);
+				DatabaseObj.Current.AddParameter(dbCommand, "@invitacion", DbType.Currency, 0, ParameterDirection.Input, true, (System.Byte)19, (System.Byte)4, null, DataRowVersion.Current, obj.Invitacion);
+				DatabaseObj.Current.AddParameter(dbCommand, "@pagoporpuntos", DbType.Currency, 0, ParameterDirection.Input, true, (System.Byte)19, (System.Byte)4, null, DataRowVersion.Current, obj.PagoPorPuntos);
+				DatabaseObj.Current.AddParameter(dbCommand, "@descuentogeneral", DbType.Double, 0, ParameterDirection.Input, true, ((System.Byte)(38)), ((System.Byte)(0)), null, DataRowVersion.Current, obj.DescuentoGeneral);
+				DatabaseObj.Current.AddParameter(dbCommand, "@facturaid", DbType.Int32, 0, ParameterDirection.Input, true, ((System.Byte)(10)), ((System.Byte)(0)), null, DataRowVersion.Current, obj.FacturaID);
+				int intResult = DatabaseObj.Current.ExecuteNonQuery(dbCommand);
 			
-			// These Enterprise Library arguments are, in order: size, direction, nullable,
-			// precision, scale, source column, row version and value. For example, Currency
-			// parameters use precision 19 and scale 4, and ticketcode has size 15.
-			DatabaseObj.Current.AddParameter(dbCommand, "@cajaid", DbType.Int32, 0, ParameterDirection.Input, true, ((System.Byte)(10)), ((System.Byte)(0)), null, DataRowVersion.Current, obj.CajaID);
-			DatabaseObj.Current.AddParameter(dbCommand, "@clienteid", DbType.Guid, 0, ParameterDirection.Input, true, ((System.Byte)(0)), ((System.Byte)(0)), null, DataRowVersion.Current, obj.ClienteID);
-			DatabaseObj.Current.AddParameter(dbCommand, "@empleadoid", DbType.Guid, 0, ParameterDirection.Input, true, ((System.Byte)(0)), ((System.Byte)(0)), null, DataRowVersion.Current, obj.EmpleadoID);
-			DatabaseObj.Current.AddParameter(dbCommand, "@fechahora", DbType.DateTime, 0, ParameterDirection.Input, true, ((System.Byte)(0)), ((System.Byte)(0)), null, DataRowVersion.Current, obj.FechaHora);
-			DatabaseObj.Current.AddParameter(dbCommand, "@importeimpuesto", DbType.Currency, 0, ParameterDirection.Input, true, (System.Byte)19, (System.Byte)4, null, DataRowVersion.Current, obj.ImporteImpuesto);
-			DatabaseObj.Current.AddParameter(dbCommand, "@total", DbType.Currency, 0, ParameterDirection.Input, true, (System.Byte)19, (System.Byte)4, null, DataRowVersion.Current, obj.Total);
-			DatabaseObj.Current.AddParameter(dbCommand, "@cerrado", DbType.Boolean, 0, ParameterDirection.Input, true, ((System.Byte)(0)), ((System.Byte)(0)), null, DataRowVersion.Current, obj.Cerrado);
-			DatabaseObj.Current.AddParameter(dbCommand, "@cancelado", DbType.Boolean, 0, ParameterDirection.Input, true, ((System.Byte)(0)), ((System.Byte)(0)), null, DataRowVersion.Current, obj.Cancelado);
-			DatabaseObj.Current.AddParameter(dbCommand, "@ticketcode", DbType.String, 15, ParameterDirection.Input, true, ((System.Byte)(0)), ((System.Byte)(0)), null, DataRowVersion.Current, obj.TicketCode);
-			DatabaseObj.Current.AddParameter(dbCommand, "@fechahoracreacion", DbType.DateTime, 0, ParameterDirection.Input, true, ((System.Byte)(0)), ((System.Byte)(0)), null, DataRowVersion.Current, obj.FechaHoraCreacion);
-			// A null EmpleadoCierreID is turned into DBNull.Value here so the provider receives an
-			// explicit database null.
-			DatabaseObj.Current.AddParameter(dbCommand, "@empleadocierreid", DbType.Guid, 0, ParameterDirection.Input, true, ((System.Byte)(0)), ((System.Byte)(0)), null, DataRowVersion.Current, (object)obj.EmpleadoCierreID ?? DBNull.Value );
-			DatabaseObj.Current.AddParameter(dbCommand, "@ticketoriginalID", DbType.Int32, 0, ParameterDirection.Input, true, ((System.Byte)(10)), ((System.Byte)(0)), null, DataRowVersion.Current, obj.TicketOriginalID);
-			DatabaseObj.Current.AddParameter(dbCommand, "@invitacion", DbType.Currency, 0, ParameterDirection.Input, true, (System.Byte)19, (System.Byte)4, null, DataRowVersion.Current, obj.Invitacion);
-			DatabaseObj.Current.AddParameter(dbCommand, "@pagoporpuntos", DbType.Currency, 0, ParameterDirection.Input, true, (System.Byte)19, (System.Byte)4, null, DataRowVersion.Current, obj.PagoPorPuntos);
-			DatabaseObj.Current.AddParameter(dbCommand, "@descuentogeneral", DbType.Double, 0, ParameterDirection.Input, true, ((System.Byte)(38)), ((System.Byte)(0)), null, DataRowVersion.Current, obj.DescuentoGeneral);
-			DatabaseObj.Current.AddParameter(dbCommand, "@facturaid", DbType.Int32, 0, ParameterDirection.Input, true, ((System.Byte)(10)), ((System.Byte)(0)), null, DataRowVersion.Current, obj.FacturaID);
-			int intResult = DatabaseObj.Current.ExecuteNonQuery(dbCommand);
-			
-			// Get incremental value
-			intResult = (int)DatabaseObj.Current.ExecuteScalar(
-			    CommandType.Text, "SELECT MAX(TicketID) FROM Ticket");
-			obj.TicketID = intResult;
-			
+				// Get incremental value
+				intResult = (int)DatabaseObj.Current.ExecuteScalar(
+				    CommandType.Text, "SELECT MAX(TicketID) FROM Ticket");
+				obj.TicketID = intResult;
+			}
 		} 
 		
 
