@@ -125,20 +125,22 @@ namespace ixsaNex.Pridabex.DalCompact
 			
             
             
-            DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(sqlQuery);
-			DatabaseObj.Current.AddParameter(dbCommand, "@descripcion", DbType.String, 50, ParameterDirection.Input, true, 0, 0, "", DataRowVersion.Current, obj.Descripcion == null ? DBNull.Value : (object) obj.Descripcion);
-			DatabaseObj.Current.AddParameter(dbCommand, "@horainicio1", DbType.String, 50, ParameterDirection.Input, true, 0, 0, "", DataRowVersion.Current, obj.HoraInicio1 == null ? DBNull.Value : (object) obj.HoraInicio1);
-			DatabaseObj.Current.AddParameter(dbCommand, "@horafin1", DbType.String, 50, ParameterDirection.Input, true, 0, 0, "", DataRowVersion.Current, obj.HoraFin1 == null ? DBNull.Value : (object) obj.HoraFin1);
-			DatabaseObj.Current.AddParameter(dbCommand, "@horainicio2", DbType.String, 50, ParameterDirection.Input, true, 0, 0, "", DataRowVersion.Current, obj.HoraInicio2 == null ? DBNull.Value : (object) obj.HoraInicio2);
-			DatabaseObj.Current.AddParameter(dbCommand, "@horafin2", DbType.String, 50, ParameterDirection.Input, true, 0, 0, "", DataRowVersion.Current, obj.HoraFin2 == null ? DBNull.Value : (object) obj.HoraFin2);
-			DatabaseObj.Current.AddParameter(dbCommand, "@predeterminado", DbType.Boolean, 0, ParameterDirection.Input, true, 0, 0, "", DataRowVersion.Current, obj.Predeterminado);
-			int result = DatabaseObj.Current.ExecuteNonQuery(dbCommand);
-			// The affected-row count from the insert is replaced by the highest TipoHorarioID in
-			// the table, which is taken as the new row's key. For example, with rows 1, 2 and 7
-			// before the insert and the new row given 8, MAX returns 8 and obj.TipoHorarioID
-			// becomes 8.
-			result = ((int?)DatabaseObj.Current.ExecuteScalar(System.Data.CommandType.Text, @"SELECT MAX(TipoHorarioID) FROM TipoHorario")).Value;
-			obj.TipoHorarioID = result;
+			using(DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(sqlQuery))
+			{
+				DatabaseObj.Current.AddParameter(dbCommand, "@descripcion", DbType.String, 50, ParameterDirection.Input, true, 0, 0, "", DataRowVersion.Current, obj.Descripcion == null ? DBNull.Value : (object) obj.Descripcion);
+				DatabaseObj.Current.AddParameter(dbCommand, "@horainicio1", DbType.String, 50, ParameterDirection.Input, true, 0, 0, "", DataRowVersion.Current, obj.HoraInicio1 == null ? DBNull.Value : (object) obj.HoraInicio1);
+				DatabaseObj.Current.AddParameter(dbCommand, "@horafin1", DbType.String, 50, ParameterDirection.Input, true, 0, 0, "", DataRowVersion.Current, obj.HoraFin1 == null ? DBNull.Value : (object) obj.HoraFin1);
+				DatabaseObj.Current.AddParameter(dbCommand, "@horainicio2", DbType.String, 50, ParameterDirection.Input, true, 0, 0, "", DataRowVersion.Current, obj.HoraInicio2 == null ? DBNull.Value : (object) obj.HoraInicio2);
+				DatabaseObj.Current.AddParameter(dbCommand, "@horafin2", DbType.String, 50, ParameterDirection.Input, true, 0, 0, "", DataRowVersion.Current, obj.HoraFin2 == null ? DBNull.Value : (object) obj.HoraFin2);
+				DatabaseObj.Current.AddParameter(dbCommand, "@predeterminado", DbType.Boolean, 0, ParameterDirection.Input, true, 0, 0, "", DataRowVersion.Current, obj.Predeterminado);
+				int result = DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+				// The affected-row count from the insert is replaced by the highest TipoHorarioID in
+				// the table, which is taken as the new row's key. For example, with rows 1, 2 and 7
+				// before the insert and the new row given 8, MAX returns 8 and obj.TipoHorarioID
+				// becomes 8.
+				result = ((int?)DatabaseObj.Current.ExecuteScalar(System.Data.CommandType.Text, @"SELECT MAX(TipoHorarioID) FROM TipoHorario")).Value;
+				obj.TipoHorarioID = result;
+			}
 		}
 
 		/// <summary>
