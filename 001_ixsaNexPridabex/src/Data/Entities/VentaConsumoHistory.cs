@@ -132,7 +132,7 @@ namespace ixsaNex.Pridabex.Data.Entities
                     // Takes at most the first four characters, so "abcdef" becomes "abcd" and "ab"
                     // stays "ab". This works because the length passed to Substring is capped at
                     // the string's own length.
-                    string emp1 = _empleado1.Substring(0, _empleado1.Length < 4 ? _empleado1.Length : 4);
+                    string emp1 = _empleado1 == null ? string.Empty : _empleado1.Substring(0, _empleado1.Length < 4 ? _empleado1.Length : 4);
                     string emp2 = _empleado2.Substring(0, _empleado2.Length < 4 ? _empleado2.Length : 4);
 
                     // Example: "abcdef" and "ghijkl" give "abcd / ghij".
