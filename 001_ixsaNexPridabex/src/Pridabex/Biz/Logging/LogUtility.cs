@@ -47,6 +47,8 @@ namespace Pridabex.Biz.Logging
                 }
                 mo.Dispose();
             }
+            moc.Dispose();
+            mc.Dispose();
             networkmac = networkmac.Replace(":", "");
             return networkmac;
         }
@@ -55,10 +57,13 @@ namespace Pridabex.Biz.Logging
         {
             string cpuInfo = string.Empty;
             ManagementClass mc = new ManagementClass("Win32_Processor");
-            foreach (ManagementObject mo in mc.GetInstances().Cast<ManagementObject>().Where(processor => cpuInfo == string.Empty))
+            ManagementObjectCollection moc = mc.GetInstances();
+            foreach (ManagementObject mo in moc.Cast<ManagementObject>().Where(processor => cpuInfo == string.Empty))
             {
                 cpuInfo = mo.Properties["ProcessorId"].Value.ToString();
             }
+            moc.Dispose();
+            mc.Dispose();
             return cpuInfo;
         }
     }
