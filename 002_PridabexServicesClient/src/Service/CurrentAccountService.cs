@@ -305,6 +305,7 @@ namespace Pridabex.Services.Client.Service
                 // fresh empty objects.
                 Corporation = null;
                 Company = null;
+                WorkPlace = null;
             }
         }
     }
