@@ -111,6 +111,35 @@ namespace Pridabex.Tests
         }
 
         [Fact]
+        public async Task TwoRequestsAfterTheDeviceTokenExpiredRefreshItOnce()
+        {
+            WorkPlace workPlace = null;
+            var person = await SignUpAsync("ines@example.com", c => workPlace = c.WorkPlaces[0]);
+            var storage = new DeviceInfoIsolatedStorage();
+            var init = new InitConfigurationService();
+            init.Init(null, () => Guid.Empty);
+            var device = new DeviceAccountService(storage, new Messenger(), new DeviceService(new RequestProvider()), new DeferredLoggerService(), init);
+            try
+            {
+                await device.InitRegisterRequestAsync(async (code, expireIn) =>
+                {
+                    if (code != string.Empty)
+                        await new DeviceService(With(person)).ActivateAsync(new DeviceActivation { UserCode = code, WorkPlaceId = workPlace.WorkPlaceId, MachineName = "CAJA2" });
+                }, true, CancellationToken.None);
+                await storage.SaveTokenInfo(storage.Token, storage.RefreshToken, DateTime.UtcNow.AddMinutes(-1));
+
+                // The server takes each refresh token once: both requests must go out with the one new token.
+                var devices = new DeviceService(With(device));
+                await Task.WhenAll(devices.GetListAsync(), devices.GetListAsync());
+                Assert.True(storage.ExpireIn > DateTime.UtcNow);
+            }
+            finally
+            {
+                await device.UnlinkAsync();
+            }
+        }
+
+        [Fact]
         public async Task AnOrderStaysUnpaid()
         {
             var person = await SignUpAsync("olga@example.com", c => { });

@@ -49,7 +49,18 @@ namespace Pridabex.Services.Client.Service
             {
                 if (this._storage.ExpireIn < DateTime.UtcNow)
                 {
-                    await this.RefreshToken().ConfigureAwait(continueOnCapturedContext: false);
+                    await this._refreshLock.WaitAsync().ConfigureAwait(continueOnCapturedContext: false);
+                    try
+                    {
+                        if (this._storage.ExpireIn < DateTime.UtcNow)
+                        {
+                            await this.RefreshToken().ConfigureAwait(continueOnCapturedContext: false);
+                        }
+                    }
+                    finally
+                    {
+                        this._refreshLock.Release();
+                    }
                 }
                 
                 httpclient.SetBearerToken(this._storage.Token);
@@ -200,7 +211,7 @@ namespace Pridabex.Services.Client.Service
                         ct.ThrowIfCancellationRequested();
                     }
                     // Interval is in seconds: an interval of 5 waits 5000 ms between polls.
-                    await Task.Delay(authResponse.Interval * 1000).ConfigureAwait(continueOnCapturedContext: false);
+                    await Task.Delay(authResponse.Interval * 1000, ct).ConfigureAwait(continueOnCapturedContext: false);
                 }
             }
         }
@@ -317,5 +328,6 @@ namespace Pridabex.Services.Client.Service
         private readonly ILoggerService _logger;
         private readonly IInitConfigurationService _initConfigurationService;
         private readonly IDevice _devService;
+        private readonly SemaphoreSlim _refreshLock = new SemaphoreSlim(1, 1);
     }
 }
