@@ -76,6 +76,9 @@ namespace Pridabex.Services.Client.Service
 
                         if (viewModel is ICancellable cancel)
                         {
+                            if (!(viewModel is IOverWriteGoBack) && !_frame.NavigationService.CanGoBack)
+                                return false;
+
                             if (!await cancel.QueryToCancel())
                                 return false;
 
