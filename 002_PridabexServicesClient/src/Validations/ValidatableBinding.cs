@@ -35,12 +35,15 @@ namespace Pridabex.Services.Client.Validations
 
             if (e.OldValue != null)
             {
-                (PropertyPathHelpers.Evaluate(property, e.OldValue) as INotifyPropertyChanged).PropertyChanged -= Validatable_PropertyChanged;
+                if (PropertyPathHelpers.Evaluate(property, e.OldValue) is INotifyPropertyChanged oldPropertyChanged)
+                    oldPropertyChanged.PropertyChanged -= Validatable_PropertyChanged;
             }
 
             if (e.NewValue != null)
             {
                 var propertyChanged = PropertyPathHelpers.Evaluate(property, e.NewValue) as INotifyPropertyChanged;
+                if (propertyChanged == null)
+                    return;
                 propertyChanged.PropertyChanged += Validatable_PropertyChanged;
 
                 var autoProperty = propertyChanged.GetType().GetProperty("AutoValidate");
@@ -66,9 +69,9 @@ namespace Pridabex.Services.Client.Validations
                 }
                 else
                 {
-                    // The binding's first rule, if any, is recorded on the error. The message
-                    // always comes from the IValidity.
-                    var validatableRule = (_exprBinding.ParentBindingBase as Binding).ValidationRules.FirstOrDefault() as ValidationRule;
+                    // The binding's first rule, or a default rule if it has none, is recorded on
+                    // the error. The message always comes from the IValidity.
+                    var validatableRule = (_exprBinding.ParentBindingBase as Binding).ValidationRules.FirstOrDefault() as ValidationRule ?? new ExceptionValidationRule();
                     Validation.MarkInvalid(_exprBinding, new ValidationError(validatableRule, _exprBinding, validity.ErrorMessage, null));
                 }
             }
