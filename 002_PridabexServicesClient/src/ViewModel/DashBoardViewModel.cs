@@ -275,7 +275,7 @@ namespace Pridabex.Services.Client.ViewModel
         {
             if (_timer == null)
             {
-                _timer = new DispatcherTimer();
+                _timer = new DispatcherTimer(DispatcherPriority.Normal, System.Windows.Application.Current.Dispatcher);
                 _timer.Tick += Timer_Tick;
                 _timer.Interval = TimeSpan.FromMinutes(1); //One minunte
                 _timer.Start();
