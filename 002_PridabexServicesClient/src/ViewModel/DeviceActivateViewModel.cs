@@ -361,8 +361,9 @@ namespace Pridabex.Services.Client.ViewModel
                 return false;
             }
             // Postal code and phone are compared untrimmed, ignoring case under the current
-            // culture.
-            if (!wp.PostalCode.Equals(legacy.PostalCode, StringComparison.CurrentCultureIgnoreCase) ||
+            // culture; a missing one on the workplace never matches.
+            if (wp.PostalCode == null || wp.Phone == null ||
+                !wp.PostalCode.Equals(legacy.PostalCode, StringComparison.CurrentCultureIgnoreCase) ||
                 !wp.Phone.Equals(legacy.Phone, StringComparison.CurrentCultureIgnoreCase))
             {
                 return false;
