@@ -117,8 +117,15 @@ namespace Pridabex.Services.Client.ViewModel
                 }
                 catch (CorporationMismatchingException ex)
                 {
-                    await _accountService.LogoutAsync(); //Cerramos la sesión de la persona porque hay algo raro
-                    await DialogService.ShowErrorAsync(Title, Resources.Resources.EXCEPTION_CorporationMismatching_Message);
+                    try
+                    {
+                        await _accountService.LogoutAsync(); //Cerramos la sesión de la persona porque hay algo raro
+                        await DialogService.ShowErrorAsync(Title, Resources.Resources.EXCEPTION_CorporationMismatching_Message);
+                    }
+                    catch (Exception innerEx)
+                    {
+                        LoggerService.Error(innerEx, "LoginViewModel --> LogInCommandExecute");
+                    }
                 }
                 catch (NetworkException ex)
                 {
