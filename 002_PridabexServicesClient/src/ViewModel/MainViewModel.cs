@@ -235,7 +235,15 @@ namespace Pridabex.Services.Client.ViewModel
             }
             else
             {
-                _perAccService?.LogoutAsync();
+                try
+                {
+                    if (_perAccService != null)
+                        await _perAccService.LogoutAsync();
+                }
+                catch (Exception ex)
+                {
+                    LoggerService.Error(ex, TechnicalResources.MainViewModel_OnMenuItemCommand_CloseUserSession);
+                }
                 _msgService.Send(new CloseCloudServices(true));
             }
         }
