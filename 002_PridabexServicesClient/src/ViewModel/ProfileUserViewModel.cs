@@ -119,7 +119,7 @@ namespace Pridabex.Services.Client.ViewModel
         {
             // When neither name has changed, the method returns before validating. An untouched
             // profile then shows no validation messages and sends no request.
-            if (Person.FirstName.Equals(FirstName.Value) && Person.LastName.Equals(LastName.Value))
+            if (Person == null || (string.Equals(Person.FirstName, FirstName.Value) && string.Equals(Person.LastName, LastName.Value)))
                 return;
 
             // This runs OnValidate, which checks both name fields. Any failure stops the update
@@ -145,6 +145,9 @@ namespace Pridabex.Services.Client.ViewModel
                 IsBusy = true;
 
                 await _accServ.UpdateAsync(content);
+
+                Person.FirstName = content.FirstName;
+                Person.LastName = content.LastName;
 
             }
             catch (HttpRequestExceptionEx)
