@@ -292,6 +292,7 @@ namespace Pridabex.Services.Client.ViewModel.SignUp
                 // the retry command is offered.
                 if (countries != null && countries.Count > 0)
                 {
+                    CountryLoadError = false;
                     foreach (var country in countries.Where(c => !c.ISOCode.Equals("ES")))
                     {
                         CountriesView.Add(country);
