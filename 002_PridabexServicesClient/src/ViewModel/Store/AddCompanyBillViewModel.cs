@@ -207,6 +207,7 @@ namespace Pridabex.Services.Client.ViewModel.Store
                 var countries = await _countryService.AsPerson().GetAsync();
                 if (countries != null && countries.Count > 0)
                 {
+                    CountryLoadError = false;
                     foreach (var country in countries.Where(c => !c.ISOCode.Equals("ES")))
                     {
                         CountriesView.Add(country);
