@@ -46,17 +46,15 @@ namespace Pridabex.Services.Client.ViewModel.Store
             _orderPending       = orderPending;
             _proTax             = proTax;
 
-            // Order lines are matched to catalogue entries by UnitPrice only. Two entries with the
-            // same price give two basket items for one line, and a line whose price matches no
-            // entry is dropped. Name and Description come from the entry, SKU and price from the
-            // line.
+            // Each order line is matched to the first catalogue entry with the same SKU. A line with
+            // no matching entry keeps its own name. Name and Description come from the entry, SKU
+            // and price from the line.
             var itemsTaxed =    (from line in _orderPending.Lines
-                                from p in _proTax
-                                where line.UnitPrice.Equals(p.UnitPrice)
+                                let p = _proTax?.FirstOrDefault(x => Equals(x.SKU, line.ProductSKU))
                                 select new ProductTax
                                 {
-                                   Name        = p.Name,
-                                   Description = p.Description,
+                                   Name        = p != null ? p.Name : line.ProductName,
+                                   Description = p?.Description,
                                    SKU         = line.ProductSKU,
                                    UnitPrice   = line.UnitPrice,
                                    TaxPercent  = _orderPending.TaxPercent
@@ -219,7 +217,14 @@ namespace Pridabex.Services.Client.ViewModel.Store
                 {
                     // If CancelAsync throws, the lines below are skipped and the basket keeps its
                     // items.
-                    await _orderService.CancelAsync(Order.OrderNumber);
+                    try
+                    {
+                        await _orderService.CancelAsync(Order.OrderNumber);
+                    }
+                    catch (Exception)
+                    {
+                        return;
+                    }
                     Order = new Order();
                 }
             }
