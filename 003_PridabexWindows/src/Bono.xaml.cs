@@ -212,23 +212,23 @@ namespace Pridabex.Windows {
         }
 
         /// <summary>
-        /// This saves on every focus loss, whatever the checkbox state, so a missing rate row also
-        /// gets created here.
+        /// This saves on focus loss only while the rate's checkbox is checked; a missing rate row
+        /// also gets created here.
         /// </summary>
         private void TxtTarifa1LostFocus(object sender, RoutedEventArgs e) {
-            UpdateItemTarifa(1, txtTarifa1.Value);
+            if (cbTarifa1.IsChecked == true) UpdateItemTarifa(1, txtTarifa1.Value);
         }
 
         private void TxtTarifa2LostFocus(object sender, RoutedEventArgs e) {
-            UpdateItemTarifa(2, txtTarifa2.Value);
+            if (cbTarifa2.IsChecked == true) UpdateItemTarifa(2, txtTarifa2.Value);
         }
 
         private void TxtTarifa3LostFocus(object sender, RoutedEventArgs e) {
-            UpdateItemTarifa(3, txtTarifa3.Value);
+            if (cbTarifa3.IsChecked == true) UpdateItemTarifa(3, txtTarifa3.Value);
         }
 
         private void TxtTarifa4LostFocus(object sender, RoutedEventArgs e) {
-            UpdateItemTarifa(4, txtTarifa4.Value);
+            if (cbTarifa4.IsChecked == true) UpdateItemTarifa(4, txtTarifa4.Value);
         }
 
         /// <summary>
