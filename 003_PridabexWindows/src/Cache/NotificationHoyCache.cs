@@ -37,7 +37,10 @@ namespace Pridabex.Windows.Cache
                 // The default view is created on first read and then reused. Refresh calls below
                 // go through these same instances.
                 if (_citasHoyView == null)
+                {
+                    BindingOperations.EnableCollectionSynchronization(_citasHoy, _citasHoy);
                     _citasHoyView = (CollectionView)CollectionViewSource.GetDefaultView(_citasHoy);
+                }
 
                 return _citasHoyView;
             }
@@ -49,7 +52,10 @@ namespace Pridabex.Windows.Cache
             get
             {
                 if (_proximaCitasView == null)
+                {
+                    BindingOperations.EnableCollectionSynchronization(_proximaCitas, _proximaCitas);
                     _proximaCitasView = (CollectionView)CollectionViewSource.GetDefaultView(_proximaCitas);
+                }
 
                 return _proximaCitasView;
             }
@@ -61,7 +67,10 @@ namespace Pridabex.Windows.Cache
             get
             {
                 if (_cumplesHoyView == null)
+                {
+                    BindingOperations.EnableCollectionSynchronization(_cumplesHoy, _cumplesHoy);
                     _cumplesHoyView = (CollectionView)CollectionViewSource.GetDefaultView(_cumplesHoy);
+                }
 
                 return _cumplesHoyView;
             }
@@ -73,7 +82,10 @@ namespace Pridabex.Windows.Cache
             get
             {
                 if (_bajoStockView == null)
+                {
+                    BindingOperations.EnableCollectionSynchronization(_bajoStock, _bajoStock);
                     _bajoStockView = (CollectionView)CollectionViewSource.GetDefaultView(_bajoStock);
+                }
 
                 return _bajoStockView;
             }
@@ -100,6 +112,9 @@ namespace Pridabex.Windows.Cache
                     dtEnd = dtEnd.AddDays(1);
                 var eventArgs = Service.Centro.GetEntradasAgenda(key, dtStart, DateTimeHelper.EndOfRange(dtEnd));
 
+                lock (_citasHoy)
+                lock (_proximaCitas)
+                {
                 _citasHoy.Clear();
                 _proximaCitas.Clear();
                 eventArgs.ForEach(ar =>
@@ -115,14 +130,19 @@ namespace Pridabex.Windows.Cache
                     else
                         _proximaCitas.Add(new Citas(ar));
                 });
+                }
 
                 // Both views are refreshed in one dispatched call after both lists have been
                 // refilled.
-                _citasHoyView.TryDispatch(() =>
-                {
-                    _citasHoyView.Refresh();
-                    _proximaCitasView.Refresh();
-                });
+                var view = _citasHoyView ?? _proximaCitasView;
+                if (view != null)
+                    view.TryDispatch(() =>
+                    {
+                        if (_citasHoyView != null)
+                            _citasHoyView.Refresh();
+                        if (_proximaCitasView != null)
+                            _proximaCitasView.Refresh();
+                    });
             });
         }
 
@@ -131,9 +151,13 @@ namespace Pridabex.Windows.Cache
             ThreadPool.QueueUserWorkItem(o =>
             {
                 var list = Service.Centro.GetClientesByCumpleaños();
+                lock (_cumplesHoy)
+                {
                 _cumplesHoy.Clear();
                 _cumplesHoy.AddRange(list);
+                }
 
+                if (_cumplesHoyView != null)
                 _cumplesHoyView.TryDispatch(() =>
                 {
                     _cumplesHoyView.Refresh();
@@ -146,9 +170,13 @@ namespace Pridabex.Windows.Cache
             ThreadPool.QueueUserWorkItem(o =>
             {
                 var list = Service.VentaHistory.GetStockMinProductos();
+                lock (_bajoStock)
+                {
                 _bajoStock.Clear();
                 _bajoStock.AddRange(list);
+                }
 
+                if (_bajoStockView != null)
                 _bajoStockView.TryDispatch(() =>
                 {
                     _bajoStockView.Refresh();
