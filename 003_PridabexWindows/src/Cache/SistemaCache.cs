@@ -22,6 +22,9 @@ namespace Pridabex.Windows.Cache
             _impuestos = new ObservableCollection<ImpuestoRow>(Service.Sistema.GetAllImpuesto());
             _impuestosOnlyIva = new ObservableCollection<ImpuestoRow>(Service.Sistema.GetAllImpuestoOnlyIva());
             _movCajaConceptos = Service.Sistema.GetAllCajaMovimientoConcepto();
+
+            if (onFinish != null)
+                onFinish(null, System.EventArgs.Empty);
         }
 
         public static ObservableCollection<ImpuestoRow> Impuestos
@@ -89,9 +92,9 @@ namespace Pridabex.Windows.Cache
 
         public static void InvalidateImpuestos(ObservableCollection<ImpuestoRow> impuestos)
         {
-            // Only a non-empty collection is cleared in place. A null or empty one is replaced
+            // An existing collection is cleared in place. A null one is replaced
             // with a new instance.
-            if (_impuestos != null && _impuestos.Count > 0)
+            if (_impuestos != null)
                 _impuestos.Clear();
             else
                 _impuestos = new ObservableCollection<ImpuestoRow>();
@@ -103,7 +106,7 @@ namespace Pridabex.Windows.Cache
 
         public static void InvalidateImpuestosOnlyIva(ObservableCollection<ImpuestoRow> impuestos)
         {
-            if (_impuestosOnlyIva != null && _impuestosOnlyIva.Count > 0)
+            if (_impuestosOnlyIva != null)
                 _impuestosOnlyIva.Clear();
             else
                 _impuestosOnlyIva = new ObservableCollection<ImpuestoRow>();
