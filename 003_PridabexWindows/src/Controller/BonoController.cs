@@ -349,6 +349,10 @@ namespace Pridabex.Windows.Controller
             {
                 MessageBoxPridaBex.Show(TextResources.ErrorValoresNumericos, "Pridabex", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
                 _detailContent.txtSearchCodigoServicio.Text = String.Empty;
+            } catch (OverflowException)
+            {
+                MessageBoxPridaBex.Show(TextResources.ErrorValoresNumericos, "Pridabex", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
+                _detailContent.txtSearchCodigoServicio.Text = String.Empty;
             }
                
 
@@ -803,7 +807,7 @@ namespace Pridabex.Windows.Controller
         /// </summary>
         private void RefreshToolTipButtons()
         {
-            _historialBono.btnBackk.ContentStringFormat = _historialBono.btnPrev.Text;
+            _historialBono.btnBackk.Content = _historialBono.btnPrev.Text;
             _historialBono.btnBackk.ToolTip = _historialBono.btnPrev.ToolTip;
             _historialBono.btnNextt.Content = _historialBono.btnNext.Text;
             _historialBono.btnNextt.ToolTip = _historialBono.btnNext.ToolTip;
@@ -815,23 +819,38 @@ namespace Pridabex.Windows.Controller
             // The sales queries run on a thread-pool thread. The key is a fresh copy of the
             // current ID, so the worker receives the bono that was current when the request was
             // made.
-            ThreadPool.QueueUserWorkItem(prodKey => RefreshHistorialData(prodKey as BonoRowKey), new BonoRowKey { BonoID = _current.BonoID });
+            // The view, employee and dates are copied here in the same way.
+            var typeView = _typeView;
+            var empleadoID = _selectedEmpleado;
+            var fechaFinal = _fechaFinal;
+            var fechaInicial = _fechaInicial;
+            ThreadPool.QueueUserWorkItem(prodKey =>
+            {
+                try
+                {
+                    RefreshHistorialData(prodKey as BonoRowKey, typeView, empleadoID, fechaFinal, fechaInicial);
+                }
+                catch (Exception)
+                {
+                    _historialBono.LoadingSmall.Dispatch(load => load.Visibility = Visibility.Hidden);
+                }
+            }, new BonoRowKey { BonoID = _current.BonoID });
         }
 
-        private void RefreshHistorialData(BonoRowKey bonoKey)
+        private void RefreshHistorialData(BonoRowKey bonoKey, HistoryTabTypeView typeView, Guid? empleadoID, DateTime fechaFinal, DateTime fechaInicial)
         {
             IList salesData;
             // Year and quarter views are grouped by month, and fortnight and month views by day.
             // OnSearchCurrentChangedAsync makes the same choice.
-            if (_typeView == HistoryTabTypeView.Year || _typeView == HistoryTabTypeView.Trimestre)
-                salesData = this.CreateDataByMonth(bonoKey.BonoID, _selectedEmpleado, _fechaFinal, _fechaInicial);
+            if (typeView == HistoryTabTypeView.Year || typeView == HistoryTabTypeView.Trimestre)
+                salesData = this.CreateDataByMonth(bonoKey.BonoID, empleadoID, fechaFinal, fechaInicial);
             else
-                salesData = this.CreateDataByDay(bonoKey.BonoID, _selectedEmpleado, _fechaFinal, _fechaInicial);
+                salesData = this.CreateDataByDay(bonoKey.BonoID, empleadoID, fechaFinal, fechaInicial);
 
             // The worker thread must not touch controls directly. Every control update goes
             // through Dispatch.
             _historialBono.radChart.Dispatch(r => r.ItemsSource = salesData);
-            var listaOrdenada = (List<VentasInforme>)salesData;
+            var listaOrdenada = new List<VentasInforme>((List<VentasInforme>)salesData);
             listaOrdenada.Reverse();
 
             _historialBono.lstResultadoVentas.Dispatch(r => r.ItemsSource = listaOrdenada);
@@ -1004,8 +1023,9 @@ namespace Pridabex.Windows.Controller
             _historialBono.radChart.DefaultView.ChartArea.EnableAnimations = true;
             _historialBono.confEmpleadosPopup.IsOpen = false;
 
-            _selectedEmpleado = ((EmpleadoRow)_historialBono.lstEmpleados.SelectedItem).Nombre == "Todos" ?
-                                              (Guid?)null : ((EmpleadoRow)_historialBono.lstEmpleados.SelectedItem).EmpleadoID;
+            var empleadoSeleccionado = _historialBono.lstEmpleados.SelectedItem as EmpleadoRow;
+            _selectedEmpleado = empleadoSeleccionado == null || empleadoSeleccionado.Nombre == "Todos" ?
+                                              (Guid?)null : empleadoSeleccionado.EmpleadoID;
             this.RefreshHistorial();
         }
 
@@ -1244,7 +1264,7 @@ namespace Pridabex.Windows.Controller
 
         private static decimal TotalVentasDay(long? bonoID, Guid? empleadoID, DateTime fechaInicial, DateTime fechaFinal)
         {
-            var lstService = Service.VentaHistory.GetVentasBonoByBonoID(bonoID, empleadoID, fechaInicial, fechaInicial).Where(vbhd => vbhd.TotalVentas.HasValue);
+            var lstService = Service.VentaHistory.GetVentasBonoByBonoID(bonoID, empleadoID, fechaInicial, fechaFinal).Where(vbhd => vbhd.TotalVentas.HasValue);
             // Rows with no TotalVentas are skipped, and an empty day totals 0.
             decimal? sumaTotalMes = lstService.Aggregate((decimal?)0, (current, vbhd) => current + vbhd.TotalVentas.Value);
             return (decimal)sumaTotalMes;
@@ -1873,7 +1893,7 @@ namespace Pridabex.Windows.Controller
                         {
                             Service.Common.Update("Producto", "eliminado", 0, "productoID", producto.ProductoID);
                             this.Search();
-                            this.RefreshCurrent(producto.ProductoID);
+                            this.RefreshCurrent(_keySaved.BonoID);
                             return false;
                         }
 
@@ -1906,6 +1926,10 @@ namespace Pridabex.Windows.Controller
                         System.Windows.Controls.Validation.MarkInvalid(be, new ValidationError(new ExceptionValidationRule(), be, null, null));
                         return false;
                     }
+                    BindingExpression beCodigo =
+                        _detailContent.txtCodigo.GetBindingExpression(TextBox.TextProperty);
+                    System.Windows.Controls.Validation.MarkInvalid(beCodigo, new ValidationError(new ExceptionValidationRule(), beCodigo, null, null));
+                    return false;
                 }
                 catch (ConstraintException exc)
                 {
@@ -1953,7 +1977,7 @@ namespace Pridabex.Windows.Controller
 
 
                     BindingExpression be =
-                        _detailContent.txtCodigo.GetBindingExpression(TextBox.TextProperty);
+                        _detailContent.txtNombre.GetBindingExpression(TextBox.TextProperty);
                     System.Windows.Controls.Validation.MarkInvalid(be, new ValidationError(new ExceptionValidationRule(), be, null, null));
                     return false;
                 }
@@ -2094,7 +2118,7 @@ namespace Pridabex.Windows.Controller
 
         private string GetDefaulExt()
         {
-            return string.Format("*.{0} | {1} File", _historialBono.cmbFormato.SelectedItem.ToString().ToLower(), _historialBono.cmbFormato.SelectedItem);
+            return string.Format("{1} File|*.{0}", _historialBono.cmbFormato.SelectedItem.ToString().ToLower(), _historialBono.cmbFormato.SelectedItem);
         }
 
         /// <summary>
