@@ -266,7 +266,11 @@ namespace Pridabex.Windows.Controller
 
             // This preselects the logged-in employee, which also loads today's lines through
             // LstEmpleadosSelectionChanged.
-            if (CheckEmpleados().HasValue)
+            if (_detailContent.grdEmpleados.DataContext is ObservableCollection<EmpleadoRow>)
+            {
+                _detailContent.lstEmpleados.SelectedIndex = 0;
+            }
+            else if (CheckEmpleados().HasValue)
             {
                 _detailContent.lstEmpleados.SelectedIndex = CheckEmpleados().Value;
             }
@@ -307,10 +311,15 @@ namespace Pridabex.Windows.Controller
                 _detailContent.grdEmpleados.DataContext = new CollectionView(EmpleadoCache.EmpleadosActivos);
                 _params.Empleados = new CollectionView(EmpleadoCache.EmpleadosActivoswAll);
                 _params.Empleados.CurrentChanged += _params.EmpleadosCurrentChanged;
+                this.SearchParams.SearchPropertyChanged -= this.SearchParamsPropertyChanged;
                 this.SearchParams.SearchPropertyChanged += this.SearchParamsPropertyChanged;
             }
 
-            if (CheckEmpleados().HasValue)
+            if (_detailContent.grdEmpleados.DataContext is ObservableCollection<EmpleadoRow>)
+            {
+                _detailContent.lstEmpleados.SelectedIndex = 0;
+            }
+            else if (CheckEmpleados().HasValue)
             {
                 _detailContent.lstEmpleados.SelectedIndex = CheckEmpleados().Value;
             }
@@ -369,7 +378,7 @@ namespace Pridabex.Windows.Controller
 
             if (_detailContent.lsvLineasTicket.Items.Count > 0)
             {
-                _detailContent.lsvLineasTicket.ScrollIntoView(_detailContent.lsvLineasTicket.Items[_detailContent.lsvLineasTicket.Items.Count - 1]);
+                _detailContent.lsvLineasTicket.ScrollIntoView(_detailContent.lsvLineasTicket.Items[0]);
             }
 
             // Quantity resets to 1 after every line.
