@@ -933,9 +933,11 @@ namespace Pridabex.Windows.Controller
             EmpleadoRowKey emKey = new EmpleadoRowKey();
             emKey.EmpleadoID = Guid.Empty;
 
-            // This loads only _firstDate to _lastDate, which is narrower than the
-            // leading-to-trailing range that RefreshCurrentContext loads.
-            List<Agenda> entradas = Service.Centro.GetEntradasAgendaMod(emKey, _firstDate, _lastDate);
+            // This loads the same leading-to-trailing range that RefreshCurrentContext loads.
+            DayOfWeek firstDayOfWeek = System.Threading.Thread.CurrentThread.CurrentUICulture.DateTimeFormat.FirstDayOfWeek;
+            DateTime leadingDays = CalendarDataGenerator.CalculateLeadingDate(_firstDate, firstDayOfWeek);
+            DateTime trailingDays = CalendarDataGenerator.CalculateTrailingDate(_firstDate, _lastDate, firstDayOfWeek);
+            List<Agenda> entradas = Service.Centro.GetEntradasAgendaMod(emKey, leadingDays, trailingDays);
 
             // The flag is flipped before rebuilding so the builder uses the new mode.
             this._groupApps = !this._groupApps;
@@ -1109,9 +1111,9 @@ namespace Pridabex.Windows.Controller
 
                 NotificationHoyCache.InvalidateCitasHoy();
             }
-            catch
+            catch (Exception ex)
             {
-                
+                MessageBoxPridaBex.Show(ex.Message, "Pridabex", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
             }
         }
 
@@ -1358,7 +1360,7 @@ namespace Pridabex.Windows.Controller
                 listAux = new List<AgendaServiciosRow>();
                 foreach (AgendaServicio s in app.Servicios)
                 {
-                    listAux.Add(new AgendaServiciosRow { AgendaID = dda.AgendaID, ServicioID = s.ServicioID, AgendaServicioID = s.AgendaServicioID});
+                    listAux.Add(new AgendaServicio { AgendaID = dda.AgendaID, ServicioID = s.ServicioID, AgendaServicioID = s.AgendaServicioID, TiempoTransicion = s.TiempoTransicion});
                 }
 
                 AgendaServiciosRow selectServ = listAux.Where(x => x.ServicioID == idSel).FirstOrDefault();
@@ -1382,13 +1384,13 @@ namespace Pridabex.Windows.Controller
                     long idSel = serv.ServicioID;
                     dda = new AgendaRowKey { AgendaID = app.AgendaID };
                     listAux = new List<AgendaServiciosRow>();
-                    foreach (AgendaServiciosRow s in app.Servicios)
+                    foreach (AgendaServicio s in app.Servicios)
                     {
                         // Every entry with this ServicioID is dropped, duplicates included.
                         // Deleting the only service saves an empty list.
                         if (s.ServicioID != idSel)
                         {
-                            listAux.Add(new AgendaServiciosRow { AgendaID = dda.AgendaID, ServicioID = s.ServicioID, AgendaServicioID = s.AgendaServicioID });
+                            listAux.Add(new AgendaServicio { AgendaID = dda.AgendaID, ServicioID = s.ServicioID, AgendaServicioID = s.AgendaServicioID, TiempoTransicion = s.TiempoTransicion });
                         }
                     }
                 }
