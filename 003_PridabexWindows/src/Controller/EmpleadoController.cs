@@ -693,9 +693,9 @@ namespace Pridabex.Windows.Controller {
                     _historialEmpleado.grdVentas.Visibility = Visibility.Visible;
                     _historialEmpleado.grdComisiones.Visibility = Visibility.Hidden;
                     _historialMode = HistoryTabMode.Sales;
-                    // Sales are not reloaded when the last loaded sales range shares either bound
-                    // with the current range for the same employee.
-                    if ((_salesDateRange.FechaInicial == _fechaInicial || _salesDateRange.FechaFinal == _fechaFinal) && _current.EmpleadoID == _salesDateRange.EntityID.EmpleadoID)
+                    // Sales are not reloaded when the last loaded sales range matches both bounds
+                    // of the current range for the same employee.
+                    if ((_salesDateRange.FechaInicial == _fechaInicial && _salesDateRange.FechaFinal == _fechaFinal) && _current.EmpleadoID == _salesDateRange.EntityID.EmpleadoID)
                         break;
                     RefreshHistorial();
                     break;
@@ -707,9 +707,9 @@ namespace Pridabex.Windows.Controller {
                     _historialEmpleado.grdComisiones.Visibility = Visibility.Visible;
                     _historialMode = HistoryTabMode.Commissions;
                     if (!_firstTimeCom) {
-                        // Commissions are reloaded only when both bounds have changed or another
+                        // Commissions are reloaded when either bound has changed or another
                         // employee is shown.
-                        if ((_commissionsDateRange.FechaInicial != _fechaInicial && _commissionsDateRange.FechaFinal != _fechaFinal) || _current.EmpleadoID != _commissionsDateRange.EntityID.EmpleadoID)
+                        if ((_commissionsDateRange.FechaInicial != _fechaInicial || _commissionsDateRange.FechaFinal != _fechaFinal) || _current.EmpleadoID != _commissionsDateRange.EntityID.EmpleadoID)
                             RefreshHistorial();
                     }
                     else {
@@ -725,11 +725,11 @@ namespace Pridabex.Windows.Controller {
         /// buttons. Call it after SetTypeView whenever the new labels should show.
         /// </summary>
         private void RefreshToolTipButtons() {
-            _historialEmpleado.btnBackk.ContentStringFormat = _historialEmpleado.btnPrev.Text;
+            _historialEmpleado.btnBackk.Content = _historialEmpleado.btnPrev.Text;
             _historialEmpleado.btnBackk.ToolTip = _historialEmpleado.btnPrev.ToolTip;
             _historialEmpleado.btnNextt.Content = _historialEmpleado.btnNext.Text;
             _historialEmpleado.btnNextt.ToolTip = _historialEmpleado.btnNext.ToolTip;
-            _historialEmpleado.btnBack.ContentStringFormat = _historialEmpleado.btnPrev.Text;
+            _historialEmpleado.btnBack.Content = _historialEmpleado.btnPrev.Text;
             _historialEmpleado.btnBack.ToolTip = _historialEmpleado.btnPrev.ToolTip;
             _historialEmpleado.btnNex.Content = _historialEmpleado.btnNext.Text;
             _historialEmpleado.btnNex.ToolTip = _historialEmpleado.btnNext.ToolTip;
@@ -748,7 +748,11 @@ namespace Pridabex.Windows.Controller {
             };
             _historialEmpleado.LoadingSmall.Visibility = Visibility.Visible;
             System.Threading.ThreadPool.QueueUserWorkItem(obj => {
-                RefreshHistorialData(obj as EmpleadoRefreshHistorialData);
+                try {
+                    RefreshHistorialData(obj as EmpleadoRefreshHistorialData);
+                } catch (Exception) {
+                    _historialEmpleado.LoadingSmall.Dispatch(load => load.Visibility = Visibility.Hidden);
+                }
             }, refreshTabData);
         }
 
@@ -782,8 +786,9 @@ namespace Pridabex.Windows.Controller {
                     // meantime, the stale result is dropped and the newer request fills the view.
                     if (refresHistTabData.FechaInicial == _fechaInicial && refresHistTabData.FechaFinal == _fechaFinal) {
                         _historialEmpleado.radChart.Dispatch(r => r.ItemsSource = salesData);
-                        salesData.Reverse();
-                        _historialEmpleado.lstResultadoVentas.Dispatch(r => r.ItemsSource = salesData);
+                        var listData = new List<VentasInforme>(salesData);
+                        listData.Reverse();
+                        _historialEmpleado.lstResultadoVentas.Dispatch(r => r.ItemsSource = listData);
                     }
                     else {
                         return;
@@ -893,7 +898,7 @@ namespace Pridabex.Windows.Controller {
                         _fechaInicial = DateTime.Today;
                         _fechaFinal = DateTime.Today.AddMonths(-3);
                     }
-                    if (_typeView == HistoryTabTypeView.Year) {
+                    else if (_typeView == HistoryTabTypeView.Year) {
                         _fechaInicial = DateTime.Today;
                         _fechaFinal = DateTime.Today.AddMonths(-12);
                     }
@@ -1140,9 +1145,9 @@ namespace Pridabex.Windows.Controller {
                     _fechaInicial = venta.Fecha.GetEndDateOfMonth();
                     _fechaFinal = venta.Fecha.GetThisMonth();
                 }
+                _typeView = HistoryTabTypeView.Month;
                 RefreshHistorial();
                 _historialEmpleado.txtSelectedDate.Text = RangoFechas;
-                _typeView = HistoryTabTypeView.Month;
                 if (_historialEmpleado.grdVentas.Visibility == Visibility.Visible) {
                     ShowProdServGraph();
                 }
@@ -1461,6 +1466,7 @@ namespace Pridabex.Windows.Controller {
         /// whatever was bound before.
         /// </summary>
         private void RefreshCurrent(Guid empleadoID) {
+            var previous = _current;
             try {
                 if (_historialEmpleado != null) {
                     // Shown here but never hidden by this method. ShowProdServGraph and
@@ -1534,7 +1540,9 @@ namespace Pridabex.Windows.Controller {
                     // employee's profile; an Encargado only those whose profile is not 1.
                     _detailContent.cmbCategoria.IsEnabled = Security.Current.EmpleadoID != _current.EmpleadoID && (Security.CurrentProfile == SecurityProfile.Gerente || (Security.CurrentProfile == SecurityProfile.Encargado && _current.PerfilSeguridadID != 1));
                 }
-            } catch { }
+            } catch {
+                if (!ReferenceEquals(_detailContent.DataContext, _current)) _current = previous;
+            }
         }
 
         /// <summary>
@@ -1982,7 +1990,7 @@ namespace Pridabex.Windows.Controller {
         }
 
         private string GetDefaulExt() {
-            return string.Format("*.{0} | {1} File",_historialEmpleado.cmbFormato.SelectedItem.ToString().ToLower() ,_historialEmpleado.cmbFormato.SelectedItem);
+            return string.Format("{1} File|*.{0}",_historialEmpleado.cmbFormato.SelectedItem.ToString().ToLower() ,_historialEmpleado.cmbFormato.SelectedItem);
         }
 
         /// <summary>
@@ -2115,7 +2123,7 @@ namespace Pridabex.Windows.Controller {
                         _catID = null;
                     }
                     else {
-                        if (_historialEmpleado.rbtPeluqueriaPopup.IsChecked != null) {
+                        if (_historialEmpleado.rbtTodosPopup.IsChecked != true) {
                             departamento = new DepartamentoRowKey();
                             departamento.DepartamentoID = _historialEmpleado.rbtPeluqueriaPopup.IsChecked.Value ? 1 : 2;
                         }
