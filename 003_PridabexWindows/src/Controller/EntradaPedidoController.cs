@@ -201,11 +201,13 @@ namespace Pridabex.Windows.Controller
             // A non-numeric code leaves itemID at 0; a supplier reference is resolved later in the
             // catch block.
             long.TryParse(_detailContent.txtCodigo.Text, out itemID);
+            var productoEncontrado = false;
             try
             {
                 var productoKey = new ProductoRowKey { ProductoID = itemID };
 
                 var info = Service.Catalogo.GetProducto(productoKey);
+                productoEncontrado = info != null;
                 // Deleted products are rejected and the code box is cleared, so the same code is
                 // not retried.
                 if (info.Eliminado)
@@ -249,8 +251,16 @@ namespace Pridabex.Windows.Controller
                     ChangeState(EditBaseControllerState.View);
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                // A failure after the product was found is shown as it is, not as a supplier
+                // reference lookup.
+                if (productoEncontrado)
+                {
+                    MessageBoxPridaBex.Show(ex.Message, "Pridabex", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    _detailContent.txtCodigo.Text = string.Empty;
+                    return;
+                }
                 // When the text is not a usable product ID and the lookup throws, it is matched
                 // against this supplier's own product references instead; an unknown reference
                 // shows the barcode error and adds nothing.
