@@ -56,13 +56,13 @@ namespace Pridabex.Windows.Controller
         {
             var creado = false;
             var nodoDatos = AñadeElemento("ConsumoProductosEmpleado", string.Empty, nodoAbuelo);
+            decimal TotalCosteEmpleado = 0;
             foreach (var empleado in empleados)
             {
                 decimal TotalCoste;
-                decimal TotalCosteEmpleado;
-                TotalCosteEmpleado = TotalCoste = 0;
+                TotalCoste = 0;
 
-                // Both totals are reset for every employee, so each covers that employee only.
+                // TotalCoste is reset for every employee, so it covers that employee only.
                 var consumosProducto = Service.VentaHistory.GetConsumoProductoHistory(fechaInicial, fechaFinal, new EmpleadoRowKey { EmpleadoID = empleado.EmpleadoID });
                 if (consumosProducto.Count > 0)
                 {
