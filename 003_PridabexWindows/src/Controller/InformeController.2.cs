@@ -21,8 +21,8 @@ namespace Pridabex.Windows.Controller
 		{
 			// Everything below is drawn between y = 5 and y = 140, so this height must stay above
 			// the last text line plus its 12-pt height.
-			_definition.HeaderHeight = 150.0;
-			// Page 0 gets no header, but HeaderHeight is still set to 150 above, so its header
+			_definition.HeaderHeight = 140.0 + new FormattedText("- Fecha final:", System.Globalization.CultureInfo.CurrentCulture, FlowDirection.LeftToRight, new Typeface("Tahoma"), 12.0, Brushes.Black).Height;
+			// Page 0 gets no header, but HeaderHeight is still set above, so its header
 			// space stays reserved.
 			if (!pageNr.Equals(0))
 			{
@@ -192,17 +192,20 @@ namespace Pridabex.Windows.Controller
 
 		private static void SetDefaultPrinter(string printerName)
 		{
-			ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT * FROM Win32_Printer");
-			foreach (ManagementObject item in searcher.Get())
+			using (ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT * FROM Win32_Printer"))
+			using (ManagementObjectCollection printers = searcher.Get())
 			{
-				// Substring match: every WMI printer whose name contains printerName gets
-				// SetDefaultPrinter called.
-				if (item["name"].ToString().Contains(printerName))
+				foreach (ManagementObject item in printers)
 				{
-					item.InvokeMethod("SetDefaultPrinter", new object[1]
+					// Exact name match: only the WMI printer named printerName gets
+					// SetDefaultPrinter called.
+					if (string.Equals(item["name"].ToString(), printerName, StringComparison.OrdinalIgnoreCase))
 					{
-						printerName
-					});
+						item.InvokeMethod("SetDefaultPrinter", new object[1]
+						{
+							printerName
+						});
+					}
 				}
 			}
 		}
@@ -652,7 +655,7 @@ namespace Pridabex.Windows.Controller
 						case TypeView.Trimestre:
 						{
 							bool inLastMonths = _firstDay.Month.Equals(DateTime.Today.AddMonths(-2).Month) || _firstDay.Month.Equals(DateTime.Today.AddMonths(-1).Month) || _firstDay.Month.Equals(DateTime.Today.Month);
-							if (inLastMonths && _firstDay.Year.Equals(DateTime.Today.AddMonths(-3).Year))
+							if (inLastMonths && _firstDay.Year.Equals(DateTime.Today.Year))
 							{
 								e.CanExecute = false;
 							}
@@ -667,7 +670,7 @@ namespace Pridabex.Windows.Controller
 							break;
 						}
 						case TypeView.Year:
-							e.CanExecute = !_firstDay.Year.Equals(DateTime.Today.AddMonths(-11).Year);
+							e.CanExecute = !_firstDay.Year.Equals(DateTime.Today.Year);
 							break;
 						// A forecast with no recognised view cannot step back.
 						default:

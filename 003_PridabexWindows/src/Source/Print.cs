@@ -2449,17 +2449,17 @@ namespace Pridabex.Windows.Source
             var oQuery = new ObjectQuery("SELECT * FROM Win32_Printer");
 
             // launch the query
-            var oSearcher = new ManagementObjectSearcher(oQuery);
-            var oReturn = oSearcher.Get();
-
-            foreach (ManagementObject oPrinter in oReturn)
+            using (var oSearcher = new ManagementObjectSearcher(oQuery))
+            using (var oReturn = oSearcher.Get())
             {
-                if (oPrinter["name"].ToString().Contains(printerName))
+                foreach (ManagementObject oPrinter in oReturn)
                 {
-                    // Matching is by substring, so every printer whose name contains printerName
-                    // receives the call. With several matches, the last one ends up as the
-                    // default. The change applies to the Windows user, not only to this process.
-                    oPrinter.InvokeMethod("SetDefaultPrinter", new object[] { printerName });
+                    if (string.Equals(oPrinter["name"].ToString(), printerName, StringComparison.OrdinalIgnoreCase))
+                    {
+                        // Only the printer named printerName receives the call. The change
+                        // applies to the Windows user, not only to this process.
+                        oPrinter.InvokeMethod("SetDefaultPrinter", new object[] { printerName });
+                    }
                 }
             }
         }
