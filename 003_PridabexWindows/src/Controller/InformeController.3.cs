@@ -323,10 +323,8 @@ namespace Pridabex.Windows.Controller
                                 break;
                             }
                         case TypeView.Year:
-                            // This compares against the year eleven months from today. In January
-                            // that is the current year; from February on it is the next year, so
-                            // Next stays enabled for the current year.
-                            e.CanExecute = !_firstDay.Year.Equals(DateTime.Today.AddMonths(11).Year);
+                            // The limit is the current calendar year.
+                            e.CanExecute = !_firstDay.Year.Equals(DateTime.Today.Year);
                             break;
                         default:
                             e.CanExecute = false;
@@ -450,6 +448,7 @@ namespace Pridabex.Windows.Controller
                     // worker goes through Dispatch.
                     this.Content.Dispatch(() =>
                     {
+                        if (this._currentReportData == null || rundata.RunOn != this._currentReportData.RunOn) return;
                         this.CargaLoading(false);
                         MessageBoxPridaBex.Show(rundata.ErrorMessage, "Pridabex");
                         this.ShowReportControls(false);
@@ -492,8 +491,9 @@ namespace Pridabex.Windows.Controller
                         {
 
                             // This runs later on the UI thread. If _currentReportData was set to
-                            // null in the meantime, nothing on the screen is changed.
-                            if (this._currentReportData == null) return;
+                            // null or replaced by a newer run in the meantime, nothing on the
+                            // screen is changed.
+                            if (this._currentReportData == null || rundata.RunOn != this._currentReportData.RunOn) return;
 
                             using (MemoryStream streamGenerator = new MemoryStream(Encoding.UTF8.GetBytes(documentXaml)))
                             {
@@ -839,7 +839,7 @@ namespace Pridabex.Windows.Controller
         }
 
         /// <summary>
-        /// Lists one Cliente element per agenda row in the range. A client with several
+        /// Lists one Cliente element per agenda row in the range that has a client. A client with several
         /// appointments appears once for each of them. Returns true when at least one row was
         /// written.
         /// </summary>
@@ -854,8 +854,8 @@ namespace Pridabex.Windows.Controller
 
             foreach (AgendaRow agendaRow in agendaRows)
             {
-                // ClienteID.Value throws if a row has no client, which stops the whole run. Each
-                // row costs one separate client lookup.
+                // Rows without a client are skipped. Each row costs one separate client lookup.
+                if (!agendaRow.ClienteID.HasValue) continue;
                 Cliente cliente = Service.Venta.GetCliente(new ClienteRowKey { ClienteID = agendaRow.ClienteID.Value });
 
                 XmlNode nodeCliente = AñadeElemento("Cliente", string.Empty, nodoClientes);
