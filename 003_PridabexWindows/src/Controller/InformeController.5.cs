@@ -124,6 +124,7 @@ namespace Pridabex.Windows.Controller
                         subfamiliaActual = item.Clase;
 
                         AñadeAtributo("FamiliaNombre", item.Categoria, nodoFamilia);
+                        AñadeAtributo("SubFamiliaNombre", item.Clase, nodoSubFamilia);
                     }
 
                     // This check handles a change of subfamily inside the same family. A change of
@@ -258,6 +259,7 @@ namespace Pridabex.Windows.Controller
                         subfamiliaActual = item.Clase;
 
                        AñadeAtributo("FamiliaNombre", item.Categoria, nodoFamilia);
+                        AñadeAtributo("SubFamiliaNombre", item.Clase, nodoSubFamilia);
                     }
 
                     if (subfamiliaActual != item.Clase)
@@ -335,6 +337,7 @@ namespace Pridabex.Windows.Controller
                     AñadeAtributo("Cant", item.Cantidad.ToString(), nodoProducto);
                     AñadeAtributo("PVP", item.Pvp.ToString("c"), nodoProducto);
                     AñadeAtributo("Total", item.TotalLinea.ToString("c"), nodoProducto);
+                    AñadeAtributo("Impuesto", item.PorcImpuesto.ToString(), nodoProducto);
                     AñadeAtributo("TotalImp.", iva.ToString("c"), nodoProducto);
                     AñadeAtributo("Base", @base.ToString("c"), nodoProducto);
                     AñadeAtributo("Empleado", item.Empleado, nodoProducto);
@@ -386,6 +389,7 @@ namespace Pridabex.Windows.Controller
                         subfamiliaActual = item.Clase;
 
                         AñadeAtributo("FamiliaNombre", item.Categoria, nodoFamilia);
+                        AñadeAtributo("SubFamiliaNombre", item.Clase, nodoSubFamilia);
                     }
 
                     if (subfamiliaActual != item.Clase)
