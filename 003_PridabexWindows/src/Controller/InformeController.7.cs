@@ -124,7 +124,7 @@ namespace Pridabex.Windows.Controller
                     Fecha = f,
                     TotalHoras = TimeSpan.Zero,
                     Vacaciones = listaDiasVacaciones.Any(v => v.EmpleadoID == e.EmpleadoID && v.Fecha.Date == f.Date),
-                    Horas = listaHora.Where(h => h.Hora.Date == f.Date && h.EmpleadoId == e.EmpleadoID).Select(h => h.Hora).ToArray(),
+                    Horas = listaHora.Where(h => h.Hora.Date == f.Date && h.EmpleadoId == e.EmpleadoID).Select(h => h.Hora).OrderBy(h => h).ToArray(),
                 }).ToArray()
             }).ToList();
 
