@@ -73,7 +73,7 @@ namespace Pridabex.Windows.Controller
                     var dtrow = dt.NewRow();
                     dtrow["FechaHora"] = fechaHora;
                     dtrow["NumServicios"] = row.NumServicios;
-                    dtrow["Total"] = row.PvpTotal;
+                    dtrow["Total"] = (object)row.PvpTotal ?? DBNull.Value;
                     dtrow["Empleado"] = string.Format("{0} {1}", row.EmpleadoNombre, row.EmpleadoApellidos);
                     dt.Rows.Add(dtrow);
                 }
@@ -91,7 +91,8 @@ namespace Pridabex.Windows.Controller
                         AñadeAtributo("NumServicios", lin["NumServicios"].ToString(), itemNode);
                         // "c" formats with the current culture's currency symbol and number of
                         // decimals.
-                        AñadeAtributo("Total", Convert.ToDecimal(lin["Total"]).ToString("c"), itemNode);
+                        AñadeAtributo("Total", lin["Total"] == DBNull.Value ? string.Empty
+                            : Convert.ToDecimal(lin["Total"]).ToString("c"), itemNode);
                         AñadeAtributo("Empleado", lin["Empleado"].ToString(), itemNode);
                     }
                 }
