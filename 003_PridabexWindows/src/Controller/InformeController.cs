@@ -430,11 +430,12 @@ namespace Pridabex.Windows.Controller
                 this.Informes.toolMain2.Visibility = Visibility.Visible;
                 
                 // This check runs after the switch and the stylesheet check, so when vuelve is
-                // true the export and print buttons are shown even for reports with no Excel
-                // stylesheet.
+                // true the print button is shown, and the export button only for reports with an
+                // Excel stylesheet.
                 if (vuelve == true)
                 {
-                    this.Informes.btnExportToExcel.Visibility = Visibility.Visible;
+                    if (!string.IsNullOrEmpty(xslt))
+                        this.Informes.btnExportToExcel.Visibility = Visibility.Visible;
                     this.Informes.btnPrint.Visibility = Visibility.Visible;
                 }
 
