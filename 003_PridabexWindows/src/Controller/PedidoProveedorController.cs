@@ -147,7 +147,10 @@ namespace Pridabex.Windows.Controller
 
                     break;
                 case Key.Return:
-                    SearchItem();
+                    if (_current != null)
+                    {
+                        SearchItem();
+                    }
                     break;
             }
         }
@@ -676,19 +679,26 @@ namespace Pridabex.Windows.Controller
 
             worker.RunWorkerCompleted += (sender, e) =>
             {
+                if (e.Error != null)
+                {
+                    MessageBoxPridaBex.Show(e.Error.Message, "Pridabex");
+                    return;
+                }
+
                 if (new VistaPreliminarMail(_current.Estado, body, data) { txtDestinatario = { Text = _current.Proveedor.Email }, ProveedorNombre = _current.Proveedor.Nombre, FechaPedido = _current.Fecha.ToShortDateString() }.CustomShowDialog().Value)
                 {
                     if (_current.Estado == 1)
                     {
                         _current.Send();
                         _params.EstadoID = _current.Estado;
+                        Search();
                     }
                 }
             };
 
             // This returns at once, so callers such as sendPedidoCommandHandler go on, and run
-            // Search, before the preview dialog opens and before Send changes the state. The new
-            // EstadoID only affects the next search.
+            // Search, before the preview dialog opens and before Send changes the state. After
+            // Send, the list is searched again with the new EstadoID.
             worker.RunWorkerAsync();
         }
 
