@@ -119,7 +119,10 @@ namespace Pridabex.Windows.Controller
             switch (e.Key)
             {
                 case Key.Return:
-                    SearchItem();
+                    if (CurrentPresupuesto != null)
+                    {
+                        SearchItem();
+                    }
                     break;
                 case Key.Back:
                 case Key.Delete:
