@@ -150,6 +150,7 @@ namespace Pridabex.Windows.Controller
         {
             _detailContent.lstDatos.ItemsSource = null;
             _detailContent.lstDataCompare.ItemsSource = null;
+            _compRequestId++;
 
             if (_current != null)
             {
@@ -726,6 +727,7 @@ namespace Pridabex.Windows.Controller
                 return;
 
             PrevisionSearchResult previsionSearchResult = current as PrevisionSearchResult;
+            _dataChange = null;
             // A result without a name clears the selection instead of loading a forecast.
             if (!string.IsNullOrEmpty(previsionSearchResult.Nombre))
             {
@@ -819,6 +821,10 @@ namespace Pridabex.Windows.Controller
         /// ignores those changes.
         /// </summary>
         private bool _compFreezedtpEvents;
+        /// <summary>
+        /// Identifies the latest comparison request, so only its results are shown.
+        /// </summary>
+        private int _compRequestId;
 
         /// <summary>
         /// One row of the comparison grid: a measure taken from real sales and the same measure
@@ -965,6 +971,7 @@ namespace Pridabex.Windows.Controller
         public void RefreshCompare()
         {
             _detailContent.lstDataCompare.ItemsSource = null;
+            var requestId = ++_compRequestId;
 
             if (Current == null)
                 return;
@@ -986,7 +993,7 @@ namespace Pridabex.Windows.Controller
                 {
                     // Both the forecast and the real sales are read for CajaID 1 over the same
                     // range, so each row compares like with like.
-                    var prevision = ForecastReport.GetCajaInfo(Current.Nombre, new CajaRowKey() { CajaID = 1 },
+                    var prevision = ForecastReport.GetCajaInfo(((PrevisionRow)c).Nombre, new CajaRowKey() { CajaID = 1 },
      dtInicial, dtFinal);
                     var original = Service.Venta.GetCajaInfo(new CajaRowKey() { CajaID = 1 }, dtInicial, dtFinal);
                     List<PrevCompareItem> items = new List<PrevCompareItem>();
@@ -1011,7 +1018,11 @@ namespace Pridabex.Windows.Controller
                     items.Add(new PrevCompareItem() { Nombre = "     " + TextResources.VentasBonosPeluqueria, Original = original.TotalBonosPeluqueria, Prevision = prevision.TotalBonosPeluqueria });
                     items.Add(new PrevCompareItem() { Nombre = "     " + TextResources.VentasBonosEstetica, Original = original.TotalBonosEstetica, Prevision = prevision.TotalBonosEstetica });
 
-                    _detailContent.lstDataCompare.Dispatch(() => _detailContent.lstDataCompare.ItemsSource = items);
+                    _detailContent.lstDataCompare.Dispatch(() =>
+                    {
+                        if (requestId == _compRequestId)
+                            _detailContent.lstDataCompare.ItemsSource = items;
+                    });
                 }
                 catch (Exception ex)
                 {
@@ -1143,9 +1154,9 @@ namespace Pridabex.Windows.Controller
                     SetCompDates(_compReferenceDate.FirstDayOfWeek(), _compReferenceDate.LastDayOfWeek());
                     break;
                 case TypeView.Fortnight:
-                    // A fortnight steps by 15 days, and the period is then rebuilt from
-                    // FirstDayOfFortnight/LastDayOfFortnight of the new reference.
-                    _compReferenceDate = _compReferenceDate.AddDays(-15);
+                    // A fortnight steps to the day just outside the current one, and the period is
+                    // then rebuilt from FirstDayOfFortnight/LastDayOfFortnight of the new reference.
+                    _compReferenceDate = _compReferenceDate.FirstDayOfFortnight().AddDays(-1);
                     SetCompDates(_compReferenceDate.FirstDayOfFortnight(), _compReferenceDate.LastDayOfFortnight());
                     break;
                 case TypeView.Month:
@@ -1206,7 +1217,7 @@ namespace Pridabex.Windows.Controller
                     SetCompDates(_compReferenceDate.FirstDayOfWeek(), _compReferenceDate.LastDayOfWeek());
                     break;
                 case TypeView.Fortnight:
-                    _compReferenceDate = _compReferenceDate.AddDays(15).NotAfterToday();
+                    _compReferenceDate = _compReferenceDate.LastDayOfFortnight().AddDays(1).NotAfterToday();
                     SetCompDates(_compReferenceDate.FirstDayOfFortnight(), _compReferenceDate.LastDayOfFortnight());
                     break;
                 case TypeView.Month:
