@@ -32,6 +32,7 @@ namespace Pridabex.Windows.Controller.SearchParam
                 if (_fechaInicial > _fechaFinal)
                 {
                     _fechaFinal = _fechaInicial.AddDays(1);
+                    OnPropertyChanged(nameof(FechaFinal));
                 }
                 OnPropertyChanged(nameof(FechaInicial));
             }
@@ -46,6 +47,7 @@ namespace Pridabex.Windows.Controller.SearchParam
                 if (_fechaFinal < _fechaInicial)
                 {
                     _fechaInicial = _fechaFinal.AddDays(-1);
+                    OnPropertyChanged(nameof(FechaInicial));
                 }
                 OnPropertyChanged(nameof(FechaFinal));
             } 
@@ -57,6 +59,12 @@ namespace Pridabex.Windows.Controller.SearchParam
         /// + 1 month.
         /// </summary>
         public void ResetToDate(DateTime date)
+        {
+            SetToDate(date);
+            base.Reset(true);
+        }
+
+        private void SetToDate(DateTime date)
         {
             _nombre = string.Empty;
             _nif = string.Empty;
@@ -73,12 +81,11 @@ namespace Pridabex.Windows.Controller.SearchParam
                 _fechaInicial = date.Date;
                 _fechaFinal = date.Date.AddMonths(1);               
             }
-            base.Reset(true);
         }
 
         public override void Reset(bool notify)
         {
-            ResetToDate(DateTime.Now);
+            SetToDate(DateTime.Now);
             base.Reset(notify);
         }
     }
