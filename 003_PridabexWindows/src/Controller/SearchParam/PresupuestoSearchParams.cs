@@ -121,7 +121,10 @@ namespace Pridabex.Windows.Controller.SearchParam
                 // start on the 10th with end on the 5th gives end on the 11th.
                 _fechaInicial = value.HasValue ? value.Value.Date : value;
                 if (_fechaInicial.HasValue && _fechaFinal.HasValue && _fechaInicial.Value > _fechaFinal.Value)
+                {
                     _fechaFinal = _fechaInicial.Value.AddDays(1);
+                    OnPropertyChanged("FechaFinal");
+                }
 
                 OnPropertyChanged("FechaInicial");
             }
@@ -135,7 +138,10 @@ namespace Pridabex.Windows.Controller.SearchParam
                 // The mirror rule: end on the 5th with start on the 10th moves start to the 4th.
                 _fechaFinal = value.HasValue ? value.Value.Date : value;
                 if (_fechaFinal.HasValue && _fechaInicial.HasValue && _fechaInicial.Value > _fechaFinal.Value)
+                {
                     _fechaInicial = _fechaFinal.Value.AddDays(-1);
+                    OnPropertyChanged("FechaInicial");
+                }
 
                 OnPropertyChanged("FechaFinal");
             }
@@ -163,6 +169,7 @@ namespace Pridabex.Windows.Controller.SearchParam
             // unchanged. It then queries only new, non-empty text.
             var input = propertyChanged
                 .Throttle(TimeSpan.FromMilliseconds(300))
+                .ObserveOn(DispatcherScheduler.Current)
                 .Select(args => SearchTextCustomer)
                 .Do(s =>
                 {
