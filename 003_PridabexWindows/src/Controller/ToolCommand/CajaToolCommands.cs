@@ -507,6 +507,7 @@ namespace Pridabex.Windows.Controller.ToolCommand
                     }
                     catch
                     {
+                        e.Cancel = true;
                         // DoWork runs on a pool thread, so the error box is marshalled to the UI
                         // dispatcher.
                         Application.Current.Dispatcher.Invoke(new System.Action(() =>
@@ -519,7 +520,10 @@ namespace Pridabex.Windows.Controller.ToolCommand
                 // threw.
                 backgroundWorker.RunWorkerCompleted += ((sendere, ee) =>
                 {
-                    MessageBoxPridaBex.Show(string.Format("Se han enviado el mensaje correctamente"), "Pridabex", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                    if (!ee.Cancelled && ee.Error == null)
+                    {
+                        MessageBoxPridaBex.Show(string.Format("Se han enviado el mensaje correctamente"), "Pridabex", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                    }
                 });
                 backgroundWorker.RunWorkerAsync();
             }
@@ -611,6 +615,10 @@ namespace Pridabex.Windows.Controller.ToolCommand
             _printAllWorker.RunWorkerCompleted -= _printAllWorker_RunWorkerCompleted;
             _printAllTicketsCommand.RaiseCanExecuteChanged();
             _printAllTicketsAllCashdeskCommand.RaiseCanExecuteChanged();
+            if (e.Error != null)
+            {
+                MessageBoxPridaBex.Show(Pridabex.Windows.Localization.TextResources.ErrorNoPrinter, "Pridabex", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+            }
         }
 
 
@@ -625,7 +633,7 @@ namespace Pridabex.Windows.Controller.ToolCommand
             {
                 // ToList runs the query once, then the filter is applied in memory. Only closed,
                 // non-cancelled tickets are kept, sorted by FechaHora so they print oldest first.
-                var ticketsCaja = Service.VentaHistory.GetTickets(null, null, cajaHistorico.FechaInicio, cajaHistorico.FechaCierre).ToList().
+                var ticketsCaja = Service.VentaHistory.GetTickets(CajaManager.Current.Key, null, null, cajaHistorico.FechaInicio, cajaHistorico.FechaCierre).ToList().
                     Where(ch => ch.Cancelado == false && ch.Cerrado).OrderBy(t => t.FechaHora);
 
                 foreach (TicketRow ticket in ticketsCaja)
@@ -721,6 +729,10 @@ namespace Pridabex.Windows.Controller.ToolCommand
             _printAllWorker.RunWorkerCompleted -= _printAllTicketsAllCashdeskWorker_RunWorkerCompleted;
             _printAllTicketsCommand.RaiseCanExecuteChanged();
             _printAllTicketsAllCashdeskCommand.RaiseCanExecuteChanged();
+            if (e.Error != null)
+            {
+                MessageBoxPridaBex.Show(Pridabex.Windows.Localization.TextResources.ErrorNoPrinter, "Pridabex", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+            }
         }
 
 
