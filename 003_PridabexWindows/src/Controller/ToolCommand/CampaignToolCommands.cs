@@ -92,7 +92,9 @@ namespace Pridabex.Windows.Controller.ToolCommand
         }
         private bool CloneCampaignCommandCanExecute()
         {
-            return (Controller as CampaignController).Current.CampaignID != 0;
+            CampaignController controller = Controller as CampaignController;
+
+            return controller.Current != null && controller.Current.CampaignID != 0;
         }
 
         public ICommand CreateCampaignErrorsCommand => _createCampaignErrorsCommand ?? (_createCampaignErrorsCommand = new DelegateCommand(CreateCampaignErrorsCommandExecute, CreateCampaignErrorsCommandCanExecute));
