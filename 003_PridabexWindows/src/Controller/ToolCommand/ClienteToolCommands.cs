@@ -433,8 +433,9 @@ namespace Pridabex.Windows.Controller.ToolCommand
                     PantallaController.Show(typeof(FacturaController), parameters);
                 }
             }
-            catch
-            { 
+            catch (Exception ex)
+            {
+                MessageBoxPridaBex.Show(ex.Message, "Pridabex", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
             }
 
         }
@@ -479,8 +480,9 @@ namespace Pridabex.Windows.Controller.ToolCommand
                 parameters.Add("ClienteID", controller.Cliente.ClienteID);
                 PantallaController.Show(typeof(PresupuestoController), parameters);
             }
-            catch
-            { 
+            catch (Exception ex)
+            {
+                MessageBoxPridaBex.Show(ex.Message, "Pridabex", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
             }
 
         }
