@@ -41,7 +41,8 @@ namespace ixsaNex.Pridabex.Biz.Customize
                     using (DbConnection conn = DatabaseObj.Current.CreateConnection())
                     {
                         conn.Open();
-                        SqlCeCommand command = new SqlCeCommand {Connection = (SqlCeConnection)conn, CommandType = System.Data.CommandType.Text};
+                        using (SqlCeCommand command = new SqlCeCommand {Connection = (SqlCeConnection)conn, CommandType = System.Data.CommandType.Text})
+                        {
 
                         // Counts the table's identity columns in SQL Server Compact's schema view.
                         // When there is exactly one, IDENTITY_INSERT is switched on so the
@@ -59,6 +60,7 @@ namespace ixsaNex.Pridabex.Biz.Customize
                         command.Parameters.AddWithValue("@id", k);
                         command.Parameters.AddWithValue("@nombre", TranslateName(k));
                         command.ExecuteNonQuery();
+                        }
                     }
                 }
             }
