@@ -88,19 +88,21 @@ namespace ixsaNex.Pridabex.DalCompact
         {
             string sqlCommand = "INSERT INTO ClienteSaldoMovimientoPago (clienteSaldoMovimientoID, pagoTipoID, importe, cambio) VALUES (@clienteSaldoMovimientoID, COALESCE(@pagoTipoID, ''), COALESCE(@importe, '0'), COALESCE(@cambio, '0'))";
 
-            DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(sqlCommand);
+            using (DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(sqlCommand))
+            {
 
-            DatabaseObj.Current.AddParameter(dbCommand, "@clienteSaldoMovimientoID", DbType.Int32, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.ClienteSaldoMovimientoID);
-            DatabaseObj.Current.AddParameter(dbCommand, "@pagoTipoID", DbType.Int32, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.PagoTipoID);
-            DatabaseObj.Current.AddParameter(dbCommand, "@importe", DbType.Currency, 0, ParameterDirection.Input, true, 19, 4, null, DataRowVersion.Current, obj.Importe);
-            DatabaseObj.Current.AddParameter(dbCommand, "@cambio", DbType.Currency, 0, ParameterDirection.Input, true, 19, 4, null, DataRowVersion.Current, obj.Cambio);
+                DatabaseObj.Current.AddParameter(dbCommand, "@clienteSaldoMovimientoID", DbType.Int32, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.ClienteSaldoMovimientoID);
+                DatabaseObj.Current.AddParameter(dbCommand, "@pagoTipoID", DbType.Int32, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.PagoTipoID);
+                DatabaseObj.Current.AddParameter(dbCommand, "@importe", DbType.Currency, 0, ParameterDirection.Input, true, 19, 4, null, DataRowVersion.Current, obj.Importe);
+                DatabaseObj.Current.AddParameter(dbCommand, "@cambio", DbType.Currency, 0, ParameterDirection.Input, true, 19, 4, null, DataRowVersion.Current, obj.Cambio);
 
-            int recordsAffected = DatabaseObj.Current.ExecuteNonQuery(dbCommand);
-            // The key is taken as the largest value in the table after the insert, which is the
-            // new row's key only when keys increase and no other insert lands between the two
-            // statements.
-            recordsAffected = (int)DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT MAX(ClienteSaldoMovimientoPago) FROM ClienteSaldoMovimientoPago");
-            obj.ClienteSaldoMovimientoPagoID = recordsAffected;
+                int recordsAffected = DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+                // The key is taken as the largest value in the table after the insert, which is the
+                // new row's key only when keys increase and no other insert lands between the two
+                // statements.
+                recordsAffected = (int)DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT MAX(ClienteSaldoMovimientoPago) FROM ClienteSaldoMovimientoPago");
+                obj.ClienteSaldoMovimientoPagoID = recordsAffected;
+            }
 		}
 
 		/// <summary>
@@ -114,7 +116,7 @@ namespace ixsaNex.Pridabex.DalCompact
 			using (DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(sqlCommand))
 			{
 				DatabaseObj.Current.AddParameter(dbCommand, "@clientesaldomovimientopagoid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.ClienteSaldoMovimientoPagoID);
-				DatabaseObj.Current.AddParameter(dbCommand, "@pagoTipoID", DbType.Guid, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.PagoTipoID);
+				DatabaseObj.Current.AddParameter(dbCommand, "@pagoTipoID", DbType.Int32, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.PagoTipoID);
 				DatabaseObj.Current.AddParameter(dbCommand, "@importe", DbType.Currency, 0, ParameterDirection.Input, true, 19, 4, null, DataRowVersion.Current, obj.Importe);
 				DatabaseObj.Current.AddParameter(dbCommand, "@cambio", DbType.Currency, 0, ParameterDirection.Input, true, 19, 4, null, DataRowVersion.Current, obj.Cambio);
 				int recordsAffected = DatabaseObj.Current.ExecuteNonQuery(dbCommand);
