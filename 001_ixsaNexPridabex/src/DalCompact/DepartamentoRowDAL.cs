@@ -105,9 +105,9 @@ namespace ixsaNex.Pridabex.DalCompact
 
 		public static void Update( DepartamentoRow obj )
 		{
-			// Here a null Nombre is stored as '0', and a null Foto overwrites the stored photo
-			// with NULL, so obj must still hold the photo to keep it.
-			string sql = @"UPDATE Departamento SET nombre = COALESCE(@nombre,'0'), foto = @foto WHERE departamentoid = @departamentoid";
+			// Here a null Nombre is stored as an empty string, as in Insert, and a null Foto
+			// overwrites the stored photo with NULL, so obj must still hold the photo to keep it.
+			string sql = @"UPDATE Departamento SET nombre = COALESCE(@nombre,''), foto = @foto WHERE departamentoid = @departamentoid";
 
 			using ( DbCommand cmd = DatabaseObj.Current.GetSqlStringCommand( sql ) )
 			{
