@@ -152,7 +152,7 @@ namespace ixsaNex.Pridabex.DalCompact
 		{
 			// A null parameter is replaced by the literal given in its COALESCE, so no updated
 			// column is set to NULL.
-			const string commandStr = "UPDATE Factura SET facturacode = COALESCE(@facturacode,'0'), clienteid = COALESCE(@clienteid,'0'), clienteNombreApellidos = COALESCE(@clienteNombreApellidos, ''), clienteNif = COALESCE(@clientenif,''), clienteDomicilio = COALESCE(@clientedomicilio,''), clienteCP = COALESCE(@clientecp,''), clienteProvincia = COALESCE(@clienteprovincia,''), clientePoblacion = COALESCE(@clientepoblacion,''), empleadoid = COALESCE(@empleadoid,''), fechahora = COALESCE(@fechahora,''), importeimpuesto = COALESCE(@importeimpuesto,''), total = COALESCE(@total,'0')  WHERE facturaid = @facturaid";
+			const string commandStr = "UPDATE Factura SET facturacode = COALESCE(@facturacode,''), clienteid = COALESCE(@clienteid,'0'), clienteNombreApellidos = COALESCE(@clienteNombreApellidos, ''), clienteNif = COALESCE(@clientenif,''), clienteDomicilio = COALESCE(@clientedomicilio,''), clienteCP = COALESCE(@clientecp,''), clienteProvincia = COALESCE(@clienteprovincia,''), clientePoblacion = COALESCE(@clientepoblacion,''), empleadoid = COALESCE(@empleadoid,''), fechahora = COALESCE(@fechahora,''), importeimpuesto = COALESCE(@importeimpuesto,''), total = COALESCE(@total,'0')  WHERE facturaid = @facturaid";
 			
 			using(var cmd = DatabaseObj.Current.GetSqlStringCommand(commandStr))
 			{
