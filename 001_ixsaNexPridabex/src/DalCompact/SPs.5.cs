@@ -52,8 +52,8 @@ namespace ixsaNex.Pridabex.DalCompact
                     // true.
                     sqlStringCommand = DatabaseObj.Current.GetSqlStringCommand(@"
                     SELECT DISTINCT Producto.productoID as productoID,Producto.nombre as nombre,Departamento.nombre as departamento,Marca.nombre as marca,Categoria.nombre as categoria,Clase.nombre as clase,Producto.pvp as pvp,Producto.coste as coste,Producto.stock as stock FROM Producto INNER JOIN Departamento ON Departamento.departamentoID = Producto.departamentoID INNER JOIN Marca ON Marca.marcaID = Producto.marcaID LEFT OUTER JOIN Categoria ON Categoria.categoriaID = Producto.categoriaID LEFT OUTER JOIN Clase ON Clase.claseID = Producto.claseID WHERE Producto.productoID = COALESCE(@productoID,Producto.productoID) AND Departamento.nombre LIKE @departamento AND Marca.nombre LIKE @marca AND (Categoria.nombre LIKE @categoria OR (Categoria.nombre IS NULL AND @categoria = '%')) AND (Clase.nombre LIKE @clase OR (Clase.nombre IS NULL AND @clase = '%')) AND Producto.nombre LIKE @nombre AND Producto.eliminado = 0 
-                    AND (Producto.pvp - round(Producto.pvp ,0,1)) >= COALESCE(@precioMin,(Producto.pvp - round(Producto.pvp ,0,1))) 
-                    AND (Producto.pvp - round(Producto.pvp ,0,1)) <= COALESCE(@precioMax,(Producto.pvp - round(Producto.pvp ,0,1)))
+                    AND Producto.pvp >= COALESCE(@precioMin,Producto.pvp) 
+                    AND Producto.pvp <= COALESCE(@precioMax,Producto.pvp)
                     ORDER BY Producto.Nombre");
                 }
                 else
@@ -63,8 +63,8 @@ namespace ixsaNex.Pridabex.DalCompact
                     // finds candidates.
                     sqlStringCommand = DatabaseObj.Current.GetSqlStringCommand(@"
                     SELECT DISTINCT Producto.productoID as productoID,Producto.nombre as nombre,Departamento.nombre as departamento,Marca.nombre as marca,Categoria.nombre as categoria,Clase.nombre as clase,Producto.pvp as pvp,Producto.coste as coste,Producto.stock as stock FROM Producto INNER JOIN Departamento ON Departamento.departamentoID = Producto.departamentoID INNER JOIN Marca ON Marca.marcaID = Producto.marcaID LEFT OUTER JOIN Categoria ON Categoria.categoriaID = Producto.categoriaID LEFT OUTER JOIN Clase ON Clase.claseID = Producto.claseID WHERE Producto.productoID LIKE (CAST(@productoID as nvarchar(50)) + '%') AND Departamento.nombre LIKE @departamento AND Marca.nombre LIKE @marca AND (Categoria.nombre LIKE @categoria OR (Categoria.nombre IS NULL AND @categoria = '%'))AND (Clase.nombre LIKE @clase OR (Clase.nombre IS NULL AND @clase = '%')) AND Producto.nombre LIKE @nombre AND Producto.eliminado = 0 
-                    AND (Producto.pvp - round(Producto.pvp ,0,1)) >= COALESCE(@precioMin,(Producto.pvp - round(Producto.pvp ,0,1))) 
-                    AND (Producto.pvp - round(Producto.pvp ,0,1)) <= COALESCE(@precioMax,(Producto.pvp - round(Producto.pvp ,0,1)))
+                    AND Producto.pvp >= COALESCE(@precioMin,Producto.pvp) 
+                    AND Producto.pvp <= COALESCE(@precioMax,Producto.pvp)
                     ORDER BY Producto.Nombre");
                 }
             }
@@ -75,8 +75,8 @@ namespace ixsaNex.Pridabex.DalCompact
                 // duplicates that other link rows would produce.
                 sqlStringCommand = DatabaseObj.Current.GetSqlStringCommand(@"
                     SELECT DISTINCT Producto.productoID as productoID,Producto.nombre as nombre,Departamento.nombre as departamento,Marca.nombre as marca, Categoria.nombre as categoria,Clase.nombre as clase,Producto.pvp as pvp,Producto.coste as coste,Producto.stock as stock FROM Producto INNER JOIN Departamento ON Departamento.departamentoID = Producto.departamentoID INNER JOIN Marca ON Marca.marcaID = Producto.marcaID LEFT OUTER JOIN Categoria ON Categoria.categoriaID = Producto.categoriaID" + "\t" + @"LEFT OUTER JOIN Clase ON Clase.claseID = Producto.claseID LEFT OUTER JOIN ProveedorProducto ON ProveedorProducto.productoID = Producto.productoID WHERE Producto.productoID = COALESCE(@productoID,Producto.productoID) AND Departamento.nombre LIKE @departamento AND Marca.nombre LIKE @marca AND (Categoria.nombre LIKE @categoria OR (Categoria.nombre IS NULL AND @categoria = '%'))AND (Clase.nombre LIKE @clase OR (Clase.nombre IS NULL AND @clase = '%')) AND" + "\t" + @"Producto.nombre LIKE @nombre AND ProveedorProducto.proveedorID = COALESCE(@proveedorID, ProveedorProducto.proveedorID) AND Producto.eliminado = 0 
-                    AND (Producto.pvp - round(Producto.pvp ,0,1)) >= COALESCE(@precioMin,(Producto.pvp - round(Producto.pvp ,0,1))) 
-                    AND (Producto.pvp - round(Producto.pvp ,0,1)) <= COALESCE(@precioMax,(Producto.pvp - round(Producto.pvp ,0,1)))
+                    AND Producto.pvp >= COALESCE(@precioMin,Producto.pvp) 
+                    AND Producto.pvp <= COALESCE(@precioMax,Producto.pvp)
                     ORDER BY Producto.Nombre");
             }
             else
@@ -85,8 +85,8 @@ namespace ixsaNex.Pridabex.DalCompact
                 // products linked to the given supplier.
                 sqlStringCommand = DatabaseObj.Current.GetSqlStringCommand(@"
                     SELECT DISTINCT Producto.productoID as productoID,Producto.nombre as nombre,Departamento.nombre as departamento,Marca.nombre as marca,Categoria.nombre as categoria,Clase.nombre as clase,Producto.pvp as pvp,Producto.coste as coste,Producto.stock as stock FROM Producto" + "\t" + @"INNER JOIN Departamento ON Departamento.departamentoID = Producto.departamentoID INNER JOIN Marca ON Marca.marcaID = Producto.marcaID LEFT OUTER JOIN Categoria ON Categoria.categoriaID = Producto.categoriaID LEFT OUTER JOIN Clase ON Clase.claseID = Producto.claseID LEFT OUTER JOIN ProveedorProducto ON ProveedorProducto.productoID = Producto.productoID WHERE Producto.productoID LIKE (CAST(@productoID as nvarchar(50)) + '%') AND Departamento.nombre LIKE @departamento AND Marca.nombre LIKE @marca AND (Categoria.nombre LIKE @categoria OR (Categoria.nombre IS NULL AND @categoria = '%'))AND (Clase.nombre LIKE @clase OR (Clase.nombre IS NULL AND @clase = '%')) AND Producto.nombre LIKE @nombre AND ProveedorProducto.proveedorID = COALESCE(@proveedorID, ProveedorProducto.proveedorID) AND Producto.eliminado = 0 
-                    AND (Producto.pvp - round(Producto.pvp ,0,1)) >= COALESCE(@precioMin,(Producto.pvp - round(Producto.pvp ,0,1))) 
-                    AND (Producto.pvp - round(Producto.pvp ,0,1)) <= COALESCE(@precioMax,(Producto.pvp - round(Producto.pvp ,0,1)))
+                    AND Producto.pvp >= COALESCE(@precioMin,Producto.pvp) 
+                    AND Producto.pvp <= COALESCE(@precioMax,Producto.pvp)
                     ORDER BY Producto.Nombre");
             }
             // Every query text names all nine parameters, so all of them are always bound, with
@@ -274,7 +274,7 @@ namespace ixsaNex.Pridabex.DalCompact
             // The Producto update runs first and always, whatever recalcularTarifas is.
             DbCommand command = DatabaseObj.Current.GetSqlStringCommand(commandText);
             DatabaseObj.Current.AddInParameter(command, "@productoID", DbType.String, producto.ProductoID);
-            DatabaseObj.Current.AddInParameter(command, "@value", DbType.String, value);
+            DatabaseObj.Current.AddInParameter(command, "@value", DbType.Decimal, value);
             // ExecuteNonQuery commits this update on its own. Nothing ties it to the ItemTarifa
             // update below.
             DatabaseObj.Current.ExecuteNonQuery(command);
@@ -286,7 +286,7 @@ namespace ixsaNex.Pridabex.DalCompact
                 // same two parameters.
                 DbCommand command2 = DatabaseObj.Current.GetSqlStringCommand(str2);
                 DatabaseObj.Current.AddInParameter(command2, "@productoID", DbType.String, producto.ProductoID);
-                DatabaseObj.Current.AddInParameter(command2, "@value", DbType.String, value);
+                DatabaseObj.Current.AddInParameter(command2, "@value", DbType.Decimal, value);
                 DatabaseObj.Current.ExecuteNonQuery(command2);
             }
         }
