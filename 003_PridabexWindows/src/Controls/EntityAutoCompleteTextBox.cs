@@ -227,7 +227,7 @@ namespace Pridabex.Windows.Controls
                     }
                     break;
                 case EntityAutoCompleteTextBoxMode.Servicio:
-                    foreach (var eachItem in Service.Catalogo.SearchServicio(null, term, string.Empty, string.Empty, string.Empty, 0, 0))
+                    foreach (var eachItem in Service.Catalogo.SearchServicio(null, term, string.Empty, string.Empty, string.Empty, null, null))
                         _items.Add(eachItem);
                     break;
             }
