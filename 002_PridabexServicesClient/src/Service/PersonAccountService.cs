@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Net;
 using System.Net.Http;
+using System.Threading;
 using System.Threading.Tasks;
 using DeferredEvents;
 using GalaSoft.MvvmLight.Messaging;
@@ -30,6 +31,7 @@ namespace Pridabex.Services.Client.Service {
         /// UTC instant when the access token lapses; always compared against DateTime.UtcNow.
         /// </summary>
         private DateTime _tokenExpireIn;
+        private readonly SemaphoreSlim _refreshLock = new SemaphoreSlim(1, 1);
         
 
         public PersonAccountService(IMessenger messenger)
@@ -57,7 +59,20 @@ namespace Pridabex.Services.Client.Service {
                 // to the caller, and the old token stays in place.
                 if (_tokenExpireIn < DateTime.UtcNow)
                 {
-                    await RefreshToken();
+                    // One refresh at a time: the refresh token is spent by the first, so a
+                    // request that waited here uses the token that refresh saved.
+                    await _refreshLock.WaitAsync();
+                    try
+                    {
+                        if (_tokenExpireIn < DateTime.UtcNow)
+                        {
+                            await RefreshToken();
+                        }
+                    }
+                    finally
+                    {
+                        _refreshLock.Release();
+                    }
                 }
                 httpclient.SetBearerToken(_token.AccessToken);
             }
