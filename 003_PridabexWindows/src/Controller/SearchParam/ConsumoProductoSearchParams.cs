@@ -54,7 +54,10 @@ namespace Pridabex.Windows.Controller.SearchParam
                 // If start passes end, end becomes start plus one day: start on the 10th with end
                 // on the 5th gives end on the 11th.
                 if (_fechaInicial > _fechaFinal)
+                {
                     _fechaFinal = _fechaInicial.AddDays(1);
+                    OnPropertyChanged("FechaFinal");
+                }
 
                 OnPropertyChanged("FechaInicial");
             }
@@ -71,7 +74,10 @@ namespace Pridabex.Windows.Controller.SearchParam
                 _fechaFinal = value;
                 // If end falls before start, start becomes end minus one day.
                 if (_fechaFinal < _fechaInicial)
+                {
                     _fechaInicial = _fechaFinal.AddDays(-1);
+                    OnPropertyChanged("FechaInicial");
+                }
 
                 OnPropertyChanged("FechaFinal");
             }
