@@ -94,7 +94,10 @@ namespace Pridabex.Windows.Controller.SearchParam
                 // If start passes end, end becomes start plus one day. Both dates start at
                 // DateTime.MinValue.
                 if (_fechaInicial > _fechaFinal)
+                {
                     _fechaFinal = _fechaInicial.AddDays(1);
+                    OnPropertyChanged("FechaFinal");
+                }
 
                 OnPropertyChanged("FechaInicial");
             }
@@ -112,7 +115,10 @@ namespace Pridabex.Windows.Controller.SearchParam
                 // If end falls before start, start becomes end minus one day: end on the 5th with
                 // start on the 10th gives start on the 4th.
                 if (_fechaFinal < _fechaInicial)
+                {
                     _fechaInicial = _fechaFinal.AddDays(-1);
+                    OnPropertyChanged("FechaInicial");
+                }
 
                 OnPropertyChanged("FechaFinal");
             }
