@@ -96,6 +96,7 @@ namespace Pridabex.Windows.Controller.SearchParam
                 if (_fechaInicial > _fechaFinal)
                 {
                     _fechaFinal = _fechaInicial.AddDays(1);
+                    OnPropertyChanged(nameof(FechaFinal));
                 }
                 OnPropertyChanged(nameof(FechaInicial));
             }
@@ -109,6 +110,7 @@ namespace Pridabex.Windows.Controller.SearchParam
                 if (_fechaFinal < _fechaInicial)
                 {
                     _fechaInicial = _fechaFinal.AddDays(-1);
+                    OnPropertyChanged(nameof(FechaInicial));
                 }
                 OnPropertyChanged(nameof(FechaFinal));
             }
