@@ -226,8 +226,9 @@ namespace ixsaNex.Pridabex.Biz
             catch (Exception ex)
             {
                 Log.Error(ex, string.Format("ApplyChangesToPrevision '{0}'. {1}", _name, ex.Message));
+                e.Cancel = true;
             }
-            e.Cancel = _worker.CancellationPending;
+            e.Cancel = e.Cancel || _worker.CancellationPending;
         }
 
         /// <summary>
