@@ -1074,7 +1074,17 @@ namespace Pridabex.Windows.Controller
             _historialCliente.LoadingSmall.Visibility = Visibility.Visible;
             // Loading runs on a thread-pool thread. From here on, controls are changed only
             // through Dispatch, and the spinner is hidden only by a request that is still current.
-            ThreadPool.QueueUserWorkItem(refresHistTabData => RefreshHistorialData(refresHistTabData as ClienteRefreshHistorialData), athistabData);
+            ThreadPool.QueueUserWorkItem(refresHistTabData =>
+            {
+                try
+                {
+                    RefreshHistorialData(refresHistTabData as ClienteRefreshHistorialData);
+                }
+                catch (Exception)
+                {
+                    _historialCliente.LoadingSmall.Dispatch((load) => load.Visibility = Visibility.Hidden);
+                }
+            }, athistabData);
         }
 
         /// <summary>
@@ -1315,8 +1325,9 @@ namespace Pridabex.Windows.Controller
                     {
                         _historialCliente.radChart.Dispatch((r, d) => r.ItemsSource = d, refreshHistorialDataVentaCase.salesData);
 
-                        refreshHistorialDataVentaCase.salesData.Reverse();
-                        _historialCliente.lstResultadoVentas.Dispatch((lst, d) => lst.ItemsSource = d, refreshHistorialDataVentaCase.salesData);
+                        var listData = new List<VentasInforme>(refreshHistorialDataVentaCase.salesData);
+                        listData.Reverse();
+                        _historialCliente.lstResultadoVentas.Dispatch((lst, d) => lst.ItemsSource = d, listData);
                     }
                     else
                     {
@@ -1425,8 +1436,9 @@ namespace Pridabex.Windows.Controller
                     {
                         _historialCliente.radChartAsistencias.Dispatch((rad, d) => rad.ItemsSource = d, sData);
 
-                        sData.Reverse();
-                        _historialCliente.lstResultadoAsistencias.Dispatch((lst, d) => lst.ItemsSource = d, sData);
+                        var listData = new List<VentasInforme>(sData);
+                        listData.Reverse();
+                        _historialCliente.lstResultadoAsistencias.Dispatch((lst, d) => lst.ItemsSource = d, listData);
                     }
                     else
                     {
@@ -1703,13 +1715,13 @@ namespace Pridabex.Windows.Controller
         /// </summary>
         private void RefreshToolTipButtons()
         {
-            _historialCliente.btnBackk.ContentStringFormat = _historialCliente.btnPrev.Text;
+            _historialCliente.btnBackk.Content = _historialCliente.btnPrev.Text;
             _historialCliente.btnBackk.ToolTip = _historialCliente.btnPrev.ToolTip;
 
             _historialCliente.btnNextt.Content = _historialCliente.btnNext.Text;
             _historialCliente.btnNextt.ToolTip = _historialCliente.btnNext.ToolTip;
 
-            _historialCliente.btnBack.ContentStringFormat = _historialCliente.btnPrev.Text;
+            _historialCliente.btnBack.Content = _historialCliente.btnPrev.Text;
             _historialCliente.btnBack.ToolTip = _historialCliente.btnPrev.ToolTip;
 
             _historialCliente.btnNex.Content = _historialCliente.btnNext.Text;
@@ -1924,10 +1936,9 @@ namespace Pridabex.Windows.Controller
 
                     _historialMode = HistoryTabMode.Sales;
 
-                    // Reloads when the client changed, or when both bounds differ from the last
-                    // sales load. Because the test uses &&, a change to only one bound keeps the
-                    // data already shown.
-                    if (_salesDateRange.FechaInicial != _fechaInicial && _salesDateRange.FechaFinal != _fechaFinal || _current.ClienteID != _salesDateRange.EntityID.ClienteID)
+                    // Reloads when the client changed, or when either bound differs from the last
+                    // sales load.
+                    if (_salesDateRange.FechaInicial != _fechaInicial || _salesDateRange.FechaFinal != _fechaFinal || _current.ClienteID != _salesDateRange.EntityID.ClienteID)
                     {
                         RefreshHistorial();
                     }
@@ -1959,7 +1970,7 @@ namespace Pridabex.Windows.Controller
                         RefreshHistorial();
                     else
                     {
-                        if (_ticketsDateRange.FechaInicial != _fechaInicial && _ticketsDateRange.FechaFinal != _fechaFinal || _current.ClienteID != _ticketsDateRange.EntityID.ClienteID)
+                        if (_ticketsDateRange.FechaInicial != _fechaInicial || _ticketsDateRange.FechaFinal != _fechaFinal || _current.ClienteID != _ticketsDateRange.EntityID.ClienteID)
                         {
                             RefreshHistorial();
                         }
@@ -1991,7 +2002,7 @@ namespace Pridabex.Windows.Controller
                         RefreshHistorial();
                     else
                     {
-                        if (_assistanceDateRange.FechaInicial != _fechaInicial && _assistanceDateRange.FechaFinal != _fechaFinal || _current.ClienteID != _assistanceDateRange.EntityID.ClienteID)
+                        if (_assistanceDateRange.FechaInicial != _fechaInicial || _assistanceDateRange.FechaFinal != _fechaFinal || _current.ClienteID != _assistanceDateRange.EntityID.ClienteID)
                         {
                             RefreshHistorial();
                         }
@@ -2023,7 +2034,7 @@ namespace Pridabex.Windows.Controller
                         RefreshHistorial();
                     else
                     {
-                        if (_consumptionDateRange.FechaInicial != _fechaInicial && _consumptionDateRange.FechaFinal != _fechaFinal || _current.ClienteID != _consumptionDateRange.EntityID.ClienteID)
+                        if (_consumptionDateRange.FechaInicial != _fechaInicial || _consumptionDateRange.FechaFinal != _fechaFinal || _current.ClienteID != _consumptionDateRange.EntityID.ClienteID)
                         {
                             RefreshHistorial();
                         }
@@ -3283,11 +3294,11 @@ namespace Pridabex.Windows.Controller
         }
 
         /// <summary>
-        /// Builds the dialog filter from the chosen format, e.g. "PNG" gives "*.png | PNG File".
+        /// Builds the dialog filter from the chosen format, e.g. "PNG" gives "PNG File|*.png".
         /// </summary>
         private string GetDefaulExt()
         {
-            return string.Format("*.{0} | {1} File", _historialCliente.cmbFormato.SelectedItem.ToString().ToLower(), _historialCliente.cmbFormato.SelectedItem);
+            return string.Format("{1} File|*.{0}", _historialCliente.cmbFormato.SelectedItem.ToString().ToLower(), _historialCliente.cmbFormato.SelectedItem);
         }
 
         private void ExportTheFile(string fileName, bool isVentas)
