@@ -498,9 +498,9 @@ namespace Pridabex.Windows.Source
 						_historialServicio.btnConfEmpleados.Visibility = Visibility.Visible;
 						_historialMode = HistoryTabMode.Sales;
 
-						// Switching back to sales reloads only when both bounds differ from the
+						// Switching back to sales reloads when either bound differs from the
 						// last sales load or the service has changed.
-						if ((_salesDateRange.FechaInicial != _fechaInicial && _salesDateRange.FechaFinal != _fechaFinal) || _current.ServicioID != _salesDateRange.EntityID.ServicioID)
+						if ((_salesDateRange.FechaInicial != _fechaInicial || _salesDateRange.FechaFinal != _fechaFinal) || _current.ServicioID != _salesDateRange.EntityID.ServicioID)
 							RefreshHistorial();
 						break;
 					case "btnCitas":
@@ -518,7 +518,7 @@ namespace Pridabex.Windows.Source
 						{
 							RefreshHistorial();
 						}
-						else if ((_DatesDateRange.FechaInicial != _fechaInicial && _DatesDateRange.FechaFinal != _fechaFinal) || _current.ServicioID != _DatesDateRange.EntityID.ServicioID)
+						else if ((_DatesDateRange.FechaInicial != _fechaInicial || _DatesDateRange.FechaFinal != _fechaFinal) || _current.ServicioID != _DatesDateRange.EntityID.ServicioID)
 							RefreshHistorial();
 
 						_firstTimeCom = false;
@@ -528,11 +528,11 @@ namespace Pridabex.Windows.Source
 
 		private void RefreshToolTipButtons()
 		{
-			_historialServicio.btnBackk.ContentStringFormat = _historialServicio.btnPrev.Text;
+			_historialServicio.btnBackk.Content = _historialServicio.btnPrev.Text;
 			_historialServicio.btnBackk.ToolTip = _historialServicio.btnPrev.ToolTip;
 			_historialServicio.btnNextt.Content = _historialServicio.btnNext.Text;
 			_historialServicio.btnNextt.ToolTip = _historialServicio.btnNext.ToolTip;
-			_historialServicio.btnBack.ContentStringFormat = _historialServicio.btnPrev.Text;
+			_historialServicio.btnBack.Content = _historialServicio.btnPrev.Text;
 			_historialServicio.btnBack.ToolTip = _historialServicio.btnPrev.ToolTip;
 			_historialServicio.btnNex.Content = _historialServicio.btnNext.Text;
 			_historialServicio.btnNex.ToolTip = _historialServicio.btnNext.ToolTip;
@@ -545,7 +545,17 @@ namespace Pridabex.Windows.Source
 			_historialServicio.LoadingSmall.Visibility = Visibility.Visible;
 			// Queries run off the UI thread. The request snapshot is compared with the live fields
 			// later, which makes rapid navigation safe to repeat.
-			ThreadPool.QueueUserWorkItem(refresHistView => RefreshHistorialData(refresHistView as ServicioRefreshHistorialData), refresHistTabData);
+			ThreadPool.QueueUserWorkItem(refresHistView =>
+			{
+				try
+				{
+					RefreshHistorialData(refresHistView as ServicioRefreshHistorialData);
+				}
+				catch (Exception)
+				{
+					_historialServicio.LoadingSmall.Dispatch(load => load.Visibility = Visibility.Hidden);
+				}
+			}, refresHistTabData);
 		}
 
 
@@ -577,8 +587,9 @@ namespace Pridabex.Windows.Source
 					if (refresHistTabData.FechaInicial == _fechaInicial && refresHistTabData.FechaFinal == _fechaFinal)
 					{
 						_historialServicio.radChart.Dispatch(r => r.ItemsSource = dataVentaHistory);
-						dataVentaHistory.Reverse();
-						_historialServicio.lstResultadoVentas.Dispatch(r => r.ItemsSource = dataVentaHistory);
+						var listData = new List<VentasInforme>(dataVentaHistory);
+						listData.Reverse();
+						_historialServicio.lstResultadoVentas.Dispatch(r => r.ItemsSource = listData);
 					}
 					else
 						return;
@@ -773,8 +784,9 @@ namespace Pridabex.Windows.Source
 		{
 			_historialServicio.radChart.DefaultView.ChartArea.EnableAnimations = true;
 			_historialServicio.confEmpleadosPopup.IsOpen = false;
-			if (((EmpleadoRow)_historialServicio.lstEmpleados.SelectedItem).Nombre != "Todos")
-				_selectedEmpleado = ((EmpleadoRow)_historialServicio.lstEmpleados.SelectedItem).EmpleadoID;
+			var empleadoSeleccionado = _historialServicio.lstEmpleados.SelectedItem as EmpleadoRow;
+			if (empleadoSeleccionado != null && empleadoSeleccionado.Nombre != "Todos")
+				_selectedEmpleado = empleadoSeleccionado.EmpleadoID;
 			else
 				_selectedEmpleado = null;
 			RefreshHistorial();
@@ -1891,7 +1903,7 @@ namespace Pridabex.Windows.Source
 							{
 								Service.Common.Update("Producto", "eliminado", 0, "productoID", productoRow.ProductoID);
 								Search();
-								RefreshCurrent(productoRow.ProductoID);
+								RefreshCurrent(_keySaved.ServicioID);
 								return false;
 							}
 							MessageBoxPridaBex.Show(string.Format("Se Generará un código automáticamente."), "Pridabex", MessageBoxButtons.OK, MessageBoxIcon.Warning);
@@ -1930,6 +1942,10 @@ namespace Pridabex.Windows.Source
 						_detailContent.txtCodigo.Focus();
 						return false;
 					}
+					BindingExpression beCodigo = _detailContent.txtCodigo.GetBindingExpression(TextBox.TextProperty);
+					Validation.MarkInvalid(beCodigo, new ValidationError(new ExceptionValidationRule(), beCodigo, null, null));
+					_detailContent.txtCodigo.Focus();
+					return false;
 				}
 				catch (ConstraintException cte)
 				{
@@ -1979,7 +1995,7 @@ namespace Pridabex.Windows.Source
 						}
 						return false;
 					}
-					BindingExpression be = _detailContent.txtCodigo.GetBindingExpression(TextBox.TextProperty);
+					BindingExpression be = _detailContent.txtNombre.GetBindingExpression(TextBox.TextProperty);
 					Validation.MarkInvalid(be, new ValidationError(new ExceptionValidationRule(), be, null, null));
 					return false;
 				}
@@ -2112,7 +2128,7 @@ namespace Pridabex.Windows.Source
 
 		private string GetDefaulExt()
 		{
-			return string.Format("*.{0} | {1} File", _historialServicio.cmbFormato.SelectedItem.ToString().ToLower(),
+			return string.Format("{1} File|*.{0}", _historialServicio.cmbFormato.SelectedItem.ToString().ToLower(),
 								 _historialServicio.cmbFormato.SelectedItem);
 		}
 
