@@ -645,10 +645,10 @@ namespace Pridabex.Windows.Source
                         this._historialProducto.btnFortnightView.IsEnabled = true;
                         this._historialProducto.btnMonthViewDos.IsEnabled = true;
                         this._historialMode = HistoryTabMode.Sales;
-                        // The sales view reloads unless the product is the same and either bound
-                        // matches the last sales request. _salesDateRange must already be set by
+                        // The sales view reloads unless the product is the same and both bounds
+                        // match the last sales request. _salesDateRange must already be set by
                         // an earlier RefreshHistorialData before this runs.
-                        if ((this._salesDateRange.FechaInicial == this._fechaInicial || this._salesDateRange.FechaFinal == this._fechaFinal) && this._current.ProductoID == this._salesDateRange.EntityID.ProductoID)
+                        if ((this._salesDateRange.FechaInicial == this._fechaInicial && this._salesDateRange.FechaFinal == this._fechaFinal) && this._current.ProductoID == this._salesDateRange.EntityID.ProductoID)
                         {
                             return;
                         }
@@ -675,9 +675,9 @@ namespace Pridabex.Windows.Source
                         }
                         else
                         {
-                            // After the first time, the stock view reloads only if both bounds
-                            // differ from the last stock request or the product has changed.
-                            if ((this._stockDateRange.FechaInicial != this._fechaInicial && this._stockDateRange.FechaFinal != this._fechaFinal) || this._current.ProductoID != this._stockDateRange.EntityID.ProductoID)
+                            // After the first time, the stock view reloads if either bound
+                            // differs from the last stock request or the product has changed.
+                            if ((this._stockDateRange.FechaInicial != this._fechaInicial || this._stockDateRange.FechaFinal != this._fechaFinal) || this._current.ProductoID != this._stockDateRange.EntityID.ProductoID)
                             {
                                 this.RefreshHistorial();
                             }
@@ -998,11 +998,11 @@ namespace Pridabex.Windows.Source
             // btnPrev and btnNext carry the captions set by SetTypeView. This copies them onto the
             // four visible navigation buttons, so it must run after SetTypeView to show the
             // current view.
-            this._historialProducto.btnBackk.ContentStringFormat = this._historialProducto.btnPrev.Text;
+            this._historialProducto.btnBackk.Content = this._historialProducto.btnPrev.Text;
             this._historialProducto.btnBackk.ToolTip = this._historialProducto.btnPrev.ToolTip;
             this._historialProducto.btnNextt.Content = this._historialProducto.btnNext.Text;
             this._historialProducto.btnNextt.ToolTip = this._historialProducto.btnNext.ToolTip;
-            this._historialProducto.btnBack.ContentStringFormat = this._historialProducto.btnPrev.Text;
+            this._historialProducto.btnBack.Content = this._historialProducto.btnPrev.Text;
             this._historialProducto.btnBack.ToolTip = this._historialProducto.btnPrev.ToolTip;
             this._historialProducto.btnNex.Content = this._historialProducto.btnNext.Text;
             this._historialProducto.btnNex.ToolTip = this._historialProducto.btnNext.ToolTip;
@@ -1019,7 +1019,17 @@ namespace Pridabex.Windows.Source
             this._historialProducto.LoadingSmall.Visibility = Visibility.Visible;
             // The history queries run on a thread-pool thread. Every later control update must go
             // through Dispatch, and the fields read there can change while the worker runs.
-            ThreadPool.QueueUserWorkItem(refresHistTabData => this.RefreshHistorialData(refresHistTabData as ProductRefreshHistorialData), probableEntity);
+            ThreadPool.QueueUserWorkItem(refresHistTabData =>
+            {
+                try
+                {
+                    this.RefreshHistorialData(refresHistTabData as ProductRefreshHistorialData);
+                }
+                catch (Exception)
+                {
+                    this._historialProducto.LoadingSmall.Dispatch(load => load.Visibility = Visibility.Hidden);
+                }
+            }, probableEntity);
         }
 
         /// <summary>
@@ -1063,8 +1073,9 @@ namespace Pridabex.Windows.Source
                         this._historialProducto.radChart.Dispatch(r => r.ItemsSource = salesData);
                         // The buckets are built oldest first. Reversing puts the newest first for
                         // the result list.
-                        salesData.Reverse();
-                        this._historialProducto.lstResultadoVentas.Dispatch(r => r.ItemsSource = salesData);
+                        var listData = new List<VentasInforme>(salesData);
+                        listData.Reverse();
+                        this._historialProducto.lstResultadoVentas.Dispatch(r => r.ItemsSource = listData);
                     }
                     else
                     {
@@ -1251,7 +1262,8 @@ namespace Pridabex.Windows.Source
         {
             this._historialProducto.radChart.DefaultView.ChartArea.EnableAnimations = true;
             this._historialProducto.confEmpleadosPopup.IsOpen = false;
-            this._selectedEmpleado = ((EmpleadoRow)this._historialProducto.lstEmpleados.SelectedItem).Nombre != "Todos" ? ((EmpleadoRow)this._historialProducto.lstEmpleados.SelectedItem).EmpleadoID : (Guid?)null;
+            var empleadoSeleccionado = this._historialProducto.lstEmpleados.SelectedItem as EmpleadoRow;
+            this._selectedEmpleado = empleadoSeleccionado != null && empleadoSeleccionado.Nombre != "Todos" ? empleadoSeleccionado.EmpleadoID : (Guid?)null;
 
             this.RefreshHistorial();
         }
@@ -2340,6 +2352,9 @@ namespace Pridabex.Windows.Source
                     }
 
                     #endregion
+                    var codigoBind = this._detailContent.txtCodigo.GetBindingExpression(TextBox.TextProperty);
+                    Validation.MarkInvalid(codigoBind, new ValidationError(new ExceptionValidationRule(), codigoBind, null, null));
+                    return false;
                 }
                 catch (ConstraintException ex)
                 {
@@ -2513,7 +2528,7 @@ namespace Pridabex.Windows.Source
 
         private string GetDefaulExt()
         {
-            return string.Format("*.{0} | {1} File", this._historialProducto.cmbFormato.SelectedItem.ToString().ToLower(), this._historialProducto.cmbFormato.SelectedItem);
+            return string.Format("{1} File|*.{0}", this._historialProducto.cmbFormato.SelectedItem.ToString().ToLower(), this._historialProducto.cmbFormato.SelectedItem);
         }
 
         public override bool IsDeleteAllowed
