@@ -113,26 +113,26 @@ namespace Pridabex.Windows
         }
 
         /// <summary>
-        /// Saves on every focus loss, whether or not the tier is ticked, and creates the row if
-        /// none exists.
+        /// Saves on focus loss only while the tier is ticked, and creates the row if none
+        /// exists.
         /// </summary>
         private void txtTarifa1_LostFocus(object sender, System.Windows.RoutedEventArgs e)
         {
-            UpdateItemTarifa(1, this.txtTarifa1.Value);
+            if (this.cbTarifa1.IsChecked == true) UpdateItemTarifa(1, this.txtTarifa1.Value);
         }
 
         private void txtTarifa2_LostFocus(object sender, System.Windows.RoutedEventArgs e)
         {
-            UpdateItemTarifa(2, this.txtTarifa2.Value);
+            if (this.cbTarifa2.IsChecked == true) UpdateItemTarifa(2, this.txtTarifa2.Value);
         }
         private void txtTarifa3_LostFocus(object sender, System.Windows.RoutedEventArgs e)
         {
-            UpdateItemTarifa(3, this.txtTarifa3.Value);
+            if (this.cbTarifa3.IsChecked == true) UpdateItemTarifa(3, this.txtTarifa3.Value);
         }
         private void txtTarifa4_LostFocus(object sender, System.Windows.RoutedEventArgs e)
         {
 
-            UpdateItemTarifa(4, this.txtTarifa4.Value);
+            if (this.cbTarifa4.IsChecked == true) UpdateItemTarifa(4, this.txtTarifa4.Value);
         }
 
         private void UpdateItemTarifa(int tarifaID, decimal value)
