@@ -153,27 +153,27 @@ namespace Pridabex.Windows
 
         #region Tarifa eventos LostFocus
         /// <summary>
-        /// Saves on every focus loss, whether or not cbTarifa1 is ticked. If no row exists for this
+        /// Saves on focus loss only while the rate's checkbox is ticked. If no row exists for this
         /// rate, one is created.
         /// </summary>
         private void txtTarifa1_LostFocus(object sender, RoutedEventArgs e)
         {
-            UpdateItemTarifa(1, txtTarifa1.Value);
+            if (cbTarifa1.IsChecked == true) UpdateItemTarifa(1, txtTarifa1.Value);
         }
 
         private void txtTarifa2_LostFocus(object sender, RoutedEventArgs e)
         {
-            UpdateItemTarifa(2, txtTarifa2.Value);
+            if (cbTarifa2.IsChecked == true) UpdateItemTarifa(2, txtTarifa2.Value);
         }
 
         private void txtTarifa3_LostFocus(object sender, RoutedEventArgs e)
         {
-            UpdateItemTarifa(3, txtTarifa3.Value);
+            if (cbTarifa3.IsChecked == true) UpdateItemTarifa(3, txtTarifa3.Value);
         }
 
         private void txtTarifa4_LostFocus(object sender, RoutedEventArgs e)
         {
-            UpdateItemTarifa(4, txtTarifa4.Value);
+            if (cbTarifa4.IsChecked == true) UpdateItemTarifa(4, txtTarifa4.Value);
         }
         #endregion
 
