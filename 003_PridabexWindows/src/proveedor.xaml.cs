@@ -97,6 +97,11 @@ public partial class Proveedor : UserControl
             MessageBoxPridaBex.Show(TextResources.ErrorValoresNumericos, "Pridabex", MessageBoxButtons.OK, MessageBoxIcon.Warning);
             this.txtSearchCodigoProducto.Text = string.Empty;
         }
+        catch (OverflowException)
+        {
+            MessageBoxPridaBex.Show(TextResources.ErrorValoresNumericos, "Pridabex", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+            this.txtSearchCodigoProducto.Text = string.Empty;
+        }
 
         if (!numeroCorrecto) return;
         var key = new ProductoRowKey();
