@@ -50,7 +50,7 @@ namespace Pridabex.Windows.Source
         //----------------------------------------------------------------
         void LstCitasMouseDoubleClick(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
-            // Any exception ends the handler with no message; steps already done (a client
+            // Any exception ends the handler with its message; steps already done (a client
             // created, an agenda row updated) stay as they are.
             try
             {
@@ -232,8 +232,9 @@ namespace Pridabex.Windows.Source
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBoxPridaBex.Show(ex.Message, "Pridabex", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
             }
         }
 
