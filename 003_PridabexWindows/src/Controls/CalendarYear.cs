@@ -154,6 +154,14 @@ namespace Pridabex.Windows.Controls
                             OnPropertyChanged("Year");
                         };
 
+                        worker.RunWorkerCompleted += delegate (object sender3, RunWorkerCompletedEventArgs ea3)
+                        {
+                            if (ea3.Error != null)
+                            {
+                                MessageBox.Show(ea3.Error.Message);
+                            }
+                        };
+
                         worker.RunWorkerAsync();                        
                     }
 
