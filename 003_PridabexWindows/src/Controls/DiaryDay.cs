@@ -959,6 +959,8 @@ namespace Pridabex.Windows.Controls
                 _hoursHost.HourHeaderStyle = HourHeaderStyle;
                 _hoursHost.VisiblesHours = _visibleHours;
             }
+            if( _appointHost != null )
+                _appointHost.Children.Clear();
             _appointHost = GetTemplateChild( "PART_AppointmentHost" ) as DiaryDayAppointmentContainer;
             if( _appointHost != null ) {
                 _appointHost.VisiblesHours = _visibleHours;
