@@ -251,11 +251,14 @@ namespace Pridabex.Windows.Controls
 
                             tryToFind.Clear();
 
-                            // When the span falls to zero or below, the column span is left as it
-                            // was.
+                            // When the span falls to zero or below, the column span is set to 1.
                             if(spancol > 0)
                             {
                                 Grid.SetColumnSpan(o, spancol);
+                            }
+                            else
+                            {
+                                Grid.SetColumnSpan(o, 1);
                             }
 
                             int j = i;
