@@ -242,6 +242,9 @@ internal class EditBoxBase : Control
 
 		this._adorner.Width = this.Width;
 
+		if (this._editContent != null)
+			this._editContent.Content = this.DataContext;
+
 		// Doing this here, not in OnTemplateLoad, because the parent
 		// might not be available.
 		this.HookItemsControlEvents();
@@ -264,6 +267,20 @@ internal class EditBoxBase : Control
 			this._textBlock.Visibility = Visibility.Visible;
 
 		this._adorner?.UpdateVisibility(false);
+
+		if (this._lstView != null)
+		{
+			this._lstView.SelectionChanged -= this.LstSelectionChanged;
+			this._lstView = null;
+		}
+
+		if (this._itemsControl != null)
+		{
+			this._itemsControl.SizeChanged -= this.OnCouldSwitchToNormalMode;
+			this._itemsControl.RemoveHandler(ScrollViewer.ScrollChangedEvent, new RoutedEventHandler(this.OnScrollViewerChanged));
+			this._itemsControl.RemoveHandler(MouseWheelEvent, new RoutedEventHandler(this.OnCouldSwitchToNormalMode));
+			this._itemsControl = null;
+		}
 	}
 
 	private void _editContent_LostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
@@ -463,13 +480,13 @@ internal class EditBoxBase : Control
 			if (cancelEventArgs.Cancel)
 				return;
 
-			// Only a selected row enters edit mode. This runs before the button check, so right
-			// and middle clicks also start editing.
-			if (this.IsParentSelected)
-				this.IsEditing = true;
-
 			if (e.ChangedButton == MouseButton.Right || e.ChangedButton == MouseButton.Middle)
 				return;
+
+			// Only a selected row enters edit mode. This runs after the button check, so right
+			// and middle clicks do not start editing.
+			if (this.IsParentSelected)
+				this.IsEditing = true;
 
 			if (this.IsEditing)
 				return;
