@@ -36,6 +36,8 @@ namespace Pridabex.Windows.Controls
 
     public static readonly RoutedEvent ImageChangedEvent = EventManager.RegisterRoutedEvent("ImageChanged", RoutingStrategy.Bubble, typeof(RoutedPropertyChangedEventHandler<BitmapSource>), typeof(PhotoCam));
 
+    private static readonly RoutedEvent SearchChangedEvent = EventManager.RegisterRoutedEvent("SearchChanged", RoutingStrategy.Bubble, typeof(RoutedPropertyChangedEventHandler<string>), typeof(Photo));
+
     static Photo()
     {
       DefaultStyleKeyProperty.OverrideMetadata(typeof(Photo), new FrameworkPropertyMetadata(typeof(Photo)));
@@ -114,7 +116,7 @@ namespace Pridabex.Windows.Controls
       string oldValue = args.OldValue as string;
       string newValue = args.NewValue as string;
 
-      RoutedPropertyChangedEventArgs<string> e = new RoutedPropertyChangedEventArgs<string>(oldValue, newValue, Photo.ImageChangedEvent);
+      RoutedPropertyChangedEventArgs<string> e = new RoutedPropertyChangedEventArgs<string>(oldValue, newValue, Photo.SearchChangedEvent);
       control.OnSearchChanged(e);
     }
 
@@ -270,11 +272,23 @@ namespace Pridabex.Windows.Controls
       {
         // The captured System.Drawing bitmap is turned into a WPF BitmapSource through a GDI
         // bitmap handle.
-        BitmapSource image = Imaging.CreateBitmapSourceFromHBitmap(
-          control._camControl.CaptureImage().GetHbitmap(),
-          IntPtr.Zero,
-          Int32Rect.Empty,
-          BitmapSizeOptions.FromEmptyOptions());
+        BitmapSource image;
+        using (Bitmap captured = control._camControl.CaptureImage())
+        {
+          IntPtr hBitmap = captured.GetHbitmap();
+          try
+          {
+            image = Imaging.CreateBitmapSourceFromHBitmap(
+              hBitmap,
+              IntPtr.Zero,
+              Int32Rect.Empty,
+              BitmapSizeOptions.FromEmptyOptions());
+          }
+          finally
+          {
+            NativeMethods.DeleteObject(hBitmap);
+          }
+        }
 
         // The picture is stored while the preview is still marked active, and only then is the
         // preview left.
@@ -442,9 +456,10 @@ namespace Pridabex.Windows.Controls
           // 368x368, 500x200 becomes 368x200, and 300x100 is left as is.
           _width = original.Width >= MAX_SIZE ? MAX_SIZE : original.Width;
           _height = original.Height >= MAX_SIZE ? MAX_SIZE : original.Height;
+          using (System.Drawing.Image thumbnail = original.GetThumbnailImage(this._width, this._height, null, IntPtr.Zero))
           using (
             Bitmap outputBitmap =
-              new Bitmap(original.GetThumbnailImage(this._width, this._height, null, IntPtr.Zero)))
+              new Bitmap(thumbnail))
           {
             BitmapSource bmpSource = null;
             IntPtr hBitmap = outputBitmap.GetHbitmap();
