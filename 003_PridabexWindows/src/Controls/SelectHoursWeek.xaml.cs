@@ -359,8 +359,13 @@ namespace Pridabex.Windows.Controls
                         }// end if
                     }// end if
                 };
-                // No RunWorkerCompleted handler is attached, so exceptions from the service calls
-                // are captured by the worker and not reported here.
+                // Exceptions from the service calls are captured by the worker and shown to the
+                // user when it completes.
+                worker.RunWorkerCompleted += (sender, ea) =>
+                {
+                    if (ea.Error != null)
+                        MessageBox.Show(ea.Error.Message);
+                };
                 worker.RunWorkerAsync();
             }// end if
         }// end 
