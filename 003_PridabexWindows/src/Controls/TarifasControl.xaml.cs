@@ -137,26 +137,30 @@ namespace Pridabex.Windows.Controls
 		}
 
 		/// <summary>
-		/// Each price is saved as soon as its field loses focus, with no separate save step.
+		/// Each checked price is saved as soon as its field loses focus, with no separate save step.
 		/// </summary>
 		private void TxtTarifa1_LostFocus(object sender, System.Windows.RoutedEventArgs e)
 		{
-			UpdateItemTarifa(1, txtTarifa1.Value);
+			if (cbTarifa1.IsChecked == true)
+				UpdateItemTarifa(1, txtTarifa1.Value);
 		}
 
 		private void TxtTarifa2_LostFocus(object sender, System.Windows.RoutedEventArgs e)
 		{
-			UpdateItemTarifa(2, txtTarifa2.Value);
+			if (cbTarifa2.IsChecked == true)
+				UpdateItemTarifa(2, txtTarifa2.Value);
 		}
 
 		private void TxtTarifa3_LostFocus(object sender, System.Windows.RoutedEventArgs e)
 		{
-			UpdateItemTarifa(3, txtTarifa3.Value);
+			if (cbTarifa3.IsChecked == true)
+				UpdateItemTarifa(3, txtTarifa3.Value);
 		}
 
 		private void TxtTarifa4_LostFocus(object sender, System.Windows.RoutedEventArgs e)
 		{
-			UpdateItemTarifa(4, txtTarifa4.Value);
+			if (cbTarifa4.IsChecked == true)
+				UpdateItemTarifa(4, txtTarifa4.Value);
 		}
 
 		private void UpdateItemTarifa(int tarifaID, decimal value)
