@@ -54,7 +54,7 @@ namespace Pridabex.Windows
         private void RefreshListados()
         {
             lstListados.ItemsSource = Service.Centro.GetListados();
-            lstListados.SelectedItem = 0;
+            lstListados.SelectedIndex = 0;
         }
 
         private void RefreshListadoPropiedad(int listadoID)
@@ -194,6 +194,7 @@ namespace Pridabex.Windows
 
         private void SelectAll(object sender, RoutedEventArgs e)
         {
+            _properties = string.Empty;
             for (int i = 0; i < lstPropiedades.Items.Count; i++)
             {
                 lstPropiedades.SelectedItems.Add(lstPropiedades.Items[i]);
