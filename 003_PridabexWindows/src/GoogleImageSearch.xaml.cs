@@ -28,6 +28,7 @@ namespace Pridabex.Windows
         }
 
         public GoogleImageSearch(object SearchText)
+            : this(SearchText == null ? null : SearchText.ToString())
         {
             this.SearchText = SearchText;
         }
