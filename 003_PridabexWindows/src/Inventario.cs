@@ -52,8 +52,10 @@ namespace Pridabex.Windows
             this.txtCodigo.PreviewKeyDown += this.TxtCodigoPreviewKeyDown;
             lstInventario.MouseUp += LstInventarioMouseUp;
 
-            // An empty Color returns here, so the colour resource and the LostFocus handler below
-            // are only set up when a colour is configured.
+            txtCodigo.LostFocus += new RoutedEventHandler(TxtCodeLostFocus);
+
+            // An empty Color returns here, so the colour resource below is only set up when a
+            // colour is configured.
             if (Parameters.Default.Color == string.Empty)
             {
                 return;
@@ -61,8 +63,6 @@ namespace Pridabex.Windows
 
             BrushConverter conv = new BrushConverter();
             Resources["TextColor"] = conv.ConvertFromString(Parameters.Default.Color);
-
-            txtCodigo.LostFocus += new RoutedEventHandler(TxtCodeLostFocus);
         }
 
         /// <summary>
@@ -108,16 +108,16 @@ namespace Pridabex.Windows
 
             try
             {
-                // When called from TxtCodeLostFocus, e is null, so reading e.Key throws inside
-                // this try and is caught; only the trim and source update above take effect.
-                if (e.Key == Key.Return)
+                // When called from TxtCodeLostFocus, e is null, so the Return check is skipped;
+                // only the trim and source update above take effect.
+                if (e != null && e.Key == Key.Return)
                 {
                     _itemSelector.Refresh();
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                //// ignored
+                MessageBoxPridaBex.Show(ex.Message, "Pridabex", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
             }
         }
 
