@@ -286,7 +286,27 @@ namespace Pridabex.Windows
 			get { return !this._isProductSelected.HasValue; }
 			set
 			{
-				this._isProductSelected = null;
+				if (value)
+				{
+					if (!this._isProductSelected.HasValue)
+					{
+						return;
+					}
+
+					this._isProductSelected = null;
+				}
+				else
+				{
+					if (this._isProductSelected.HasValue)
+					{
+						return;
+					}
+
+					// Leaving "all items" falls back to products.
+					this._isProductSelected = true;
+				}
+
+				this.RefreshCategoryData();
 				this.OnPropertyChanged("IsProductSelected");
 				this.OnPropertyChanged("IsServiceSelected");
 				this.OnPropertyChanged("ItemSelectorDisplayText");
@@ -709,14 +729,20 @@ namespace Pridabex.Windows
 			{
 				var productoItemList = new List<ProductoItem>();
 				long? code = null;
+				bool validCode = true;
 				if (!string.IsNullOrEmpty(this._searchCode))
 				{
-					// SearchCode must hold an integer within the range of long. Other text makes
-					// Convert.ToInt64 throw. A null or empty code means no code filter.
-					code = Convert.ToInt64(this._searchCode);
+					// SearchCode must hold an integer within the range of long. Other text matches
+					// no product. A null or empty code means no code filter.
+					long parsedCode;
+					validCode = long.TryParse(this._searchCode, out parsedCode);
+					if (validCode)
+					{
+						code = parsedCode;
+					}
 				}
 
-				foreach (var product in Service.Catalogo.SearchProducto(code, string.Empty, _searchItemText, departmentKey, categoryKey, classKey).Select(psr=>new ProductoItem(psr)))
+				foreach (var product in validCode ? Service.Catalogo.SearchProducto(code, string.Empty, _searchItemText, departmentKey, categoryKey, classKey).Select(psr=>new ProductoItem(psr)) : Enumerable.Empty<ProductoItem>())
 				{
 					productoItemList.Add(product);
 				}
