@@ -68,6 +68,11 @@ namespace Pridabex.Windows
         /// </summary>
         BackgroundWorker _workerSearch;
 
+        /// <summary>
+        /// Set when a filter changes while a search is running, so another search follows it.
+        /// </summary>
+        bool _searchPending;
+
 
         // Propiedades de los criterios de búsqueda
         #region Criterios de Busqueda
@@ -233,26 +238,28 @@ namespace Pridabex.Windows
 
         void WorkerModificarRunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            // The Aceptar button that restores the controls is shown only after a normal
-            // completion.
+            // The Aceptar button that restores the controls is shown however the run ended.
             if (e.Cancelled)
             {
                 //The user canceled the operation
-                lbcompletado.Content += " - Cancelado";
+                if (_modPrecio)
+                    lbcompletado.Content += " - Cancelado";
+                else
+                    lbcompletadoR.Content += " - Cancelado";
             }
             else if (e.Error != null)
             {
                 //There was an error during the operation
-                lbcompletado.Content += " - Ha ocurrido un Error";
-            }
-            else
-            {
-                //The operation completed normally
-                if(_modPrecio)
-                    btnAceptarModPrecio.Visibility = System.Windows.Visibility.Visible;
+                if (_modPrecio)
+                    lbcompletado.Content += " - Ha ocurrido un Error";
                 else
-                    btnAceptarRedondeo.Visibility = System.Windows.Visibility.Visible;
+                    lbcompletadoR.Content += " - Ha ocurrido un Error";
             }
+
+            if(_modPrecio)
+                btnAceptarModPrecio.Visibility = System.Windows.Visibility.Visible;
+            else
+                btnAceptarRedondeo.Visibility = System.Windows.Visibility.Visible;
 
         }
 
@@ -480,13 +487,22 @@ namespace Pridabex.Windows
         {
             // The results are bound and the counter refreshed only when the search ended without
             // error or cancellation.
+            Loading.Visibility = Visibility.Hidden;
+
             if (!e.Cancelled && e.Error == null)
             {
-                Loading.Visibility = Visibility.Hidden;
                 lstResultado.ItemsSource = _items;
 
                 // Refrescamos la información de selección...
                 RefreshInfo();
+            }
+            else if (e.Error != null)
+                MessageBoxPridaBex.Show(e.Error.Message, "Pridabex", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+
+            if (_searchPending)
+            {
+                _searchPending = false;
+                _workerSearch.RunWorkerAsync();
             }
         }
 
@@ -750,14 +766,14 @@ namespace Pridabex.Windows
                         // goes to the next whole. So 12.30 gives 12.50, 12.80 gives 13.00 and
                         // 12.20 gives 12.00.
                         case ModoRedondeo.Automatico:
-                            if (intPvpDec >= 0.25 && intPvpDec <= 0.74)
+                            if (intPvpDec >= 0.25 && intPvpDec < 0.75)
                                 intPvp += 0.5;
                             else if (intPvpDec >= 0.75 && intPvpDec < 1)
                                 intPvp += 1;
                             break;
                         // Under Alza, 12.30 gives 12.50 and 12.60 gives 13.00.
                         case ModoRedondeo.Alza:
-                            if (intPvpDec >= 0.00 && intPvpDec <= 0.50)
+                            if (intPvpDec > 0.00 && intPvpDec <= 0.50)
                                 intPvp += 0.5;
                             else if (intPvpDec > 0.50 && intPvpDec < 1)
                                 intPvp += 1;
@@ -806,7 +822,7 @@ namespace Pridabex.Windows
                     switch (_modoRedondeo)
                     {
                         case ModoRedondeo.Automatico:
-                            if (intPvpDec >= 0.25 && intPvpDec <= 0.74)
+                            if (intPvpDec >= 0.25 && intPvpDec < 0.75)
                                 intPvp += 0.5;
                             else if (intPvpDec >= 0.75 && intPvpDec < 1)
                                 intPvp += 1;
@@ -814,7 +830,7 @@ namespace Pridabex.Windows
                         // Under Alza, 32.00 gives fraction 0.2, quotient 3.5 and result 35.00.
                         // 36.00 gives fraction 0.6, quotient 4 and result 40.00.
                         case ModoRedondeo.Alza:
-                            if (intPvpDec >= 0.00 && intPvpDec <= 0.50)
+                            if (intPvpDec > 0.00 && intPvpDec <= 0.50)
                                 intPvp += 0.5;
                             else if (intPvpDec > 0.50 && intPvpDec < 1)
                                 intPvp += 1;
@@ -841,6 +857,7 @@ namespace Pridabex.Windows
         private void OnUncheckItem(object sender, RoutedEventArgs e)
         {
             cbSelectAll.IsChecked = false;
+            _iscbSelectAllChecked = false;
 
             int num = (from gi in _items where gi.Checked == true select gi).Count();
 
@@ -918,11 +935,10 @@ namespace Pridabex.Windows
                     // Realizamos la acción sobre el elemento en cuestión...
                     if (f.Checked)
                     {
-                        // Only a positive value is applied from a row, and the same check gates
-                        // rounding. So a row is rounded only when the active increment field holds
-                        // a positive number. A value that cannot be read counts as 0 and shows the
-                        // notice.
-                        if (_value > 0)
+                        // Only a positive value is applied from a row. Rounding does not use the
+                        // value, so it is not checked there. A value that cannot be read counts as
+                        // 0 and shows the notice.
+                        if (_value > 0 || !_modPrecio)
                         {
                             if (_modPrecio)
                             {
@@ -966,14 +982,20 @@ namespace Pridabex.Windows
             _iscbSelectAllChecked = false;
 
             // An empty box means code 0, which RefreshSearchControls also shows as an empty box.
+            long codigo;
             if (tbonSearchCodigo.Text.Length > 0)
-                _codigoItem = Convert.ToInt64(tbonSearchCodigo.Text);
+            {
+                if (long.TryParse(tbonSearchCodigo.Text, out codigo))
+                    _codigoItem = codigo;
+            }
             else
                 _codigoItem = 0;
 
             // Si la respuesta es otra búsqueda: OK.
             if (!_workerSearch.IsBusy)
                 _workerSearch.RunWorkerAsync();
+            else
+                _searchPending = true;
         }
 
         private void tbNombre_TextChanged(object sender, TextChangedEventArgs e)
@@ -984,6 +1006,8 @@ namespace Pridabex.Windows
             // Si la respuesta es otra búsqueda: OK.
             if (!_workerSearch.IsBusy)
                 _workerSearch.RunWorkerAsync();
+            else
+                _searchPending = true;
         }
 
         private void ComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -993,10 +1017,14 @@ namespace Pridabex.Windows
             // RefreshSearchControls matches when choosing an entry.
             if (cmbDepartamento.SelectedIndex != 0)
                 _departamentoItem = ((ComboBoxItem)cmbDepartamento.SelectedItem).Content.ToString();
+            else
+                _departamentoItem = null;
 
             // Si la respuesta es otra búsqueda: OK.
             if (!_workerSearch.IsBusy)
                 _workerSearch.RunWorkerAsync();
+            else
+                _searchPending = true;
         }
 
         private void tbFamilia_TextChanged(object sender, TextChangedEventArgs e)
@@ -1007,6 +1035,8 @@ namespace Pridabex.Windows
             // Si la respuesta es otra búsqueda: OK.
             if (!_workerSearch.IsBusy)
                 _workerSearch.RunWorkerAsync();
+            else
+                _searchPending = true;
         }
 
         private void tbSubFamilia_TextChanged(object sender, TextChangedEventArgs e)
@@ -1017,6 +1047,8 @@ namespace Pridabex.Windows
             // Si la respuesta es otra búsqueda: OK.
             if (!_workerSearch.IsBusy)
                 _workerSearch.RunWorkerAsync();
+            else
+                _searchPending = true;
         }
 
 
