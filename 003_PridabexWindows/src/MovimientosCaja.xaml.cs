@@ -108,8 +108,8 @@ namespace Pridabex.Windows
             // Unchanged text writes nothing to the database.
             if (text.Text != this._entradaName)
             {
-                // The name is taken from the selected row rather than from the TextBox.
-                var formaPago = this.lstEntrada.SelectedItem as CajaMovimientoConceptoRow;
+                // The name is taken from the row bound to the edited TextBox rather than from its text.
+                var formaPago = text.DataContext as CajaMovimientoConceptoRow;
                 Service.Common.Update("CajaMovimientoConcepto", "Nombre", formaPago.Nombre, "CajaMovimientoConceptoID", formaPago.CajaMovimientoConceptoID);
                 // The cached entry is updated separately so the cache matches the database without
                 // a reload.
@@ -127,7 +127,7 @@ namespace Pridabex.Windows
             }
             if (text.Text != this._salidaName)
             {
-                var formaPago = this.lstSalida.SelectedItem as CajaMovimientoConceptoRow;
+                var formaPago = text.DataContext as CajaMovimientoConceptoRow;
                 Service.Common.Update("CajaMovimientoConcepto", "Nombre", formaPago.Nombre, "CajaMovimientoConceptoID", formaPago.CajaMovimientoConceptoID);
                 Cache.SistemaCache.GetCajaMovimientoConceptoById(formaPago.CajaMovimientoConceptoID).Nombre = formaPago.Nombre;
                 this._salidaName = formaPago.Nombre;
