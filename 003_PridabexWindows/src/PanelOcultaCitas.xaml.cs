@@ -71,6 +71,9 @@ namespace Pridabex.Windows
             Storyboard.SetTarget(_tickAnim, this);
             Storyboard.SetTargetProperty(_tickAnim, new PropertyPath(MarginProperty));
 
+            _storyPanel.Children.Clear();
+            _storyImagenes.Children.Clear();
+            _storyLogo.Children.Clear();
             _storyPanel.Children.Add(_tickAnim);
             _storyImagenes.Children.Add(_animInfo);
             _storyLogo.Children.Add(_animLogo);
