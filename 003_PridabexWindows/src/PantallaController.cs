@@ -214,7 +214,7 @@ namespace Pridabex.Windows
             // check also runs whenever the system clock changes.
             if ((cajasHistorico.Count > 0) || (cajasFechaFutura > 0))
             {
-                MessageBoxPridaBex.Show(string.Format(mensaje, DateTime.Now.ToString("dd/MM/yyyy hh:mm")), "Pridabex", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
+                MessageBoxPridaBex.Show(string.Format(mensaje, DateTime.Now.ToString("dd/MM/yyyy HH:mm")), "Pridabex", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
                 System.Windows.Application.Current.Shutdown();
             }
         }
