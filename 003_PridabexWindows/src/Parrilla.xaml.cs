@@ -137,7 +137,7 @@ namespace Pridabex.Windows
         {
             CalendarioInicioHoraria cih = d as CalendarioInicioHoraria;
             TimeSpan tmp = CreateTimeSpan((TimeSpan)baseValue);
-            if (tmp < cih.BeginningFirstShift)
+            while (tmp < cih.BeginningFirstShift)
             {
                 tmp = tmp.Add(new TimeSpan(4, 0, 0));
             }
@@ -443,6 +443,14 @@ namespace Pridabex.Windows
         internal void SetHourContainerStyle(Style unaHora)
         {
             UnaHora = unaHora;
+            foreach (UIElement child in Children)
+            {
+                Control control = child as Control;
+                if (control != null)
+                {
+                    control.Style = unaHora;
+                }
+            }
         }
     }
 
@@ -478,6 +486,14 @@ namespace Pridabex.Windows
         internal void SetDayContainerStyle(Style unaHora)
         {
             UnaHora = unaHora;
+            foreach (UIElement child in Children)
+            {
+                Control control = child as Control;
+                if (control != null)
+                {
+                    control.Style = unaHora;
+                }
+            }
         }
     }
 
@@ -568,6 +584,14 @@ namespace Pridabex.Windows
         internal void SetLabelContainerStyle(Style unaHora)
         {
             UnaHora = unaHora;
+            foreach (UIElement child in Children)
+            {
+                Control control = child as Control;
+                if (control != null)
+                {
+                    control.Style = unaHora;
+                }
+            }
         }
     }
 }
