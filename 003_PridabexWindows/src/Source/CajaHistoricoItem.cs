@@ -31,6 +31,8 @@ namespace Pridabex.Windows.Source
         private List<CajaHistoricoApertura> _historicoApertura;
         private List<CajaEmpleadoStat> _empleadoStat;
         private CajaRow _caja;
+        private int _refreshVersion;
+        private readonly object _refreshLock = new object();
 
         /// <summary>
         /// Loads everything synchronously on the calling thread. It does not set the ID field; only
@@ -226,8 +228,9 @@ namespace Pridabex.Windows.Source
                     resumenCaja.Rows.Add(new object[] { "     " + TextResources.MovCaja, string.Empty, _cajaInfo?.TotalIngresoRetiradaEfectivo });
                     if (moneda2 != string.Empty)
                     {
-                        // Converted into the main currency with FactorConversion, for example 10 ×
-                        // 1.2 = 12.
+                        // Sales cash is stored in the main currency and converted into the second
+                        // one with FactorConversion, for example 10 × 1.2 = 12. Cash movements are
+                        // already stored in the second currency.
                         resumenCaja.Rows.Add(new object[] { "     " + string.Format(TextResources.SegundaMoneda_Venta, moneda2), moneda2, _cajaInfo.TotalEfectivoSegundaMoneda * Convert.ToDecimal(Parameters.Default.FactorConversion) });
                         resumenCaja.Rows.Add(new object[] { "     " + string.Format(TextResources.MovCajaSegundaMoneda, moneda2), moneda2, _cajaInfo.TotalIngresoRetiradaEfectivoSegundaMoneda });
                     }
@@ -371,22 +374,32 @@ namespace Pridabex.Windows.Source
             OnNotifyPropertyChanged("CajaInfo");
             OnNotifyPropertyChanged("CajaNombre");
             OnNotifyPropertyChanged("HistoricoApertura");
+            var version = Interlocked.Increment(ref _refreshVersion);
             ThreadPool.QueueUserWorkItem(o =>
             {
+                lock (_refreshLock)
+                {
+                if (version != _refreshVersion)
+                    return;
                 var rowKey = new CajaRowKey();
                 rowKey.CajaID = _cajaHistorico.CajaID;
                 _movimientos = Service.Venta.GetCajaMovimientos(rowKey, null, _cajaHistorico.FechaInicio, _cajaHistorico.FechaCierre);
                 OnNotifyPropertyChanged("Movimientos");
 
                 var aperturas = Service.Venta.GetCajaHistoricoApertura(_cajaHistorico.FechaInicio, _cajaHistorico.FechaCierre);
-                // The list is filled in place, then the view is refreshed on its UI thread.
-                _historicoApertura.Clear();
-                _historicoApertura.AddRange(aperturas);
+                // The list is filled in place on the view's UI thread, then the view is refreshed.
                 if (_aperturaCajaView != null)
                     _aperturaCajaView.Dispatcher.Invoke((MethodInvoker)delegate
                     {                        
+                        _historicoApertura.Clear();
+                        _historicoApertura.AddRange(aperturas);
                         _aperturaCajaView.Refresh();
                     }, DispatcherPriority.DataBind);
+                else
+                {
+                    _historicoApertura.Clear();
+                    _historicoApertura.AddRange(aperturas);
+                }
                 OnNotifyPropertyChanged("HistoricoApertura");
 
                 _movimientosTarjeta = Service.Venta.GetTarjetaMovimientos(_cajaHistorico.FechaInicio, _cajaHistorico.FechaCierre);
@@ -397,14 +410,19 @@ namespace Pridabex.Windows.Source
                 var ticks = Service.VentaHistory.GetTickets(rowKey, null, null, _cajaHistorico.FechaInicio, _cajaHistorico.FechaCierre);
                 // Same in-place refill as the openings list, so TicketsView keeps its filter and
                 // binding.
-                _tickets.Clear();
-                _tickets.AddRange(ticks);
 
                 if (_ticketView != null)
                     _ticketView.Dispatcher.Invoke((MethodInvoker)delegate
                     {
+                        _tickets.Clear();
+                        _tickets.AddRange(ticks);
                         _ticketView.Refresh();
                     }, DispatcherPriority.DataBind);
+                else
+                {
+                    _tickets.Clear();
+                    _tickets.AddRange(ticks);
+                }
                 OnNotifyPropertyChanged("Tickets");
 
                 _empleadoStat = Service.VentaHistory.GetCajaEmpleadoStat(rowKey, _cajaHistorico.FechaInicio, _cajaHistorico.FechaCierre);
@@ -412,6 +430,7 @@ namespace Pridabex.Windows.Source
 
                 _caja = Service.Venta.GetCaja(rowKey);
                 OnNotifyPropertyChanged("CajaNombre");
+                }
             });
         }
 
