@@ -21,8 +21,9 @@ namespace Pridabex.Windows.Source
             {
                 if (_current == null)
                 {
-                    _current = new CajaManager();
-                    _current.Init();
+                    var manager = new CajaManager();
+                    manager.Init();
+                    _current = manager;
                 }
                 return _current;
             }
