@@ -59,7 +59,7 @@ namespace Pridabex.Windows.Source
             set
             {
                 _porcProductoPeluqueria = value;
-                OnPropertyChanged("PorcProducto");
+                OnPropertyChanged("PorcProductoPeluqueria");
             }
         }
         public double? PorcServicioPeluqueria
@@ -71,7 +71,7 @@ namespace Pridabex.Windows.Source
             set
             {
                 _porcServicioPeluqueria = value;
-                OnPropertyChanged("PorcServicio");
+                OnPropertyChanged("PorcServicioPeluqueria");
             }
         }
 
@@ -86,7 +86,7 @@ namespace Pridabex.Windows.Source
             set
             {
                 _porcProductoEstetica = value;
-                OnPropertyChanged("PorcProducto");
+                OnPropertyChanged("PorcProductoEstetica");
             }
         }
         public double? PorcServicioEstetica
@@ -98,7 +98,7 @@ namespace Pridabex.Windows.Source
             set
             {
                 _porcServicioEstetica = value;
-                OnPropertyChanged("PorcServicio");
+                OnPropertyChanged("PorcServicioEstetica");
             }
         }
 
