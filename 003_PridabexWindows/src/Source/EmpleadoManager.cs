@@ -34,7 +34,7 @@ namespace Pridabex.Windows.Source
             get
             {
                 EmpleadoRow result = View.CurrentItem as EmpleadoRow;
-                if (result == null)
+                if (result == null && View.Count > 0)
                 {
                     result = View.GetItemAt(0) as EmpleadoRow;
                 }
