@@ -235,7 +235,7 @@ namespace Pridabex.Windows.Source
             {
                 // Returns the later of the stored minimum and the date part of the latest selected
                 // ticket, so the invoice date is never before a ticket it includes.
-                if (_minFechaFactura > _maxFechaTicket) return _minFechaFactura;
+                if (_minFechaFactura >= _maxFechaTicket.Date) return _minFechaFactura;
                 else return _maxFechaTicket.Date;
             }
             set 
