@@ -94,7 +94,7 @@ namespace Pridabex.Windows.Source
                                     {
                                         Nombre = citaSelected.Client.Nombre,
                                         Apellidos = citaSelected.Client.Apellidos ?? String.Empty,
-                                        SexoMujer = clienteRowKey.ClienteID.Equals(Source.Base.Const.ClienteVariosHombre) ? true : false,
+                                        SexoMujer = !Parameters.Default.Sexo,
                                         Saldo = 0,
                                         Puntos = 0,
                                         Activo = true,
