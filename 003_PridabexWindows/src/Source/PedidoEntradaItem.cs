@@ -187,9 +187,9 @@ namespace Pridabex.Windows.Source
                 return;
             }
 
-            // With no lines, the order header is inserted first so the new line has a
+            // While the order has no ID, the order header is inserted first so the new line has a
             // PedidoEntradaID to reference.
-            if (_innerData.Lineas.Count == 0)
+            if (_innerData.PedidoEntradaID == 0)
             {
                 PedidoProveedorEntradaRowKey resultKey;
                 Service.Compra.AddPedidoProveedorEntrada(_innerData, out resultKey);
