@@ -164,9 +164,9 @@ namespace Pridabex.Windows.Source
             if (prod == null)
                 return;
 
-            // The header is stored while the order has no lines, so the new line can carry its
+            // The header is stored while the order has no ID yet, so the new line can carry its
             // PedidoProveedorID.
-            if (_innerData.Lineas.Count == 0)
+            if (_innerData.PedidoProveedorID <= 0)
             {
                 //Guardamos el pedido para disponer de su identificador
                 PedidoProveedorRowKey key = new PedidoProveedorRowKey();
@@ -231,7 +231,7 @@ namespace Pridabex.Windows.Source
                 return;
 
 
-            if (_innerData.Lineas.Count == 0)
+            if (_innerData.PedidoProveedorID <= 0)
             {
                 //Guardamos el pedido para disponer de su identificador
                 PedidoProveedorRowKey key = new PedidoProveedorRowKey();
@@ -391,6 +391,7 @@ namespace Pridabex.Windows.Source
         {
             _innerData = Service.Compra.GetPedidoProveedor(new PedidoProveedorRowKey() { PedidoProveedorID = _innerData.PedidoProveedorID });
             OnPropertyChanged("Estado");
+            OnPropertyChanged("EstadoNombre");
             NotifyTotalesChanged();
         }
     }
