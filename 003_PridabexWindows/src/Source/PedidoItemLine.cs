@@ -117,6 +117,7 @@ namespace Pridabex.Windows.Source
         /// </summary>
         private void NotifySubTotalesChanged()
         {
+            _pedidoLinea.SubTotal = SubTotal;
             OnPropertyChanged("SubTotal");
 
             _pedido.UpdateTotales();
