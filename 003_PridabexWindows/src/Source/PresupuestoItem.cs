@@ -284,6 +284,8 @@ namespace Pridabex.Windows.Source
 
         public void NotifyTotalesChanged()
         {
+            OnPropertyChanged("SubTotal");
+            OnPropertyChanged("DescuentoGeneralString");
             OnPropertyChanged("BaseImponible");
             OnPropertyChanged("Total");
             OnPropertyChanged("TotalImpuestos");
@@ -320,9 +322,17 @@ namespace Pridabex.Windows.Source
                 ClienteID = _innerData.ClienteID
             };
 
+            double descuento = _innerData.DescuentoGeneral;
+
             PresupuestoRowKey key = null;
             Service.Venta.AddPresupuesto(presup, out key);
             _innerData = Service.Venta.GetPresupuesto(key);
+
+            if (descuento != 0)
+            {
+                _innerData.DescuentoGeneral = descuento;
+                Service.Common.Update("Presupuesto", "DescuentoGeneral", descuento, "PresupuestoID", _innerData.PresupuestoID);
+            }
 
             OnPropertyChanged("PresupuestoCode");
             OnPropertyChanged("Fecha");
