@@ -349,6 +349,16 @@ namespace Pridabex.Windows.Source
         /// </summary>
         private void NotifySubTotalesChanged()
         {
+            _presupuestoLinea.TotalLinea = TotalLinea;
+            _presupuestoLinea.TotalImpuesto = TotalImpuesto;
+            if (_presupuestoLinea.PresupuestoLineaID > 0)
+            {
+                Service.Common.Update("PresupuestoLinea", "TotalLinea", _presupuestoLinea.TotalLinea, "PresupuestoLineaID",
+                    _presupuestoLinea.PresupuestoLineaID);
+                Service.Common.Update("PresupuestoLinea", "TotalImpuesto", _presupuestoLinea.TotalImpuesto, "PresupuestoLineaID",
+                    _presupuestoLinea.PresupuestoLineaID);
+            }
+
             OnPropertyChanged("TotalLinea");
             OnPropertyChanged("TotalImpuesto");
             Presupuesto.UpdateTotales();
