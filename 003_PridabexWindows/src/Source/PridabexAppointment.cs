@@ -74,7 +74,7 @@ namespace Pridabex.Windows.Source
 
         public int AgendaServiciosID
         {
-            get { return _data.AgendaID; }
+            get { return _servs.Count > 0 ? _servs[0].AgendaServicioID : 0; }
         }
 
         public Guid? ClienteID
@@ -157,6 +157,8 @@ namespace Pridabex.Windows.Source
                     Service.Common.Update("Agenda", "recursoID", null, "agendaID", _data.AgendaID);
                     _empleado = null;
                 }
+
+                _data.RecursoID = value;
 
                 OnPropertyChanged("RecursoID");
                 OnPropertyChanged("Empleado");
