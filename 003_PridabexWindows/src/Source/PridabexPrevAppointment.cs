@@ -18,6 +18,7 @@ namespace Pridabex.Windows.Source
         bool _loaded;
         bool _loading;
         bool _showed;
+        int _loadId;
         List<ProximasCitasRow> _prevAppointments;
         CollectionView _prevAppointmentsView;
 
@@ -37,6 +38,8 @@ namespace Pridabex.Windows.Source
                 if (value == _appointment) return;
 
                 _loaded = false;
+                _loadId++;
+                Loading = false;
 
                 _appointment = value;
                 // Clears the old list at once so the previous client's bookings are not shown. If
@@ -81,7 +84,7 @@ namespace Pridabex.Windows.Source
                 _showed = value;
 
                 // Loads at most once per appointment. Hiding only records the state.
-                if (value && !_loaded)
+                if (value && !_loaded && !_loading)
                 {
                     DoLoad();
                 }
@@ -98,8 +101,11 @@ namespace Pridabex.Windows.Source
             }
 
             Loading = true;
+            int loadId = ++_loadId;
+            Guid clienteId = (Guid)_appointment.ClienteID;
+            Dispatcher dispatcher = Dispatcher.CurrentDispatcher;
 
-            // The query runs on a pool thread. Loading is raised from that thread when it ends.
+            // The query runs on a pool thread. Loading is reset on the UI thread when it ends.
             ThreadPool.QueueUserWorkItem(
             a =>
             {
@@ -107,17 +113,30 @@ namespace Pridabex.Windows.Source
                 //Obtener citas del cliente
                 List<ProximasCitasRow> list = new List<ProximasCitasRow>();
 
-                ClienteRowKey cliente = new ClienteRowKey { ClienteID = (Guid)_appointment.ClienteID };
+                ClienteRowKey cliente = new ClienteRowKey { ClienteID = clienteId };
                 // From the same date one year back to today, whole days.
-                list = Service.Centro.CitasByCliente(cliente, (DateTime)DateTime.Today.AddYears(-1), DateTime.Today);
+                try
+                {
+                    list = Service.Centro.CitasByCliente(cliente, (DateTime)DateTime.Today.AddYears(-1), DateTime.Today);
+                }
+                catch (Exception)
+                {
+                    list = null;
+                }
 
-                _prevAppointments.Clear();
-                _prevAppointments.AddRange(list);
-                _prevAppointmentsView.Dispatch(() => { _prevAppointmentsView.Refresh(); });
+                dispatcher.BeginInvoke((Action)(() =>
+                {
+                    if (loadId != _loadId) return;
+                    Loading = false;
+                    if (list == null) return;
 
-                // Set only after the list is filled, so showing again does not query twice.
-                _loaded = true;
-                Loading = false;
+                    _prevAppointments.Clear();
+                    _prevAppointments.AddRange(list);
+                    _prevAppointmentsView?.Refresh();
+
+                    // Set only after the list is filled, so showing again does not query twice.
+                    _loaded = true;
+                }));
             }
             );
         }
