@@ -151,7 +151,7 @@ namespace Pridabex.Windows.Source
                 }
             }
 
-            if (!enc)
+            if (!enc && PrinterSettings.InstalledPrinters.Count > 0)
             {
                 // If the configured printer is not installed, the first installed printer is used.
                 nombreimpresora = PrinterSettings.InstalledPrinters[0];
@@ -181,6 +181,9 @@ namespace Pridabex.Windows.Source
                 this.marginTop = printsettings.DefaultPageSettings.Margins.Top;
 
                 // The general printer uses larger fonts than the ticket defaults set above.
+                fuente.Dispose();
+                fuenteTitulo.Dispose();
+                fuenteDatosEmpresa.Dispose();
                 fuente = new Font("Microsoft Sans Serif", 10, FontStyle.Regular, GraphicsUnit.Point);
                 fuenteTitulo = new Font("Microsoft Sans Serif", 11, FontStyle.Bold, GraphicsUnit.Point);
                 fuenteDatosEmpresa = new Font("Microsoft Sans Serif", 12, FontStyle.Regular, GraphicsUnit.Point);
@@ -299,7 +302,9 @@ namespace Pridabex.Windows.Source
 
                 EmpleadoRowKey empleadoRowKey = new EmpleadoRowKey { EmpleadoID = this._hist.EmpleadoInicioID };
 
-                Service.Venta.GetCajaEstado(CajaManager.Current.Key, empleadoRowKey, this._hist.FechaInicio, null);
+                this.movs = Service.Venta.GetCajaEstado(CajaManager.Current.Key, empleadoRowKey, this._hist.FechaInicio, null);
+                this._rows = new List<TicketRow>();
+                commentTicket = "";
 
                 #endregion Datos del ticket
 
@@ -311,6 +316,7 @@ namespace Pridabex.Windows.Source
                 catch
                 {
                     //Error de impresión
+                    throw;
                 }
             }
         }
@@ -594,13 +600,13 @@ namespace Pridabex.Windows.Source
                     else e.Graphics.DrawString(this.movs[i].Fecha.ToString(), fuente, Brushes.Black, rec, formatostringcentro);
                     e.Graphics.DrawString(this.movs[i].Importe.ToString(), fuente, Brushes.Black, rec, formatostringderecha);
                     // The page break is a fixed threshold of 969 drawing units and does not use
-                    // altomaximopapel. When it is crossed, the index of the current movement is
+                    // altomaximopapel. When it is crossed, the index of the next movement is
                     // saved in mov and isFirstPage is cleared, so the next page only continues the
                     // movement list.
-                    if (rec.Y > (float)969)
+                    if (rec.Y > (float)969 && i < this.movs.Count - 1)
                     {
                         this.isFirstPage = false;
-                        this.mov = i;
+                        this.mov = i + 1;
                         break;
                     }
                     if (i == this.movs.Count - 1)
@@ -608,6 +614,7 @@ namespace Pridabex.Windows.Source
                         this.allMovs = true;
                     }
                 }
+                this.allMovs = this.allMovs || this.movs.Count == 0;
                 if (!this.allMovs)
                 {
                     // Setting HasMorePages makes the PrintDocument raise PrintPage again for
@@ -649,9 +656,9 @@ namespace Pridabex.Windows.Source
                         else e.Graphics.DrawString(this.movs[i].Fecha.ToString(), fuente, Brushes.Black, rec, formatostringcentro);
                         e.Graphics.DrawString(this.movs[i].Importe.ToString(), fuente, Brushes.Black, rec, formatostringderecha);
                         rec.Y += 15;
-                        if (rec.Y > (float)969)
+                        if (rec.Y > (float)969 && i < this.movs.Count - 1)
                         {
-                            this.mov = i;
+                            this.mov = i + 1;
                             break;
                         }
                         if (i == this.movs.Count - 1)
@@ -732,8 +739,8 @@ namespace Pridabex.Windows.Source
                 }
             }
 
-            // Only an empty comment is skipped; any other text is printed below the report.
-            if (this.commentTicket != "")
+            // Only an empty comment is skipped; any other text is printed below the report on its last page.
+            if (!string.IsNullOrEmpty(this.commentTicket) && !e.HasMorePages)
             {
                 rec.Y += 30;
                 e.Graphics.DrawString("Comentario de cierre de caja: ", this.fuenteTitulo, Brushes.Black, rec);
