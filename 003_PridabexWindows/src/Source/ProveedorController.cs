@@ -441,7 +441,7 @@ namespace Pridabex.Windows.Source
             var nombreProducto = string.Empty;
             // The filter text belongs to a UI control, so it is read through the dispatcher. If
             // the read throws, the filter falls back to empty.
-            Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal,
+            Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
                 new System.Windows.Threading.DispatcherOperationCallback((param) =>
                 {
                     try
