@@ -31,6 +31,7 @@ namespace Pridabex.Windows.Source
         BitmapImage bi = new BitmapImage();
 
         bi.BeginInit();
+        bi.CacheOption = BitmapCacheOption.OnLoad;
         bi.StreamSource = info.Stream;
         bi.EndInit();
 
