@@ -231,7 +231,7 @@ namespace Pridabex.Windows.Source
     /// <returns>Encrypt String</returns>
     public static string Encrypt(string data)
     {
-      // ASCII encoding turns non-ASCII characters into '?', so they do not survive a round trip.
+      // UTF-8 encoding keeps non-ASCII characters, so they survive a round trip.
       // LocalMachine scope lets any account on this machine decrypt, but no other machine.
       return ByteArrayToStr(ProtectedData.Protect(StrToByteArray(data), entropy, DataProtectionScope.LocalMachine));
     }
@@ -250,7 +250,7 @@ namespace Pridabex.Windows.Source
         if(data.Length > 0)
         {
           byte[] unprotectedData = ProtectedData.Unprotect(StrToByteArrayBase64(data), entropy, DataProtectionScope.LocalMachine);
-          return new ASCIIEncoding().GetString(unprotectedData);
+          return new UTF8Encoding().GetString(unprotectedData);
         }
         return data;
       }
@@ -267,7 +267,7 @@ namespace Pridabex.Windows.Source
     /// <returns>byte[ ]</returns>
     public static byte[] StrToByteArray(string str)
     {
-      return new ASCIIEncoding().GetBytes(str);
+      return new UTF8Encoding().GetBytes(str);
     }
 
     /// <summary>
