@@ -74,14 +74,15 @@ namespace Pridabex.Windows.Source
         }
 
         /// <summary>
-        /// The commission split is reset to 100 whatever the stored row holds. If more than one
+        /// The commission split is reset to 100 when the stored row has no secondary employee. If more than one
         /// item ID is set, the later check wins: bono over service over product.
         /// </summary>
         public TicketItemLine(TicketItem ticket, TicketLineaRow line)
         {
             _ticket = ticket;
             _ticketLine = line;
-            _ticketLine.PorcComisionEmpPrincipal = 100;
+            if (!_ticketLine.EmpleadoSecundarioID.HasValue || _ticketLine.EmpleadoSecundarioID.Value == Guid.Empty)
+                _ticketLine.PorcComisionEmpPrincipal = 100;
 
             if (_ticketLine.ProductoID.HasValue)
             {
