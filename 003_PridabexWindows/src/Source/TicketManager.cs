@@ -216,6 +216,7 @@ namespace Pridabex.Windows.Source
             }
             else
             {
+                Service.Common.Update("TicketLinea", "empleadoSecundarioID", (object)null, "ticketLineaID", ticketLineaID);
                 Service.Common.Update("TicketLinea", "porcComisionEmpPrincipal", 100, "ticketLineaID", ticketLineaID);
             }
 
