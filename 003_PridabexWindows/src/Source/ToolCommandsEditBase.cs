@@ -169,7 +169,7 @@ namespace Pridabex.Windows.Source
         protected virtual void DeleteCommandExecute()
         {
             _controller.InitDelete();
-            _newCommand.RaiseCanExecuteChanged();
+            RaiseCanExecutedChanged();
         }
 
         protected virtual bool DeleteCommandCanExecute()
