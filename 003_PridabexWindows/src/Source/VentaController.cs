@@ -903,8 +903,8 @@ namespace Pridabex.Windows.Source
 			_current.txtApellidosDest.Visibility = System.Windows.Visibility.Visible;
 			_current.txtNombreDest.Focus();
 
-			// Handlers are added on each call, and EndNewCliente removes one subscription of each.
-			// Calls must stay paired, or a single LostFocus runs the handler several times.
+			// Any earlier subscription is removed first, so each handler is subscribed at most once.
+			this.EndNewCliente();
 			_current.txtNombreDest.LostFocus += new RoutedEventHandler(this.TxtNombreDestLostFocus);
 			_current.txtApellidosDest.LostFocus += new RoutedEventHandler(this.TxtApellidosDestLostFocus);
 		}
