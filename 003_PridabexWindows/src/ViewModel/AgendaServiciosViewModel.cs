@@ -176,16 +176,20 @@ namespace Pridabex.Windows.ViewModel
 
         private void SearchServices()
         {
+            Dispatcher dispatcher = Dispatcher.CurrentDispatcher;
             ThreadPool.QueueUserWorkItem(o =>
             {
-                // Waits 500 ms and then searches with an empty term. Only the view refresh is
-                // dispatched to the UI thread.
+                // Waits 500 ms and then searches with an empty term. The list update and the
+                // view refresh are dispatched to the UI thread.
                 Thread.Sleep(500);
                 SearchResult searchResult = DoSearch();
-                _servicios.Clear();
-                searchResult.Results.ForEach(item => _servicios.Add(item));
-                if (_serviciosView != null)
-                    _serviciosView.Dispatch(() => _serviciosView.Refresh());
+                dispatcher.BeginInvoke(new Action(() =>
+                {
+                    _servicios.Clear();
+                    searchResult.Results.ForEach(item => _servicios.Add(item));
+                    if (_serviciosView != null)
+                        _serviciosView.Refresh();
+                }));
             });
         }
 
