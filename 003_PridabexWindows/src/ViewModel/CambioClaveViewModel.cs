@@ -112,8 +112,8 @@ namespace Pridabex.Windows.ViewModel {
                 ? Pridabex.Windows.Source.Security.Current.EmpleadoID
                 : _empleadoKey.EmpleadoID;
 
-			// All markers are cleared before each attempt, but visibility is re-raised only for
-			// the markers that end up set.
+			// All markers are cleared before each attempt; visibility of the new and confirm
+			// markers is re-raised in both branches below.
 			_oldPassword = false;
 			_newPassword = false;
 			_confirmPassword = false;
@@ -126,6 +126,8 @@ namespace Pridabex.Windows.ViewModel {
                 OnPropertyChanged("ErrorPassNewVisibility");
                 OnPropertyChanged("ErrorConfirmPassVisibility");
             } else {
+                OnPropertyChanged("ErrorPassNewVisibility");
+                OnPropertyChanged("ErrorConfirmPassVisibility");
                 // The service checks the old password, and a false result keeps the dialog open.
                 isPass = Service.Security.ChangePassword(erk, _password0, _password1);
             }
