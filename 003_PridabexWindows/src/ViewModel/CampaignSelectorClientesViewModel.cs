@@ -237,16 +237,16 @@ namespace Pridabex.Windows.ViewModel
                         customers = new List<CampaignClienteRow>();
                     }
 
-                    _customers.Clear();
-                    // Rows whose ClienteID satisfies Const.IsClienteVarios never enter the
-                    // preview, so they are never added, removed or exported.
-                    foreach (CampaignClienteRow customer in customers.Where(item => !Const.IsClienteVarios(item.ClienteID)))
-                    {
-                        _customers.Add(customer);
-                    }
-
                     _customersView.Dispatcher.Invoke(new MethodInvoker(() =>
                     {
+                        _customers.Clear();
+                        // Rows whose ClienteID satisfies Const.IsClienteVarios never enter the
+                        // preview, so they are never added, removed or exported.
+                        foreach (CampaignClienteRow customer in customers.Where(item => !Const.IsClienteVarios(item.ClienteID)))
+                        {
+                            _customers.Add(customer);
+                        }
+
                         _customersView.Refresh();
 
                         OnPropertyChanged("MessageNoCustomersVisibility");
@@ -298,15 +298,18 @@ namespace Pridabex.Windows.ViewModel
             OnPropertyChanged("IsApplySelectorRunning");
             _applySelectorCommand.RaiseCanExecuteChanged();
 
+            var customersSnapshot = _customers.ToList();
             ThreadPool.QueueUserWorkItem(o =>
           {
+              try
+              {
               if (!_isDeleteMode)
               {
                   _showCounters = true;
                   OnPropertyChanged("ShowCounters");
 
                   var customers = new List<ClienteRowKey>();
-                  foreach (var customer in _customers)
+                  foreach (var customer in customersSnapshot)
                   {
                       customers.Add(new ClienteRowKey { ClienteID = customer.ClienteID });
                   }
@@ -354,13 +357,24 @@ namespace Pridabex.Windows.ViewModel
                   OnPropertyChanged("ShowCounters");
 
                   var customerKey = new ClienteRowKey();
-                  foreach (var customer in _customers)
+                  foreach (var customer in customersSnapshot)
                   {
                       customerKey.ClienteID = customer.ClienteID;
                       // Each preview row is stamped with this campaign's ID as it is removed.
                       customer.CampaignID = _campaignKey.CampaignID;
                       Service.Campaign.RemoveCustomer(_campaignKey, customerKey);
                   }
+              }
+
+              }
+              catch (Exception ex)
+              {
+                  _isAdding = false;
+                  System.Windows.Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, (DispatcherOperationCallback)delegate (object arg)
+                  {
+                      MessageBoxPridaBex.Show(ex.Message, "Pridabex", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                      return null;
+                  }, null);
               }
 
               _isApplySelectorRunning = false;
