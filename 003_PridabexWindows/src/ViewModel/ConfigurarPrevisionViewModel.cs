@@ -145,7 +145,11 @@ namespace Pridabex.Windows.ViewModel
         {
             if (_dataCopy.IsCanceled)
             {
-                InfoProgress += "Proceso Cancelado por el usuario";
+                InfoProgress = "Proceso Cancelado por el usuario";
+                _isLoading = false;
+                _isControl = true;
+                OnPropertyChanged("IsLoading");
+                OnPropertyChanged("IsControl");
                 return;
             }
             
@@ -187,7 +191,7 @@ namespace Pridabex.Windows.ViewModel
 
             // The comparisons are strict, so a range that only touches an existing line's start or
             // end is not rejected as an overlap.
-            if (ForecastFileManager.GetPrevisionesLineaList(_forecastName).Any(pl => ((_fechaFinal > pl.StartDate) 
+            if (ForecastFileManager.GetPrevisionesLineaList(_forecastName).Any(pl => ((_fechaFinal.AddDays(1).AddSeconds(-1) > pl.StartDate) 
                 && (_fechaInicial < pl.EndDate))))
             {
                 MessageBoxPridaBex.Show(TextResources.ErrorPrevisionContenido, "Pridabex", MessageBoxButtons.OK, MessageBoxIcon.Warning);
