@@ -204,7 +204,7 @@ namespace Pridabex.Windows.ViewModel
 				//Las horas del endMinute se ajustan en la propiedad dateEnd
 				if (value < 0 || value > 59) return;
 
-				if (value > MaxStartMinute) return;
+				if (value > MaxEndMinute) return;
 
 				End = new DateTime(_end.Year, _end.Month, _end.Day, _end.Hour, value, 0);
 			}
@@ -217,13 +217,13 @@ namespace Pridabex.Windows.ViewModel
 				//busca la hora de inicio de la agenda y si es mayor, entonces esa.
 				if (value.TimeOfDay < StartTimePossible)
 				{
-					// Out-of-range times keep the current date of _start, not the date carried by
-					// value.
-					_start = _start.Date.Add(StartTimePossible);
+					// Out-of-range times keep the date carried by value and are clamped to opening
+					// or closing time.
+					_start = value.Date.Add(StartTimePossible);
 				}
 				else if (value.TimeOfDay > EndTimePossible)
 				{
-					_start = _start.Date.Add(EndTimePossible);
+					_start = value.Date.Add(EndTimePossible);
 				}
 				else
 				{
@@ -561,7 +561,8 @@ namespace Pridabex.Windows.ViewModel
 			}
 			catch (Exception ex)
 			{
-
+				MessageBoxPridaBex.Show(ex.Message, "Pridabex",
+					System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
 			}
 		}
 		#endregion
@@ -587,7 +588,7 @@ namespace Pridabex.Windows.ViewModel
 			//is no text.
 
 			IObservable<string> searchInput = Observable.Where(Observable.DistinctUntilChanged(Observable.Do(Observable.Select(
-				Observable.Throttle(idx0, TimeSpan.FromMilliseconds(300)),
+				Observable.ObserveOn(Observable.Throttle(idx0, TimeSpan.FromMilliseconds(300)), DispatcherScheduler.Current),
 				 args => SearchTextCustomer),
 				s => { _clientes.Clear(); OnPropertyChanged(nameof(CustomersResult)); })), s => s.Length > 0);
 
@@ -648,7 +649,7 @@ namespace Pridabex.Windows.ViewModel
 			//is no text.
 
 			IObservable<string> searchInput = Observable.Where(Observable.DistinctUntilChanged(Observable.Do(Observable.Select(
-				Observable.Throttle(idx0, TimeSpan.FromMilliseconds(300)),
+				Observable.ObserveOn(Observable.Throttle(idx0, TimeSpan.FromMilliseconds(300)), DispatcherScheduler.Current),
 				 args => SearchTextService),
 				s => { _servicios.Clear(); OnPropertyChanged(nameof(ServicesResult)); })), s => s.Length > 0);
 
