@@ -159,10 +159,12 @@ namespace Pridabex.Windows.ViewModel
             {
                 this._fecha = value;
                 // The final date is recomputed before the range because the range stops at
-                // _fechaFinal. The day's appointments are then reloaded for the new date.
+                // _fechaFinal. The employees and the day's appointments are then reloaded for the
+                // new date.
                 this.Recurrent_CalculateEndDate();
                 this.Recurrent_CalculateSessionRange();
                 this.OnPropertyChanged("Fecha");
+                this.RefreshEmpleados();
                 this.RefreshCurrentContext();
             }
         }
@@ -422,9 +424,9 @@ namespace Pridabex.Windows.ViewModel
             {
                 if (value < 0 || value > 59)
                     throw new ArgumentException();
-                // Only an end earlier than start + duration moves the start and raises the bound
-                // notifications; other values are just stored at the line after the block.
-                if (this.StartTime.Add(this._durationServices) > new TimeSpan(this._endTime.Hours, value, this._endTime.Seconds))
+                // Any end other than start + duration moves the start and raises the bound
+                // notifications; an equal value is just stored at the line after the block.
+                if (this.StartTime.Add(this._durationServices) != new TimeSpan(this._endTime.Hours, value, this._endTime.Seconds))
                 {
                     this._endTime = new TimeSpan(this._endTime.Hours, value, 0);
                     this.RecheckTimes(true);
@@ -904,8 +906,8 @@ namespace Pridabex.Windows.ViewModel
         /// <summary>
         /// Built as its own CollectionView, not the default view, with CurrentChanged reloading the
         /// appointments. The list is filled after the field is assigned so that RefreshEmpleados
-        /// can refresh this view. In this class RefreshEmpleados runs only here, so the list
-        /// reflects the date at first access.
+        /// can refresh this view. RefreshEmpleados also runs when Fecha changes, so the list
+        /// reflects the current date.
         /// </summary>
         public System.Windows.Data.CollectionView EmpleadosView
         {
@@ -962,17 +964,17 @@ namespace Pridabex.Windows.ViewModel
         }
 
         /// <summary>
-        /// Counts the steps taken while the date is still before FechaFinal. Example: weekly,
-        /// spacing 1, final 14 days after Fecha gives 2; final 10 days after also gives 2. A final
-        /// on or before Fecha gives 0, which leaves the session list empty.
+        /// Counts the dates from Fecha up to and including FechaFinal. Example: weekly, spacing 1,
+        /// final 14 days after Fecha gives 3; final 10 days after gives 2. A final before Fecha
+        /// gives 0, which leaves the session list empty.
         /// </summary>
         private void Recurrent_CalculateNumSession()
         {
             DateTime fecha = this._fecha;
             int numSesiones = 0;
             // The date only advances with a spacing of at least one, which this loop needs to
-            // finish once FechaFinal lies after Fecha.
-            for (; fecha < this._fechaFinal; numSesiones++)
+            // finish once FechaFinal lies on or after Fecha.
+            for (; fecha <= this._fechaFinal; numSesiones++)
             {
                 switch (this._pattern)
                 {
@@ -1061,6 +1063,12 @@ namespace Pridabex.Windows.ViewModel
         private void RefreshEmpleados()
         {
             List<EmpleadoRow> empleados = Service.Centro.GetEmpleadoNoVacacionesByDay(this._fecha.Date);
+            // The chosen employee keeps its row when still free that day, so the view keeps the
+            // selection.
+            EmpleadoRow actual = this._empleadosView == null ? null : this._empleadosView.CurrentItem as EmpleadoRow;
+            int index = actual == null ? -1 : empleados.FindIndex(e => e.EmpleadoID == actual.EmpleadoID);
+            if (index >= 0)
+                empleados[index] = actual;
             this._empleados.Clear();
             this._empleados.AddRange(empleados);
             // The "All" row has Guid.Empty, which CreateAppointmentCommandExecute treats as no
@@ -1085,7 +1093,7 @@ namespace Pridabex.Windows.ViewModel
             EmpleadoRow empleado = this.EmpleadosView.CurrentItem as EmpleadoRow;
             if (empleado == null)
                 return;
-            if (Interlocked.Read(ref this._runningRefreshAppointments) != 0L)
+            if (Interlocked.CompareExchange(ref this._runningRefreshAppointments, 1L, 0L) != 0L)
                 return;
             // The employee is passed as state, so the worker uses the selection at the time of the
             // call even if it changes meanwhile.
@@ -1093,9 +1101,8 @@ namespace Pridabex.Windows.ViewModel
             {
                 try
                 {
-                    // Raised inside the worker and lowered in finally, so an exception from the
+                    // Raised before queueing and lowered in finally, so an exception from the
                     // service still releases the guard.
-                    Interlocked.Increment(ref this._runningRefreshAppointments);
                     EmpleadoRow row = o as EmpleadoRow;
                     EmpleadoRowKey rowKey = new EmpleadoRowKey()
                     {
@@ -1165,6 +1172,7 @@ namespace Pridabex.Windows.ViewModel
                 this.NombreCreateCliente = string.Empty;
                 this.ApellidosCreateCliente = string.Empty;
                 this.TelFijoCreateCliente = string.Empty;
+                this.TelMovilCreateCliente = string.Empty;
                 this.NifCreateCliente = string.Empty;
                 // The client list is reduced to the new client alone.
                 this._clientes.Clear();
@@ -1258,6 +1266,8 @@ namespace Pridabex.Windows.ViewModel
             // for a missing TiempoMedio, so the totals match a fresh sum.
             this.TiempoServicios = this.TiempoServicios - (servicio.TiempoMedio.HasValue ? servicio.TiempoMedio.Value.TimeOfDay : new TimeSpan(0, 5, 0));
             this.TiempoTransicion = this.TiempoTransicion - (!servicio.TiempoTransicion.HasValue ? new TimeSpan(0, 0, 0) : servicio.TiempoTransicion.Value.TimeOfDay);
+            this._durationServices = this._serviciosAdded.Count == 0 ? Const.DefaultTimeService : this.TiempoTotalServAdded;
+            this.EndTime = this._startTime.Add(this._durationServices);
         }
 
         public ICommand MoveServiceUpCommand
@@ -1463,8 +1473,10 @@ namespace Pridabex.Windows.ViewModel
                         // Reached only when the add returned without throwing.
                         NotificationHoyCache.InvalidateCitasHoy();
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        MessageBoxPridaBex.Show(ex.Message, "Pridabex", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                        return;
                     }
                     // True tells the view to close the dialog.
                     this.IsDialogClose = new bool?(true);
@@ -1593,20 +1605,24 @@ namespace Pridabex.Windows.ViewModel
         }
 
         /// <summary>
-        /// The full service list loads on a pool thread after a 500 ms wait. The list is filled off
-        /// the UI thread and only the view refresh is dispatched.
+        /// The full service list loads on a pool thread after a 500 ms wait. The list is fetched
+        /// off the UI thread and filled on the dispatcher of the calling thread.
         /// </summary>
         private void SearchServices()
         {
+            Dispatcher dispatcher = Dispatcher.CurrentDispatcher;
             ThreadPool.QueueUserWorkItem((WaitCallback)(o =>
             {
                 Thread.Sleep(500);
                 List<ServicioFotoSearchResult> results = this.DoServiceSearch(string.Empty).Results;
-                this._servicios.Clear();
-                results.ForEach((Action<ServicioFotoSearchResult>)(item => this._servicios.Add(item)));
-                if (this._serviciosView == null)
-                    return;
-                this._serviciosView.Dispatch(() => this._serviciosView.Refresh());
+                dispatcher.Invoke((Action)(() =>
+                {
+                    this._servicios.Clear();
+                    results.ForEach((Action<ServicioFotoSearchResult>)(item => this._servicios.Add(item)));
+                    if (this._serviciosView == null)
+                        return;
+                    this._serviciosView.Refresh();
+                }));
             }));
         }
 
