@@ -295,6 +295,11 @@ namespace Pridabex.Windows.ViewModel
                 Page = CurrentPage
             };            
 
+            if (_currentSearch != null)
+            {
+                _currentSearch.Dispose();
+            }
+
             IsSearching = true;
 
             try
