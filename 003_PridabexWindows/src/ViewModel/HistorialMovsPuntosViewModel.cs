@@ -76,6 +76,8 @@ namespace Pridabex.Windows.ViewModel
 
             ThreadPool.QueueUserWorkItem((o) =>
             {
+              try
+              {
                 var clienteKey = new ClienteRowKey
                 {
                     ClienteID = guidID
@@ -92,7 +94,7 @@ namespace Pridabex.Windows.ViewModel
                     (Security.Current != null && Security.Current.PerfilSeguridadID == 1));
 
                 // The first load hands the list to the view. Later loads refill the same list in
-                // place, so the existing view keeps its source. It then needs a Refresh,
+                // place, so the existing view keeps its source. The refill and its Refresh are
                 // dispatched because this runs off the UI thread.
                 if (_clientePuntos == null)
                 {
@@ -101,17 +103,24 @@ namespace Pridabex.Windows.ViewModel
                 }
                 else
                 {
-                    _clientePuntos.Clear();
-                    _clientePuntos.AddRange(clientLastPuntos);
-                    if (_clientePuntosView != null)
+                    Application.Current.Dispatcher.Invoke(new Action(() =>
                     {
-                        _clientePuntosView.Dispatch(() =>
-                            _clientePuntosView.Refresh());
-                    }
+                        _clientePuntos.Clear();
+                        _clientePuntos.AddRange(clientLastPuntos);
+                        if (_clientePuntosView != null)
+                        {
+                            _clientePuntosView.Refresh();
+                        }
+                    }));
                 }           
                 
                 OnPropertyChanged("Puntos");
                 OnPropertyChanged("PuntosResetCanExecute");
+              }
+              catch (Exception)
+              {
+                  // A failed load keeps the previous data and leaves reset hidden.
+              }
             });
         }
 
