@@ -265,8 +265,8 @@ namespace Pridabex.Windows.ViewModel
                     {
                         // For employees, the ticket is searched for within one day either side of
                         // the movement. It is matched by the code left in Concepto after its
-                        // "Ticket Nº " prefix is removed. A match is loaded for display only, and
-                        // _currentTicket stays null.
+                        // "Ticket Nº " prefix is removed. A match is loaded into _currentTicket so
+                        // that printing reproduces the ticket shown.
                         var listTickets = Service.VentaHistory.GetTickets(null, null, ((((EmpleadoSaldoHistory)this.HistorialMovsSaldoView.CurrentItem)).FechaHora).AddDays(-1), ((((EmpleadoSaldoHistory)this.HistorialMovsSaldoView.CurrentItem)).FechaHora).AddDays(1));
                         foreach (var ticket in listTickets)
                         {
@@ -280,7 +280,8 @@ namespace Pridabex.Windows.ViewModel
 
                     if (trk.TicketID != 0)
                     {
-                        var ticketItem = new Source.TicketItem(Service.Venta.GetTicket(trk), null);
+                        _currentTicket = Service.Venta.GetTicket(trk);
+                        var ticketItem = new Source.TicketItem(_currentTicket, null);
 
                         this._document = _imprimirFlow.Ticket(ticketItem);
                     }
