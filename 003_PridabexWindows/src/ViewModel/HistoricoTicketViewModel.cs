@@ -545,6 +545,8 @@ namespace Pridabex.Windows.ViewModel
         {
             IsLoading = true;
 
+            System.Windows.Threading.Dispatcher uiDispatcher = System.Windows.Threading.Dispatcher.CurrentDispatcher;
+
             ThreadPool.QueueUserWorkItem(o =>
                        {
                            if (_hist == null)
@@ -554,23 +556,23 @@ namespace Pridabex.Windows.ViewModel
 
                            List<TicketRow> tmp = Service.VentaHistory.GetTickets(null, null, _hist.FechaInicio, _hist.FechaCierre);
 
-                           _tickets.Clear();
-                           _fullTickets.Clear();
-                           _tickets.AddRange(tmp);
-
-                           // If the view has not been created yet it will later wrap the same,
-                           // already filled _tickets list.
-                           if (_ticketsView != null)
+                           // The lists and the view belong to the UI thread, so they are changed
+                           // and refreshed there. MoveCurrentToFirst fires CurrentChanged, which
+                           // shows the first ticket.
+                           uiDispatcher.Invoke(new Action(() =>
                            {
-                               // The view belongs to the UI thread, so Refresh must be marshalled
-                               // there. MoveCurrentToFirst fires CurrentChanged, which shows the
-                               // first ticket.
-                               _ticketsView.Dispatcher.Invoke(new Action(() =>
+                               _tickets.Clear();
+                               _fullTickets.Clear();
+                               _tickets.AddRange(tmp);
+
+                               // If the view has not been created yet it will later wrap the same,
+                               // already filled _tickets list.
+                               if (_ticketsView != null)
                                {
                                    _ticketsView.Refresh();
                                    _ticketsView.MoveCurrentToFirst();
-                               }));
-                           }
+                               }
+                           }));
 
                            IsLoading = false;
                        });
