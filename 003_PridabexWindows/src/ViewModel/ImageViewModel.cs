@@ -70,6 +70,7 @@ namespace Pridabex.Windows.ViewModel
             {
                 _internalVisualState = value;
                 OnPropertyChanged("VisualState");
+                OnPropertyChanged("LoadingVisibility");
             }
         }
 
@@ -107,7 +108,7 @@ namespace Pridabex.Windows.ViewModel
                 .Subscribe(
                     SetImage,
                     (Exception ex) => { InternalVisualState = ImageViewModelState.Errored; },
-                    () => { InternalVisualState = ImageViewModelState.Cancelled; });
+                    () => { if (InternalVisualState == ImageViewModelState.Loading) { InternalVisualState = ImageViewModelState.Cancelled; } });
         }
 
         /// <summary>
@@ -118,8 +119,8 @@ namespace Pridabex.Windows.ViewModel
         /// <param name="image">Stream of the image to show, unmodified from flickr.</param>
         private void SetImage(System.IO.Stream image)
         {
-            // LoadingVisibility is notified only here. Changes to Errored or Cancelled do not
-            // refresh it.
+            // LoadingVisibility is notified here and by the InternalVisualState setter, so changes
+            // to Errored or Cancelled also refresh it.
             InternalVisualState = ImageViewModelState.Loaded;
             OnPropertyChanged("LoadingVisibility");
 
