@@ -535,7 +535,7 @@ namespace Pridabex.Windows.ViewModel
                 {
                     var pendiente = Math.Round(this._puntosDisponibles / this._factorConvPuntos, 2, MidpointRounding.ToEven);
                     this._puntos = Convert.ToDecimal(pendiente);
-                    this._puntosDisponibles -= pendiente;
+                    this._puntosDisponibles -= pendiente * this._factorConvPuntos;
                 }
                 else
                 {
