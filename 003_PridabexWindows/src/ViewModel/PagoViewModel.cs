@@ -753,7 +753,7 @@ namespace Pridabex.Windows.ViewModel
                 {
                     double pagoPunto = Math.Round(_puntosDisponibles/_factorConvPuntos, 2, MidpointRounding.ToEven);
                     _puntos = Convert.ToDecimal(pagoPunto);
-                    _puntosDisponibles -= pagoPunto;
+                    _puntosDisponibles -= pagoPunto * _factorConvPuntos;
                 }
                 else
                 {
@@ -866,6 +866,7 @@ namespace Pridabex.Windows.ViewModel
                 catch
                 {
                     MessageBoxPridaBex.Show(TextResources.ErrorPagoNoCompleto, "Pridabex", Forms.MessageBoxButtons.OK, Forms.MessageBoxIcon.Error);
+                    return;
                 }
             }
             else
