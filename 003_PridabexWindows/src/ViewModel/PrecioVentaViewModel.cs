@@ -150,12 +150,12 @@ namespace Pridabex.Windows.ViewModel
         }
 
         /// <summary>
-        /// The product is checked before the service here. With no amount, the dialog stays open
+        /// The product is used only when no service is given. With no amount, the dialog stays open
         /// and no message is shown. With neither row, it simply closes.
         /// </summary>
         private void CloseCommandExecute()
         {
-            if (_producto != null)
+            if (_producto != null && _servicio == null)
             {
                 if (Importe != null)
                 {
