@@ -55,6 +55,7 @@ namespace Pridabex.Windows.ViewModel
 
         private bool _isLoading;
         private bool _isReport;
+        private bool _recargar;
         #endregion
 
         #region Constructors
@@ -148,9 +149,13 @@ namespace Pridabex.Windows.ViewModel
             (_nextCommand as DelegateCommand)?.RaiseCanExecuteChanged();
 
             // CancelAsync only requests cancellation, and IsBusy stays true until DoWork returns.
-            // A new run therefore starts only when no worker was running at that moment.
+            // A new run starts here only when no worker was running at that moment; otherwise the
+            // completed handler starts it.
             if (_bckwrkLoadReport.IsBusy)
+            {
+                _recargar = true;
                 _bckwrkLoadReport.CancelAsync();
+            }
 
             if (!_bckwrkLoadReport.IsBusy)
                 _bckwrkLoadReport.RunWorkerAsync();
@@ -193,6 +198,7 @@ namespace Pridabex.Windows.ViewModel
             var stream = new MemoryStream();
             var source = new TextRange(document.ContentStart, document.ContentEnd);
             source.Save(stream, DataFormats.Xaml);
+            stream.Position = 0;
 
             var documentCopy = new FlowDocument();
             var dest = new TextRange(documentCopy.ContentStart, documentCopy.ContentEnd);
@@ -258,17 +264,30 @@ namespace Pridabex.Windows.ViewModel
 
             LoadReportResumenCajaXml(_firstDay, _lastDay, ref _docXml);
 
+            if (_bckwrkLoadReport.CancellationPending)
+            {
+                e.Cancel = true;
+                return;
+            }
+
             docXslt.InnerXml = Plantillas.Prevision;
 
             e.Result = docXslt;
         }
 
         /// <summary>
-        /// On error or cancellation the loading state is cleared, but the previous Document stays
-        /// as it was.
+        /// On error the loading state is cleared, the error is shown and the previous Document is
+        /// removed. A run cancelled by a newer request starts that request.
         /// </summary>
         private void BckwrkLoadReportRunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (_recargar)
+            {
+                _recargar = false;
+                CargarReporte();
+                return;
+            }
+
             _isLoading = false;
             OnPropertyChanged("LoadingVisibility");
 
@@ -276,7 +295,15 @@ namespace Pridabex.Windows.ViewModel
             OnPropertyChanged("ReportVisibility");
 
             if (e.Error != null || e.Cancelled)
+            {
+                if (e.Error != null)
+                {
+                    Document = null;
+                    MessageBoxPridaBex.Show(e.Error.Message, "Pridabex", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+                }
+                OnPropertyChanged("PrintVisibility");
                 return;
+            }
 
             var docXslt = e.Result as XmlDocument;
 
@@ -789,9 +816,9 @@ namespace Pridabex.Windows.ViewModel
                     // match the same month in other years.
                     return _firstDay.Month.Equals(DateTime.Today.Month) == false || _firstDay.Year.Equals(DateTime.Today.Year) == false;
                 case TypeView.Trimestre:
-                    return (! (_firstDay.Month.Equals(DateTime.Today.AddMonths(-2).Month) || _firstDay.Month.Equals(DateTime.Today.AddMonths(-1).Month) || _firstDay.Month.Equals(DateTime.Today.Month)) || _firstDay.Year.Equals(DateTime.Today.AddMonths(-3).Year) == false) && _firstDay.Month.Equals(DateTime.Today.AddMonths(-1).Year) == false && _firstDay.Month.Equals(DateTime.Today.Year) == false;
+                    return DateTime.Today < _firstDay.Date || DateTime.Today > _lastDay;
                 case TypeView.Year:
-                    return _firstDay.Year.Equals(DateTime.Today.AddMonths(-11).Year) == false;
+                    return _firstDay.Year.Equals(DateTime.Today.Year) == false;
                 default:
                     return false;
             }
