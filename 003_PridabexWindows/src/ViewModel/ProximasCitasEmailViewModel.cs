@@ -252,6 +252,7 @@ namespace Pridabex.Windows.ViewModel
         {
             cancellationTokenSource = new CancellationTokenSource();
             CancellationToken cancellationToken = cancellationTokenSource.Token;
+            NumberSent = 0;
             // This is a deferred query, so Count, Any and the send loop each evaluate it again
             // against the current IsSeleccionado flags. A selection changed while sending changes
             // which items the loop visits.
@@ -353,7 +354,11 @@ namespace Pridabex.Windows.ViewModel
                     }
                     finally
                     {
-                        IsSending = false;
+                        // A cancelled send was already marked idle by Stop; a newer send may own the flag now.
+                        if (!cancellationToken.IsCancellationRequested)
+                        {
+                            IsSending = false;
+                        }
                     }
                 },cancellationToken);
                 return;
