@@ -94,12 +94,11 @@ namespace Pridabex.Windows.ViewModel
             _mes = false;
             _agno = true;
 
-            // The year span is 366 days when the year containing the last 29 February before the
-            // range's start is leap. From March on that is the current year; in January and
-            // February it is the previous year.
+            // The year span is 366 days when the range contains a 29 February. From March on
+            // that falls in the next year; in January and February it falls in the current year.
             _cantDias = (DateTime.Today.Month > 2) ? 
-                (DateTime.IsLeapYear(DateTime.Today.Year) ? 366 : 365) : 
-                (DateTime.IsLeapYear((DateTime.Today.Year - 1)) ? 366 : 365);
+                (DateTime.IsLeapYear(DateTime.Today.Year + 1) ? 366 : 365) : 
+                (DateTime.IsLeapYear(DateTime.Today.Year) ? 366 : 365);
 
             _clienteID = clienteID;
 
@@ -190,8 +189,8 @@ namespace Pridabex.Windows.ViewModel
             IsCheckedSemana = false;
             IsCheckedMes = false;
             _cantDias = (DateTime.Today.Month > 2) ?
-                (DateTime.IsLeapYear(DateTime.Today.Year) ? 366 : 365) :
-                (DateTime.IsLeapYear((DateTime.Today.Year - 1)) ? 366 : 365);
+                (DateTime.IsLeapYear(DateTime.Today.Year + 1) ? 366 : 365) :
+                (DateTime.IsLeapYear(DateTime.Today.Year) ? 366 : 365);
             CheckResult(_clienteID);
         }
         
