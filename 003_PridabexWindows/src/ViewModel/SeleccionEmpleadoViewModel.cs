@@ -111,8 +111,8 @@ namespace Pridabex.Windows.ViewModel
                 if (_empleadosView == null)
                 {
                     // The view is built once, on first read. ToList takes a snapshot of the active
-                    // employees, so later changes to the cache do not reach it.
-                    var col = Cache.EmpleadoCache.EmpleadosActivos.ToList();
+                    // employees chosen in the constructor, so later changes to the cache do not reach it.
+                    var col = _empleados.ToList();
                     _empleadosView = new CollectionView(col);
 
                     // Si se facilita un Empleado por defecto, selecciónalo inicialmente en el CollectionView.
