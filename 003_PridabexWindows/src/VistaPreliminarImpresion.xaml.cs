@@ -86,7 +86,9 @@ namespace Pridabex.Windows
                 }
                 while (tryAgain) ;
             }
-            catch (System.Exception){                
+            catch (System.Exception ex){
+                ShowSendMsgError(ex.Message, System.Windows.Forms.MessageBoxIcon.Error);
+                return;
             }
             // This is reached after a cancel as well as after printing, so the window closes with
             // true in both cases.
