@@ -113,7 +113,7 @@ namespace Pridabex.Windows
                             if (cbMail.IsChecked == true) EnviarMail(_cuerpo,txtDestinatario.Text);
                             // Closes the dialog as soon as the mail work has started; sending goes
                             // on in the background after the window closes.
-                            DialogResult = true;
+                            if (DialogResult == null) DialogResult = true;
                         }
                         else
                         {
@@ -164,7 +164,13 @@ namespace Pridabex.Windows
 
         private void txtDestinatario_TextChanged(object sender, TextChangedEventArgs e)
         {
-            txtDestinatario.Text = txtDestinatario.Text.ToUpper();
+            int caret = txtDestinatario.CaretIndex;
+            string upper = txtDestinatario.Text.ToUpper();
+            if (upper != txtDestinatario.Text)
+            {
+                txtDestinatario.Text = upper;
+                txtDestinatario.CaretIndex = caret;
+            }
             // Mail can only be chosen once more than 8 characters are typed and a user mail
             // account is set.
             cbMail.IsEnabled = txtDestinatario.Text.Length > 8 && !string.IsNullOrEmpty(Parameters.Default.UserMail.Trim());
@@ -191,23 +197,28 @@ namespace Pridabex.Windows
                     }
                     else
                     {
-                        MessageBoxPridaBex.Show("No tiene configurada la cuenta de correo electrónico.", "Pridabex", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Asterisk);
-                        back.CancelAsync();
+                        e.Cancel = true;
                     }
                 }
                 catch (Exception ex)
                 {
                     Logger.Instance.Error(ex, "VistaPreliminarMail->EnviarMail");
-                    MessageBoxPridaBex.Show("Ha ocurrido un error al enviar el Correo", "Pridabex", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
+                    throw;
                 }
             };
 
-            // Runs on the UI thread that started the worker.
+            // Runs on the UI thread that started the worker, so the messages are shown here: a
+            // window cannot be created on the worker thread.
             back.RunWorkerCompleted += delegate(object sender, RunWorkerCompletedEventArgs e)
             {
-                MessageBoxPridaBex.Show(
-                       "Se han enviado el mensaje correctamente",
-                       "Pridabex", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Asterisk);
+                if (e.Cancelled)
+                    MessageBoxPridaBex.Show("No tiene configurada la cuenta de correo electrónico.", "Pridabex", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Asterisk);
+                else if (e.Error != null)
+                    MessageBoxPridaBex.Show("Ha ocurrido un error al enviar el Correo", "Pridabex", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
+                else
+                    MessageBoxPridaBex.Show(
+                           "Se han enviado el mensaje correctamente",
+                           "Pridabex", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Asterisk);
             };
 
             back.RunWorkerAsync();
