@@ -374,7 +374,9 @@ namespace Pridabex.Windows
                                 "ClaseID", row.ClaseID);
                 
                 // Keeps the cached subfamily name in step with what was just saved.
-                CatalogoCache.GetClaseById(row.ClaseID).Nombre = row.Nombre;
+                var cla = CatalogoCache.GetClaseById(row.ClaseID);
+                if (cla != null)
+                    cla.Nombre = row.Nombre;
                 _claseName = row.Nombre;
             }
         }
@@ -394,6 +396,8 @@ namespace Pridabex.Windows
                 {
                     case ElementTypeSelected.Categoria:
                         var row = lstCategoria.SelectedItem as CategoriaRow;
+                        if (row == null)
+                            break;
                         Service.Common.Update("Categoria",
                                         "Foto",
                                         imageConverter.ConvertBack(foto.Image, null, null , CultureInfo.CurrentCulture),
@@ -402,6 +406,8 @@ namespace Pridabex.Windows
                         break;
                     case ElementTypeSelected.Clase:
                         var r = lstClase.SelectedItem as ClaseRow;
+                        if (r == null)
+                            break;
                         Service.Common.Update("Clase",
                                         "Foto",
                                         imageConverter.ConvertBack(foto.Image, null, null , CultureInfo.CurrentCulture),
