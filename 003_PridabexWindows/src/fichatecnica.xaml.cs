@@ -114,7 +114,9 @@ namespace Pridabex.Windows
                 return;
             if (txt.Text != _FichaName)
             {
-                var row = lstFichas.SelectedItem as FichaTecnicoConceptoRow;
+                var row = txt.DataContext as FichaTecnicoConceptoRow;
+                if (row == null)
+                    return;
                 Service.Common.Update("FichaTecnicoConcepto",
                                 "Nombre",
                                 row.Nombre,
