@@ -133,19 +133,19 @@ namespace Pridabex.Windows
             cmbImpresoraGeneral.ItemsSource = _impresoras;
             // A stored printer that is no longer installed is replaced in Parameters during load
             // by the fallback, which is null when there are no printers.
-            if (!cmbImpresoraGeneral.Items.Contains(Parameters.Default.ImpresoraGeneral))
+            if (_impresoras != null && !cmbImpresoraGeneral.Items.Contains(Parameters.Default.ImpresoraGeneral))
                 Parameters.Default.ImpresoraGeneral = impdefecto;
             cmbImpresoraGeneral.SelectedItem = !string.IsNullOrEmpty(Parameters.Default.ImpresoraGeneral)
                 ? Parameters.Default.ImpresoraGeneral
                 : impdefecto;
             cmbImpresoraTickets.ItemsSource = _impresoras;
-            if (!cmbImpresoraTickets.Items.Contains(Parameters.Default.ImpresoraTickets))
+            if (_impresoras != null && !cmbImpresoraTickets.Items.Contains(Parameters.Default.ImpresoraTickets))
                 Parameters.Default.ImpresoraTickets = impdefecto;
             cmbImpresoraTickets.SelectedItem = !string.IsNullOrEmpty(Parameters.Default.ImpresoraTickets)
                 ? Parameters.Default.ImpresoraTickets
                 : impdefecto;
             cmbTecnica.ItemsSource = _impresoras;
-            if (!cmbTecnica.Items.Contains(Parameters.Default.ImpresoraTecnica))
+            if (_impresoras != null && !cmbTecnica.Items.Contains(Parameters.Default.ImpresoraTecnica))
                 Parameters.Default.ImpresoraTecnica = impdefecto;
             cmbTecnica.SelectedItem = !string.IsNullOrEmpty(Parameters.Default.ImpresoraTecnica)
                 ? Parameters.Default.ImpresoraTecnica
@@ -446,7 +446,7 @@ namespace Pridabex.Windows
         private static void BckWorkerRunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             // Only a true result counts as success; any other result shows the path error.
-            if (e.Result is bool && (bool)e.Result)
+            if (e.Error == null && e.Result is bool && (bool)e.Result)
             {
                 MessageBox.Show(TextResources.InfoBackup, "Pridabex", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Asterisk);
             }
@@ -681,13 +681,14 @@ namespace Pridabex.Windows
                                 if (impuestoRow.PorcIVA == 0 && impuestoRow.Nombre.Contains("Exento"))
                                     idExcento = impuestoRow.ImpuestoID;
                             }
-                            // Products still pointing at the two surcharge rows are moved to rows
-                            // 1 and 2 before those rows are deleted below. Reversing this order
-                            // would delete rows that products still reference.
+                            // Products still pointing at the two surcharge rows and the exempt row
+                            // are moved to rows 1, 2 and 3 before those rows are deleted below.
+                            // Reversing this order would delete rows that products still reference.
                             Service.Catalogo.ActualizaImpuestoProducto(idIgrr, 1);
                             Service.Catalogo.ActualizaImpuestoProducto(idIgrp, 2);
+                            Service.Catalogo.ActualizaImpuestoProducto(idExcento, 3);
 
-                            Service.Catalogo.UpdateImpuesto(new ImpuestoRow { ImpuestoID = 1, Nombre = "IGIC 7%", PorcIVA = 6.5, PorcRE = 0 });
+                            Service.Catalogo.UpdateImpuesto(new ImpuestoRow { ImpuestoID = 1, Nombre = "IGIC 7%", PorcIVA = 7, PorcRE = 0 });
                             Service.Catalogo.UpdateImpuesto(new ImpuestoRow { ImpuestoID = 2, Nombre = "IGIC 3%", PorcIVA = 3, PorcRE = 0 });
                             Service.Catalogo.UpdateImpuesto(new ImpuestoRow { ImpuestoID = 3, Nombre = "IGIC 0%", PorcIVA = 0, PorcRE = 0 });
                             Service.Catalogo.DeleteImpuesto(new ImpuestoRowKey { ImpuestoID = idIgrr });
