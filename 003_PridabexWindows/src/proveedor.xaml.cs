@@ -217,12 +217,24 @@ public partial class Proveedor : UserControl
 
     /// <summary>
     /// Hides the list and its counters and shows the spinner, then adds every product in the
-    /// family. It refreshes and restores the controls on the UI thread only after the last insert.
+    /// family that is not linked yet. It refreshes and restores the controls on the UI thread
+    /// only after the last insert.
     /// </summary>
     private void AddProductosALista(Familias prodFamilias)
     {
+        Guid proveedorID = Guid.Empty;
+        List<long> yaEnlazados = null;
         Application.Current.Dispatcher.Invoke(() =>
         {
+            proveedorID = this._controller.Current.ProveedorID;
+            try
+            {
+                yaEnlazados = this.lvProductoProveedor.Items.Cast<ProveedorProductoItem>().Select(linea => (long)linea.ProductoID).ToList();
+            }
+            catch (Exception)
+            {
+                yaEnlazados = this.lvProductoProveedor.Items.Cast<ProveedorProducto>().Select(linea => (long)linea.ProductoID).ToList();
+            }
             this.lvProductoProveedor.Visibility = Visibility.Hidden;
             this.btnListDelete.Visibility = Visibility.Hidden;
             this.btnListDeleteSelection.Visibility = Visibility.Hidden;
@@ -238,12 +250,20 @@ public partial class Proveedor : UserControl
         // The same row object is refilled and sent for every product in the family.
         var producto = new ProveedorProductoRow();
         ProveedorProductoRowKey key;
-        foreach (ProductoSearchResult item in prodFamilias.ListOrderByCat)
+        try
         {
-            producto.ProductoID = item.ProductoID;
-            producto.ProveedorID = this._controller.Current.ProveedorID;
-            producto.Referencia = string.Empty;
-            Catalogo.AddProveedorProducto(producto, out key);
+            foreach (ProductoSearchResult item in prodFamilias.ListOrderByCat)
+            {
+                if (yaEnlazados.Contains(item.ProductoID)) continue;
+                producto.ProductoID = item.ProductoID;
+                producto.ProveedorID = proveedorID;
+                producto.Referencia = string.Empty;
+                Catalogo.AddProveedorProducto(producto, out key);
+            }
+        }
+        catch (Exception)
+        {
+            Application.Current.Dispatcher.Invoke(() => MessageBoxPridaBex.Show(TextResources.ErrorProductoAddProveedor, "Pridabex", MessageBoxButtons.OK, MessageBoxIcon.Warning));
         }
         Application.Current.Dispatcher.Invoke(() =>
         {
