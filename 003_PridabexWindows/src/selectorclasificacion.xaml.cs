@@ -28,7 +28,7 @@ namespace Pridabex.Windows
 
         private void VmClose(object sender, EventArgs e)
         {
-            var vm = DataContext as SelectorClasificacionViewModel;
+            var vm = sender as SelectorClasificacionViewModel;
             // Unsubscribe first so a later Close does not set DialogResult on an already closed
             // window.
             if (vm != null) vm.Close -= this.VmClose;
