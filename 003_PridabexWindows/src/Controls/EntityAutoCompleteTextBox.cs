@@ -48,7 +48,7 @@ namespace Pridabex.Windows.Controls
             if ((bool)args.NewValue==false)
             {
                 var item = d as EntityAutoCompleteTextBox;
-                if (item!=null)
+                if (item!=null && item._textbox != null)
                     item._textbox.Text = string.Empty;
             }
         }
@@ -99,7 +99,7 @@ namespace Pridabex.Windows.Controls
                     backingList);
             }
 
-            if (args.NewValue == null)
+            if (args.NewValue == null && (d as EntityAutoCompleteTextBox)._textbox != null)
                 (d as EntityAutoCompleteTextBox)._textbox.Text = string.Empty;
 
             (d as EntityAutoCompleteTextBox).OnSelectedItemChanged(eventArgs);
@@ -187,8 +187,7 @@ namespace Pridabex.Windows.Controls
 
             // Typing while a suggestion is selected is ignored. Any other change clears the old
             // suggestions at once. A search runs only when the trimmed text has at least 3
-            // characters, typing has paused for 400 ms, and the text differs from the last text
-            // searched.
+            // characters and typing has paused for 400 ms.
             _observableCustomer = Observable.FromEventPattern<TextChangedEventArgs>(_textbox, "TextChanged")
                                     .Where(e => this._textbox.SelectedItem == null)
                                     .Select(e => _textbox.Text)
@@ -199,13 +198,12 @@ namespace Pridabex.Windows.Controls
                                         })
                                     .Where(t => t.Trim().Length > 2)
                                     .Throttle(TimeSpan.FromMilliseconds(400))
-                                    .DistinctUntilChanged()
-
                                     .Subscribe(
                                         this.DoSearch,
                                         ex => { }
                                         );
 
+            _textbox.SelectedItemChanged -= _textbox_SelectedItemChanged;
             _textbox.SelectedItemChanged += _textbox_SelectedItemChanged;
         }
         
@@ -215,6 +213,7 @@ namespace Pridabex.Windows.Controls
         /// </summary>
         private void DoSearch(string term)
         {
+            var results = new List<object>();
             switch (Mode)
             {
                 case EntityAutoCompleteTextBoxMode.Cliente:
@@ -223,17 +222,18 @@ namespace Pridabex.Windows.Controls
                     foreach (var eachItem in Service.Venta.SearchCliente(term, 10))
                     {
                         if (!Source.Base.Const.IsClienteVarios(eachItem.ClienteID))
-                            _items.Add(eachItem);
+                            results.Add(eachItem);
                     }
                     break;
                 case EntityAutoCompleteTextBoxMode.Servicio:
                     foreach (var eachItem in Service.Catalogo.SearchServicio(null, term, string.Empty, string.Empty, string.Empty, null, null))
-                        _items.Add(eachItem);
+                        results.Add(eachItem);
                     break;
             }
 
             _textbox.Dispatcher.BeginInvoke(new Action(() =>
                         {
+                            _items = results;
                             _textbox.ItemsSource = System.Windows.Data.CollectionViewSource.GetDefaultView(_items); ;
                         }));
         }
