@@ -343,7 +343,7 @@ namespace Pridabex.Windows
                 return;
             if (txt.Text != _categoriaName)
             {
-                var row = lstCategoria.SelectedItem as CategoriaRow;
+                var row = txt.DataContext as CategoriaRow;
                 Service.Common.Update("Categoria",
                                 "Nombre",
                                 row.Nombre,
@@ -367,7 +367,7 @@ namespace Pridabex.Windows
                 return;
             if (txt.Text != _claseName)
             {
-                var row = lstClase.SelectedItem as ClaseRow;
+                var row = txt.DataContext as ClaseRow;
                 Service.Common.Update("Clase",
                                 "Nombre",
                                 row.Nombre,
