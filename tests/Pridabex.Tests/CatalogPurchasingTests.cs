@@ -122,6 +122,27 @@ namespace Pridabex.Tests
         }
 
         [Fact]
+        public void AnOrderWhoseLinesWereAllRemovedTakesTheNextLineItself()
+        {
+            using (new TestDatabase())
+            {
+                var producto = Producto("LACA", 5);
+                ProveedorRowKey proveedor;
+                new CompraService().AddProveedor(new ProveedorRow { Nombre = "DISTRIBUCIONES" }, out proveedor);
+
+                // PedidoItem: a line added, removed, and another added to the same order.
+                var pedido = new Pridabex.Windows.Source.PedidoItem(proveedor);
+                pedido.AddLinea(producto, 3);
+                var pedidoID = pedido.PedidoID;
+                pedido.RemoveLinea(pedido.Lineas.Single().PedidoProveedorLineaID);
+                pedido.AddLinea(producto, 2);
+
+                Assert.Equal(pedidoID, pedido.PedidoID);
+                Assert.Equal(2, new CompraService().GetPedidoProveedor(new PedidoProveedorRowKey { PedidoProveedorID = pedidoID }).Lineas.Single().Cantidad);
+            }
+        }
+
+        [Fact]
         public void AQuoteBecomesAnOpenTicketWithItsLines()
         {
             using (new TestDatabase())
