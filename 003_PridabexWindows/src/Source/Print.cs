@@ -88,7 +88,7 @@ namespace Pridabex.Windows.Source
         private TicketItem _mVenta;
 
         /// <summary>
-        /// Sales for a multi-page job. Once set, every page takes its sale from here instead of
+        /// Sales for a multi-page job. While set, every page takes its sale from here instead of
         /// _mVenta.
         /// </summary>
         private List<TicketItem> _mVentaAll;
@@ -268,10 +268,12 @@ namespace Pridabex.Windows.Source
                     // The port opens with SerialPort defaults and is closed after each write.
                     // TextoAbrirCajon is written as it stands, without the comma parsing used
                     // above. Any exception here is ignored, and the opening is still recorded.
-                    SerialPort objPuerto = new SerialPort(Parameters.Default.ConexionCajon);
-                    objPuerto.Open();
-                    objPuerto.Write(Parameters.Default.TextoAbrirCajon);
-                    objPuerto.Close();
+                    using (SerialPort objPuerto = new SerialPort(Parameters.Default.ConexionCajon))
+                    {
+                        objPuerto.Open();
+                        objPuerto.Write(Parameters.Default.TextoAbrirCajon);
+                        objPuerto.Close();
+                    }
                 }
                 catch {}
             }
@@ -320,6 +322,7 @@ namespace Pridabex.Windows.Source
 
                 // indicamos que venta queremos imprimit
                 _mVenta = venta;
+                _mVentaAll = null;
 
                 // indicamos el tipo de ticket
                 _mTipo = tipo;
@@ -385,6 +388,7 @@ namespace Pridabex.Windows.Source
 
                 //indicamos que tipo de impresión
                 _mTipoImpresion = TipoImpresion.JustificantePagoCliente;
+                _mVentaAll = null;
 
                 // Total is the movement's Importe. The receipt shows it as the gap between the
                 // initial and final balance.
@@ -444,6 +448,7 @@ namespace Pridabex.Windows.Source
                 _mTipoImpresion = TipoImpresion.Factura;
 
                 _mFactura = factura;
+                _mVentaAll = null;
 
                 // realizar la operación de printeo
                 try
@@ -470,6 +475,7 @@ namespace Pridabex.Windows.Source
                 _mTipoImpresion = TipoImpresion.Presupuesto;
 
                 _mPresupuesto = presupuesto;
+                _mVentaAll = null;
 
                 // realizar la operación de printeo
                 try
@@ -490,7 +496,7 @@ namespace Pridabex.Windows.Source
         /// <param name="e">Argumentos del evento</param>
         private void MDocumentoPrintPage(object sender, PrintPageEventArgs e)
         {
-            // Once a list has been given, it takes precedence over _mVenta, and each page loads
+            // While a list is set, it takes precedence over _mVenta, and each page loads
             // the sale at the current index.
             if (_mVentaAll != null)
                 _mVenta = _mVentaAll[_mVentaAll_indexToPrint];
@@ -1016,7 +1022,7 @@ namespace Pridabex.Windows.Source
                     cuotaImponible = cuotaImponible + item.Importe;
 
                     // pasamos a la siguiente línea
-                    prepararLinea = prepararLinea + Convert.ToInt16(tamanho.Height) + 5;
+                    prepararLinea = prepararLinea + Convert.ToInt16(tamanhoLinea.Height) + 5;
                 }
 
                 // añadimos una linea de separación
@@ -1490,6 +1496,7 @@ namespace Pridabex.Windows.Source
                 rectangle = new Rectangle(5, prepararLinea, mySize.Width, mySize.Height);
                 e.Graphics.DrawString(Parameters.Default.TextoTicket, fuente, Brushes.Black, rectangle, sfND3);
             }
+            fuente.Dispose();
 
             #endregion
 
@@ -1678,6 +1685,7 @@ namespace Pridabex.Windows.Source
             rectangle = new Rectangle(5, y, mySize.Width, mySize.Height);
 
             e.Graphics.DrawString(text, fuente, Brushes.Black, rectangle, sfND);
+            fuente.Dispose();
         }
 
         /// <summary>
@@ -1947,6 +1955,7 @@ namespace Pridabex.Windows.Source
 
             area = new Rectangle(5, prepararLinea, _anchomaximopapel - 10, Convert.ToInt16(tamanhoespaciosubtotal.Height));
             e.Graphics.DrawString(Localization.TextResources.PRINT_FACT_PRECIOMONEDA, fuente, Brushes.Black, area, sfND);
+            fuente.Dispose();
         }
 
         /// <summary>
@@ -2306,7 +2315,7 @@ namespace Pridabex.Windows.Source
                     cuotaImponible = cuotaImponible + item.Importe;
 
                     // pasamos a la siguiente línea
-                    prepararLinea = prepararLinea + Convert.ToInt16(tamanho.Height) + 5;
+                    prepararLinea = prepararLinea + Convert.ToInt16(tamanhoLinea.Height) + 5;
                 }
 
                 // añadimos una linea de separación
@@ -2413,6 +2422,7 @@ namespace Pridabex.Windows.Source
             }
             area = new Rectangle(5, prepararLinea, mySize.Width, mywidth);
             e.Graphics.DrawString(Parameters.Default.TextoTicket, fuente, Brushes.Black, area, sfND2);
+            fuente.Dispose();
         }
 
 
