@@ -133,7 +133,7 @@ namespace ixsaNex.Pridabex.Biz
                 if (string.IsNullOrEmpty(data))
                     return data;
                 byte[] plain = ProtectedData.Unprotect(Convert.FromBase64String(data), new byte[8], DataProtectionScope.LocalMachine);
-                return Encoding.ASCII.GetString(plain);
+                return Encoding.UTF8.GetString(plain);
             }
             catch
             {
