@@ -61,5 +61,11 @@ namespace Pridabex.Tests
                 Assert.False(Security.IsEmpleadoLogged);
             }
         }
+
+        [Fact]
+        public void AStoredPasswordWithAccentsDecryptsToTheSameText()
+        {
+            Assert.Equal("Contraseña", Security.Decrypt(Security.Encrypt("Contraseña")));
+        }
     }
 }
