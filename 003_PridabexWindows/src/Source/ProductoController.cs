@@ -403,7 +403,7 @@ namespace Pridabex.Windows.Source
                 case HistoryTabTypeView.Fortnight:
                     // The fortnight boundary is day 16: days 1 to 15 form the first half, and day
                     // 16 to month end the second.
-                    if (this._fechaFinal.Day < 16)
+                    if (DateTime.Today.Day < 16)
                     {
                         this._fechaInicial = new DateTime(this._fechaInicial.Year, this._fechaFinal.Month, 16).AddSeconds(-1);
                         this._fechaFinal = new DateTime(this._fechaInicial.Year, this._fechaFinal.Month, 1);
@@ -751,7 +751,7 @@ namespace Pridabex.Windows.Source
                 informeItems.Add(new VentasInforme(TotalVentasDay(productoID, empleadoID, dateItem, dateItemFinal), string.Format(dayFormat, dateItem, dateItem), dateItem));
 
                 dateItem = dateItem.AddDays(1);
-                dateItemFinal = dateItem.AddDays(1);
+                dateItemFinal = dateItem.AddDays(1).AddMilliseconds(-1);
             }
 
             return informeItems;
@@ -1068,7 +1068,7 @@ namespace Pridabex.Windows.Source
                     // This compares the snapshot with the live fields. A newer RefreshHistorial
                     // may have changed the range while this worker was querying, and in that case
                     // the stale result is dropped so it cannot overwrite the newer one.
-                    if (refresHistTabData.FechaInicial == this._fechaInicial && refresHistTabData.FechaFinal == this._fechaFinal)
+                    if (refresHistTabData.FechaInicial == this._fechaInicial && refresHistTabData.FechaFinal == this._fechaFinal && this._current != null && refresHistTabData.EntityID.ProductoID == this._current.ProductoID)
                     {
                         this._historialProducto.radChart.Dispatch(r => r.ItemsSource = salesData);
                         // The buckets are built oldest first. Reversing puts the newest first for
@@ -1088,7 +1088,7 @@ namespace Pridabex.Windows.Source
                     this._stockDateRange = new ProductRefreshHistorialData() { EntityID = new ProductoRowKey { ProductoID = refresHistTabData.EntityID.ProductoID }, FechaInicial = refresHistTabData.FechaInicial, FechaFinal = refresHistTabData.FechaFinal };
 
                     List<VentasInforme> stockData;
-                    // Stock is charted only by month. In other views this returns here without
+                    // Stock is charted only by month. In other views this leaves the switch without
                     // touching the stock charts.
                     if (this._typeView == HistoryTabTypeView.Year || this._typeView == HistoryTabTypeView.Trimestre)
                     {
@@ -1096,7 +1096,7 @@ namespace Pridabex.Windows.Source
                     }
                     else
                     {
-                        return;
+                        break;
                     }
 
                     if (refresHistTabData.FechaInicial == this._fechaInicial && refresHistTabData.FechaFinal == this._fechaFinal)
@@ -1874,12 +1874,12 @@ namespace Pridabex.Windows.Source
                 }
                 else
                 {
-                    MessageBoxPridaBex.Show(string.Format("Ya existe un producto llamada {0} registrado.", prod.Nombre), "Pridabex", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    MessageBoxPridaBex.Show(string.Format("Ya existe un producto llamada {0} registrado.", prod != null ? prod.Nombre : this._current.Nombre), "Pridabex", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     this.Search();
                 }
 
                 var nombreBind1 = this._detailContent.txtNombre.GetBindingExpression(TextBox.TextProperty);
-                Validation.MarkInvalid(nombreBind1, new ValidationError(new ExceptionValidationRule(), nombreBind1, string.Format(TextResources.ErrorEditNombreProducto, prod.ProductoID), ex));
+                Validation.MarkInvalid(nombreBind1, new ValidationError(new ExceptionValidationRule(), nombreBind1, string.Format(TextResources.ErrorEditNombreProducto, prod?.ProductoID), ex));
                 this._detailContent.txtNombre.Clear();
             }
 
@@ -2423,14 +2423,14 @@ namespace Pridabex.Windows.Source
             #region Stock Validation
             if (control == this._detailContent.txtStockMax)
             {
-                // The minimum stock must not exceed the maximum. A refused minimum reloads the
+                // The minimum stock must not exceed the maximum. A refused value reloads the
                 // product to discard the edit.
                 if (this._current.StockMinimo > this._current.StockMaximo)
                 {
                     MessageBoxPridaBex.Show(TextResources.ErrorStockValues, "Pridabex", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     var nombreBind1 = this._detailContent.txtStockMax.GetBindingExpression(TextBox.TextProperty);
                     Validation.MarkInvalid(nombreBind1, new ValidationError(new ExceptionValidationRule(), nombreBind1, null, null));
-                    this._detailContent.txtStockMax.Value = this._current.StockMaximo.Value;
+                    this.RefreshCurrent(this._current.ProductoID);
                     return false;
                 }
             }
