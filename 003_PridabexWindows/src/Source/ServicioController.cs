@@ -284,7 +284,7 @@ namespace Pridabex.Windows.Source
 				case HistoryTabTypeView.Fortnight:
 					// Picks the fortnight that contains the reference date. Days before the 16th
 					// give 1–15, the rest give 16 to month end.
-					if (_fechaFinal.Day < 16)
+					if (DateTime.Today.Day < 16)
 					{
 						_fechaInicial = (new DateTime(_fechaInicial.Year, _fechaFinal.Month, 16)).AddSeconds(-1);
 						_fechaFinal = new DateTime(_fechaInicial.Year, _fechaFinal.Month, 1);
@@ -702,7 +702,7 @@ namespace Pridabex.Windows.Source
 						_fechaInicial = DateTime.Today;
 						_fechaFinal = DateTime.Today.AddMonths(-3);
 					}
-					if (_typeView == HistoryTabTypeView.Year)
+					else if (_typeView == HistoryTabTypeView.Year)
 					{
 						_fechaInicial = DateTime.Today;
 						_fechaFinal = DateTime.Today.AddMonths(-12);
@@ -1079,7 +1079,7 @@ namespace Pridabex.Windows.Source
 			{
 				result.Add(new VentasInforme(TotalVentasDay(servicioID, empleadoID, start, fin), string.Format(format, start, start), start));
 				start = start.AddDays(1);
-				fin = start.AddDays(1);
+				fin = start.AddDays(1).AddMilliseconds(-1);
 			}
 
 			return result;
@@ -1104,7 +1104,7 @@ namespace Pridabex.Windows.Source
 			while (start < final)
 			{
 
-				result.Add(new VentasInforme(TotalVentasMonth(servicioID, empleadoID, start, fin), string.Format(format, start, start), start));
+				result.Add(new VentasInforme(TotalCitasMonth(servicioID, empleadoID, start, fin), string.Format(format, start, start), start));
 				start = start.AddMonths(1);
 				fin = start.GetMonthStart();
 			}
@@ -1140,9 +1140,9 @@ namespace Pridabex.Windows.Source
 			var format = "{0:dd} {1:MMMM}";
 			while (start < final)
 			{
-				result.Add(new VentasInforme(TotalVentasDay(servicioID, empleadoID, start, fin), string.Format(format, start, start), start));
+				result.Add(new VentasInforme(TotalCitasDay(servicioID, empleadoID, start.Day, start, fin), string.Format(format, start, start), start));
 				start = start.AddDays(1);
-				fin = start.AddDays(1);
+				fin = start.AddDays(1).AddMilliseconds(-1);
 			}
 
 			return result;
