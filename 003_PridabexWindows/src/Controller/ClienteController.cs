@@ -822,7 +822,7 @@ namespace Pridabex.Windows.Controller
             {
                 case HistoryTabTypeView.Fortnight:
                     // Fortnights are days 1–15 and 16 to the end of the month.
-                    if (_fechaFinal.Day < 16)
+                    if (DateTime.Today.Day < 16)
                     {
                         // The first half ends one second before the 16th, at 23:59:59 on the 15th.
                         _fechaInicial = new DateTime(_fechaInicial.Year, _fechaFinal.Month, 16).AddSeconds(-1);
@@ -1652,7 +1652,7 @@ namespace Pridabex.Windows.Controller
                         _fechaFinal = DateTime.Today.AddMonths(-3);
                     }
 
-                    if (_typeView == HistoryTabTypeView.Year)
+                    else if (_typeView == HistoryTabTypeView.Year)
                     {
                         _fechaInicial = DateTime.Today;
                         _fechaFinal = DateTime.Today.AddMonths(-12);
