@@ -506,7 +506,7 @@ namespace Pridabex.Windows.Controller {
                 case HistoryTabTypeView.Fortnight:
                     // The first half runs from day 1 to day 15 23:59:59, the second from day 16 to
                     // the last second of the month. The year comes from today.
-                    if (_fechaFinal.Day < 16) {
+                    if (DateTime.Today.Day < 16) {
                         _fechaInicial = new DateTime(_fechaInicial.Year, _fechaFinal.Month, 16).AddSeconds(-1);
                         _fechaFinal = new DateTime(_fechaInicial.Year, _fechaFinal.Month, 1);
                     }
@@ -1216,7 +1216,7 @@ namespace Pridabex.Windows.Controller {
             while (fechaAux < fFin) {
                 salesData.Add(new VentasInforme(TotalVentasDay(empleadoID, fechaAux, fechaAux2, prod), String.Format(temp, fechaAux, fechaAux), fechaAux));
                 fechaAux = fechaAux.AddDays(1);
-                fechaAux2 = fechaAux.AddDays(1);
+                fechaAux2 = fechaAux.AddDays(1).AddMilliseconds(-1);
             }
             return salesData;
         }
