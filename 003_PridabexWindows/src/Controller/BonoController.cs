@@ -1257,7 +1257,7 @@ namespace Pridabex.Windows.Controller
                                 tempDateIni.ToString("dd") + " " + tempDateIni.ToString("MMMM", System.Globalization.CultureInfo.CurrentCulture),
                                 tempDateIni));
                 tempDateIni = tempDateIni.AddDays(1);
-                tempDateFin = tempDateIni.AddDays(1);
+                tempDateFin = tempDateIni.AddDays(1).AddMilliseconds(-1);
             }
             return SalesData;
         }
