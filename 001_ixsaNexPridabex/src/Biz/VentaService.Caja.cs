@@ -28,7 +28,7 @@ using System.Windows;
 
 namespace ixsaNex.Pridabex.Biz
 {
-    public partial class VentaService : ixsaNex.Pridabex.Biz.CommonService, IVenta
+    public partial class VentaService : CommonService, IVenta
     {
         #region GetCajaStats
 
