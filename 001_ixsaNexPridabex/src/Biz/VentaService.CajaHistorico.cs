@@ -424,16 +424,12 @@ namespace ixsaNex.Pridabex.Biz
 
         public List<ClienteServicioPendiente>  GetServiciosPendientesByCliente(Guid clienteID)
         {
-            List<ClienteServicioPendiente> result = SPs.GetServiciosPendientesByCliente(clienteID);
-
-            return result;
+            return SPs.GetServiciosPendientesByCliente(clienteID);
         }
 
         public List<ClienteServicioPendiente> GetAllServiciosPendientesByCliente(Guid clienteID)
         {
-            List<ClienteServicioPendiente> result = SPs.GetAllServiciosPendientesByCliente(clienteID);
-
-            return result;
+            return SPs.GetAllServiciosPendientesByCliente(clienteID);
         }
 
         /// <summary>
@@ -448,17 +444,13 @@ namespace ixsaNex.Pridabex.Biz
         public List<ClienteServicioPendiente> GetServiciosPendientesByBono(Guid clienteID, long bonoID)
         {
 
-            List<ClienteServicioPendiente> result = SPs.GetServiciosPendientesByBono(clienteID, bonoID);
-
-            return result;
+            return SPs.GetServiciosPendientesByBono(clienteID, bonoID);
         }
 
         public List<ClienteServicioPendiente> GetBonosPendientesByCliente(Guid clienteID)
         {
 
-            List<ClienteServicioPendiente> result = SPs.GetBonosPendientesByCliente(clienteID);
-
-            return result;
+            return SPs.GetBonosPendientesByCliente(clienteID);
         }
 
         /// <summary>
@@ -473,9 +465,7 @@ namespace ixsaNex.Pridabex.Biz
             {
                 clienteIDaux = clienteID;
             }
-            List<ClienteServicioPendiente> result = SPs.GetBonosGenericosPendientesByCliente(clienteIDaux);
-
-            return result;
+            return SPs.GetBonosGenericosPendientesByCliente(clienteIDaux);
         }
 
         /// <summary>
@@ -502,21 +492,17 @@ namespace ixsaNex.Pridabex.Biz
 
         public List<ClienteRow> GetClientesMorosos()
         {
-            List<ClienteRow> result = SPs.GetClientesMorosos();
-
-            return result;
+            return SPs.GetClientesMorosos();
         }
 
         public List<ClienteRow> GetClientesProcedencias(int idpro, DateTime fechaInicial, DateTime fechaFinal)
         {
-            List<ClienteRow> result = SPs.GetClientesProcedencias(idpro, fechaInicial, fechaFinal);
-            return result;
+            return SPs.GetClientesProcedencias(idpro, fechaInicial, fechaFinal);
         }
 
         public List<AgendaRow> GetClientesNoPresentado(DateTime fechaInicial, DateTime fechaFinal)
         {
-            List<AgendaRow> result = SPs.GetNoPresentado(fechaInicial, fechaFinal);
-            return result;
+            return SPs.GetNoPresentado(fechaInicial, fechaFinal);
         }
 
         /// <summary>

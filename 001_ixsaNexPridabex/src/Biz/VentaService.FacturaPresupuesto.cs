@@ -164,8 +164,7 @@ namespace ixsaNex.Pridabex.Biz
             {
                 fechaFinal = DateTime.Now;
             }
-            var facturas = SPs.SearchFactura(nombreCliente, nifCliente, facturaCode, fechaInicial, fechaFinal.Value);
-            return facturas;
+            return SPs.SearchFactura(nombreCliente, nifCliente, facturaCode, fechaInicial, fechaFinal.Value);
         }
 
         public DateTime GetLastDateFromFactura(int year)
@@ -317,8 +316,7 @@ namespace ixsaNex.Pridabex.Biz
 
         public List<PresupuestoSearchResult> SearchPresupuesto(Guid clienteID, string presupuestoCode, DateTime? fechaInicial, DateTime? fechaFinal)
         {
-            var list = SPs.SearchPresupuesto(clienteID, presupuestoCode, fechaInicial, fechaFinal);
-            return list;
+            return SPs.SearchPresupuesto(clienteID, presupuestoCode, fechaInicial, fechaFinal);
         }
 
         #endregion
