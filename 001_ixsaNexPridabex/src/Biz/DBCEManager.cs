@@ -32,9 +32,7 @@ namespace ixsaNex.Pridabex.Biz
 		{
 			get
 			{
-				string cs = string.Format("Data Source={0};Persist Security Info=False;", GetDbFilePath);
-
-				return cs;
+				return string.Format("Data Source={0};Persist Security Info=False;", GetDbFilePath);
 			}
 		}
 		
