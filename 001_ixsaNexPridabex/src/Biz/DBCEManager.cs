@@ -137,7 +137,7 @@ namespace ixsaNex.Pridabex.Biz
 
 			// The as cast yields null when the connection is missing or is not a SqlCeConnection,
 			// and that case ends in a DatabaseException.
-			DbConnection cnxSqlCompact = (DbConnection)CreateConnection() as SqlCeConnection;
+			DbConnection cnxSqlCompact = CreateConnection() as SqlCeConnection;
 
 			if (cnxSqlCompact == null)
 				throw new DatabaseException("No ha sido posible la conexión con la BBDD");
