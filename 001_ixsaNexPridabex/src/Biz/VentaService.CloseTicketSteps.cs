@@ -96,20 +96,20 @@ namespace ixsaNex.Pridabex.Biz
 		{
 			// Payments of type 1 are taken from the customer balance, and the movement records the
 			// positive amount paid.
-			decimal payPoints = ticket.Pagos.Where(tp => tp.PagoTipoID == 1).Sum(tp => tp.Importe);
+			decimal payBalance = ticket.Pagos.Where(tp => tp.PagoTipoID == 1).Sum(tp => tp.Importe);
 
 			// adjust client balance
-			if (payPoints != 0)
+			if (payBalance != 0)
 			{
 				var cs = new ClienteSaldoMovimientoRow();
 				cs.ClienteID     = ticket.ClienteID;
 				cs.FechaHora     = DateTime.Now;
-				cs.Importe       = payPoints;
+				cs.Importe       = payBalance;
 				cs.Concepto      = string.Format("Ticket Nº {0}", ticket.TicketCode);
 				cs.TicketID      = ticket.TicketID;
 
 				// Realizamos los ajustes necesarios en el cliente
-				Update("Cliente", "saldo", ticket.Cliente.Saldo - payPoints, "clienteID", ticket.Cliente.ClienteID);
+				Update("Cliente", "saldo", ticket.Cliente.Saldo - payBalance, "clienteID", ticket.Cliente.ClienteID);
 				ticket.Cliente.Saldo -= cs.Importe;
 				ClienteSaldoMovimientoRowDAL.Insert(cs);
 			}
