@@ -583,7 +583,7 @@ namespace ixsaNex.Pridabex.Biz
 						ClienteSaldoMovimientoPagoRowDAL.Insert(pago);
 					}
 					// The points that paid come off the client, as for a ticket paid with points.
-					new VentaService().DescontarPuntosPagados(aux, pagos.Where(p => p.PagoTipoID == 6).Sum(p => p.Importe), null);
+					new VentaService().DescontarPuntosPagados(aux, pagos.Where(p => p.PagoTipoID == (int)EnumPago.PuntosFidelidad).Sum(p => p.Importe), null);
 				}
 
 				ts.Complete();

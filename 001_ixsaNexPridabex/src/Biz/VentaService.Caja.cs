@@ -119,7 +119,7 @@ namespace ixsaNex.Pridabex.Biz
             // count net of change: Importe 40 with Cambio 5 adds 35.
             List<ClienteSaldoMovimientoPagoRow> saldoMovimientosPagos = SPs.GetClienteSaldoMovimientoByFecha(fechaInicial, fechaFinal);
             decimal saldoEfectivo = saldoMovimientosPagos
-                .Where(saldoMovimientoPago => saldoMovimientoPago.PagoTipoID == 2)
+                .Where(saldoMovimientoPago => saldoMovimientoPago.PagoTipoID == (int)EnumPago.Efectivo)
                 .Sum(saldoMovimientoPago => saldoMovimientoPago.Importe - saldoMovimientoPago.Cambio);
             cajaInfo.TotalEntregaCuentaEfectivo = saldoEfectivo;
 
@@ -130,7 +130,7 @@ namespace ixsaNex.Pridabex.Biz
             // Card, invitation and points balance payments (types 4, 3 and 6) sum Importe without
             // subtracting change.
             decimal saldoTarjeta = saldoMovimientosPagos
-                .Where(saldoMovimientoPago => saldoMovimientoPago.PagoTipoID == 4)
+                .Where(saldoMovimientoPago => saldoMovimientoPago.PagoTipoID == (int)EnumPago.TarjetaDebito)
                 .Sum(saldoMovimientoPago => saldoMovimientoPago.Importe);
             cajaInfo.TotalEntregaCuentaTarjeta = saldoTarjeta;
 
@@ -139,7 +139,7 @@ namespace ixsaNex.Pridabex.Biz
             #region Saldo Invitaciones
 
             decimal saldoInvitaciones = saldoMovimientosPagos
-                .Where(saldoMovimientoPago => saldoMovimientoPago.PagoTipoID == 3)
+                .Where(saldoMovimientoPago => saldoMovimientoPago.PagoTipoID == (int)EnumPago.Invitacion)
                 .Sum(saldoMovimientoPago => saldoMovimientoPago.Importe);
             // TotalInvitaciones and TotalPuntos are assigned here and only added to later by the
             // history loop and the invitations-and-points query, so this region must run before
@@ -150,7 +150,7 @@ namespace ixsaNex.Pridabex.Biz
 
             #region Saldo Puntos
             decimal saldoPuntos = saldoMovimientosPagos
-                .Where(saldoMovimientoPago => saldoMovimientoPago.PagoTipoID == 6)
+                .Where(saldoMovimientoPago => saldoMovimientoPago.PagoTipoID == (int)EnumPago.PuntosFidelidad)
                 .Sum(saldoMovimientoPago => saldoMovimientoPago.Importe);
             cajaInfo.TotalPuntos = saldoPuntos;
 

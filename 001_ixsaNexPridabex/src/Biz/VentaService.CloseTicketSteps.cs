@@ -96,7 +96,7 @@ namespace ixsaNex.Pridabex.Biz
 		{
 			// Payments of type 1 are taken from the customer balance, and the movement records the
 			// positive amount paid.
-			decimal payBalance = ticket.Pagos.Where(tp => tp.PagoTipoID == 1).Sum(tp => tp.Importe);
+			decimal payBalance = ticket.Pagos.Where(tp => tp.PagoTipoID == (int)EnumPago.SaldoCliente).Sum(tp => tp.Importe);
 
 			// adjust client balance
 			if (payBalance != 0)
@@ -115,7 +115,7 @@ namespace ixsaNex.Pridabex.Biz
 			}
 
 			// Client point adjust
-			DescontarPuntosPagados(ticket.Cliente, ticket.Pagos.Where(tp => tp.PagoTipoID == 6).Sum(tp => tp.Importe), ticket);
+			DescontarPuntosPagados(ticket.Cliente, ticket.Pagos.Where(tp => tp.PagoTipoID == (int)EnumPago.PuntosFidelidad).Sum(tp => tp.Importe), ticket);
 
 			// Must run last, because it removes the type 6 payments that the sums above read.
 			CloseTicket_CheckPaymentWithDiscount(ticket);
@@ -169,7 +169,7 @@ namespace ixsaNex.Pridabex.Biz
 			List<TicketPagoRow> forRemove = new List<TicketPagoRow>();
 			foreach (var tp in ticket.Pagos)
 			{
-				if (tp.PagoTipoID == 6)
+				if (tp.PagoTipoID == (int)EnumPago.PuntosFidelidad)
 				{
 					pps += tp.Importe;
 					if (tp.TicketPagoID > 0)
@@ -181,7 +181,7 @@ namespace ixsaNex.Pridabex.Biz
 
 					forRemove.Add(tp);
 				}
-				else if (tp.PagoTipoID == 3)
+				else if (tp.PagoTipoID == (int)EnumPago.Invitacion)
 				{
 					ass += tp.Importe;
 					if (tp.TicketPagoID > 0)

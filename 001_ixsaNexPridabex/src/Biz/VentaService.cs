@@ -346,11 +346,11 @@ namespace ixsaNex.Pridabex.Biz
                     // below, and types 3 and 6 are also never updated or inserted as rows.
                     if (ticketRecibido.PagoPorPuntos != 0)
                     {
-                        pagosIni.Add(new TicketPagoRow { PagoTipoID = 6, Importe = ticketRecibido.PagoPorPuntos });
+                        pagosIni.Add(new TicketPagoRow { PagoTipoID = (int)ixsaNex.Pridabex.Data.Entities.PagoTipo.Puntos, Importe = ticketRecibido.PagoPorPuntos });
                     }
                     if (ticketRecibido.Invitacion != 0)
                     {
-                        pagosIni.Add(new TicketPagoRow { PagoTipoID = 3, Importe = ticketRecibido.Invitacion });
+                        pagosIni.Add(new TicketPagoRow { PagoTipoID = (int)ixsaNex.Pridabex.Data.Entities.PagoTipo.Invitacion, Importe = ticketRecibido.Invitacion });
                     }
 
                     // The ticket is recomputed only when the combined points and invitation amount
@@ -479,7 +479,7 @@ namespace ixsaNex.Pridabex.Biz
                         }
                         // Only types other than 3 and 6 are written back, and they keep the stored
                         // row's ID and ticket so the update hits the existing row.
-                        if (data.Old.PagoTipoID != 3 && data.Old.PagoTipoID != 6)
+                        if (data.Old.PagoTipoID != (int)ixsaNex.Pridabex.Data.Entities.PagoTipo.Invitacion && data.Old.PagoTipoID != (int)ixsaNex.Pridabex.Data.Entities.PagoTipo.Puntos)
                         {
                             data.New.TicketID = data.Old.TicketID;
                             data.New.TicketPagoID = data.Old.TicketPagoID;
@@ -521,7 +521,7 @@ namespace ixsaNex.Pridabex.Biz
                                 break;
                         }
 
-                        if (pago.PagoTipoID != 3 && pago.PagoTipoID != 6)
+                        if (pago.PagoTipoID != (int)ixsaNex.Pridabex.Data.Entities.PagoTipo.Invitacion && pago.PagoTipoID != (int)ixsaNex.Pridabex.Data.Entities.PagoTipo.Puntos)
                         {
                             TicketPagoRowDAL.Insert(pago);
                         }
