@@ -890,7 +890,7 @@ namespace ixsaNex.Pridabex.Biz
 			}
 			catch
 			{
-				Update("Empleado", "eliminado", 1, "empleadoID", empleadoKey.EmpleadoID);
+				Update("Empleado", "eliminado", (int)Utilities.TipoEliminado.DeleteBD, "empleadoID", empleadoKey.EmpleadoID);
 			}
 		}
 		#endregion

@@ -569,7 +569,7 @@ namespace ixsaNex.Pridabex.Biz
 			}
 			catch
 			{
-                this.Update("Proveedor", "eliminado", 1, "proveedorID", proveedorKey.ProveedorID);
+                this.Update("Proveedor", "eliminado", (int)Utilities.TipoEliminado.DeleteBD, "proveedorID", proveedorKey.ProveedorID);
 			}
 		}
 

@@ -482,7 +482,7 @@ namespace ixsaNex.Pridabex.Biz
             }
             catch
             {
-                this.Update("Cliente", "eliminado", 1, "clienteID", clienteKey.ClienteID);
+                this.Update("Cliente", "eliminado", (int)Utilities.TipoEliminado.DeleteBD, "clienteID", clienteKey.ClienteID);
             }
 
             // Runs after either path, so any customers recommended by this one lose that link
