@@ -96,7 +96,7 @@ namespace ixsaNex.Pridabex.Biz.AppServices.Marketing
                 CampaignRowDAL.Get(campaignKey, campaignReload);
                 // The campaign is re-read and only processed while its state is 3, so a state
                 // change made after the list was fetched is respected.
-                if (campaignReload.CampaignEstadoID == 3)
+                if (campaignReload.CampaignEstadoID == (short)Campaign.EstadosCampaña.Pendiente)
                 {
                     var lista = SPsCampaign.GetPendingCampaignCliente(campaign.CampaignID);
                     foreach (var custData in lista)
@@ -147,14 +147,14 @@ namespace ixsaNex.Pridabex.Biz.AppServices.Marketing
                         // Re-reading after each customer lets a state change made elsewhere stop
                         // the loop once the current customer is done.
                         CampaignRowDAL.Get(campaignKey, campaignReload);
-                        if (campaignReload.CampaignEstadoID != 3)
+                        if (campaignReload.CampaignEstadoID != (short)Campaign.EstadosCampaña.Pendiente)
                             break;
                     }
 
                     CampaignRowDAL.Get(campaignKey, campaignReload);
                     // Only when the state is still 3 after the loop does the campaign move to
                     // state 4 with its end date; a stopped campaign keeps its state.
-                    if (campaignReload.CampaignEstadoID == 3)
+                    if (campaignReload.CampaignEstadoID == (short)Campaign.EstadosCampaña.Pendiente)
                     {
                         common.Update("Campaign", "CampaignEstadoID", 4, "CampaignID", campaign.CampaignID);
                         common.Update("Campaign", "Fechafinalizacion", DateTime.Now, "CampaignID", campaign.CampaignID);
