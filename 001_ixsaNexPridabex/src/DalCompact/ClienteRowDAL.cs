@@ -244,7 +244,7 @@ namespace ixsaNex.Pridabex.DalCompact
 				DatabaseObj.Current.AddParameter(cmd, "@enviaremail", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.EnviarEmail.HasValue ?  (object)obj.EnviarEmail : System.DBNull.Value);
 				DatabaseObj.Current.AddParameter(cmd, "@clienteProcedenciaID", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.ClienteProcedenciaID.HasValue ?  (object)obj.ClienteProcedenciaID : System.DBNull.Value);
 				DatabaseObj.Current.AddParameter(cmd, "@fechaactualizacionpuntos", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.FechaActualizacionPuntos.HasValue ?  (object)obj.FechaActualizacionPuntos : System.DBNull.Value);
-				DatabaseObj.Current.AddParameter(cmd, "@recomendadoPor", DbType.Guid, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (object)obj.RecomendadoPor);
+				DatabaseObj.Current.AddParameter(cmd, "@recomendadoPor", DbType.Guid, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.RecomendadoPor);
 				// Runs the insert without checking the affected-row count, unlike Update and Delete,
 				// so a failure surfaces only as an exception from the database.
 				DatabaseObj.Current.ExecuteNonQuery(cmd);
@@ -308,7 +308,7 @@ namespace ixsaNex.Pridabex.DalCompact
 			DatabaseObj.Current.AddParameter(cmd, "@enviaremail", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.EnviarEmail.HasValue ?  (object)obj.EnviarEmail : System.DBNull.Value);
 			DatabaseObj.Current.AddParameter(cmd, "@clienteProcedenciaID", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.ClienteProcedenciaID.HasValue ?  (object)obj.ClienteProcedenciaID : System.DBNull.Value);
 			DatabaseObj.Current.AddParameter(cmd, "@fechaactualizacionpuntos", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.FechaActualizacionPuntos.HasValue ?  (object)obj.FechaActualizacionPuntos : System.DBNull.Value);
-			DatabaseObj.Current.AddParameter(cmd, "@recomendadoPor", DbType.Guid, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (object)obj.RecomendadoPor);
+			DatabaseObj.Current.AddParameter(cmd, "@recomendadoPor", DbType.Guid, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.RecomendadoPor);
 			// Exactly one row must change. If no customer has obj.ClienteID, for instance because
 			// Delete already removed it, ExecuteNonQuery returns 0 and DBConcurrencyException is
 			// thrown. A count above 1 throws the same way.

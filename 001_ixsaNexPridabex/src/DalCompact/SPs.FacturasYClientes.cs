@@ -267,11 +267,11 @@ namespace ixsaNex.Pridabex.DalCompact
 					if (!dataReader.IsDBNull(2))
 					tmp.DepartamentoID = dataReader.GetInt32(2);
 					if (!dataReader.IsDBNull(3))
-					tmp.ImporteMinimo = (decimal?)dataReader.GetDecimal(3);
+					tmp.ImporteMinimo = dataReader.GetDecimal(3);
 					if (!dataReader.IsDBNull(4))
-					tmp.PorcProducto = (double?) dataReader.GetDouble(4);
+					tmp.PorcProducto = dataReader.GetDouble(4);
 					if (!dataReader.IsDBNull(5))
-					tmp.PorcServicio = (double?) dataReader.GetDouble(5);
+					tmp.PorcServicio = dataReader.GetDouble(5);
 					lista.Add(tmp);
 				}
 			}

@@ -63,9 +63,9 @@ namespace ixsaNex.Pridabex.DalCompact
                     // Ordinals follow the SELECT column order. The typed getters expect int,
                     // bigint, int and a decimal pvp, and they throw on a NULL or a different
                     // stored type.
-                    item.ItemTarifaID = (Int32)dataReader.GetInt32(0);
-                    item.ItemID = (Int64)dataReader.GetInt64(1);
-                    item.TarifaID = (Int32)dataReader.GetInt32(2);
+                    item.ItemTarifaID = dataReader.GetInt32(0);
+                    item.ItemID = dataReader.GetInt64(1);
+                    item.TarifaID = dataReader.GetInt32(2);
                     item.Pvp = dataReader.GetDecimal(3);
                     entities.Add(item);
                 }

@@ -157,17 +157,17 @@ namespace ixsaNex.Pridabex.DalCompact
 	PedidoProveedor.estado = COALESCE(@estadoID,PedidoProveedor.estado) AND Departamento.nombre LIKE @departamento AND
 	(Categoria.nombre LIKE @categoria OR (Categoria.nombre IS NULL AND @categoria = '%')) AND (Clase.nombre LIKE @clase OR (Clase.nombre IS NULL AND @clase = '%'))) t ORDER BY t.fechaHora DESC");
 
-                Biz.Data.DatabaseObj.Current.AddInParameter(dbCommand, "@proveedorID", DbType.Guid, (object)proveedorID);
-                Biz.Data.DatabaseObj.Current.AddInParameter(dbCommand, "@fechaInicial", DbType.DateTime, (object)fechaInicial);
-                Biz.Data.DatabaseObj.Current.AddInParameter(dbCommand, "@fechaFinal", DbType.DateTime, (object)fechaFinal);
-                Biz.Data.DatabaseObj.Current.AddInParameter(dbCommand, "@estadoID", DbType.Int32, (object)estadoID);
+                Biz.Data.DatabaseObj.Current.AddInParameter(dbCommand, "@proveedorID", DbType.Guid, proveedorID);
+                Biz.Data.DatabaseObj.Current.AddInParameter(dbCommand, "@fechaInicial", DbType.DateTime, fechaInicial);
+                Biz.Data.DatabaseObj.Current.AddInParameter(dbCommand, "@fechaFinal", DbType.DateTime, fechaFinal);
+                Biz.Data.DatabaseObj.Current.AddInParameter(dbCommand, "@estadoID", DbType.Int32, estadoID);
 
                 // departamento, categoria and clase are LIKE patterns matched against names, not
                 // IDs; "%" accepts any name, and for category and class it also accepts products
                 // that have none.
-                Biz.Data.DatabaseObj.Current.AddInParameter(dbCommand, "@departamento", DbType.String, (object)departamento);
-                Biz.Data.DatabaseObj.Current.AddInParameter(dbCommand, "@categoria", DbType.String, (object)categoria);
-                Biz.Data.DatabaseObj.Current.AddInParameter(dbCommand, "@clase", DbType.String, (object)clase);
+                Biz.Data.DatabaseObj.Current.AddInParameter(dbCommand, "@departamento", DbType.String, departamento);
+                Biz.Data.DatabaseObj.Current.AddInParameter(dbCommand, "@categoria", DbType.String, categoria);
+                Biz.Data.DatabaseObj.Current.AddInParameter(dbCommand, "@clase", DbType.String, clase);
 
                 using (System.Data.IDataReader reader = Biz.Data.DatabaseObj.Current.ExecuteReader(dbCommand))
                 {
@@ -223,17 +223,17 @@ namespace ixsaNex.Pridabex.DalCompact
 	Departamento.nombre LIKE @departamento AND
 	(Categoria.nombre LIKE @categoria OR (Categoria.nombre IS NULL AND @categoria = '%')) AND (Clase.nombre LIKE @clase OR (Clase.nombre IS NULL AND @clase = '%')) AND fecha between @fechaInicial and @fechaFinal AND PedidoProveedorEntrada.estado = COALESCE(@estadoID,PedidoProveedorEntrada.estado) AND numFactura LIKE @numFactura) t ORDER BY t.fechaHora DESC");
 
-                Biz.Data.DatabaseObj.Current.AddInParameter(dbCommand, "@proveedorID", DbType.Guid, (object)proveedorID);
-                Biz.Data.DatabaseObj.Current.AddInParameter(dbCommand, "@fechaInicial", DbType.DateTime, (object)fechaInicial);
-                Biz.Data.DatabaseObj.Current.AddInParameter(dbCommand, "@fechaFinal", DbType.DateTime, (object)fechaFinal);
-                Biz.Data.DatabaseObj.Current.AddInParameter(dbCommand, "@estadoID", DbType.Int32, (object)estadoID);
+                Biz.Data.DatabaseObj.Current.AddInParameter(dbCommand, "@proveedorID", DbType.Guid, proveedorID);
+                Biz.Data.DatabaseObj.Current.AddInParameter(dbCommand, "@fechaInicial", DbType.DateTime, fechaInicial);
+                Biz.Data.DatabaseObj.Current.AddInParameter(dbCommand, "@fechaFinal", DbType.DateTime, fechaFinal);
+                Biz.Data.DatabaseObj.Current.AddInParameter(dbCommand, "@estadoID", DbType.Int32, estadoID);
                 // numFactura is a LIKE pattern, so "%" accepts any non-null invoice number and
                 // "F-%" accepts those beginning with "F-".
-                Biz.Data.DatabaseObj.Current.AddInParameter(dbCommand, "@numFactura", DbType.String, (object)numFactura);
+                Biz.Data.DatabaseObj.Current.AddInParameter(dbCommand, "@numFactura", DbType.String, numFactura);
 
-                Biz.Data.DatabaseObj.Current.AddInParameter(dbCommand, "@departamento", DbType.String, (object)departamento);
-                Biz.Data.DatabaseObj.Current.AddInParameter(dbCommand, "@categoria", DbType.String, (object)categoria);
-                Biz.Data.DatabaseObj.Current.AddInParameter(dbCommand, "@clase", DbType.String, (object)clase);
+                Biz.Data.DatabaseObj.Current.AddInParameter(dbCommand, "@departamento", DbType.String, departamento);
+                Biz.Data.DatabaseObj.Current.AddInParameter(dbCommand, "@categoria", DbType.String, categoria);
+                Biz.Data.DatabaseObj.Current.AddInParameter(dbCommand, "@clase", DbType.String, clase);
 
                 using (System.Data.IDataReader reader = Biz.Data.DatabaseObj.Current.ExecuteReader(dbCommand))
                 {

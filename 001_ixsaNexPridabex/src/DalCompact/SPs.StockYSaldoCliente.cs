@@ -286,7 +286,7 @@ namespace ixsaNex.Pridabex.DalCompact
                         FechaHora = tmp.GetDateTime(3),
                         Importe = tmp.GetDecimal(4),
                         Concepto = tmp.IsDBNull(5) ? String.Empty : tmp.GetString(5),
-                        TicketID = tmp.IsDBNull(6) ? 0 : (int)tmp.GetInt32(6)
+                        TicketID = tmp.IsDBNull(6) ? 0 : tmp.GetInt32(6)
                     };
                     result.Add(clientesaldomovimiento);
                 }
@@ -328,7 +328,7 @@ namespace ixsaNex.Pridabex.DalCompact
                         FechaHora = tmp.GetDateTime(2),
                         Importe = tmp.GetDecimal(3),
                         Concepto = tmp.IsDBNull(4) ? String.Empty : tmp.GetString(4),
-                        TicketID = (int?)tmp.GetInt32(5)
+                        TicketID = tmp.GetInt32(5)
                     };
                     result.Add(clientesaldomovimiento);
                 }

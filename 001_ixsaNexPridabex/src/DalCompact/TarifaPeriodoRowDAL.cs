@@ -44,8 +44,8 @@ namespace ixsaNex.Pridabex.DalCompact {
 			obj.TarifaPeriodoID = (System.Int32)dr.GetInt32(0);
 			obj.TarifaID = (System.Int32)dr.GetInt32(1);
 			obj.Dia = (System.Int32)dr.GetInt32(2);
-			obj.HoraInicial = (string)dr.GetString(3);
-			obj.HoraFinal = (string)dr.GetString(4);
+			obj.HoraInicial = dr.GetString(3);
+			obj.HoraFinal = dr.GetString(4);
 		}
 
 		#endregion

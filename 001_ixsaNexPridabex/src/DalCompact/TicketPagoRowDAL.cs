@@ -36,8 +36,8 @@ namespace ixsaNex.Pridabex.DalCompact
 			obj.PagoTipoID = dr.GetInt32( 2 );
 			obj.Importe = dr.GetDecimal( 3 );
 			obj.Cambio = dr.IsDBNull( 4 )? null: (decimal?)dr.GetDecimal( 4 );
-			obj.Dato1 = dr.IsDBNull( 5 )? null: (string)dr.GetString( 5 );
-			obj.Dato2 = dr.IsDBNull( 6 )? null: (string)dr.GetString( 6 );
+			obj.Dato1 = dr.IsDBNull( 5 )? null: dr.GetString( 5 );
+			obj.Dato2 = dr.IsDBNull( 6 )? null: dr.GetString( 6 );
 			obj.FactorConversion = dr.IsDBNull( 7 )? null: (decimal?)dr.GetDecimal( 7 );
 		}
 

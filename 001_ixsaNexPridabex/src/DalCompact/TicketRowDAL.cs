@@ -62,7 +62,7 @@ namespace ixsaNex.Pridabex.DalCompact
 		 
 			using (DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(strSql))
 			{
-				DatabaseObj.Current.AddInParameter(dbCommand, "@ticketid", DbType.Int32, (int)objKey.TicketID);
+				DatabaseObj.Current.AddInParameter(dbCommand, "@ticketid", DbType.Int32, objKey.TicketID);
 
 				using (IDataReader dr = DatabaseObj.Current.ExecuteReader(dbCommand))
 				{
@@ -198,7 +198,7 @@ namespace ixsaNex.Pridabex.DalCompact
 		 
 			using (DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(strSql))
 			{
-				DatabaseObj.Current.AddInParameter(dbCommand, "@ticketid", DbType.Int32, (int)objKey.TicketID);
+				DatabaseObj.Current.AddInParameter(dbCommand, "@ticketid", DbType.Int32, objKey.TicketID);
 				// The same one-row rule as Update applies. Deleting a ticket that is already gone
 				// affects zero rows and raises DBConcurrencyException, so a second delete of the
 				// same key always throws.
