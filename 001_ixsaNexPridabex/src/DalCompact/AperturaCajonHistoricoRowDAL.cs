@@ -138,8 +138,7 @@ namespace ixsaNex.Pridabex.DalCompact
 				// it as the ID of the row just added. For example, with existing IDs up to 41 and
 				// the new row at 42, obj gets 42. The unboxing cast requires the scalar to come
 				// back as an Int32.
-				int iIdentity = (int) DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT " + "MAX(AperturaCajonHistoricoID)" + " FROM AperturaCajonHistorico") ;
-				obj.AperturaCajonHistoricoID = iIdentity;
+				obj.AperturaCajonHistoricoID = (int) DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT " + "MAX(AperturaCajonHistoricoID)" + " FROM AperturaCajonHistorico") ;
 				#endregion
 
 			}

@@ -126,8 +126,7 @@ namespace ixsaNex.Pridabex.DalCompact {
             // The new row's id is taken as the largest CampaignClienteId after the insert. For
             // example, if the highest id was 41 and the database numbered the new row 42, MAX
             // returns 42, and that value is written back into obj.
-            int identity = ((int?)DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT MAX(CampaignClienteId) FROM CampaignCliente")).Value;
-            obj.CampaignClienteId = identity;
+            obj.CampaignClienteId = ((int?)DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT MAX(CampaignClienteId) FROM CampaignCliente")).Value;
         }
 
         /// <summary>

@@ -111,8 +111,7 @@ namespace ixsaNex.Pridabex.DalCompact
 				// The new key is taken as the largest ListadoID in the table, read by a separate
 				// command once the insert has finished. For example, if the table held IDs 1 to 4
 				// and the new row got 5, MAX returns 5 and obj.ListadoID becomes 5.
-				int iIdentity = (int) DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT " + "MAX(ListadoID)" + " FROM Listados") ;
-				obj.ListadoID = iIdentity;
+				obj.ListadoID = (int) DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT " + "MAX(ListadoID)" + " FROM Listados") ;
 				#endregion
 
 			}

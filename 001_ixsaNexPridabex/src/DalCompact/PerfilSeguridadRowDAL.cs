@@ -99,8 +99,7 @@ namespace ixsaNex.Pridabex.DalCompact
 				#region Get Identity value
 				// obj.PerfilSeguridadID is set from the largest key after the insert. With
 				// profiles 1 to 3 stored and the new one given 4, obj receives 4.
-				int iIdentity = (int) DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT " + "MAX(PerfilSeguridadID)" + " FROM PerfilSeguridad") ;
-				obj.PerfilSeguridadID = iIdentity;
+				obj.PerfilSeguridadID = (int) DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT " + "MAX(PerfilSeguridadID)" + " FROM PerfilSeguridad") ;
 				#endregion
 
 			}
