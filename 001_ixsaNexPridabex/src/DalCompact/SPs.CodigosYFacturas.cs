@@ -320,7 +320,7 @@ FROM
             // separately from tickets and invoices.
             try
             {
-                ParametroSistemaRow _parametroSistemaRow = servicio.GetParametroSistema(105);
+                ParametroSistemaRow _parametroSistemaRow = servicio.GetParametroSistema((int)Parameters.SeriePresupuesto);
                 codigosuc = string.IsNullOrEmpty(_parametroSistemaRow.Valor) ? string.Empty : _parametroSistemaRow.Valor + "/";
             }
             catch
