@@ -134,7 +134,7 @@ namespace ixsaNex.Pridabex.DalCompact
 			DatabaseObj.Current.AddParameter(dbCommand, "@categoriaid", DbType.Int32, 0, ParameterDirection.Input, true, 0xa, 0x0, null, DataRowVersion.Current, obj.CategoriaID.HasValue ? (object)obj.CategoriaID : DBNull.Value);
 			DatabaseObj.Current.AddParameter(dbCommand, "@claseid", DbType.Int32, 0, ParameterDirection.Input, true, 0xa, 0x0, null, DataRowVersion.Current, obj.ClaseID.HasValue ? (object)obj.ClaseID : DBNull.Value);
 			// A null Foto is sent as DBNull, leaving the column NULL.
-			DatabaseObj.Current.AddParameter(dbCommand, "@foto", DbType.Binary, 184320, ParameterDirection.Input, true, 0x0, 0x0, null, DataRowVersion.Current, obj.Foto == null ? (object)DBNull.Value : obj.Foto);
+			DatabaseObj.Current.AddParameter(dbCommand, "@foto", DbType.Binary, Biz.Consts.MAX_IMAGE_SIZE, ParameterDirection.Input, true, 0x0, 0x0, null, DataRowVersion.Current, obj.Foto == null ? (object)DBNull.Value : obj.Foto);
 			DatabaseObj.Current.AddParameter(dbCommand, "@bonoperiodoid", DbType.Int32, 0, ParameterDirection.Input, true, 0xa, 0x0, null, DataRowVersion.Current, obj.BonoPeriodoID);
 			// A null Descripcion is sent as DBNull, which Read turns back into null.
 			DatabaseObj.Current.AddParameter(dbCommand, "@descripcion", DbType.String, 1073741823, ParameterDirection.Input, true, 0x0, 0x0, null, DataRowVersion.Current, obj.Descripcion == null ? (object)DBNull.Value : obj.Descripcion);
@@ -194,7 +194,7 @@ namespace ixsaNex.Pridabex.DalCompact
 				DatabaseObj.Current.AddParameter(dbCommand, "@claseid", DbType.Int32, 0, ParameterDirection.Input, true, 0xa, 0x0, null, DataRowVersion.Current, obj.ClaseID.HasValue ? (object)obj.ClaseID : DBNull.Value);
 				// foto has no COALESCE, so a null Foto clears any stored photo; descripcion,
 				// puntos and numSesiones behave the same way.
-				DatabaseObj.Current.AddParameter(dbCommand, "@foto", DbType.Binary, 184320, ParameterDirection.Input, true, 0x0, 0x0, null, DataRowVersion.Current, obj.Foto == null ? (object)DBNull.Value : obj.Foto);
+				DatabaseObj.Current.AddParameter(dbCommand, "@foto", DbType.Binary, Biz.Consts.MAX_IMAGE_SIZE, ParameterDirection.Input, true, 0x0, 0x0, null, DataRowVersion.Current, obj.Foto == null ? (object)DBNull.Value : obj.Foto);
 				DatabaseObj.Current.AddParameter(dbCommand, "@bonoperiodoid", DbType.Int32, 0, ParameterDirection.Input, true, 0xa, 0x0, null, DataRowVersion.Current, obj.BonoPeriodoID);
 				DatabaseObj.Current.AddParameter(dbCommand, "@descripcion", DbType.String, 1073741823, ParameterDirection.Input, true, 0x0, 0x0, null, DataRowVersion.Current, obj.Descripcion == null ? (object)DBNull.Value : obj.Descripcion);
 				DatabaseObj.Current.AddParameter(dbCommand, "@puntos", DbType.Double, 0, ParameterDirection.Input, true, 38, 0, null, DataRowVersion.Current, obj.Puntos.HasValue ? (object)obj.Puntos : DBNull.Value);

@@ -108,7 +108,7 @@ namespace ixsaNex.Pridabex.DalCompact
 
                 DatabaseObj.Current.AddParameter(cmd, "@nombre", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.Nombre==null?DBNull.Value:(object)obj.Nombre));	
                 DatabaseObj.Current.AddParameter(cmd, "@ssid", DbType.String, 50, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.SsID==null?DBNull.Value:(object)obj.SsID));	
-                DatabaseObj.Current.AddParameter(cmd, "@foto", DbType.Binary, 184320, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.Foto==null?DBNull.Value:(object)obj.Foto));	
+                DatabaseObj.Current.AddParameter(cmd, "@foto", DbType.Binary, Biz.Consts.MAX_IMAGE_SIZE, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.Foto==null?DBNull.Value:(object)obj.Foto));	
                 DatabaseObj.Current.AddParameter(cmd, "@eliminado", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, (obj.Eliminado==null?DBNull.Value:(object)obj.Eliminado));	
 
 				int ret;
@@ -146,7 +146,7 @@ namespace ixsaNex.Pridabex.DalCompact
 				// ssid and foto are the only parameters here mapped to DBNull, matching their
 				// nullable columns.
 				DatabaseObj.Current.AddParameter(cmd, "@ssid", DbType.String, 50, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.SsID==null?DBNull.Value:(object)obj.SsID));
-				DatabaseObj.Current.AddParameter(cmd, "@foto", DbType.Binary, 184320, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.Foto == null ? DBNull.Value : (object)obj.Foto));
+				DatabaseObj.Current.AddParameter(cmd, "@foto", DbType.Binary, Biz.Consts.MAX_IMAGE_SIZE, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.Foto == null ? DBNull.Value : (object)obj.Foto));
 				DatabaseObj.Current.AddParameter(cmd, "@eliminado", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, (obj.Eliminado==null?null:(object)obj.Eliminado));
 				
                 // Anything other than one row, such as zero when the key was deleted meanwhile, is

@@ -92,7 +92,7 @@ namespace ixsaNex.Pridabex.DalCompact
 			{
 				DatabaseObj.Current.AddParameter(dbCommand, "@departamentoid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.DepartamentoID.HasValue ? ((object)obj.DepartamentoID) : System.DBNull.Value);
 				DatabaseObj.Current.AddParameter(dbCommand, "@nombre", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Nombre);
-				DatabaseObj.Current.AddParameter(dbCommand, "@foto", DbType.Binary, 184320, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.Foto == null)?System.DBNull.Value:((object)obj.Foto)   );
+				DatabaseObj.Current.AddParameter(dbCommand, "@foto", DbType.Binary, Biz.Consts.MAX_IMAGE_SIZE, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.Foto == null)?System.DBNull.Value:((object)obj.Foto)   );
 				result=DatabaseObj.Current.ExecuteNonQuery(dbCommand);
 			}
 			// The new key is the highest CategoriaID after the insert, which is the inserted row
@@ -114,7 +114,7 @@ namespace ixsaNex.Pridabex.DalCompact
 				DatabaseObj.Current.AddParameter(dbCommand, "@categoriaid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.CategoriaID);
 				DatabaseObj.Current.AddParameter(dbCommand, "@departamentoid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.DepartamentoID.HasValue ? ((object)obj.DepartamentoID) : System.DBNull.Value);
 				DatabaseObj.Current.AddParameter(dbCommand, "@nombre", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Nombre);
-				DatabaseObj.Current.AddParameter(dbCommand, "@foto", DbType.Binary, 184320, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.Foto == null)?System.DBNull.Value:((object)obj.Foto)   );
+				DatabaseObj.Current.AddParameter(dbCommand, "@foto", DbType.Binary, Biz.Consts.MAX_IMAGE_SIZE, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.Foto == null)?System.DBNull.Value:((object)obj.Foto)   );
 				// Fewer or more than one affected row, such as zero after a concurrent delete,
 				// raises DBConcurrencyException.
 				if (DatabaseObj.Current.ExecuteNonQuery(dbCommand) != 1)

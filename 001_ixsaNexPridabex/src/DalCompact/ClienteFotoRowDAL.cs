@@ -115,7 +115,7 @@ namespace ixsaNex.Pridabex.DalCompact
 
                 DatabaseObj.Current.AddParameter(cmd, "@clienteid", DbType.Guid, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.ClienteID==null?DBNull.Value:(object)obj.ClienteID));	
                 DatabaseObj.Current.AddParameter(cmd, "@fecha", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.Fecha==null?DBNull.Value:(object)obj.Fecha));	
-                DatabaseObj.Current.AddParameter(cmd, "@foto", DbType.Binary, 184320,  ParameterDirection.Input, true, 0, 0, null,DataRowVersion.Current, (obj.Foto==null?DBNull.Value:(object)obj.Foto));	
+                DatabaseObj.Current.AddParameter(cmd, "@foto", DbType.Binary, Biz.Consts.MAX_IMAGE_SIZE,  ParameterDirection.Input, true, 0, 0, null,DataRowVersion.Current, (obj.Foto==null?DBNull.Value:(object)obj.Foto));	
 
 				int ret;
                 ret = DatabaseObj.Current.ExecuteNonQuery(cmd);
@@ -151,7 +151,7 @@ namespace ixsaNex.Pridabex.DalCompact
 				DatabaseObj.Current.AddParameter(cmd, "@fecha", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.Fecha==null?null:(object)obj.Fecha));
                 // foto is set without COALESCE in the SQL, so a null photo on obj clears the
                 // stored photo.
-                DatabaseObj.Current.AddParameter(cmd, "@foto", DbType.Binary, 184320, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.Foto==null? DBNull.Value :(object)obj.Foto));
+                DatabaseObj.Current.AddParameter(cmd, "@foto", DbType.Binary, Biz.Consts.MAX_IMAGE_SIZE, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.Foto==null? DBNull.Value :(object)obj.Foto));
 	
 				
                 // Zero affected rows means no row has this key any more; the exception carries no

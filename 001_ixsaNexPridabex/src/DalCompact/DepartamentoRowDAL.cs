@@ -92,7 +92,7 @@ namespace ixsaNex.Pridabex.DalCompact
 				// COALESCE stores a null Nombre as an empty string, and a null Foto is sent as
 				// DBNull.
 				DatabaseObj.Current.AddParameter( cmd, "@nombre", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Nombre );
-                DatabaseObj.Current.AddParameter(cmd, "@foto", DbType.Binary, 184320, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Foto != null ? (object)obj.Foto : DBNull.Value);
+                DatabaseObj.Current.AddParameter(cmd, "@foto", DbType.Binary, Biz.Consts.MAX_IMAGE_SIZE, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Foto != null ? (object)obj.Foto : DBNull.Value);
 				int result = DatabaseObj.Current.ExecuteNonQuery( cmd );
 
 				// Mas tarde si procede trataremos el auto-generado
@@ -113,7 +113,7 @@ namespace ixsaNex.Pridabex.DalCompact
 			{
 				DatabaseObj.Current.AddParameter( cmd, "@departamentoid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.DepartamentoID );
 				DatabaseObj.Current.AddParameter( cmd, "@nombre", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Nombre );
-                DatabaseObj.Current.AddParameter(cmd, "@foto", DbType.Binary, 184320, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Foto != null ? (object)obj.Foto : DBNull.Value);
+                DatabaseObj.Current.AddParameter(cmd, "@foto", DbType.Binary, Biz.Consts.MAX_IMAGE_SIZE, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Foto != null ? (object)obj.Foto : DBNull.Value);
 				int result = DatabaseObj.Current.ExecuteNonQuery( cmd );
 				// Zero rows, as when the department was deleted meanwhile, raises
 				// DBConcurrencyException.

@@ -116,7 +116,7 @@ namespace ixsaNex.Pridabex.DalCompact
                 ////       parameter: @foto
                 ////            type: Image
                 //// nullable value: True
-                DatabaseObj.Current.AddParameter(cmd, "@foto", DbType.Binary, 184320, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.Foto == null) ? DBNull.Value : (object)obj.Foto);
+                DatabaseObj.Current.AddParameter(cmd, "@foto", DbType.Binary, Biz.Consts.MAX_IMAGE_SIZE, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.Foto == null) ? DBNull.Value : (object)obj.Foto);
                 #endregion
                 #region String parameters
                 //// 
@@ -163,7 +163,7 @@ namespace ixsaNex.Pridabex.DalCompact
                 ////       parameter: @foto
                 ////            type: Image
                 //// nullable value: True
-                DatabaseObj.Current.AddParameter(cmd, "@foto", DbType.Binary, 184320, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.Foto == null) ? DBNull.Value : (object)obj.Foto);
+                DatabaseObj.Current.AddParameter(cmd, "@foto", DbType.Binary, Biz.Consts.MAX_IMAGE_SIZE, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.Foto == null) ? DBNull.Value : (object)obj.Foto);
                 #endregion
                 #region String parameters
                 //// 

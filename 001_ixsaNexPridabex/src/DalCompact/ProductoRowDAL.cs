@@ -232,7 +232,7 @@ namespace ixsaNex.Pridabex.DalCompact
 				DatabaseObj.Current.AddParameter(cmd, "@stockmaximo", DbType.Double, 0, ParameterDirection.Input, true, 38, 0, null, DataRowVersion.Current, obj.StockMaximo ?? (object)DBNull.Value);
 				// The photo parameter declares a fixed binary size, and a null Foto is sent as
 				// DBNull so the column stores NULL rather than an empty array.
-				DatabaseObj.Current.AddParameter(cmd, "@foto", DbType.Binary, 184320, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Foto ?? (object)DBNull.Value);
+				DatabaseObj.Current.AddParameter(cmd, "@foto", DbType.Binary, Biz.Consts.MAX_IMAGE_SIZE, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Foto ?? (object)DBNull.Value);
 				DatabaseObj.Current.AddParameter(cmd, "@impuestocompraid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.ImpuestoCompraID);
 				DatabaseObj.Current.AddParameter(cmd, "@impuestoventaid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.ImpuestoVentaID);
 				DatabaseObj.Current.AddParameter(cmd, "@departamentoid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.DepartamentoID);
@@ -287,7 +287,7 @@ namespace ixsaNex.Pridabex.DalCompact
 				DatabaseObj.Current.AddParameter(cmd, "@stock", DbType.Double, 0, ParameterDirection.Input, true, 38, 0, null, DataRowVersion.Current, obj.Stock ?? (object)DBNull.Value);
 				DatabaseObj.Current.AddParameter(cmd, "@stockminimo", DbType.Double, 0, ParameterDirection.Input, true, 38, 0, null, DataRowVersion.Current, obj.StockMinimo ?? (object)DBNull.Value);
 				DatabaseObj.Current.AddParameter(cmd, "@stockmaximo", DbType.Double, 0, ParameterDirection.Input, true, 38, 0, null, DataRowVersion.Current, obj.StockMaximo ?? (object)DBNull.Value);
-				DatabaseObj.Current.AddParameter(cmd, "@foto", DbType.Binary, 184320, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Foto ?? (object)DBNull.Value);
+				DatabaseObj.Current.AddParameter(cmd, "@foto", DbType.Binary, Biz.Consts.MAX_IMAGE_SIZE, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Foto ?? (object)DBNull.Value);
 				DatabaseObj.Current.AddParameter(cmd, "@impuestocompraid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.ImpuestoCompraID);
 				DatabaseObj.Current.AddParameter(cmd, "@impuestoventaid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.ImpuestoVentaID);
 				DatabaseObj.Current.AddParameter(cmd, "@departamentoid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.DepartamentoID);

@@ -301,7 +301,7 @@ namespace ixsaNex.Pridabex.DalCompact
 						(obj.CategoriaID == null) ? DBNull.Value : (object)obj.CategoriaID);
 					DatabaseObj.Current.AddParameter(dbCommand, "@claseid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, 
 						(obj.ClaseID == null) ? DBNull.Value : (object)obj.ClaseID);
-					DatabaseObj.Current.AddParameter(dbCommand, "@foto", DbType.Binary, 184320, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, 
+					DatabaseObj.Current.AddParameter(dbCommand, "@foto", DbType.Binary, Biz.Consts.MAX_IMAGE_SIZE, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, 
 						(obj.Foto == null) ? DBNull.Value : (object)obj.Foto);
 					DatabaseObj.Current.AddParameter(dbCommand, "@tiempomedio", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, 
 						(obj.TiempoMedio == null) ? DBNull.Value : (object)obj.TiempoMedio);
@@ -391,7 +391,7 @@ namespace ixsaNex.Pridabex.DalCompact
 					(obj.CategoriaID == null) ? DBNull.Value : (object)obj.CategoriaID);
                     DatabaseObj.Current.AddParameter(dbCommand, "@claseid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, 
 					(obj.ClaseID == null) ? DBNull.Value : (object)obj.ClaseID);
-                    DatabaseObj.Current.AddParameter(dbCommand, "@foto", DbType.Binary, 184320, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, 
+                    DatabaseObj.Current.AddParameter(dbCommand, "@foto", DbType.Binary, Biz.Consts.MAX_IMAGE_SIZE, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, 
 					(obj.Foto == null) ? DBNull.Value : (object)obj.Foto);
                     DatabaseObj.Current.AddParameter(dbCommand, "@tiempomedio", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, 
 					(obj.TiempoMedio == null) ? DBNull.Value : (object)obj.TiempoMedio);
