@@ -181,7 +181,7 @@ namespace Pridabex.Services.Client.ViewModel
         }
 
         /// <summary>
-        /// Order matters here. CheckServicesAsync switches the SMS and license services to person
+        /// Order matters here. CheckServices switches the SMS and license services to person
         /// or device mode before they are queried. The timer is started only after both queries
         /// succeed, so a failed refresh leaves no periodic update until a later refresh succeeds.
         /// Network errors are ignored and the shown values keep their last state.
@@ -190,7 +190,7 @@ namespace Pridabex.Services.Client.ViewModel
         {
             try
             {
-                CheckServicesAsync();
+                CheckServices();
 
                 //Check Sms count
                 SmsCount = await _smsService.GetBalanceAsync();
@@ -231,11 +231,11 @@ namespace Pridabex.Services.Client.ViewModel
         }
 
         /// <summary>
-        /// This is synchronous despite its name. When both a device and a person are present, the
+        /// When both a device and a person are present, the
         /// services query as the person and both CurrentPerson and CurrentCompany are raised. With
         /// neither present, the state and the service mode are left as they were.
         /// </summary>
-        private void CheckServicesAsync()
+        private void CheckServices()
         {
             if (_currentAccountService.Device != null && _currentAccountService.Person != null)
             {

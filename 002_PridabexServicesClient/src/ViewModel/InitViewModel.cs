@@ -173,13 +173,13 @@ namespace Pridabex.Services.Client.ViewModel
 
                 // The button visibilities are computed from service state, so they must be
                 // re-raised after each navigation.
-                CheckServicesAsync();
+                CheckServices();
 
                 await base.InitializeAsync(navigationData);                
             }
         }        
 
-        private void CheckServicesAsync()
+        private void CheckServices()
         {
             RaisePropertyChanged(() => IsLogInButtonVisible);
             RaisePropertyChanged(() => IsSignUpButtonVisible);
