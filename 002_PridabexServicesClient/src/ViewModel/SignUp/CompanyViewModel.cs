@@ -134,8 +134,6 @@ namespace Pridabex.Services.Client.ViewModel.SignUp
         /// </summary>
         public override async Task<bool> Complete()
         {
-            bool result;
-            
             if (Validate())
             {
                 EnableControls = false;
@@ -158,8 +156,7 @@ namespace Pridabex.Services.Client.ViewModel.SignUp
                         await _companyService.AsPerson().AddAsync(company);
                     }
 
-                    result = true;
-                    return result;
+                    return true;
                 }
                 catch (LegacyLicenseLinkedException ex)
                 {
@@ -185,9 +182,8 @@ namespace Pridabex.Services.Client.ViewModel.SignUp
             }
 
             EnableControls = true;
-            result = false;
 
-            return result;
+            return false;
         }
 
         /// <summary>
