@@ -308,8 +308,7 @@ namespace Pridabex.Services.Client.Service
             var revokeRequest = new TokenRevocationRequest { Address = GlobalSettings.Revocation_Endpoint, ClientId = "YOUR_CLIENT_ID", Token = token };
             try
             {
-                var response = await httpClient.RevokeTokenAsync(revokeRequest).ConfigureAwait(continueOnCapturedContext: false);
-                _ = response.IsError;
+                await httpClient.RevokeTokenAsync(revokeRequest).ConfigureAwait(continueOnCapturedContext: false);
             }
             catch (Exception e)
             {
