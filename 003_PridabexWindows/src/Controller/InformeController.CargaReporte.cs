@@ -345,14 +345,14 @@ namespace Pridabex.Windows.Controller
         {
             if (this._currentReportData == null) return;
 
-            string xlst = this.ReportTypeToExcelXlst(this._currentReportData.Type);
+            string xslt = this.ReportTypeToExcelXslt(this._currentReportData.Type);
 
-            if (string.IsNullOrEmpty(xlst)) return;
+            if (string.IsNullOrEmpty(xslt)) return;
 
             try
             {
                 XmlDocument styleSheet = new XmlDocument();
-                styleSheet.InnerXml = xlst;
+                styleSheet.InnerXml = xslt;
 
                 // The random name's extension is replaced with .xls, so Process.Start opens the
                 // file with whatever program is registered for that extension. The file is written
@@ -397,12 +397,12 @@ namespace Pridabex.Windows.Controller
         {
             e.CanExecute = false;
             if (this._currentReportData == null) return;
-            string xlst = this.ReportTypeToExcelXlst(this._currentReportData.Type);
+            string xslt = this.ReportTypeToExcelXslt(this._currentReportData.Type);
 
             // WPF re-queries this often, and each query repeats the File.Exists check in
-            // ReportTypeToExcelXlst. Export also needs datos above zero, so an empty result cannot
+            // ReportTypeToExcelXslt. Export also needs datos above zero, so an empty result cannot
             // be exported.
-            e.CanExecute = (!string.IsNullOrEmpty(xlst) && this.datos > 0);
+            e.CanExecute = (!string.IsNullOrEmpty(xslt) && this.datos > 0);
         }
 
         public void CargaLoading(bool visibility)
@@ -457,7 +457,7 @@ namespace Pridabex.Windows.Controller
                 }
                 else
                 {
-                    string xslt = ReportTypeToDocumentXlst(rundata.Type);
+                    string xslt = ReportTypeToDocumentXslt(rundata.Type);
                     XmlDocument docXslt = new XmlDocument();
 
                     docXslt.InnerXml = xslt;
@@ -570,7 +570,7 @@ namespace Pridabex.Windows.Controller
 
                 #region Stock
                 // The plain and valued inventories share one loader. Only the template chosen in
-                // ReportTypeToDocumentXlst tells them apart, and the same holds for the
+                // ReportTypeToDocumentXslt tells them apart, and the same holds for the
                 // minimum-stock pair.
                 case ReportType.InventarioProductos:
                 case ReportType.InventarioProductosValorado:
@@ -637,7 +637,7 @@ namespace Pridabex.Windows.Controller
             }
         }
 
-        private string ReportTypeToDocumentXlst(ReportType type)
+        private string ReportTypeToDocumentXslt(ReportType type)
         {
             switch (type)
             {
@@ -714,18 +714,18 @@ namespace Pridabex.Windows.Controller
                     return string.Empty;
             }
         }
-        private string ReportTypeToExcelXlst(ReportType type)
+        private string ReportTypeToExcelXslt(ReportType type)
         {
             //Detectar si hay un custom
-            string xlstPath = Path.Combine(ixsaNex.Pridabex.Biz.Consts.COMMON_APP_DATA_FOLDER, "ReportsExcel");
+            string xsltPath = Path.Combine(ixsaNex.Pridabex.Biz.Consts.COMMON_APP_DATA_FOLDER, "ReportsExcel");
             // A file named after the enum member, e.g. Ventas.xslt, in the ReportsExcel folder
             // replaces the built-in template. Renaming a ReportType member silently stops its
             // override from being found.
-            xlstPath = Path.Combine(xlstPath, type.ToString() + ".xslt");
+            xsltPath = Path.Combine(xsltPath, type.ToString() + ".xslt");
 
-            if (File.Exists(xlstPath))
+            if (File.Exists(xsltPath))
             {
-                return File.ReadAllText(xlstPath);
+                return File.ReadAllText(xsltPath);
             }
 
             // Types without a case here get an empty string, which disables export for them.

@@ -361,7 +361,7 @@ namespace Pridabex.Windows.Controller
 
                 // An empty or null stylesheet means the report has no Excel export, so the export
                 // button is hidden.
-                string xslt = this.ReportTypeToExcelXlst(this._reportType);
+                string xslt = this.ReportTypeToExcelXslt(this._reportType);
                 
                 // Ver botón exportar a Excel
                 if (string.IsNullOrEmpty(xslt))
