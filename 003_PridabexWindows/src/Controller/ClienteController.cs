@@ -215,7 +215,7 @@ namespace Pridabex.Windows.Controller
             // with the insert.
             if (State == EditBaseControllerState.Add)
             {
-                _current.RecomendadoPor = ((item != null) ? new Guid?(item.ClienteID) : ((Guid?)null));
+                _current.RecomendadoPor = ((item != null) ? new Guid?(item.ClienteID) : null);
                 return;
             }
             if (State == EditBaseControllerState.View)
@@ -224,7 +224,7 @@ namespace Pridabex.Windows.Controller
                 {
                     // In View state a recommender is saved only when none was stored. Choosing a
                     // different one while one is already set changes the combo but not the record.
-                    if (_current.RecomendadoPor == (Guid?)null)
+                    if (_current.RecomendadoPor == null)
                     {
                         try
                         {
@@ -244,7 +244,7 @@ namespace Pridabex.Windows.Controller
                         }
                     }
                 }
-                else if (_current.RecomendadoPor != (Guid?)null)
+                else if (_current.RecomendadoPor != null)
                 {
                     // Clearing the combo removes a stored recommender.
                     DoInternalUpdate("RecomendadoPor", null);
@@ -1279,7 +1279,7 @@ namespace Pridabex.Windows.Controller
             // prompt.
             if (asisData.Select(asistencia => asistencia.AssistanceCount).Sum() == 0)
             {
-                _historialCliente.asistenciaAccordion.Dispatch(((v, t) => ((UIElement)v).Visibility = t), Visibility.Hidden);
+                _historialCliente.asistenciaAccordion.Dispatch(((v, t) => v.Visibility = t), Visibility.Hidden);
                 _historialCliente.lastTicketGrid.Dispatch((v, t) => v.Visibility = t, Visibility.Visible);
                 _historialCliente.btnNex.Dispatch((v, t) => v.Visibility = t, Visibility.Hidden);
                 _historialCliente.btnBack.Dispatch((v, t) => v.Visibility = t, Visibility.Hidden);
@@ -1309,7 +1309,7 @@ namespace Pridabex.Windows.Controller
                 case HistoryTabMode.Sales:
                     List<VentaClienteHistory> bulkData = null;
 
-                    _historialCliente.historialAccordion.Dispatch(((v, t) => ((UIElement)v).Visibility = t), Visibility.Visible);
+                    _historialCliente.historialAccordion.Dispatch(((v, t) => v.Visibility = t), Visibility.Visible);
                     _historialCliente.btnNextt.Dispatch((v, t) => v.Visibility = t, Visibility.Visible);
                     _historialCliente.btnBackk.Dispatch((v, t) => v.Visibility = t, Visibility.Visible);
 
@@ -1358,7 +1358,7 @@ namespace Pridabex.Windows.Controller
                         break;
                     }
 
-                    _historialCliente.historialAccordion.Dispatch(((v, t) => ((UIElement)v).Visibility = t), Visibility.Hidden);
+                    _historialCliente.historialAccordion.Dispatch(((v, t) => v.Visibility = t), Visibility.Hidden);
                     _historialCliente.btnNextt.Dispatch((v, t) => v.Visibility = t, Visibility.Hidden);
                     _historialCliente.btnBackk.Dispatch((v, t) => v.Visibility = t, Visibility.Hidden);
                     _historialCliente.tbNoRegisterMessage.Dispatch((v, t) => v.Text = t, TextResources.NoClientHistoryRangeVentas);
@@ -1425,7 +1425,7 @@ namespace Pridabex.Windows.Controller
                     break;
 
                 case HistoryTabMode.Assistance:
-                    _historialCliente.asistenciaAccordion.Dispatch(((v, t) => ((UIElement)v).Visibility = t), Visibility.Visible);
+                    _historialCliente.asistenciaAccordion.Dispatch(((v, t) => v.Visibility = t), Visibility.Visible);
                     _historialCliente.btnNex.Dispatch((v, t) => v.Visibility = t, Visibility.Hidden);
                     _historialCliente.btnBack.Dispatch((v, t) => v.Visibility = t, Visibility.Hidden);
 
@@ -2431,7 +2431,7 @@ namespace Pridabex.Windows.Controller
                 _currentHasPhoto = true;
             }
 
-            if (_current.RecomendadoPor != (Guid?)null)
+            if (_current.RecomendadoPor != null)
             {
                 try
                 {
@@ -2474,7 +2474,7 @@ namespace Pridabex.Windows.Controller
                 _detailContent.tbiTecnico.Visibility = Visibility.Hidden;
                 _detailContent.tbiHistorial.Visibility = Visibility.Hidden;
                 _detailContent.tbiAlbum.Visibility = Visibility.Hidden;
-                ((UIElement)_detailContent.ratingCliente).Visibility = Visibility.Hidden;
+                _detailContent.ratingCliente.Visibility = Visibility.Hidden;
 
                 _detailContent.txtApellidos.IsEnabled = false;
                 _detailContent.txtTelFijo.IsEnabled = false;
@@ -2494,7 +2494,7 @@ namespace Pridabex.Windows.Controller
                 _detailContent.txtPuntos.Visibility = Visibility.Hidden;
                 _detailContent.rbtHombre.IsEnabled = false;
                 _detailContent.rbtMujer.IsEnabled = false;
-                ((UIElement)_detailContent.ratingCliente).IsEnabled = false;
+                _detailContent.ratingCliente.IsEnabled = false;
                 _detailContent.lbProcedencia.Visibility = Visibility.Hidden;
                 _detailContent.cmbProcedencia.Visibility = Visibility.Hidden;
 
@@ -2535,7 +2535,7 @@ namespace Pridabex.Windows.Controller
                 }
 
                 _detailContent.tbiAlbum.Visibility = Visibility.Visible;
-                ((UIElement)_detailContent.ratingCliente).Visibility = Visibility.Visible;
+                _detailContent.ratingCliente.Visibility = Visibility.Visible;
 
                 _detailContent.txtApellidos.IsEnabled = true;
                 _detailContent.txtTelFijo.IsEnabled = true;
@@ -2555,7 +2555,7 @@ namespace Pridabex.Windows.Controller
                 _detailContent.txtPuntos.Visibility = Visibility.Visible;
                 _detailContent.rbtHombre.IsEnabled = true;
                 _detailContent.rbtMujer.IsEnabled = true;
-                ((UIElement)_detailContent.ratingCliente).IsEnabled = true;
+                _detailContent.ratingCliente.IsEnabled = true;
                 _detailContent.lbProcedencia.Visibility = Visibility.Visible;
                 _detailContent.cmbProcedencia.Visibility = Visibility.Visible;
 
