@@ -116,10 +116,10 @@ namespace Pridabex.Windows.Controller.SearchParam
                 // employee; everyone else gets all active employees. The first entry is
                 // preselected, and none when logged out.
                 if (Security.CurrentProfile == SecurityProfile.EmpleadoControlCaja && !Parameters.Default.VerPestanaVentasCaja)
-                    _empleadosList.Add((EmpleadoRow)Security.Current);
+                    _empleadosList.Add(Security.Current);
                 else
                     _empleadosList.AddRange(EmpleadoCache.EmpleadosActivoswAll);
-                current = _empleadosList.FirstOrDefault() as EmpleadoRow;
+                current = _empleadosList.FirstOrDefault();
             }
             else
                 current = null;

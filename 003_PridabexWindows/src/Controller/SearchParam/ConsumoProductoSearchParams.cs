@@ -33,7 +33,7 @@ namespace Pridabex.Windows.Controller.SearchParam
             {
                 var empKey = new EmpleadoRowKey();
                 empKey.EmpleadoID = Windows.Source.Security.Current.EmpleadoID;
-                _empleados = new CollectionView(new ObservableCollection<EmpleadoRow>() { (EmpleadoRow)Service.Centro.GetEmpleado(empKey) });
+                _empleados = new CollectionView(new ObservableCollection<EmpleadoRow>() { Service.Centro.GetEmpleado(empKey) });
             }
             else
                 _empleados = new CollectionView(EmpleadoCache.EmpleadosActivoswAll);
