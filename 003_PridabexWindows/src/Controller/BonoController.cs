@@ -1421,15 +1421,15 @@ namespace Pridabex.Windows.Controller
                     // The period ID selects the radio button: 1 rbSemana, 2 rbQuincena, 3 rbMes, 4
                     // rbSinCaducidad, 5 rbAño. OnInitInsert uses 4 as its default for the same
                     // reason.
-                    if (_current.BonoPeriodoID == 1)
+                    if (_current.BonoPeriodoID == (int)BonoPeriodo.Semana)
                         _detailContent.rbSemana.IsChecked = true;
-                    if (_current.BonoPeriodoID == 2)
+                    if (_current.BonoPeriodoID == (int)BonoPeriodo.Quincena)
                         _detailContent.rbQuincena.IsChecked = true;
-                    if (_current.BonoPeriodoID == 3)
+                    if (_current.BonoPeriodoID == (int)BonoPeriodo.Mes)
                         _detailContent.rbMes.IsChecked = true;
-                    if (_current.BonoPeriodoID == 4)
+                    if (_current.BonoPeriodoID == (int)BonoPeriodo.SinCaducidad)
                         _detailContent.rbSinCaducidad.IsChecked = true;
-                    if (_current.BonoPeriodoID == 5)
+                    if (_current.BonoPeriodoID == (int)BonoPeriodo.Año)
                         _detailContent.rbAño.IsChecked = true;
 
                     _detailContent.selectHoursWeek.Tarifa = 0;
