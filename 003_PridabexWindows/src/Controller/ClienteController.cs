@@ -2236,8 +2236,8 @@ namespace Pridabex.Windows.Controller
                     {
                         // Profiles 1 and 2 may edit any comment. Other users may edit only
                         // comments whose author name matches theirs.
-                        if (Security.Current.PerfilSeguridadID == 1 ||
-                            Security.Current.PerfilSeguridadID == 2 ||
+                        if (Security.Current.PerfilSeguridadID == (int)SecurityProfile.Gerente ||
+                            Security.Current.PerfilSeguridadID == (int)SecurityProfile.Encargado ||
                             ((Comentario)orig.DataContext).Empleado ==
                             Security.Current.Nombre)
                         {
@@ -2513,13 +2513,13 @@ namespace Pridabex.Windows.Controller
                 // the history-security parameter is on, and to nobody when no user is logged in.
                 if (Security.Current != null)
                 {
-                    if (Security.Current.PerfilSeguridadID == 1 || Security.Current.PerfilSeguridadID == 2)
+                    if (Security.Current.PerfilSeguridadID == (int)SecurityProfile.Gerente || Security.Current.PerfilSeguridadID == (int)SecurityProfile.Encargado)
                     {
                         _detailContent.tbiHistorial.Visibility = Visibility.Visible;
                     }
                     else
                     {
-                        if ((Security.Current.PerfilSeguridadID == 3 || Security.Current.PerfilSeguridadID == 5) && Parameters.Default.SeguridadClienteHistorial)
+                        if ((Security.Current.PerfilSeguridadID == (int)SecurityProfile.Empleado || Security.Current.PerfilSeguridadID == (int)SecurityProfile.EmpleadoControlCaja) && Parameters.Default.SeguridadClienteHistorial)
                         {
                             _detailContent.tbiHistorial.Visibility = Visibility.Visible;
                         }

@@ -251,7 +251,7 @@ namespace Pridabex.Windows.Controller
 
             // Unless the profile ID is 1 or 2 or EmpleadoConsumo is set, the employee list holds
             // only the logged-in employee.
-            if (Security.Current != null && Security.Current.PerfilSeguridadID != 1 && Security.Current.PerfilSeguridadID != 2 && !Parameters.Default.EmpleadoConsumo)
+            if (Security.Current != null && Security.Current.PerfilSeguridadID != (int)SecurityProfile.Gerente && Security.Current.PerfilSeguridadID != (int)SecurityProfile.Encargado && !Parameters.Default.EmpleadoConsumo)
             {
                 var lstemp = new ObservableCollection<EmpleadoRow>();
                 var key = new EmpleadoRowKey { EmpleadoID = Security.Current.EmpleadoID };
@@ -295,7 +295,7 @@ namespace Pridabex.Windows.Controller
                 worker.RunWorkerAsync();
             }
 
-            if (Security.Current != null && Security.Current.PerfilSeguridadID != 1 && Security.Current.PerfilSeguridadID != 2 && !Parameters.Default.EmpleadoConsumo)
+            if (Security.Current != null && Security.Current.PerfilSeguridadID != (int)SecurityProfile.Gerente && Security.Current.PerfilSeguridadID != (int)SecurityProfile.Encargado && !Parameters.Default.EmpleadoConsumo)
             {
                 var lstemp = new ObservableCollection<EmpleadoRow>();
                 var key = new EmpleadoRowKey { EmpleadoID = Security.Current.EmpleadoID };

@@ -1302,7 +1302,7 @@ namespace Pridabex.Windows.Controller {
             }
             // An employee with profile 1 cannot be made inactive; the box is checked again at
             // once.
-            if (_current.PerfilSeguridadID == 1) {
+            if (_current.PerfilSeguridadID == (int)SecurityProfile.Gerente) {
                 _detailContent.cbActivo.IsChecked = true;
             }
         }
@@ -1538,7 +1538,7 @@ namespace Pridabex.Windows.Controller {
                     _detailContent.txtSexo.Content = _current.Sexo ? Localization.TextResources.Hombre : Localization.TextResources.Mujer;
                     // Nobody can change their own profile. A Gerente may change any other
                     // employee's profile; an Encargado only those whose profile is not 1.
-                    _detailContent.cmbCategoria.IsEnabled = Security.Current.EmpleadoID != _current.EmpleadoID && (Security.CurrentProfile == SecurityProfile.Gerente || (Security.CurrentProfile == SecurityProfile.Encargado && _current.PerfilSeguridadID != 1));
+                    _detailContent.cmbCategoria.IsEnabled = Security.Current.EmpleadoID != _current.EmpleadoID && (Security.CurrentProfile == SecurityProfile.Gerente || (Security.CurrentProfile == SecurityProfile.Encargado && _current.PerfilSeguridadID != (int)SecurityProfile.Gerente));
                 }
             } catch {
                 if (!ReferenceEquals(_detailContent.DataContext, _current)) _current = previous;
@@ -1761,7 +1761,7 @@ namespace Pridabex.Windows.Controller {
                 value = _current.PerfilSeguridadID;
                 // Only a Gerente may save profile 1. The combo is restored with SelectedIndex = ID
                 // - 1, which requires its items to be in profile ID order starting at 1.
-                if (Security.CurrentProfile != SecurityProfile.Gerente && _current.PerfilSeguridadID == 1) {
+                if (Security.CurrentProfile != SecurityProfile.Gerente && _current.PerfilSeguridadID == (int)SecurityProfile.Gerente) {
                     MessageBoxPridaBex.Show(Localization.TextResources.ErrorPermisos, "Pridabex", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Asterisk);
                     var keyEmpleado = new EmpleadoRowKey { EmpleadoID = _current.EmpleadoID };
                     var empleado = Service.Centro.GetEmpleado(keyEmpleado);
@@ -1779,7 +1779,7 @@ namespace Pridabex.Windows.Controller {
             if (control == _detailContent.cbActivo) {
                 // Profile 1 stays active: Activo is forced back to true, and the update falls
                 // through to the generic base.DoUpdate below.
-                if (_current.PerfilSeguridadID == 1) {
+                if (_current.PerfilSeguridadID == (int)SecurityProfile.Gerente) {
                     _current.Activo = true;
                 }
                 else {
@@ -2488,12 +2488,12 @@ namespace Pridabex.Windows.Controller {
         private void ResetPasswordrCanExecuteHandler(object sender, CanExecuteRoutedEventArgs e) {
             e.CanExecute = false;
             if (!Security.IsEmpleadoLogged) return;
-            if (Security.Current.PerfilSeguridadID == 1) {
+            if (Security.Current.PerfilSeguridadID == (int)SecurityProfile.Gerente) {
                 e.CanExecute = true;
                 return;
             }
-            if (Security.Current.PerfilSeguridadID == 2) {
-                if (_current != null && _current.PerfilSeguridadID != 1) {
+            if (Security.Current.PerfilSeguridadID == (int)SecurityProfile.Encargado) {
+                if (_current != null && _current.PerfilSeguridadID != (int)SecurityProfile.Gerente) {
                     e.CanExecute = true;
                 }
             }

@@ -29,7 +29,7 @@ namespace Pridabex.Windows.Controller.SearchParam
             // Profiles other than 1 and 2, without the EmpleadoConsumo setting, list only the
             // logged-in employee, read from the service. With nobody logged in, or in any other
             // case, all active employees are listed.
-            if (Pridabex.Windows.Source.Security.Current != null && !(Windows.Source.Security.Current.PerfilSeguridadID == 1 || Windows.Source.Security.Current.PerfilSeguridadID == 2) && !Parameters.Default.EmpleadoConsumo)
+            if (Pridabex.Windows.Source.Security.Current != null && !(Windows.Source.Security.Current.PerfilSeguridadID == (int)SecurityProfile.Gerente || Windows.Source.Security.Current.PerfilSeguridadID == (int)SecurityProfile.Encargado) && !Parameters.Default.EmpleadoConsumo)
             {
                 var empKey = new EmpleadoRowKey();
                 empKey.EmpleadoID = Windows.Source.Security.Current.EmpleadoID;

@@ -168,7 +168,7 @@ namespace Pridabex.Windows.Controller.ToolCommand
 
             if (Source.Security.Current != null)
             {
-                if(Source.Security.Current.PerfilSeguridadID == 1 || Source.Security.Current.PerfilSeguridadID == 2)
+                if(Source.Security.Current.PerfilSeguridadID == (int)SecurityProfile.Gerente || Source.Security.Current.PerfilSeguridadID == (int)SecurityProfile.Encargado)
                 {
                     sendSmsForUser = true;
                 }
