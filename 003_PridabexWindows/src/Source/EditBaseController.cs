@@ -364,20 +364,20 @@ namespace Pridabex.Windows.Source
             // registered control must have such a binding.
             if (control is TextBoxDecimal)
             {
-                fieldName = ((Binding) BindingOperations.GetBinding(control, TextBoxDecimal.ValueProperty)).Path.Path;
+                fieldName = BindingOperations.GetBinding(control, TextBoxDecimal.ValueProperty).Path.Path;
                 fieldValue = control.GetValue(TextBoxDecimal.ValueProperty);
                 return DoInternalUpdate(fieldName, fieldValue);
             }
             if (control is TextBox)
             {
-                fieldName = ((Binding) BindingOperations.GetBinding(control, System.Windows.Controls.TextBox.TextProperty)).Path.Path;
+                fieldName = BindingOperations.GetBinding(control, System.Windows.Controls.TextBox.TextProperty).Path.Path;
                 fieldValue = control.GetValue(System.Windows.Controls.TextBox.TextProperty);
                 return DoInternalUpdate(fieldName, fieldValue);
             }
 
             if (control is CheckBox)
             {
-                fieldName = ((Binding) BindingOperations.GetBinding(control, ToggleButton.IsCheckedProperty)).Path.Path;
+                fieldName = BindingOperations.GetBinding(control, ToggleButton.IsCheckedProperty).Path.Path;
                 fieldValue = control.GetValue(ToggleButton.IsCheckedProperty);
                 return DoInternalUpdate(fieldName, fieldValue);
             }
@@ -388,7 +388,7 @@ namespace Pridabex.Windows.Source
             var photo = control as Photo;
             if (photo != null)
             {
-                fieldName = ((Binding)BindingOperations.GetBinding(control, Photo.ImageProperty)).Path.Path;
+                fieldName = BindingOperations.GetBinding(control, Photo.ImageProperty).Path.Path;
                 var converter = new ImageArrayConverter();
                  
                 fieldValue = (byte[]) converter.ConvertBack(photo.Image, typeof(Array), null, CultureInfo.InvariantCulture);
@@ -396,7 +396,7 @@ namespace Pridabex.Windows.Source
             }
             if (control is Microsoft.Windows.DateControls.DatePicker)
             {
-                fieldName = ((Binding)BindingOperations.GetBinding(control, Microsoft.Windows.DateControls.DatePicker.ValueProperty)).Path.Path;
+                fieldName = BindingOperations.GetBinding(control, Microsoft.Windows.DateControls.DatePicker.ValueProperty).Path.Path;
                 fieldValue = control.GetValue(Microsoft.Windows.DateControls.DatePicker.ValueProperty);
                 return DoInternalUpdate(fieldName, fieldValue);
             }
@@ -406,21 +406,21 @@ namespace Pridabex.Windows.Source
 
             if (control is RadDatePicker)
             {
-                fieldName = ((Binding)BindingOperations.GetBinding(control, RadDatePicker.SelectedDateProperty)).Path.Path;
+                fieldName = BindingOperations.GetBinding(control, RadDatePicker.SelectedDateProperty).Path.Path;
                 fieldValue = control.GetValue(RadDatePicker.SelectedDateProperty);
                 return DoInternalUpdate(fieldName, fieldValue);
             }
             
             if (control is ComboBox)
             {
-                fieldName = ((Binding)BindingOperations.GetBinding(control, ComboBox.SelectedValueProperty)).Path.Path;
+                fieldName = BindingOperations.GetBinding(control, ComboBox.SelectedValueProperty).Path.Path;
                 fieldValue = control.GetValue(ComboBox.SelectedValueProperty);
                 return DoInternalUpdate(fieldName, fieldValue);
             }
 
             if (control is TimeSpanUpDown)
             {
-                fieldName = ((Binding)BindingOperations.GetBinding(control, TimeSpanUpDown.ValueProperty)).Path.Path;
+                fieldName = BindingOperations.GetBinding(control, TimeSpanUpDown.ValueProperty).Path.Path;
                 fieldValue = control.GetValue(TimeSpanUpDown.ValueProperty);
                 // A zero span is saved as null. Any other span is saved as that time on a fixed
                 // date, so 09:30 becomes 2000-01-01 09:30.
@@ -436,14 +436,14 @@ namespace Pridabex.Windows.Source
 
             if (control is NumericUpDown)
             {
-                fieldName = ((Binding)BindingOperations.GetBinding(control, NumericUpDown.ValueProperty)).Path.Path;
+                fieldName = BindingOperations.GetBinding(control, NumericUpDown.ValueProperty).Path.Path;
                 fieldValue = control.GetValue(NumericUpDown.ValueProperty);
                 return DoInternalUpdate(fieldName, fieldValue);
             }
 
             if (control is Rating)
             {
-                fieldName = ((Binding)BindingOperations.GetBinding(control, Rating.ValueProperty)).Path.Path;
+                fieldName = BindingOperations.GetBinding(control, Rating.ValueProperty).Path.Path;
                 fieldValue = control.GetValue(Rating.ValueProperty);
                 return DoInternalUpdate(fieldName, fieldValue);
             }
@@ -451,7 +451,7 @@ namespace Pridabex.Windows.Source
             var customColorPicker = control as CustomColorPicker;
             if (customColorPicker != null)
             {
-                fieldName = ((Binding) BindingOperations.GetBinding(control, CustomColorPicker.SelectedColorProperty)).Path.Path;
+                fieldName = BindingOperations.GetBinding(control, CustomColorPicker.SelectedColorProperty).Path.Path;
                 // The value comes from DataContext rather than SelectedColor. Only the last six
                 // characters are kept, so "FF1A2B3C" becomes "1A2B3C".
                 fieldValue = customColorPicker.DataContext;
@@ -937,7 +937,7 @@ namespace Pridabex.Windows.Source
                         actualizado = false;
                         if (control != null)
                         {
-                            var be = (BindingExpression)control.GetBindingExpression(e.Property);
+                            var be = control.GetBindingExpression(e.Property);
                             System.Windows.Controls.Validation.MarkInvalid(be,
                                                                            new ValidationError(
                                                                                new ExceptionValidationRule(), be, null,
@@ -951,7 +951,7 @@ namespace Pridabex.Windows.Source
                         actualizado = false;
                         if (control != null)
                         {
-                            var be = (BindingExpression)control.GetBindingExpression(e.Property);
+                            var be = control.GetBindingExpression(e.Property);
                             System.Windows.Controls.Validation.MarkInvalid(be,
                                                                            new ValidationError(
                                                                                new ExceptionValidationRule(), be, null,

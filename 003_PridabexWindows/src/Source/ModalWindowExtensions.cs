@@ -30,7 +30,7 @@ namespace Pridabex.Windows.Source
         {
             if (wnd == null) return;
             // Acts only while the window is active.
-            if ((bool)wnd.Dispatcher.Invoke((Func<bool>)(() => wnd.IsActive)))
+            if (wnd.Dispatcher.Invoke(() => wnd.IsActive))
             {
                 // Invoke moves the call to the window's thread, so this can be called from any
                 // thread. The check is repeated because the window may stop being active before

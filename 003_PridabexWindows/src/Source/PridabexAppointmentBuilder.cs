@@ -140,7 +140,7 @@ namespace Pridabex.Windows.Source
                     {
                         // With an earlier gap, the end is the block start plus its services.
                         // Otherwise the service's own HoraFin is used.
-                        end = _tempstart != null ? (DateTime)(starts.Value + time) : servicio.HoraFin;
+                        end = _tempstart != null ? starts.Value + time : servicio.HoraFin;
                         first = true;
                     }
                 }

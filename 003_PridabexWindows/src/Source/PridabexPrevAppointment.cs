@@ -117,7 +117,7 @@ namespace Pridabex.Windows.Source
                 // From the same date one year back to today, whole days.
                 try
                 {
-                    list = Service.Centro.CitasByCliente(cliente, (DateTime)DateTime.Today.AddYears(-1), DateTime.Today);
+                    list = Service.Centro.CitasByCliente(cliente, DateTime.Today.AddYears(-1), DateTime.Today);
                 }
                 catch (Exception)
                 {

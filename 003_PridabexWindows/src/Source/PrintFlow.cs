@@ -254,7 +254,7 @@ namespace Pridabex.Windows.Source
                     // units. For example, Cantidad 5, Bonificacion 2 and Pvp 3 give 3 units and
                     // 9.00.
                     int cantidad = line.Cantidad - line.Bonificacion;
-                    double subTotal = Convert.ToDouble(line.Pvp * (decimal)cantidad);
+                    double subTotal = Convert.ToDouble(line.Pvp * cantidad);
                     XElement el = new XElement(
                         "TicketLine",
                         new XAttribute("Articulo", line.Nombre),
@@ -562,7 +562,7 @@ namespace Pridabex.Windows.Source
                 foreach (ixsaNex.Pridabex.Data.Entities.FacturaLinea line in factura.Lineas)
                 {
                     int cantidad = line.Cantidad - line.Bonificacion;
-                    double subTotal = Convert.ToDouble(line.PU * (decimal)cantidad);
+                    double subTotal = Convert.ToDouble(line.PU * cantidad);
                     XElement el = new XElement(
                         "FacturaLine",
                         new XAttribute("Articulo", line.ItemName),

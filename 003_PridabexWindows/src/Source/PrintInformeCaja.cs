@@ -362,8 +362,8 @@ namespace Pridabex.Windows.Source
             // 10. A wider ticket is capped at 290. For example, a width of 280 gives 270, and 400
             // gives 290.
             if (this.anchomaximopapel < 300 || this.isImpresoraTicket == false)
-                rec0 = new Rectangle(this.marginLeft, this.marginTop, this.anchomaximopapel - 10, (int)Convert.ToInt16(size0.Height));
-            else rec0 = new Rectangle(this.marginLeft, this.marginTop, 290, (int)Convert.ToInt16(size0.Height));
+                rec0 = new Rectangle(this.marginLeft, this.marginTop, this.anchomaximopapel - 10, Convert.ToInt16(size0.Height));
+            else rec0 = new Rectangle(this.marginLeft, this.marginTop, 290, Convert.ToInt16(size0.Height));
 
 
             e.Graphics.DrawString(nombre, this.fuenteDatosEmpresa, Brushes.Black, rec0, formatostringcentro);
