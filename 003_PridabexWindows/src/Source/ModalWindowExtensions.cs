@@ -18,9 +18,7 @@ namespace Pridabex.Windows.Source
             if (Application.Current.MainWindow.Visibility == System.Windows.Visibility.Visible)
                 wnd.Owner = Application.Current.MainWindow;
 
-            bool? Result = wnd.ShowDialog();
-
-            return Result;
+            return wnd.ShowDialog();
         }
 
         ///<devdoc>
