@@ -1078,18 +1078,18 @@ namespace Pridabex.Windows.Source
 
 		private void MiTarjetaClick(object sender, RoutedEventArgs e)
 		{
-			this.FastTicketPago(4);
+			this.FastTicketPago((int)TipoPago.Tarjeta);
 		}
 
 		private void MiEfectivoClick(object sender, RoutedEventArgs e)
 		{
-			this.FastTicketPago(2);
+			this.FastTicketPago((int)TipoPago.Efectivo);
 		}
 
 		private void SbtnCierreRapidoTicketClick(object sender, RoutedEventArgs e)
 		{
 			// The quick-close button uses the same payment type as the cash menu item.
-			this.FastTicketPago(2);
+			this.FastTicketPago((int)TipoPago.Efectivo);
 		}
 
 		/// <summary>
@@ -1134,9 +1134,9 @@ namespace Pridabex.Windows.Source
 					// ModificarEmpleado permission. With no logged-in user the action is refused.
 					if (!btn.Name.Equals("btnAddCommentToTicketCell"))
 						if ((Security.Current != null)
-							&& ((Security.Current.PerfilSeguridadID == 1) || (Security.Current.PerfilSeguridadID == 2)
-							|| ((Security.Current.PerfilSeguridadID == 3) && Security.IsUserAllowTo(SecurityPermission.ModificarEmpleado))
-							|| ((Security.Current.PerfilSeguridadID == 5) && Security.IsUserAllowTo(SecurityPermission.ModificarEmpleado))))
+							&& ((Security.Current.PerfilSeguridadID == (int)SecurityProfile.Gerente) || (Security.Current.PerfilSeguridadID == (int)SecurityProfile.Encargado)
+							|| ((Security.Current.PerfilSeguridadID == (int)SecurityProfile.Empleado) && Security.IsUserAllowTo(SecurityPermission.ModificarEmpleado))
+							|| ((Security.Current.PerfilSeguridadID == (int)SecurityProfile.EmpleadoControlCaja) && Security.IsUserAllowTo(SecurityPermission.ModificarEmpleado))))
 							userIsAllowed = true;
 						else userIsAllowed = false;
 
