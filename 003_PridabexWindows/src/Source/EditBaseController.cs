@@ -486,10 +486,10 @@ namespace Pridabex.Windows.Source
                 print.printListView.ReportBody = gridResultMapPrint;
 
                 PrintDialog printDialog = new PrintDialog();
-                bool? print1 = printDialog.ShowDialog();
-                bool print2 = true;
+                bool? dialogResult = printDialog.ShowDialog();
+                bool printed = true;
                 // True only when the user confirmed the print dialog.
-                if (print1.GetValueOrDefault() == print2 && print1.HasValue)
+                if (dialogResult.GetValueOrDefault() == printed && dialogResult.HasValue)
                 {
                     // The page size comes from the queue's default ticket, truncated to whole
                     // units, and that size is also applied to the job.
@@ -500,14 +500,14 @@ namespace Pridabex.Windows.Source
                     try
                     {
                         printDialog.PrintDocument(dp, "Listado");
-                        print2 = true;
+                        printed = true;
                     }
                     catch
                     {
                         MessageBoxPridaBex.Show(TextResources.ErrorPrintList, "Pridabex", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
-                        print2 = false;
+                        printed = false;
                     }
-                    return print2;
+                    return printed;
                 }
             }
             return false;

@@ -1508,12 +1508,12 @@ namespace Pridabex.Windows.Source
             // Formato para las impresiones
             var sf = new StringFormat { Alignment = StringAlignment.Near };
 
-            var temp = new ixsaNex.Pridabex.Data.Entities.ClienteRowKey
+            var clienteKey = new ixsaNex.Pridabex.Data.Entities.ClienteRowKey
                            {
                                ClienteID = _mJustificante.ClienteID
                            };
 
-            var cliente = Service.Venta.GetCliente(temp);
+            var cliente = Service.Venta.GetCliente(clienteKey);
 
             // Variable que marca la posición vertical en la que se escribe
             var y = 140;
@@ -1667,12 +1667,12 @@ namespace Pridabex.Windows.Source
 
             var fuente = new Font("Microsoft Sans Serif", 8, FontStyle.Regular, GraphicsUnit.Point);
 
-            var temp2 = new ixsaNex.Pridabex.Data.Entities.EmpleadoRowKey
+            var empleadoKey = new ixsaNex.Pridabex.Data.Entities.EmpleadoRowKey
                             {
                                 EmpleadoID = Security.Current.EmpleadoID
                             };
 
-            var empleado = Service.Centro.GetEmpleado(temp2);
+            var empleado = Service.Centro.GetEmpleado(empleadoKey);
 
             var empleadoname = (empleado.Nombre + " " + empleado.Apellidos).Trim();
 
@@ -2390,12 +2390,12 @@ namespace Pridabex.Windows.Source
             };
 
             // Quotes always print the employee line, taken from the quote's EmpleadoID.
-            var temp = new ixsaNex.Pridabex.Data.Entities.EmpleadoRowKey
+            var empleadoKey = new ixsaNex.Pridabex.Data.Entities.EmpleadoRowKey
                            {
                                EmpleadoID = _mPresupuesto.EmpleadoID
                            };
 
-            var empleado = Service.Centro.GetEmpleado(temp);
+            var empleado = Service.Centro.GetEmpleado(empleadoKey);
             var empleadoname = (empleado.Nombre + " " + empleado.Apellidos).Trim();
             var mySize = new Size(_anchomaximopapel < 300 ? _anchomaximopapel - 10 : 290, (int)tamanhoespaciosubtotal.Height);
             var text = string.Format("{0}: {1}", Localization.TextResources.LeAtendio, empleadoname);

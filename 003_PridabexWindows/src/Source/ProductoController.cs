@@ -1179,10 +1179,10 @@ namespace Pridabex.Windows.Source
         {
             // Clicking again while the popup is open just closes it. Otherwise the check boxes are
             // synced with the current selection before it opens.
-            bool temp = this._historialProducto.confVisualPopup.IsOpen;
+            bool popupWasOpen = this._historialProducto.confVisualPopup.IsOpen;
             this.ResetPopup();
 
-            if (temp)
+            if (popupWasOpen)
             {
                 return;
             }

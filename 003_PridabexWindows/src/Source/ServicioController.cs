@@ -1398,8 +1398,8 @@ namespace Pridabex.Windows.Source
 		{
 
 			if (current == null) return;
-			var sss = current as ServicioSearchResult;
-			RefreshCurrent(sss.ServicioID);
+			var servicio = current as ServicioSearchResult;
+			RefreshCurrent(servicio.ServicioID);
 			ActualizaGoogleSearchText();
 		}
 
