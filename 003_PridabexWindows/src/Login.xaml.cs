@@ -126,9 +126,9 @@ namespace Pridabex.Windows
         /// </summary>
         public void ResizeForm()
         {
-            int idClients = _vm.Empleados.Count;
-            int AnchoBase = Math.Max(Math.Min(idClients, 6), 4) * 115;
-            int AltoBase = Math.Min(idClients / 6 + (idClients % 6 > 0 ? 1 : 0), 4) * 145;
+            int totalEmpleados = _vm.Empleados.Count;
+            int AnchoBase = Math.Max(Math.Min(totalEmpleados, 6), 4) * 115;
+            int AltoBase = Math.Min(totalEmpleados / 6 + (totalEmpleados % 6 > 0 ? 1 : 0), 4) * 145;
             Height = 180 + AltoBase;
             MinHeight = Height;
             Width = 100 + AnchoBase;

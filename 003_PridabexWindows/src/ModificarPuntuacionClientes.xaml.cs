@@ -63,7 +63,7 @@ namespace Pridabex.Windows{
             var clientes = Service.Venta.SearchCliente(string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, 0, null, 0, 0);
             var now = DateTime.Now;
             // The sales window runs from one year before now up to now.
-            var threeMonthsNow = now.AddYears(-1);
+            var oneYearAgo = now.AddYears(-1);
             var listVentas = new Dictionary<Guid, decimal>();
 
             foreach (var cliente in clientes) {
@@ -74,7 +74,7 @@ namespace Pridabex.Windows{
                 // Clients for which Const.IsClienteVarios is true are left out of the ranking and
                 // keep their score.
                 if (!Const.IsClienteVarios(key.ClienteID)) {
-                    var ventas = Service.VentaHistory.GetVentasClienteGeneral(key, threeMonthsNow, now);
+                    var ventas = Service.VentaHistory.GetVentasClienteGeneral(key, oneYearAgo, now);
                     // Sales without an Importe count as nothing. A client with no sales is still
                     // ranked, with a total of 0.
                     var totalVentas = ventas.Where(v => v.Importe.HasValue).Sum(v => v.Importe.Value);

@@ -194,8 +194,8 @@ namespace Pridabex.Windows
         private static void OpenCashDrawerCommandHandler(object sender, ExecutedRoutedEventArgs e)
         {
             // Passes null when no ticket is in progress.
-            var empleado = TicketManager.Current.CurrentTicket == null?(int?) null:TicketManager.Current.CurrentTicket.TicketID;
-            Print.AbrirCajon(empleado, TipoAperturaCajon.APeticionDesdePantallaPago);
+            var ticketID = TicketManager.Current.CurrentTicket == null?(int?) null:TicketManager.Current.CurrentTicket.TicketID;
+            Print.AbrirCajon(ticketID, TipoAperturaCajon.APeticionDesdePantallaPago);
         }
     }
 }

@@ -55,12 +55,12 @@ namespace Pridabex.Windows
             ClienteServicioBonoRowKey rowkey = new ClienteServicioBonoRowKey { ClienteServicioBonoID = ClienteServicioBonoId };
             // Reads the bundle fresh each time editing starts, so the limit reflects the uses
             // recorded right now.
-            ClienteServicioBonoRow clienteSerivicoBono = Service.Venta.GetClienteServicioBono(rowkey);
+            ClienteServicioBonoRow clienteServicioBono = Service.Venta.GetClienteServicioBono(rowkey);
 
             ebcantidad.Minimum = 0;
             // The line's current quantity plus the bundle's remaining uses. For example, 10 uses
             // with 7 done and 2 on this line gives a maximum of 5.
-            ebcantidad.Maximum = ebcantidad.Value + (clienteSerivicoBono.NumUsos - clienteSerivicoBono.NumUsosRealizados);
+            ebcantidad.Maximum = ebcantidad.Value + (clienteServicioBono.NumUsos - clienteServicioBono.NumUsosRealizados);
         }
 
         private void ebDescuento_EnteringEditMode(object sender, CancelEventArgs e)
