@@ -229,11 +229,11 @@ public partial class Proveedor : UserControl
             proveedorID = this._controller.Current.ProveedorID;
             try
             {
-                yaEnlazados = this.lvProductoProveedor.Items.Cast<ProveedorProductoItem>().Select(linea => (long)linea.ProductoID).ToList();
+                yaEnlazados = this.lvProductoProveedor.Items.Cast<ProveedorProductoItem>().Select(linea => linea.ProductoID).ToList();
             }
             catch (Exception)
             {
-                yaEnlazados = this.lvProductoProveedor.Items.Cast<ProveedorProducto>().Select(linea => (long)linea.ProductoID).ToList();
+                yaEnlazados = this.lvProductoProveedor.Items.Cast<ProveedorProducto>().Select(linea => linea.ProductoID).ToList();
             }
             this.lvProductoProveedor.Visibility = Visibility.Hidden;
             this.btnListDelete.Visibility = Visibility.Hidden;
