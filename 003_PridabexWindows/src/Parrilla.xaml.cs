@@ -498,7 +498,7 @@ namespace Pridabex.Windows
     }
 
     /// <summary>
-    /// Label item for one time. Only Time raises PropertyChanged; Hour, Minute and IsHalfHour are
+    /// Label item for one time. Only Time raises PropertyChanged; Hour, Minute and IsFullHour are
     /// read from it.
     /// </summary>
     internal class Hora : System.ComponentModel.INotifyPropertyChanged
@@ -529,7 +529,7 @@ namespace Pridabex.Windows
         /// True only when minutes, seconds and milliseconds are all zero. For example, 09:00 gives
         /// true, but 09:30 and 09:00:01 give false.
         /// </summary>
-        public bool IsHalfHour
+        public bool IsFullHour
         {
             get { return _hora.Minutes == 0 && _hora.Seconds == 0 && _hora.Milliseconds == 0; }
         }
