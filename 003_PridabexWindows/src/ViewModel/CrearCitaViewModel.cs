@@ -1150,7 +1150,7 @@ namespace Pridabex.Windows.ViewModel
             }
             else
             {
-                Cliente cliente1 = new Cliente()
+                Cliente cliente = new Cliente()
                 {
                     Nombre = !string.IsNullOrEmpty(this._nombreCreateCliente) ? this._nombreCreateCliente.Trim() : string.Empty,
                     Apellidos = !string.IsNullOrEmpty(this._apellidosCreateCliente) ? this._apellidosCreateCliente.Trim() : string.Empty,
@@ -1158,17 +1158,16 @@ namespace Pridabex.Windows.ViewModel
                     TelefonoMovil = !string.IsNullOrEmpty(this._telMovilCreateCliente) ? this._telMovilCreateCliente.Trim() : string.Empty,
                     Nif = !string.IsNullOrEmpty(this._nifCreateCliente) ? this._nifCreateCliente.Trim() : string.Empty
                 };
-                cliente1.Saldo = new decimal?(0M);
-                cliente1.Puntos = new double?(0.0);
-                cliente1.Activo = true;
-                cliente1.Sexo = Parameters.Default.Sexo;
-                cliente1.FechaCreacion = DateTime.Now;
-                Cliente cliente3 = cliente1;
+                cliente.Saldo = new decimal?(0M);
+                cliente.Puntos = new double?(0.0);
+                cliente.Activo = true;
+                cliente.Sexo = Parameters.Default.Sexo;
+                cliente.FechaCreacion = DateTime.Now;
                 ClienteRowKey outRowKey;
-                Service.Venta.AddCliente((ClienteRow)cliente3, out outRowKey);
+                Service.Venta.AddCliente((ClienteRow)cliente, out outRowKey);
                 // The new ID comes only from the out key, so the search result below depends on
                 // AddCliente filling it.
-                cliente3.ClienteID = outRowKey.ClienteID;
+                cliente.ClienteID = outRowKey.ClienteID;
                 this.NombreCreateCliente = string.Empty;
                 this.ApellidosCreateCliente = string.Empty;
                 this.TelFijoCreateCliente = string.Empty;
@@ -1178,12 +1177,12 @@ namespace Pridabex.Windows.ViewModel
                 this._clientes.Clear();
                 this._clientes.Add(new ClienteSearchResult()
                 {
-                    ClienteID = cliente3.ClienteID,
-                    Nombre = cliente3.Nombre,
-                    Apellidos = cliente3.Apellidos,
-                    TelefonoFijo = cliente3.TelefonoFijo,
-                    TelefonoMovil = cliente3.TelefonoMovil,
-                    Nif = cliente3.Nif
+                    ClienteID = cliente.ClienteID,
+                    Nombre = cliente.Nombre,
+                    Apellidos = cliente.Apellidos,
+                    TelefonoFijo = cliente.TelefonoFijo,
+                    TelefonoMovil = cliente.TelefonoMovil,
+                    Nif = cliente.Nif
                 });
 
                 if (this._clientesView != null)
@@ -1439,8 +1438,7 @@ namespace Pridabex.Windows.ViewModel
                     agendaRow.FechaInicio = start;
                     agendaRow.FechaFin = end;
                     agendaRow.ClienteID = new Guid?(currentItem.ClienteID);
-                    string comentario = this._comentario;
-                    agendaRow.Observaciones = comentario;
+                    agendaRow.Observaciones = this._comentario;
                     // With no employee chosen, RecursoID stays unset.
                     if (!flag2)
                     {
@@ -1591,8 +1589,7 @@ namespace Pridabex.Windows.ViewModel
         {
             ClienteRowKey clienteRowKey = new ClienteRowKey();
             clienteRowKey.ClienteID = clienteID;
-            ClienteRowKey rowKey = clienteRowKey;
-            Cliente cliente = Service.Venta.GetCliente(rowKey);
+            Cliente cliente = Service.Venta.GetCliente(clienteRowKey);
             return new ClienteSearchResult()
             {
                 ClienteID = cliente.ClienteID,

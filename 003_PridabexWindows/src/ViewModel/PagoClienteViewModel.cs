@@ -178,8 +178,7 @@ namespace Pridabex.Windows.ViewModel
 
                     // This is the part of a negative total not covered by card or cash, as a
                     // positive number. For example, a total of -30 with card -10 gives 20.
-                    var ret0 = Math.Abs(this._total - this._tarjetaImporte - this._efectivo);
-                    return ret0;
+                    return Math.Abs(this._total - this._tarjetaImporte - this._efectivo);
                 }
 
                 // For a zero or positive total, change comes only from cash. It is all of the cash

@@ -608,8 +608,7 @@ namespace Pridabex.Windows.ViewModel
             {
                 if (EfectivoSegundaMoneda == 0 || IsNegative || Pendiente != 0)
                 {
-                    decimal sorda = 0;
-                    return sorda;
+                    return 0;
                 }
                 
 

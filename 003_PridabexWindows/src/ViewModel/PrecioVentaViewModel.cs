@@ -76,8 +76,7 @@ namespace Pridabex.Windows.ViewModel
                 {
                     return string.Empty;
                 }
-                string simbolo = Thread.CurrentThread.CurrentUICulture.NumberFormat.CurrencySymbol;
-                return simbolo;
+                return Thread.CurrentThread.CurrentUICulture.NumberFormat.CurrencySymbol;
             }
         }
 
