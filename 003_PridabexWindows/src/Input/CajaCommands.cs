@@ -20,13 +20,13 @@ namespace Pridabex.Windows.Input
         {
             lock (CajaCommands._internalCommands.SyncRoot)
             {
-                if (CajaCommands._internalCommands[(int)((byte)idCommand)] == null)
+                if (CajaCommands._internalCommands[(byte)idCommand] == null)
                 {
                     RoutedUICommand value = new RoutedUICommand(CajaCommands.GetUIText(idCommand), CajaCommands.GetPropertyName(idCommand), typeof(CajaCommands));
-                    CajaCommands._internalCommands[(int)((byte)idCommand)] = value;
+                    CajaCommands._internalCommands[(byte)idCommand] = value;
                 }
             }
-            return CajaCommands._internalCommands[(int)((byte)idCommand)];
+            return CajaCommands._internalCommands[(byte)idCommand];
         }
 
         private static string GetPropertyName(CajaCommands.CommandId commandid)

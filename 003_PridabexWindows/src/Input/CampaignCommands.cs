@@ -128,13 +128,13 @@ namespace Pridabex.Windows.Input
         {
             lock (CampaignCommands._internalCommands.SyncRoot)
             {
-                if (CampaignCommands._internalCommands[(int)((byte)idCommand)] == null)
+                if (CampaignCommands._internalCommands[(byte)idCommand] == null)
                 {
                     RoutedUICommand value = new RoutedUICommand(CampaignCommands.GetUIText(idCommand), CampaignCommands.GetPropertyName(idCommand), typeof(CampaignCommands));
-                    CampaignCommands._internalCommands[(int)((byte)idCommand)] = value;
+                    CampaignCommands._internalCommands[(byte)idCommand] = value;
                 }
             }
-            return CampaignCommands._internalCommands[(int)((byte)idCommand)];
+            return CampaignCommands._internalCommands[(byte)idCommand];
         }
 
         /// <summary>

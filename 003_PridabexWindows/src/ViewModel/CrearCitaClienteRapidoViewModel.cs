@@ -481,7 +481,7 @@ namespace Pridabex.Windows.ViewModel
 			if (!(r is null))
 			{
 				//verificar que el empleado no tiene cita entre esa hora!
-				var argCount = (long)Service.Centro.NumCitas(new EmpleadoRowKey() { EmpleadoID = r.EmpleadoID }, _start, _end);
+				var argCount = Service.Centro.NumCitas(new EmpleadoRowKey() { EmpleadoID = r.EmpleadoID }, _start, _end);
 				if (argCount > 0)
 				{
 					if (MessageBoxPridaBex.Show($"{TextResources.QuestionEmpleadoConCita1}\n{TextResources.QuestionEmpleadoConCita2}", "Pridabex",

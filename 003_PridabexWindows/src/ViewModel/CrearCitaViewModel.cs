@@ -507,7 +507,7 @@ namespace Pridabex.Windows.ViewModel
                     num = 0;
                 else
                     num = this._minTime.Add(this._durationServices).Minutes;
-                return (decimal)num;
+                return num;
             }
         }
 
@@ -575,7 +575,7 @@ namespace Pridabex.Windows.ViewModel
         {
             get
             {
-                return this._selectedSessionDatesView ?? (this._selectedSessionDatesView = (CollectionView)CollectionViewSource.GetDefaultView((object)this._selectedSessionDates));
+                return this._selectedSessionDatesView ?? (this._selectedSessionDatesView = (CollectionView)CollectionViewSource.GetDefaultView(this._selectedSessionDates));
             }
         }
 
@@ -714,7 +714,7 @@ namespace Pridabex.Windows.ViewModel
         {
             get
             {
-                return this._clientesView ?? (this._clientesView = (CollectionView)CollectionViewSource.GetDefaultView((object)this._clientes));
+                return this._clientesView ?? (this._clientesView = (CollectionView)CollectionViewSource.GetDefaultView(this._clientes));
             }
         }
 
@@ -891,7 +891,7 @@ namespace Pridabex.Windows.ViewModel
         {
             get
             {
-                return this._serviciosView ?? (this._serviciosView = (CollectionView)CollectionViewSource.GetDefaultView((object)this._servicios));
+                return this._serviciosView ?? (this._serviciosView = (CollectionView)CollectionViewSource.GetDefaultView(this._servicios));
             }
         }
 
@@ -899,7 +899,7 @@ namespace Pridabex.Windows.ViewModel
         {
             get
             {
-                return this._serviciosAddedView ?? (this._serviciosAddedView = (CollectionView)CollectionViewSource.GetDefaultView((object)this._serviciosAdded));
+                return this._serviciosAddedView ?? (this._serviciosAddedView = (CollectionView)CollectionViewSource.GetDefaultView(this._serviciosAdded));
             }
         }
 
@@ -927,7 +927,7 @@ namespace Pridabex.Windows.ViewModel
         {
             get
             {
-                return this._citasView ?? (this._citasView = (CollectionView)CollectionViewSource.GetDefaultView((object)this._citas));
+                return this._citasView ?? (this._citasView = (CollectionView)CollectionViewSource.GetDefaultView(this._citas));
             }
         }
 
@@ -1097,7 +1097,7 @@ namespace Pridabex.Windows.ViewModel
                 return;
             // The employee is passed as state, so the worker uses the selection at the time of the
             // call even if it changes meanwhile.
-            ThreadPool.QueueUserWorkItem((WaitCallback)(o =>
+            ThreadPool.QueueUserWorkItem(o =>
             {
                 try
                 {
@@ -1125,7 +1125,7 @@ namespace Pridabex.Windows.ViewModel
                 {
                     Interlocked.Decrement(ref this._runningRefreshAppointments);
                 }
-            }), empleado);
+            }, empleado);
         }
 
         public event EventHandler Collapse;
@@ -1134,7 +1134,7 @@ namespace Pridabex.Windows.ViewModel
         {
             get
             {
-                return this._addClient ?? (this._addClient = (ICommand)new DelegateCommand(new Action(this.AddClientCommandExecute)));
+                return this._addClient ?? (this._addClient = new DelegateCommand(new Action(this.AddClientCommandExecute)));
             }
         }
 
@@ -1164,7 +1164,7 @@ namespace Pridabex.Windows.ViewModel
                 cliente.Sexo = Parameters.Default.Sexo;
                 cliente.FechaCreacion = DateTime.Now;
                 ClienteRowKey outRowKey;
-                Service.Venta.AddCliente((ClienteRow)cliente, out outRowKey);
+                Service.Venta.AddCliente(cliente, out outRowKey);
                 // The new ID comes only from the out key, so the search result below depends on
                 // AddCliente filling it.
                 cliente.ClienteID = outRowKey.ClienteID;
@@ -1189,7 +1189,7 @@ namespace Pridabex.Windows.ViewModel
                     this._clientesView.Refresh();
                 if (this.Collapse == null)
                     return;
-                this.Collapse((object)this, EventArgs.Empty);
+                this.Collapse(this, EventArgs.Empty);
             }
         }
 
@@ -1197,7 +1197,7 @@ namespace Pridabex.Windows.ViewModel
         {
             get
             {
-                return this._addService ?? (this._addService = (ICommand)new DelegateCommand(new Action(this.AddServiceCommandExecute)));
+                return this._addService ?? (this._addService = new DelegateCommand(new Action(this.AddServiceCommandExecute)));
             }
         }
 
@@ -1225,14 +1225,14 @@ namespace Pridabex.Windows.ViewModel
                 this._serviciosAddedView.Dispatch(() => this._serviciosAddedView.Refresh());
             // Clearing the selection means a repeated click adds nothing until another service is
             // picked.
-            this._serviciosView.MoveCurrentTo((object)null);
+            this._serviciosView.MoveCurrentTo(null);
         }
 
         public ICommand DeleteServiceCommand
         {
             get
             {
-                return this._deleteService ?? (this._deleteService = (ICommand)new DelegateCommand(new Action<object>(this.DeleteServiceCommandExecute)));
+                return this._deleteService ?? (this._deleteService = new DelegateCommand(new Action<object>(this.DeleteServiceCommandExecute)));
             }
         }
 
@@ -1251,8 +1251,8 @@ namespace Pridabex.Windows.ViewModel
             catch (InvalidCastException)
             {
             }
-            ServicioFotoSearchResult fotoSearchResult = this._serviciosAdded.FirstOrDefault<ServicioFotoSearchResult>((Func<ServicioFotoSearchResult, bool>)(i => i.ServicioID == result));
-            if (fotoSearchResult == null || MessageBoxPridaBex.Show(string.Format(Pridabex.Windows.Localization.TextResources.QuestionDeleteServicio, (object)fotoSearchResult.Nombre), "Pridabex", MessageBoxButtons.YesNo, MessageBoxIcon.Question) != MessageBoxResult.Yes)
+            ServicioFotoSearchResult fotoSearchResult = this._serviciosAdded.FirstOrDefault<ServicioFotoSearchResult>(i => i.ServicioID == result);
+            if (fotoSearchResult == null || MessageBoxPridaBex.Show(string.Format(Pridabex.Windows.Localization.TextResources.QuestionDeleteServicio, fotoSearchResult.Nombre), "Pridabex", MessageBoxButtons.YesNo, MessageBoxIcon.Question) != MessageBoxResult.Yes)
                 return;
             this._serviciosAdded.Remove(fotoSearchResult);
             if (this._serviciosAddedView != null)
@@ -1273,7 +1273,7 @@ namespace Pridabex.Windows.ViewModel
         {
             get
             {
-                return this._moveServiceUp ?? (this._moveServiceUp = (ICommand)new DelegateCommand(new Action<object>(this.MoveServiceUpCommandExecute)));
+                return this._moveServiceUp ?? (this._moveServiceUp = new DelegateCommand(new Action<object>(this.MoveServiceUpCommandExecute)));
             }
         }
 
@@ -1292,7 +1292,7 @@ namespace Pridabex.Windows.ViewModel
             catch (InvalidCastException)
             {
             }
-            ServicioFotoSearchResult fotoSearchResult = this._serviciosAdded.FirstOrDefault<ServicioFotoSearchResult>((Func<ServicioFotoSearchResult, bool>)(i => i.ServicioID == result));
+            ServicioFotoSearchResult fotoSearchResult = this._serviciosAdded.FirstOrDefault<ServicioFotoSearchResult>(i => i.ServicioID == result);
             int index = this._serviciosAdded.IndexOf(fotoSearchResult);
             // Rejects the first item and also an ID not in the list, where IndexOf gives -1.
             if (index - 1 < 0)
@@ -1308,7 +1308,7 @@ namespace Pridabex.Windows.ViewModel
         {
             get
             {
-                return this._moveServiceDown ?? (this._moveServiceDown = (ICommand)new DelegateCommand(new Action<object>(this.MoveServiceDownCommandExecute)));
+                return this._moveServiceDown ?? (this._moveServiceDown = new DelegateCommand(new Action<object>(this.MoveServiceDownCommandExecute)));
             }
         }
 
@@ -1324,7 +1324,7 @@ namespace Pridabex.Windows.ViewModel
             catch (InvalidCastException)
             {
             }
-            ServicioFotoSearchResult fotoSearchResult = this._serviciosAdded.FirstOrDefault<ServicioFotoSearchResult>((Func<ServicioFotoSearchResult, bool>)(i => i.ServicioID == result));
+            ServicioFotoSearchResult fotoSearchResult = this._serviciosAdded.FirstOrDefault<ServicioFotoSearchResult>(i => i.ServicioID == result);
             int index = this._serviciosAdded.IndexOf(fotoSearchResult);
             // The last item cannot move down.
             if (index + 1 >= this._serviciosAdded.Count)
@@ -1340,7 +1340,7 @@ namespace Pridabex.Windows.ViewModel
         {
             get
             {
-                return this._serviceCodekeyEnterCommand ?? (this._serviceCodekeyEnterCommand = (ICommand)new DelegateCommand(new Action(this.ServiceCodeKeyEnterCommandExecute)));
+                return this._serviceCodekeyEnterCommand ?? (this._serviceCodekeyEnterCommand = new DelegateCommand(new Action(this.ServiceCodeKeyEnterCommandExecute)));
             }
         }
 
@@ -1361,7 +1361,7 @@ namespace Pridabex.Windows.ViewModel
                         if (serviciosAdded.ServicioID == value)
                             return;
                     }
-                    this._serviciosAdded.Add(fotoSearchResultList.FirstOrDefault<ServicioFotoSearchResult>((Func<ServicioFotoSearchResult, bool>)(s => s.ServicioID == value)));
+                    this._serviciosAdded.Add(fotoSearchResultList.FirstOrDefault<ServicioFotoSearchResult>(s => s.ServicioID == value));
                     // Zeroed before the re-sum, as in AddServiceCommandExecute.
                     this.TiempoServicios = new TimeSpan(0, 0, 0);
                     this.TiempoTransicion = new TimeSpan(0, 0, 0);
@@ -1381,7 +1381,7 @@ namespace Pridabex.Windows.ViewModel
         {
             get
             {
-                return this._createAppointmentCommand ?? (this._createAppointmentCommand = (ICommand)new DelegateCommand(new Action(this.CreateAppointmentCommandExecute)));
+                return this._createAppointmentCommand ?? (this._createAppointmentCommand = new DelegateCommand(new Action(this.CreateAppointmentCommandExecute)));
             }
         }
 
@@ -1416,13 +1416,13 @@ namespace Pridabex.Windows.ViewModel
                     flag1 = this._serviciosAdded.Count == 0;
                     if (flag2 | flag1)
                     {
-                        string text = string.Format("{0}\n", (object)Pridabex.Windows.Localization.TextResources.InfoMensaje1);
+                        string text = string.Format("{0}\n", Pridabex.Windows.Localization.TextResources.InfoMensaje1);
                         if (flag1)
-                            text = string.Format("{0}{1}\n", (object)text, (object)Pridabex.Windows.Localization.TextResources.InfoMensaje3);
+                            text = string.Format("{0}{1}\n", text, Pridabex.Windows.Localization.TextResources.InfoMensaje3);
                         if (flag2)
-                            text = string.Format("{0}{1}\n", (object)text, (object)Pridabex.Windows.Localization.TextResources.InfoMensaje4);
-                        string messageBoxText = string.Format("{0}\n{1}", (object)text, (object)Pridabex.Windows.Localization.TextResources.InfoMensaje5);
-                        if (MessageBoxPridaBex.Show(messageBoxText, "Pridabex", MessageBoxButtons.YesNo, MessageBoxIcon.Question).Equals((object)MessageBoxResult.No))
+                            text = string.Format("{0}{1}\n", text, Pridabex.Windows.Localization.TextResources.InfoMensaje4);
+                        string messageBoxText = string.Format("{0}\n{1}", text, Pridabex.Windows.Localization.TextResources.InfoMensaje5);
+                        if (MessageBoxPridaBex.Show(messageBoxText, "Pridabex", MessageBoxButtons.YesNo, MessageBoxIcon.Question).Equals(MessageBoxResult.No))
                             return;
                     }
                     // The clash check covers only the first date's time range and only when a
@@ -1431,7 +1431,7 @@ namespace Pridabex.Windows.ViewModel
                     {
                         EmpleadoRowKey rowKey = new EmpleadoRowKey();
                         rowKey.EmpleadoID = empleadosView.EmpleadoID;
-                        if (Service.Centro.NumCitas(rowKey, start, end) > 0 && MessageBoxPridaBex.Show(string.Format("{0}\n{1}", (object)Pridabex.Windows.Localization.TextResources.QuestionEmpleadoConCita1, (object)Pridabex.Windows.Localization.TextResources.QuestionEmpleadoConCita2), "Pridabex", MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation).Equals((object)MessageBoxResult.No))
+                        if (Service.Centro.NumCitas(rowKey, start, end) > 0 && MessageBoxPridaBex.Show(string.Format("{0}\n{1}", Pridabex.Windows.Localization.TextResources.QuestionEmpleadoConCita1, Pridabex.Windows.Localization.TextResources.QuestionEmpleadoConCita2), "Pridabex", MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation).Equals(MessageBoxResult.No))
                             return;
                     }
                     AgendaRow agendaRow = new AgendaRow();
@@ -1445,13 +1445,13 @@ namespace Pridabex.Windows.ViewModel
                         agendaRow.RecursoID = new Guid?(empleadosView.EmpleadoID);
                     }
                     List<AgendaServiciosRow> services = new List<AgendaServiciosRow>();
-                    this._serviciosAdded.ForEach((Action<ServicioFotoSearchResult>)(i =>
+                    this._serviciosAdded.ForEach(i =>
                     {
                         services.Add(new AgendaServiciosRow()
                         {
                             ServicioID = i.ServicioID
                         });
-                    }));
+                    });
                     // Runs before the add, so the add receives the row as this call leaves it.
                     Service.Centro.UpdateEntradaAgenda_CalculaHora_InicioFin(agendaRow, services);
                     try
@@ -1460,7 +1460,7 @@ namespace Pridabex.Windows.ViewModel
                         // date the row's own start is saved once.
                         if (this._selectedSessionDates.Count > 1)
                         {
-                            List<AgendaRowKey> outRowKey = (List<AgendaRowKey>)null;
+                            List<AgendaRowKey> outRowKey = null;
                             Service.Centro.AddEntradaAgenda(agendaRow, services, this._selectedSessionDates, out outRowKey);
                         }
                         else
@@ -1521,33 +1521,33 @@ namespace Pridabex.Windows.ViewModel
         {
             // Only the five client search fields feed this stream. Writes to the create fields or
             // other properties do not start a search.
-            IObservable<System.Reactive.EventPattern<System.ComponentModel.PropertyChangedEventArgs>> observable1 = System.Reactive.Linq.Observable.Where<System.Reactive.EventPattern<System.ComponentModel.PropertyChangedEventArgs>>(System.Reactive.Linq.Observable.FromEventPattern<System.ComponentModel.PropertyChangedEventHandler, System.ComponentModel.PropertyChangedEventArgs>((Action<System.ComponentModel.PropertyChangedEventHandler>)(ev => this.PropertyChanged += ev), (Action<System.ComponentModel.PropertyChangedEventHandler>)(ev => this.PropertyChanged -= ev)), (Func<System.Reactive.EventPattern<System.ComponentModel.PropertyChangedEventArgs>, bool>)(ev =>
-                ev.EventArgs.PropertyName == "NombreSearchCliente" || ev.EventArgs.PropertyName == "ApellidosSearchCliente" || ev.EventArgs.PropertyName == "TelFijoSearchCliente" || ev.EventArgs.PropertyName == "NifSearchCliente" || ev.EventArgs.PropertyName == "CodigoSearchCliente"));
+            IObservable<System.Reactive.EventPattern<System.ComponentModel.PropertyChangedEventArgs>> observable1 = System.Reactive.Linq.Observable.Where<System.Reactive.EventPattern<System.ComponentModel.PropertyChangedEventArgs>>(System.Reactive.Linq.Observable.FromEventPattern<System.ComponentModel.PropertyChangedEventHandler, System.ComponentModel.PropertyChangedEventArgs>(ev => this.PropertyChanged += ev, ev => this.PropertyChanged -= ev), ev =>
+                ev.EventArgs.PropertyName == "NombreSearchCliente" || ev.EventArgs.PropertyName == "ApellidosSearchCliente" || ev.EventArgs.PropertyName == "TelFijoSearchCliente" || ev.EventArgs.PropertyName == "NifSearchCliente" || ev.EventArgs.PropertyName == "CodigoSearchCliente");
             // Throttle waits for 300 ms without edits, then snapshots all five fields.
             // DistinctUntilChanged compares the struct field by field, so a snapshot equal to the
             // last one runs no search.
-            IObservable<CrearCitaViewModel.CustomerSearchCriteria> input = System.Reactive.Linq.Observable.DistinctUntilChanged<CrearCitaViewModel.CustomerSearchCriteria>(System.Reactive.Linq.Observable.Select<System.Reactive.EventPattern<System.ComponentModel.PropertyChangedEventArgs>, CrearCitaViewModel.CustomerSearchCriteria>(System.Reactive.Linq.Observable.Throttle<System.Reactive.EventPattern<System.ComponentModel.PropertyChangedEventArgs>>(observable1, TimeSpan.FromMilliseconds(300.0)), (Func<System.Reactive.EventPattern<System.ComponentModel.PropertyChangedEventArgs>, CrearCitaViewModel.CustomerSearchCriteria>)(args => new CrearCitaViewModel.CustomerSearchCriteria()
+            IObservable<CrearCitaViewModel.CustomerSearchCriteria> input = System.Reactive.Linq.Observable.DistinctUntilChanged<CrearCitaViewModel.CustomerSearchCriteria>(System.Reactive.Linq.Observable.Select<System.Reactive.EventPattern<System.ComponentModel.PropertyChangedEventArgs>, CrearCitaViewModel.CustomerSearchCriteria>(System.Reactive.Linq.Observable.Throttle<System.Reactive.EventPattern<System.ComponentModel.PropertyChangedEventArgs>>(observable1, TimeSpan.FromMilliseconds(300.0)), args => new CrearCitaViewModel.CustomerSearchCriteria()
             {
                 Nombre = this.NombreSearchCliente,
                 Apellidos = this.ApellidosSearchCliente,
                 Tlf = this.TelFijoSearchCliente,
                 Codigo = this.CodigoSearchCliente,
                 Nif = this.NifSearchCliente
-            })));
+            }));
             Func<CrearCitaViewModel.CustomerSearchCriteria, IObservable<CrearCitaViewModel.CustomerSearchResult>> search = System.Reactive.Linq.Observable.ToAsync<CrearCitaViewModel.CustomerSearchCriteria, CrearCitaViewModel.CustomerSearchResult>(new Func<CrearCitaViewModel.CustomerSearchCriteria, CrearCitaViewModel.CustomerSearchResult>(this.DoCustomerSearch));
             // TakeUntil(input) drops a search result once newer criteria arrive, so a slow older
             // query cannot overwrite a newer list.
-            IObservable<CrearCitaViewModel.CustomerSearchResult> observable2 = System.Reactive.Linq.Observable.SelectMany<CrearCitaViewModel.CustomerSearchCriteria, CrearCitaViewModel.CustomerSearchResult, CrearCitaViewModel.CustomerSearchResult>(input, (Func<CrearCitaViewModel.CustomerSearchCriteria, IObservable<CrearCitaViewModel.CustomerSearchResult>>)(criteria => System.Reactive.Linq.Observable.TakeUntil<CrearCitaViewModel.CustomerSearchResult, CrearCitaViewModel.CustomerSearchCriteria>(search(criteria), input)), (Func<CrearCitaViewModel.CustomerSearchCriteria, CrearCitaViewModel.CustomerSearchResult, CrearCitaViewModel.CustomerSearchResult>)((criteria, result) => result));
+            IObservable<CrearCitaViewModel.CustomerSearchResult> observable2 = System.Reactive.Linq.Observable.SelectMany<CrearCitaViewModel.CustomerSearchCriteria, CrearCitaViewModel.CustomerSearchResult, CrearCitaViewModel.CustomerSearchResult>(input, criteria => System.Reactive.Linq.Observable.TakeUntil<CrearCitaViewModel.CustomerSearchResult, CrearCitaViewModel.CustomerSearchCriteria>(search(criteria), input), (criteria, result) => result);
             // DispatcherScheduler.Current is taken when this runs in the constructor, so results
             // are applied on that dispatcher.
-            this._observableCustomer = System.ObservableExtensions.Subscribe<CrearCitaViewModel.CustomerSearchResult>(System.Reactive.Linq.DispatcherObservable.ObserveOn<CrearCitaViewModel.CustomerSearchResult>(observable2, DispatcherScheduler.Current), (Action<CrearCitaViewModel.CustomerSearchResult>)(result =>
+            this._observableCustomer = System.ObservableExtensions.Subscribe<CrearCitaViewModel.CustomerSearchResult>(System.Reactive.Linq.DispatcherObservable.ObserveOn<CrearCitaViewModel.CustomerSearchResult>(observable2, DispatcherScheduler.Current), result =>
             {
                 this._clientes.Clear();
-                result.Results.ForEach((Action<ClienteSearchResult>)(item => this._clientes.Add(item)));
+                result.Results.ForEach(item => this._clientes.Add(item));
                 if (this._clientesView == null)
                     return;
                 this._clientesView.Refresh();
-            }));
+            });
         }
 
         private CrearCitaViewModel.CustomerSearchResult DoCustomerSearch(CrearCitaViewModel.CustomerSearchCriteria param)
@@ -1608,40 +1608,40 @@ namespace Pridabex.Windows.ViewModel
         private void SearchServices()
         {
             Dispatcher dispatcher = Dispatcher.CurrentDispatcher;
-            ThreadPool.QueueUserWorkItem((WaitCallback)(o =>
+            ThreadPool.QueueUserWorkItem(o =>
             {
                 Thread.Sleep(500);
                 List<ServicioFotoSearchResult> results = this.DoServiceSearch(string.Empty).Results;
-                dispatcher.Invoke((Action)(() =>
+                dispatcher.Invoke(() =>
                 {
                     this._servicios.Clear();
-                    results.ForEach((Action<ServicioFotoSearchResult>)(item => this._servicios.Add(item)));
+                    results.ForEach(item => this._servicios.Add(item));
                     if (this._serviciosView == null)
                         return;
                     this._serviciosView.Refresh();
-                }));
-            }));
+                });
+            });
         }
 
         private void InitServicioSearch()
         {
             // Same throttle, distinct and TakeUntil pattern as the client search, driven only by
             // NombreSearchServicio, so editing CodigoSearchServicio starts no search.
-            IObservable<System.Reactive.EventPattern<System.ComponentModel.PropertyChangedEventArgs>> observable1 = System.Reactive.Linq.Observable.Where<System.Reactive.EventPattern<System.ComponentModel.PropertyChangedEventArgs>>(System.Reactive.Linq.Observable.FromEventPattern<System.ComponentModel.PropertyChangedEventHandler, System.ComponentModel.PropertyChangedEventArgs>((Action<System.ComponentModel.PropertyChangedEventHandler>)(ev => this.PropertyChanged += ev), (Action<System.ComponentModel.PropertyChangedEventHandler>)(ev => this.PropertyChanged -= ev)), (Func<System.Reactive.EventPattern<System.ComponentModel.PropertyChangedEventArgs>, bool>)(ev => ev.EventArgs.PropertyName == "NombreSearchServicio"));
-            IObservable<string> input = System.Reactive.Linq.Observable.DistinctUntilChanged<string>(System.Reactive.Linq.Observable.Select<System.Reactive.EventPattern<System.ComponentModel.PropertyChangedEventArgs>, string>(System.Reactive.Linq.Observable.Throttle<System.Reactive.EventPattern<System.ComponentModel.PropertyChangedEventArgs>>(observable1, TimeSpan.FromMilliseconds(300.0)), (Func<System.Reactive.EventPattern<System.ComponentModel.PropertyChangedEventArgs>, string>)(args => this.NombreSearchServicio)));
+            IObservable<System.Reactive.EventPattern<System.ComponentModel.PropertyChangedEventArgs>> observable1 = System.Reactive.Linq.Observable.Where<System.Reactive.EventPattern<System.ComponentModel.PropertyChangedEventArgs>>(System.Reactive.Linq.Observable.FromEventPattern<System.ComponentModel.PropertyChangedEventHandler, System.ComponentModel.PropertyChangedEventArgs>(ev => this.PropertyChanged += ev, ev => this.PropertyChanged -= ev), ev => ev.EventArgs.PropertyName == "NombreSearchServicio");
+            IObservable<string> input = System.Reactive.Linq.Observable.DistinctUntilChanged<string>(System.Reactive.Linq.Observable.Select<System.Reactive.EventPattern<System.ComponentModel.PropertyChangedEventArgs>, string>(System.Reactive.Linq.Observable.Throttle<System.Reactive.EventPattern<System.ComponentModel.PropertyChangedEventArgs>>(observable1, TimeSpan.FromMilliseconds(300.0)), args => this.NombreSearchServicio));
             Func<string, IObservable<CrearCitaViewModel.ServiceSearchResult>> search = System.Reactive.Linq.Observable.ToAsync<string, CrearCitaViewModel.ServiceSearchResult>(new Func<string, CrearCitaViewModel.ServiceSearchResult>(this.DoServiceSearch));
-            IObservable<CrearCitaViewModel.ServiceSearchResult> observable2 = System.Reactive.Linq.Observable.SelectMany<string, CrearCitaViewModel.ServiceSearchResult, CrearCitaViewModel.ServiceSearchResult>(input, (Func<string, IObservable<CrearCitaViewModel.ServiceSearchResult>>)(searchTerm => System.Reactive.Linq.Observable.TakeUntil<CrearCitaViewModel.ServiceSearchResult, string>(search(searchTerm), input)), (Func<string, CrearCitaViewModel.ServiceSearchResult, CrearCitaViewModel.ServiceSearchResult>)((searchTerm, result) => result));
-            this._observableService = System.ObservableExtensions.Subscribe<CrearCitaViewModel.ServiceSearchResult>(System.Reactive.Linq.DispatcherObservable.ObserveOn<CrearCitaViewModel.ServiceSearchResult>(observable2, DispatcherScheduler.Current), (Action<CrearCitaViewModel.ServiceSearchResult>)(result =>
+            IObservable<CrearCitaViewModel.ServiceSearchResult> observable2 = System.Reactive.Linq.Observable.SelectMany<string, CrearCitaViewModel.ServiceSearchResult, CrearCitaViewModel.ServiceSearchResult>(input, searchTerm => System.Reactive.Linq.Observable.TakeUntil<CrearCitaViewModel.ServiceSearchResult, string>(search(searchTerm), input), (searchTerm, result) => result);
+            this._observableService = System.ObservableExtensions.Subscribe<CrearCitaViewModel.ServiceSearchResult>(System.Reactive.Linq.DispatcherObservable.ObserveOn<CrearCitaViewModel.ServiceSearchResult>(observable2, DispatcherScheduler.Current), result =>
             {
                 this._servicios.Clear();
-                result.Results.ForEach((Action<ServicioFotoSearchResult>)(item => this._servicios.Add(item)));
+                result.Results.ForEach(item => this._servicios.Add(item));
                 if (this._serviciosView == null)
                     return;
                 // The selection is cleared on each new result so that AddService does not act on
                 // an item from an earlier list.
-                this._serviciosView.MoveCurrentTo((object)null);
+                this._serviciosView.MoveCurrentTo(null);
                 this._serviciosView.Refresh();
-            }));
+            });
         }
 
         private CrearCitaViewModel.ServiceSearchResult DoServiceSearch(string term = "")
