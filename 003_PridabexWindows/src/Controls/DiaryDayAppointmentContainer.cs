@@ -320,9 +320,9 @@ namespace Pridabex.Windows.Controls
             foreach(var o in this.Children)
             {
                 var diaryAppoint = o as DiaryDayAppointment;
-                var __slot = new TimeSlot(diaryAppoint.Beginning.TimeOfDay,diaryAppoint.End.TimeOfDay);
+                var appointSlot = new TimeSlot(diaryAppoint.Beginning.TimeOfDay,diaryAppoint.End.TimeOfDay);
 
-                if (slot.IntersectsWith(__slot))
+                if (slot.IntersectsWith(appointSlot))
                     ret++;
             }
 
@@ -338,16 +338,16 @@ namespace Pridabex.Windows.Controls
             int ret = 0;
 
             TimeSpan oneMillisec = new TimeSpan(0, 0, 0, 0, 1);
-            var __gap = new TimeSlot(appoint.Beginning.TimeOfDay.Add(oneMillisec), appoint.End.TimeOfDay.Subtract(oneMillisec));
+            var innerSlot = new TimeSlot(appoint.Beginning.TimeOfDay.Add(oneMillisec), appoint.End.TimeOfDay.Subtract(oneMillisec));
 
             foreach (var o in this.Children)
             {
                 var diaryAppoint = o as DiaryDayAppointment;
                 if (appoint != diaryAppoint)
                 {
-                    var __slot = new TimeSlot(diaryAppoint.Beginning.TimeOfDay, diaryAppoint.End.TimeOfDay);
+                    var appointSlot = new TimeSlot(diaryAppoint.Beginning.TimeOfDay, diaryAppoint.End.TimeOfDay);
 
-                    if (__gap.IntersectsWith(__slot))
+                    if (innerSlot.IntersectsWith(appointSlot))
                         ret++;
                 }
                 
@@ -364,16 +364,16 @@ namespace Pridabex.Windows.Controls
             var ret = new List<DiaryDayAppointment>();
 
             TimeSpan oneMillisec = new TimeSpan(0, 0, 0,0,1);
-            var __gap = new TimeSlot(appoint.Beginning.TimeOfDay.Add(oneMillisec), appoint.End.TimeOfDay.Subtract(oneMillisec));
+            var innerSlot = new TimeSlot(appoint.Beginning.TimeOfDay.Add(oneMillisec), appoint.End.TimeOfDay.Subtract(oneMillisec));
 
             foreach (var o in this.Children)
             {
                 var diaryAppoint = o as DiaryDayAppointment;
                 if (appoint != diaryAppoint)
                 {
-                    var __slot = new TimeSlot(diaryAppoint.Beginning.TimeOfDay, diaryAppoint.End.TimeOfDay);
+                    var appointSlot = new TimeSlot(diaryAppoint.Beginning.TimeOfDay, diaryAppoint.End.TimeOfDay);
 
-                    if (__gap.IntersectsWith(__slot))
+                    if (innerSlot.IntersectsWith(appointSlot))
                     {
                         ret.Add(diaryAppoint);
                     }

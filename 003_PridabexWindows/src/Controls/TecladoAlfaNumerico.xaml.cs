@@ -141,14 +141,14 @@ namespace Pridabex.Windows.Controls
         /// </summary>
         private static void OnTargetUIElementChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
         {
-            var userControl1 = obj as TecladoAlfaNumerico;
-            if (userControl1 == null)
+            var teclado = obj as TecladoAlfaNumerico;
+            if (teclado == null)
                 return;
 
             var oldValue = args.OldValue as UIElement;
             var newValue = args.NewValue as UIElement;
             var eventArgs = new RoutedPropertyChangedEventArgs<UIElement>(oldValue, newValue, TargetUIElementChangedEvent);
-            userControl1.OnTargetUIElementChanged(eventArgs);
+            teclado.OnTargetUIElementChanged(eventArgs);
         }
 
         /// <summary>

@@ -481,8 +481,8 @@ namespace Pridabex.Windows.ViewModel
 			if (!(r is null))
 			{
 				//verificar que el empleado no tiene cita entre esa hora!
-				var argCount = Service.Centro.NumCitas(new EmpleadoRowKey() { EmpleadoID = r.EmpleadoID }, _start, _end);
-				if (argCount > 0)
+				var numCitas = Service.Centro.NumCitas(new EmpleadoRowKey() { EmpleadoID = r.EmpleadoID }, _start, _end);
+				if (numCitas > 0)
 				{
 					if (MessageBoxPridaBex.Show($"{TextResources.QuestionEmpleadoConCita1}\n{TextResources.QuestionEmpleadoConCita2}", "Pridabex",
 						System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Exclamation) == MessageBoxResult.No)
@@ -573,7 +573,7 @@ namespace Pridabex.Windows.ViewModel
 		{
 			// A search is triggered only by typing while no customer is selected; once a customer
 			// is selected, text changes are ignored.
-			IObservable<EventPattern<System.ComponentModel.PropertyChangedEventArgs>> idx0 = Observable.Where(Observable.FromEventPattern<System.ComponentModel.PropertyChangedEventHandler, System.ComponentModel.PropertyChangedEventArgs>(
+			IObservable<EventPattern<System.ComponentModel.PropertyChangedEventArgs>> propertyChanges = Observable.Where(Observable.FromEventPattern<System.ComponentModel.PropertyChangedEventHandler, System.ComponentModel.PropertyChangedEventArgs>(
 				ev => PropertyChanged += ev, ev => PropertyChanged -= ev),
 								ev => ev.EventArgs.PropertyName == "SearchTextCustomer" && SelectedCustomer == null);
 
@@ -588,7 +588,7 @@ namespace Pridabex.Windows.ViewModel
 			//is no text.
 
 			IObservable<string> searchInput = Observable.Where(Observable.DistinctUntilChanged(Observable.Do(Observable.Select(
-				Observable.ObserveOn(Observable.Throttle(idx0, TimeSpan.FromMilliseconds(300)), DispatcherScheduler.Current),
+				Observable.ObserveOn(Observable.Throttle(propertyChanges, TimeSpan.FromMilliseconds(300)), DispatcherScheduler.Current),
 				 args => SearchTextCustomer),
 				s => { _clientes.Clear(); OnPropertyChanged(nameof(CustomersResult)); })), s => s.Length > 0);
 
@@ -600,13 +600,13 @@ namespace Pridabex.Windows.ViewModel
 
 			//If a new search is requested before the previous one is finished, stop waiting for it to finish by
 			//using TakeUntil.
-			IObservable<CustomerSearchResult> idx = Observable.SelectMany(searchInput, (searchTerm) =>
+			IObservable<CustomerSearchResult> searchResults = Observable.SelectMany(searchInput, (searchTerm) =>
 								Observable.TakeUntil(search(searchTerm), searchInput), (searchTerm, result) => result);
 
 			//Subscribe to the results and populate the search results collection used to set the data context
 			//for the search results container. Since this subscription happens on a background thread, we 
 			//have to tell it to observe the changes on the UI thred.
-			_observableCustomer = Observable.ObserveOn(idx, DispatcherScheduler.Current).Subscribe((result) =>
+			_observableCustomer = Observable.ObserveOn(searchResults, DispatcherScheduler.Current).Subscribe((result) =>
 			{
 				// Each result replaces the list instead of adding to it.
 				_clientes.Clear();
@@ -634,7 +634,7 @@ namespace Pridabex.Windows.ViewModel
 		private void InitServicioSearch()
 		{
 			// A search is triggered only while no service is selected.
-			IObservable<EventPattern<System.ComponentModel.PropertyChangedEventArgs>> idx0 = Observable.Where(Observable.FromEventPattern<System.ComponentModel.PropertyChangedEventHandler, System.ComponentModel.PropertyChangedEventArgs>(
+			IObservable<EventPattern<System.ComponentModel.PropertyChangedEventArgs>> propertyChanges = Observable.Where(Observable.FromEventPattern<System.ComponentModel.PropertyChangedEventHandler, System.ComponentModel.PropertyChangedEventArgs>(
 				ev => PropertyChanged += ev, ev => PropertyChanged -= ev),
 								ev => ev.EventArgs.PropertyName == "SearchTextService" && SelectedService == null);
 
@@ -649,7 +649,7 @@ namespace Pridabex.Windows.ViewModel
 			//is no text.
 
 			IObservable<string> searchInput = Observable.Where(Observable.DistinctUntilChanged(Observable.Do(Observable.Select(
-				Observable.ObserveOn(Observable.Throttle(idx0, TimeSpan.FromMilliseconds(300)), DispatcherScheduler.Current),
+				Observable.ObserveOn(Observable.Throttle(propertyChanges, TimeSpan.FromMilliseconds(300)), DispatcherScheduler.Current),
 				 args => SearchTextService),
 				s => { _servicios.Clear(); OnPropertyChanged(nameof(ServicesResult)); })), s => s.Length > 0);
 
@@ -661,13 +661,13 @@ namespace Pridabex.Windows.ViewModel
 
 			//If a new search is requested before the previous one is finished, stop waiting for it to finish by
 			//using TakeUntil.
-			IObservable<ServiceSearchResult> idx = Observable.SelectMany(searchInput, (searchTerm) =>
+			IObservable<ServiceSearchResult> searchResults = Observable.SelectMany(searchInput, (searchTerm) =>
 								Observable.TakeUntil(search(searchTerm), searchInput), (searchTerm, result) => result);
 
 			//Subscribe to the results and populate the search results collection used to set the data context
 			//for the search results container. Since this subscription happens on a background thread, we 
 			//have to tell it to observe the changes on the UI thred.
-			_observableService = Observable.ObserveOn(idx, DispatcherScheduler.Current).Subscribe((result) =>
+			_observableService = Observable.ObserveOn(searchResults, DispatcherScheduler.Current).Subscribe((result) =>
 			{
 				_servicios.Clear();
 

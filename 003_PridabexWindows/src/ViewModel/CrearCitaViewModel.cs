@@ -1408,18 +1408,18 @@ namespace Pridabex.Windows.ViewModel
                 DateTime end = dateTime.Add(this._endTime);
                 if (end > start)
                 {
-                    bool flag1 = false;
-                    bool flag2 = false;
+                    bool sinServicios = false;
+                    bool sinEmpleado = false;
                     ClienteSearchResult currentItem = this._clientesView.CurrentItem as ClienteSearchResult;
-                    EmpleadoRow empleadosView = this.EmpleadosView.CurrentItem as EmpleadoRow;
-                    flag2 = empleadosView == null || empleadosView.EmpleadoID == Guid.Empty;
-                    flag1 = this._serviciosAdded.Count == 0;
-                    if (flag2 | flag1)
+                    EmpleadoRow empleadoElegido = this.EmpleadosView.CurrentItem as EmpleadoRow;
+                    sinEmpleado = empleadoElegido == null || empleadoElegido.EmpleadoID == Guid.Empty;
+                    sinServicios = this._serviciosAdded.Count == 0;
+                    if (sinEmpleado | sinServicios)
                     {
                         string text = string.Format("{0}\n", Pridabex.Windows.Localization.TextResources.InfoMensaje1);
-                        if (flag1)
+                        if (sinServicios)
                             text = string.Format("{0}{1}\n", text, Pridabex.Windows.Localization.TextResources.InfoMensaje3);
-                        if (flag2)
+                        if (sinEmpleado)
                             text = string.Format("{0}{1}\n", text, Pridabex.Windows.Localization.TextResources.InfoMensaje4);
                         string messageBoxText = string.Format("{0}\n{1}", text, Pridabex.Windows.Localization.TextResources.InfoMensaje5);
                         if (MessageBoxPridaBex.Show(messageBoxText, "Pridabex", MessageBoxButtons.YesNo, MessageBoxIcon.Question).Equals(MessageBoxResult.No))
@@ -1427,10 +1427,10 @@ namespace Pridabex.Windows.ViewModel
                     }
                     // The clash check covers only the first date's time range and only when a
                     // specific employee is chosen.
-                    if (!flag2)
+                    if (!sinEmpleado)
                     {
                         EmpleadoRowKey rowKey = new EmpleadoRowKey();
-                        rowKey.EmpleadoID = empleadosView.EmpleadoID;
+                        rowKey.EmpleadoID = empleadoElegido.EmpleadoID;
                         if (Service.Centro.NumCitas(rowKey, start, end) > 0 && MessageBoxPridaBex.Show(string.Format("{0}\n{1}", Pridabex.Windows.Localization.TextResources.QuestionEmpleadoConCita1, Pridabex.Windows.Localization.TextResources.QuestionEmpleadoConCita2), "Pridabex", MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation).Equals(MessageBoxResult.No))
                             return;
                     }
@@ -1440,9 +1440,9 @@ namespace Pridabex.Windows.ViewModel
                     agendaRow.ClienteID = new Guid?(currentItem.ClienteID);
                     agendaRow.Observaciones = this._comentario;
                     // With no employee chosen, RecursoID stays unset.
-                    if (!flag2)
+                    if (!sinEmpleado)
                     {
-                        agendaRow.RecursoID = new Guid?(empleadosView.EmpleadoID);
+                        agendaRow.RecursoID = new Guid?(empleadoElegido.EmpleadoID);
                     }
                     List<AgendaServiciosRow> services = new List<AgendaServiciosRow>();
                     this._serviciosAdded.ForEach(i =>
@@ -1521,12 +1521,12 @@ namespace Pridabex.Windows.ViewModel
         {
             // Only the five client search fields feed this stream. Writes to the create fields or
             // other properties do not start a search.
-            IObservable<System.Reactive.EventPattern<System.ComponentModel.PropertyChangedEventArgs>> observable1 = System.Reactive.Linq.Observable.Where<System.Reactive.EventPattern<System.ComponentModel.PropertyChangedEventArgs>>(System.Reactive.Linq.Observable.FromEventPattern<System.ComponentModel.PropertyChangedEventHandler, System.ComponentModel.PropertyChangedEventArgs>(ev => this.PropertyChanged += ev, ev => this.PropertyChanged -= ev), ev =>
+            IObservable<System.Reactive.EventPattern<System.ComponentModel.PropertyChangedEventArgs>> propertyChanges = System.Reactive.Linq.Observable.Where<System.Reactive.EventPattern<System.ComponentModel.PropertyChangedEventArgs>>(System.Reactive.Linq.Observable.FromEventPattern<System.ComponentModel.PropertyChangedEventHandler, System.ComponentModel.PropertyChangedEventArgs>(ev => this.PropertyChanged += ev, ev => this.PropertyChanged -= ev), ev =>
                 ev.EventArgs.PropertyName == "NombreSearchCliente" || ev.EventArgs.PropertyName == "ApellidosSearchCliente" || ev.EventArgs.PropertyName == "TelFijoSearchCliente" || ev.EventArgs.PropertyName == "NifSearchCliente" || ev.EventArgs.PropertyName == "CodigoSearchCliente");
             // Throttle waits for 300 ms without edits, then snapshots all five fields.
             // DistinctUntilChanged compares the struct field by field, so a snapshot equal to the
             // last one runs no search.
-            IObservable<CrearCitaViewModel.CustomerSearchCriteria> input = System.Reactive.Linq.Observable.DistinctUntilChanged<CrearCitaViewModel.CustomerSearchCriteria>(System.Reactive.Linq.Observable.Select<System.Reactive.EventPattern<System.ComponentModel.PropertyChangedEventArgs>, CrearCitaViewModel.CustomerSearchCriteria>(System.Reactive.Linq.Observable.Throttle<System.Reactive.EventPattern<System.ComponentModel.PropertyChangedEventArgs>>(observable1, TimeSpan.FromMilliseconds(300.0)), args => new CrearCitaViewModel.CustomerSearchCriteria()
+            IObservable<CrearCitaViewModel.CustomerSearchCriteria> input = System.Reactive.Linq.Observable.DistinctUntilChanged<CrearCitaViewModel.CustomerSearchCriteria>(System.Reactive.Linq.Observable.Select<System.Reactive.EventPattern<System.ComponentModel.PropertyChangedEventArgs>, CrearCitaViewModel.CustomerSearchCriteria>(System.Reactive.Linq.Observable.Throttle<System.Reactive.EventPattern<System.ComponentModel.PropertyChangedEventArgs>>(propertyChanges, TimeSpan.FromMilliseconds(300.0)), args => new CrearCitaViewModel.CustomerSearchCriteria()
             {
                 Nombre = this.NombreSearchCliente,
                 Apellidos = this.ApellidosSearchCliente,
@@ -1537,10 +1537,10 @@ namespace Pridabex.Windows.ViewModel
             Func<CrearCitaViewModel.CustomerSearchCriteria, IObservable<CrearCitaViewModel.CustomerSearchResult>> search = System.Reactive.Linq.Observable.ToAsync<CrearCitaViewModel.CustomerSearchCriteria, CrearCitaViewModel.CustomerSearchResult>(new Func<CrearCitaViewModel.CustomerSearchCriteria, CrearCitaViewModel.CustomerSearchResult>(this.DoCustomerSearch));
             // TakeUntil(input) drops a search result once newer criteria arrive, so a slow older
             // query cannot overwrite a newer list.
-            IObservable<CrearCitaViewModel.CustomerSearchResult> observable2 = System.Reactive.Linq.Observable.SelectMany<CrearCitaViewModel.CustomerSearchCriteria, CrearCitaViewModel.CustomerSearchResult, CrearCitaViewModel.CustomerSearchResult>(input, criteria => System.Reactive.Linq.Observable.TakeUntil<CrearCitaViewModel.CustomerSearchResult, CrearCitaViewModel.CustomerSearchCriteria>(search(criteria), input), (criteria, result) => result);
+            IObservable<CrearCitaViewModel.CustomerSearchResult> searchResults = System.Reactive.Linq.Observable.SelectMany<CrearCitaViewModel.CustomerSearchCriteria, CrearCitaViewModel.CustomerSearchResult, CrearCitaViewModel.CustomerSearchResult>(input, criteria => System.Reactive.Linq.Observable.TakeUntil<CrearCitaViewModel.CustomerSearchResult, CrearCitaViewModel.CustomerSearchCriteria>(search(criteria), input), (criteria, result) => result);
             // DispatcherScheduler.Current is taken when this runs in the constructor, so results
             // are applied on that dispatcher.
-            this._observableCustomer = System.ObservableExtensions.Subscribe<CrearCitaViewModel.CustomerSearchResult>(System.Reactive.Linq.DispatcherObservable.ObserveOn<CrearCitaViewModel.CustomerSearchResult>(observable2, DispatcherScheduler.Current), result =>
+            this._observableCustomer = System.ObservableExtensions.Subscribe<CrearCitaViewModel.CustomerSearchResult>(System.Reactive.Linq.DispatcherObservable.ObserveOn<CrearCitaViewModel.CustomerSearchResult>(searchResults, DispatcherScheduler.Current), result =>
             {
                 this._clientes.Clear();
                 result.Results.ForEach(item => this._clientes.Add(item));
@@ -1627,11 +1627,11 @@ namespace Pridabex.Windows.ViewModel
         {
             // Same throttle, distinct and TakeUntil pattern as the client search, driven only by
             // NombreSearchServicio, so editing CodigoSearchServicio starts no search.
-            IObservable<System.Reactive.EventPattern<System.ComponentModel.PropertyChangedEventArgs>> observable1 = System.Reactive.Linq.Observable.Where<System.Reactive.EventPattern<System.ComponentModel.PropertyChangedEventArgs>>(System.Reactive.Linq.Observable.FromEventPattern<System.ComponentModel.PropertyChangedEventHandler, System.ComponentModel.PropertyChangedEventArgs>(ev => this.PropertyChanged += ev, ev => this.PropertyChanged -= ev), ev => ev.EventArgs.PropertyName == "NombreSearchServicio");
-            IObservable<string> input = System.Reactive.Linq.Observable.DistinctUntilChanged<string>(System.Reactive.Linq.Observable.Select<System.Reactive.EventPattern<System.ComponentModel.PropertyChangedEventArgs>, string>(System.Reactive.Linq.Observable.Throttle<System.Reactive.EventPattern<System.ComponentModel.PropertyChangedEventArgs>>(observable1, TimeSpan.FromMilliseconds(300.0)), args => this.NombreSearchServicio));
+            IObservable<System.Reactive.EventPattern<System.ComponentModel.PropertyChangedEventArgs>> propertyChanges = System.Reactive.Linq.Observable.Where<System.Reactive.EventPattern<System.ComponentModel.PropertyChangedEventArgs>>(System.Reactive.Linq.Observable.FromEventPattern<System.ComponentModel.PropertyChangedEventHandler, System.ComponentModel.PropertyChangedEventArgs>(ev => this.PropertyChanged += ev, ev => this.PropertyChanged -= ev), ev => ev.EventArgs.PropertyName == "NombreSearchServicio");
+            IObservable<string> input = System.Reactive.Linq.Observable.DistinctUntilChanged<string>(System.Reactive.Linq.Observable.Select<System.Reactive.EventPattern<System.ComponentModel.PropertyChangedEventArgs>, string>(System.Reactive.Linq.Observable.Throttle<System.Reactive.EventPattern<System.ComponentModel.PropertyChangedEventArgs>>(propertyChanges, TimeSpan.FromMilliseconds(300.0)), args => this.NombreSearchServicio));
             Func<string, IObservable<CrearCitaViewModel.ServiceSearchResult>> search = System.Reactive.Linq.Observable.ToAsync<string, CrearCitaViewModel.ServiceSearchResult>(new Func<string, CrearCitaViewModel.ServiceSearchResult>(this.DoServiceSearch));
-            IObservable<CrearCitaViewModel.ServiceSearchResult> observable2 = System.Reactive.Linq.Observable.SelectMany<string, CrearCitaViewModel.ServiceSearchResult, CrearCitaViewModel.ServiceSearchResult>(input, searchTerm => System.Reactive.Linq.Observable.TakeUntil<CrearCitaViewModel.ServiceSearchResult, string>(search(searchTerm), input), (searchTerm, result) => result);
-            this._observableService = System.ObservableExtensions.Subscribe<CrearCitaViewModel.ServiceSearchResult>(System.Reactive.Linq.DispatcherObservable.ObserveOn<CrearCitaViewModel.ServiceSearchResult>(observable2, DispatcherScheduler.Current), result =>
+            IObservable<CrearCitaViewModel.ServiceSearchResult> searchResults = System.Reactive.Linq.Observable.SelectMany<string, CrearCitaViewModel.ServiceSearchResult, CrearCitaViewModel.ServiceSearchResult>(input, searchTerm => System.Reactive.Linq.Observable.TakeUntil<CrearCitaViewModel.ServiceSearchResult, string>(search(searchTerm), input), (searchTerm, result) => result);
+            this._observableService = System.ObservableExtensions.Subscribe<CrearCitaViewModel.ServiceSearchResult>(System.Reactive.Linq.DispatcherObservable.ObserveOn<CrearCitaViewModel.ServiceSearchResult>(searchResults, DispatcherScheduler.Current), result =>
             {
                 this._servicios.Clear();
                 result.Results.ForEach(item => this._servicios.Add(item));
