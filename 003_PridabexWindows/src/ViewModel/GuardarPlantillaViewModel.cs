@@ -20,10 +20,10 @@ namespace Pridabex.Windows.ViewModel
         private readonly List<string> _plantillasGuardadas;
         private ICommand _guardarPlantillaCommand;
 
-        public GuardarPlantillaViewModel(string plantillaMXL)
+        public GuardarPlantillaViewModel(string plantillaXml)
         {
             _namePath = string.Empty;
-            _plantillaXml = plantillaMXL;
+            _plantillaXml = plantillaXml;
 
             // Created up front so GetFiles works on first use.
             if (!Directory.Exists(Consts.COMMON_EMAIL_TEMPLATE_FILE))
