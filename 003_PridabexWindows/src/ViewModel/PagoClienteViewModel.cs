@@ -630,7 +630,7 @@ namespace Pridabex.Windows.ViewModel
             if (_efectivo > decimal.Zero || Cambio > decimal.Zero)
                 listPagos.Add(new ClienteSaldoMovimientoPagoRow()
                 {
-                    PagoTipoID = 2,
+                    PagoTipoID = (int)TipoPago.Efectivo,
                     Total = this._total,
                     Importe = this._efectivo,
                     Cambio = Convert.ToDecimal(this.Cambio)
@@ -640,28 +640,28 @@ namespace Pridabex.Windows.ViewModel
             if (_tarjetaImporte != decimal.Zero)
                 listPagos.Add(new ClienteSaldoMovimientoPagoRow()
                 {
-                    PagoTipoID = 4,
+                    PagoTipoID = (int)TipoPago.Tarjeta,
                     Importe = this._tarjetaImporte,
                     Cambio = decimal.Zero
                 });
             if (_invitacion > decimal.Zero)
                 listPagos.Add(new ClienteSaldoMovimientoPagoRow()
                 {
-                    PagoTipoID = 3,
+                    PagoTipoID = (int)TipoPago.Invitacion,
                     Importe = this._invitacion,
                     Cambio = decimal.Zero
                 });
             if (_otroPagoImporte > decimal.Zero)
                 listPagos.Add(new ClienteSaldoMovimientoPagoRow()
                 {
-                    PagoTipoID = 5,
+                    PagoTipoID = (int)TipoPago.Talon,
                     Importe = this._otroPagoImporte,
                     Cambio = decimal.Zero
                 });
             if (_puntos > decimal.Zero)
                 listPagos.Add(new ClienteSaldoMovimientoPagoRow()
                 {
-                    PagoTipoID = 6,
+                    PagoTipoID = (int)TipoPago.Puntos,
                     Importe = this._puntos,
                     Cambio = decimal.Zero
                 });

@@ -183,7 +183,7 @@ namespace Pridabex.Windows.ViewModel
                 Log.Trace("TicketPago Init. TicketID: {0}", _ticket.TicketID);
                 Log.Trace("Total Ticket: {0}", _ticket.Total);
                 // Card rows have Dato1 and Dato2 replaced by asterisks in the trace.
-                _ticket.Pagos.ForEach(p => Log.Trace($"Pago Previo-> Tipo: {p.PagoTipoID}, Importe: {p.Importe}, Cambio: {p.Cambio}, Dato1: {(p.PagoTipoID == 4 ? "***" : p.Dato1)}, Dato2: {(p.PagoTipoID == 4 ? "***" : p.Dato2)}, Factor: {p.FactorConversion}"));
+                _ticket.Pagos.ForEach(p => Log.Trace($"Pago Previo-> Tipo: {p.PagoTipoID}, Importe: {p.Importe}, Cambio: {p.Cambio}, Dato1: {(p.PagoTipoID == (int)TipoPago.Tarjeta ? "***" : p.Dato1)}, Dato2: {(p.PagoTipoID == (int)TipoPago.Tarjeta ? "***" : p.Dato2)}, Factor: {p.FactorConversion}"));
                 Log.Trace("Saldo Inicial: {0}, Puntos: {1}", _saldoActual, _puntosIniciales);
                 Log.Trace("Segunda Moneda: {0} , Factor: {1}", _segundaMoneda, _factorConversion);
             }
@@ -1052,7 +1052,7 @@ namespace Pridabex.Windows.ViewModel
 
             if (Efectivo != 0 || (Cambio != null && Cambio != 0))
             {
-                TicketPagoRow tpr = new TicketPagoRow { TicketID = _ticket.TicketID, PagoTipoID = 2 };
+                TicketPagoRow tpr = new TicketPagoRow { TicketID = _ticket.TicketID, PagoTipoID = (int)TipoPago.Efectivo };
                 // The cash row stores cash net of change. Positive ticket, cash 100 with change
                 // 30: -(30 - 100) = 70. Refund ticket: Efectivo - Cambio when Cambio is positive,
                 // otherwise Efectivo.
@@ -1068,7 +1068,7 @@ namespace Pridabex.Windows.ViewModel
                 pagos.Add(new TicketPagoRow
                 {
                     TicketID = _ticket.TicketID,
-                    PagoTipoID = 4,
+                    PagoTipoID = (int)TipoPago.Tarjeta,
                     Importe = (decimal)TarjetaImporte,
                     Dato1 = TarjetaNumero,
                     Dato2 = TarjetaAutorizacion
@@ -1077,7 +1077,7 @@ namespace Pridabex.Windows.ViewModel
                 pagos.Add(new TicketPagoRow
                 {
                     TicketID = _ticket.TicketID,
-                    PagoTipoID = 5,
+                    PagoTipoID = (int)TipoPago.Talon,
                     Importe = (decimal)OtroPagoImporte,
                     Dato1 = OtroConceptoA,
                     Dato2 = OtroConceptoB
@@ -1086,21 +1086,21 @@ namespace Pridabex.Windows.ViewModel
             // A settlement is stored as a negative credit row. The constructor reads that back
             // into _liquidar, so the sign must stay opposite to ACuenta rows.
             if (Liquidacion > 0)
-                pagos.Add(new TicketPagoRow { TicketID = _ticket.TicketID, PagoTipoID = 1, Importe = -Liquidacion });
+                pagos.Add(new TicketPagoRow { TicketID = _ticket.TicketID, PagoTipoID = (int)TipoPago.Credito, Importe = -Liquidacion });
 
             if (ACuenta != 0)
             {
-                var compensacion = new TicketPagoRow { TicketID = _ticket.TicketID, PagoTipoID = 1, Importe = ACuenta };
-                if ((_ticket.Pagos.Count(p => p.PagoTipoID == 1) > 1
-                    && _ticket.Pagos.Any(p => p.PagoTipoID == 2)
+                var compensacion = new TicketPagoRow { TicketID = _ticket.TicketID, PagoTipoID = (int)TipoPago.Credito, Importe = ACuenta };
+                if ((_ticket.Pagos.Count(p => p.PagoTipoID == (int)TipoPago.Credito) > 1
+                    && _ticket.Pagos.Any(p => p.PagoTipoID == (int)TipoPago.Efectivo)
                     && Total < ACuenta
                     && _saldoActual != SaldoFinal))
                 {
                     compensacion.Importe = ACuenta;
                 }
                 else
-                if (_ticket.Pagos.Count(p => p.PagoTipoID == 1) > 1
-                    && _ticket.Pagos.Any(p => p.PagoTipoID == 2)
+                if (_ticket.Pagos.Count(p => p.PagoTipoID == (int)TipoPago.Credito) > 1
+                    && _ticket.Pagos.Any(p => p.PagoTipoID == (int)TipoPago.Efectivo)
                     && (Total - ACuenta - Efectivo + Cambio - Puntos - Invitacion + CambioSegundaMonedaConversion - EfectivoSegundaMonedaConversion == 0)
                     && _saldoActual == SaldoFinal)
                 {
@@ -1115,14 +1115,14 @@ namespace Pridabex.Windows.ViewModel
             }
 
             if (Invitacion != 0)
-                pagos.Add(new TicketPagoRow { TicketID = _ticket.TicketID, PagoTipoID = 3, Importe = Invitacion });
+                pagos.Add(new TicketPagoRow { TicketID = _ticket.TicketID, PagoTipoID = (int)TipoPago.Invitacion, Importe = Invitacion });
 
             if (Puntos != 0)
-                pagos.Add(new TicketPagoRow { TicketID = _ticket.TicketID, PagoTipoID = 6, Importe = Puntos });
+                pagos.Add(new TicketPagoRow { TicketID = _ticket.TicketID, PagoTipoID = (int)TipoPago.Puntos, Importe = Puntos });
 
             if (EfectivoSegundaMoneda > 0)
             {
-                var sm = new TicketPagoRow { TicketID = _ticket.TicketID, PagoTipoID = 7 };
+                var sm = new TicketPagoRow { TicketID = _ticket.TicketID, PagoTipoID = (int)TipoPago.SegundaMoneda };
                 // The second-currency row is stored in the base currency, net of change. Example:
                 // 45.45 tendered equivalent minus 5.45 change gives 40.
                 sm.Importe = _ticket.Total < 0 ? (CambioSegundaMonedaConversion != null && CambioSegundaMonedaConversion > 0 ? EfectivoSegundaMonedaConversion - (decimal)CambioSegundaMonedaConversion : EfectivoSegundaMonedaConversion) : ((CambioSegundaMonedaConversion != null && CambioSegundaMonedaConversion > 0 ? (-((decimal)CambioSegundaMonedaConversion - EfectivoSegundaMonedaConversion)) : EfectivoSegundaMonedaConversion));
@@ -1139,7 +1139,7 @@ namespace Pridabex.Windows.ViewModel
             if (Log.IsTraceEnabled)
             {
                 // Card rows have Dato1 and Dato2 replaced by asterisks in the trace.
-                pagos.ForEach(p => Log.Trace($"Pago-> Tipo: {p.PagoTipoID}, Importe: {p.Importe}, Cambio: {p.Cambio}, Dato1: {(p.PagoTipoID == 4 ? "***" : p.Dato1)}, Dato2: {(p.PagoTipoID == 4 ? "***" : p.Dato2)}, Factor: {p.FactorConversion}"));
+                pagos.ForEach(p => Log.Trace($"Pago-> Tipo: {p.PagoTipoID}, Importe: {p.Importe}, Cambio: {p.Cambio}, Dato1: {(p.PagoTipoID == (int)TipoPago.Tarjeta ? "***" : p.Dato1)}, Dato2: {(p.PagoTipoID == (int)TipoPago.Tarjeta ? "***" : p.Dato2)}, Factor: {p.FactorConversion}"));
             }
 
             return pagos;
