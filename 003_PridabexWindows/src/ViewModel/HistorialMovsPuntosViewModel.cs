@@ -91,7 +91,7 @@ namespace Pridabex.Windows.ViewModel
                 // different from 0, so reset is allowed then.
                 _puntos = cliente.Puntos;
                 _puntosResetCanExecute = (_puntos != 0 &&
-                    (Security.Current != null && Security.Current.PerfilSeguridadID == 1));
+                    (Security.Current != null && Security.Current.PerfilSeguridadID == (int)SecurityProfile.Gerente));
 
                 // The first load hands the list to the view. Later loads refill the same list in
                 // place, so the existing view keeps its source. The refill and its Refresh are
@@ -143,7 +143,7 @@ namespace Pridabex.Windows.ViewModel
         private bool PuntosResetCanExecuteHandler(object arg)
         {
             return (_puntos != 0 &&
-                (Security.Current != null && Security.Current.PerfilSeguridadID == 1));
+                (Security.Current != null && Security.Current.PerfilSeguridadID == (int)SecurityProfile.Gerente));
         }
 
         private void PuntosResetCommandHandler(object obj)

@@ -170,7 +170,7 @@ namespace Pridabex.Windows.ViewModel
                 // Only profiles 1 and 2 may change payments, and only while the session is still
                 // open and for a ticket made after it started.
                 if (Security.IsEmpleadoLogged
-                    && (Security.Current.PerfilSeguridadID == 1 || Security.Current.PerfilSeguridadID == 2)
+                    && (Security.Current.PerfilSeguridadID == (int)SecurityProfile.Gerente || Security.Current.PerfilSeguridadID == (int)SecurityProfile.Encargado)
                      && _hist != null && !_hist.FechaCierre.HasValue
                      && tic != null && tic.FechaHora > _hist.FechaInicio)
                 {
@@ -186,7 +186,7 @@ namespace Pridabex.Windows.ViewModel
             get
             {
                 if (Security.IsEmpleadoLogged
-                    && (Security.Current.PerfilSeguridadID == 1 || Security.Current.PerfilSeguridadID == 2))
+                    && (Security.Current.PerfilSeguridadID == (int)SecurityProfile.Gerente || Security.Current.PerfilSeguridadID == (int)SecurityProfile.Encargado))
                 {
                     return Visibility.Visible;
                 }

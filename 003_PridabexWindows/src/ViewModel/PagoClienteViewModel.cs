@@ -72,7 +72,7 @@ namespace Pridabex.Windows.ViewModel
             {
                 // This is true only for security profile 1, and it is checked against the current
                 // user on every read.
-                if (Security.Current != null && Security.Current.PerfilSeguridadID == 1)
+                if (Security.Current != null && Security.Current.PerfilSeguridadID == (int)SecurityProfile.Gerente)
                 {
                     this._isAllowedNegative = true;
                 }
