@@ -332,9 +332,9 @@ namespace Pridabex.Windows.ViewModel
                       CampaignRow c = Service.Campaign.GetCampaign(_campaignKey);
                       // After adding, a campaign in state 1 that has a non-empty PlantillaXML is
                       // updated to state 2.
-                      if (c.CampaignEstadoID == 1 && !String.IsNullOrEmpty(c.PlantillaXML))
+                      if (c.CampaignEstadoID == (short)ixsaNex.Pridabex.Data.Entities.Campaign.EstadosCampaña.EnEdición && !String.IsNullOrEmpty(c.PlantillaXML))
                       {
-                          Service.Common.Update("Campaign", "campaignEstadoID", 2, "campaignID", _campaignKey.CampaignID);
+                          Service.Common.Update("Campaign", "campaignEstadoID", (int)ixsaNex.Pridabex.Data.Entities.Campaign.EstadosCampaña.Lista, "campaignID", _campaignKey.CampaignID);
                       }
 
                       _isAdding = false;
