@@ -121,7 +121,7 @@ namespace Pridabex.Tests
             }
         }
 
-        // InformeController.8 (sales forecast from the diary): an appointment kept without a client.
+        // InformeController.RankingsYTickets (sales forecast from the diary): an appointment kept without a client.
         [Fact]
         public void TheForecastFromAppointmentsListsOneWithoutAClient()
         {
