@@ -106,7 +106,7 @@ namespace System.Data.SqlServerCe
                 }
                 else if (c == '@' || char.IsLetter(c) || c == '_' || c == '#')
                 {
-                    while (j < s.Length && (char.IsLetterOrDigit(s[j]) || s[j] == '_' || s[j] == '#' || s[j] == '$')) j++;
+                    while (j < s.Length && (char.IsLetterOrDigit(s[j]) || s[j] == '_' || s[j] == '#' || s[j] == '$' || s[j] == '@' && j == i + 1)) j++;
                     kind = c == '@' ? Lex.Param : Lex.Word;
                 }
                 else if (char.IsDigit(c))
@@ -228,7 +228,9 @@ namespace System.Data.SqlServerCe
                 Token x = t[i];
                 int n = Next(t, i);
                 bool call = At(t, n, "(");
-                if (x.Is("ISNULL") && call)
+                if (x.Is("@@IDENTITY"))
+                    t[i] = new Token(Lex.Word, "last_insert_rowid()");
+                else if (x.Is("ISNULL") && call)
                     x.Value = "ifnull";
                 else if (x.Is("LEN") && call)
                     x.Value = "length";

@@ -1,8 +1,8 @@
 /*
  * Reads and writes rows of the Caja table through CajaRow objects, sending every command to the
  * shared DatabaseObj.Current database. Get and GetList share one five-column SELECT whose column
- * order Read depends on. Insert stores a row and then copies the largest cajaID back onto the
- * object. Update and Delete require exactly one affected row and raise DBConcurrencyException
+ * order Read depends on. Insert stores a row and then copies the identity it generated back onto
+ * the object. Update and Delete require exactly one affected row and raise DBConcurrencyException
  * otherwise. The nullable columns ssID and Foto travel as null in objects and as DBNull in
  * parameters.
  */
@@ -10,6 +10,7 @@ using System;
 using System.Text;
 using System.Data;
 using System.Data.Common;
+using System.Transactions;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using ixsaNex.Pridabex.Data;
 using ixsaNex.Pridabex.Data.Entities;
@@ -112,16 +113,18 @@ namespace ixsaNex.Pridabex.DalCompact
                 DatabaseObj.Current.AddParameter(cmd, "@eliminado", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, (obj.Eliminado==null?DBNull.Value:(object)obj.Eliminado));	
 
 				int ret;
-                // The affected-row count in ret is replaced below and is not checked for the insert.
-                ret = DatabaseObj.Current.ExecuteNonQuery(cmd);
+                // Both commands share the scope's connection, so @@IDENTITY is this insert's key.
+                using (TransactionScope scope = new TransactionScope())
+                {
+                    // The affected-row count in ret is replaced below and is not checked for the insert.
+                    ret = DatabaseObj.Current.ExecuteNonQuery(cmd);
 
-                // Obtenemos la PK insertada
-                ret = (DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT MAX(CajaID) FROM Caja") as int?).Value;
+                    // Obtenemos la PK insertada
+                    ret = Convert.ToInt32(DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT @@IDENTITY"));
+                    scope.Complete();
+                }
 
 
-                // ret is MAX(CajaID) read after the insert; with keys 1 to 4 already present and the
-                // new row given 5, obj.CajaID becomes 5, and a DBNull result makes .Value throw
-                // InvalidOperationException.
                 obj.CajaID = ret;
             }
 

@@ -2,12 +2,13 @@
  * Moves sales tickets between TicketRow objects and the Ticket table through the shared
  * DatabaseObj.Current database object. Get and GetList run a SELECT whose column order matches the
  * ordinal positions that Read expects, and Read fills a TicketRow from each record. Insert and
- * Update bind every TicketRow property as a named parameter. Insert then reads back the highest
- * ticket number. Update and Delete treat any row count other than one as a concurrency failure.
+ * Update bind every TicketRow property as a named parameter. Insert then reads back the identity
+ * it generated. Update and Delete treat any row count other than one as a concurrency failure.
  */
 using System;
 using System.Data;
 using System.Data.Common; 
+using System.Transactions;
 using ixsaNex.Pridabex.Data.Entities; 
 using ixsaNex.Pridabex.Biz.Data;
 
@@ -134,11 +135,17 @@ namespace ixsaNex.Pridabex.DalCompact
 				DatabaseObj.Current.AddParameter(dbCommand, "@pagoporpuntos", DbType.Currency, 0, ParameterDirection.Input, true, (System.Byte)19, (System.Byte)4, null, DataRowVersion.Current, obj.PagoPorPuntos);
 				DatabaseObj.Current.AddParameter(dbCommand, "@descuentogeneral", DbType.Double, 0, ParameterDirection.Input, true, ((System.Byte)(38)), ((System.Byte)(0)), null, DataRowVersion.Current, obj.DescuentoGeneral);
 				DatabaseObj.Current.AddParameter(dbCommand, "@facturaid", DbType.Int32, 0, ParameterDirection.Input, true, ((System.Byte)(10)), ((System.Byte)(0)), null, DataRowVersion.Current, obj.FacturaID);
-				int intResult = DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+				int intResult;
+				// Both commands share the scope's connection, so @@IDENTITY is this insert's key.
+				using (TransactionScope scope = new TransactionScope())
+				{
+					intResult = DatabaseObj.Current.ExecuteNonQuery(dbCommand);
 			
-				// Get incremental value
-				intResult = (int)DatabaseObj.Current.ExecuteScalar(
-				    CommandType.Text, "SELECT MAX(TicketID) FROM Ticket");
+					// Get incremental value
+					intResult = Convert.ToInt32(DatabaseObj.Current.ExecuteScalar(
+					    CommandType.Text, "SELECT @@IDENTITY"));
+					scope.Complete();
+				}
 				obj.TicketID = intResult;
 			}
 		} 
