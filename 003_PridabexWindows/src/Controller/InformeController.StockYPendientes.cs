@@ -522,10 +522,10 @@ namespace Pridabex.Windows.Controller
 			bool datosAgregados = false;
 			// The container is always created, even when no employee has consumption in the range.
 			XmlNode nodoConsumos = AñadeElemento("ConsumoProductosEmpleado", string.Empty, nodoAbuelo);
+			decimal TotalCosteEmpleado = 0;
 			foreach (Empleado empleado in empleados)
 			{
 				decimal calculoCoste = 0;
-				decimal TotalCosteEmpleado = 0;
 				var consumos = Service.VentaHistory.GetConsumoProductoHistory(fechaInicial, fechaFinal,
 					new EmpleadoRowKey {EmpleadoID = empleado.EmpleadoID});
 				if (consumos.Count > 0)
