@@ -44,9 +44,11 @@ namespace Pridabex.Windows{
             if (e.Key == Key.Escape && _bckwrkChangePuntuacion.IsBusy) {
                 if (MessageBoxPridaBex.Show(TextResources.CancelarModificarPuntuacion, "Pridabex", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == MessageBoxResult.Yes) {
                     // CancelAsync only sets CancellationPending. The worker stops before its next
-                    // client.
+                    // client, and the scores are restored once it has stopped; if it ended while
+                    // the question was shown, they are restored here.
                     _bckwrkChangePuntuacion.CancelAsync();
-                    RevertChanges();
+                    if (!_bckwrkChangePuntuacion.IsBusy)
+                        RevertChanges();
                 }
             } else e.Handled = false;
         }
@@ -120,7 +122,9 @@ namespace Pridabex.Windows{
 
         void BckwrkChangePuntuacionRunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e){
             // After an error or a cancel, the finish step is not shown and Siguiente stays
-            // disabled.
+            // disabled. A cancel restores the scores saved before the worker wrote any.
+            if (e.Cancelled)
+                RevertChanges();
             if (e.Error != null || e.Cancelled)
                 return;
             btnAnterior.IsEnabled = false;
