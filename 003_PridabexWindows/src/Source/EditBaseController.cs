@@ -943,7 +943,6 @@ namespace Pridabex.Windows.Source
                                                                                new ExceptionValidationRule(), be, null,
                                                                                constrInex));
                         }
-                        throw;
                     }
                     catch (Exception ex)
                     {
