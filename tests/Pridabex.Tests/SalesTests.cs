@@ -83,6 +83,8 @@ namespace Pridabex.Tests
             using (new TestDatabase())
             {
                 var venta = new VentaService();
+                // A register never opened yet reports empty stats.
+                Assert.Equal(0, venta.GetCajaInfo(Caja).NumTicket);
                 venta.AbrirCaja(Caja, Admin, 50m);
                 Assert.Throws<InvalidOperationException>(() => venta.AbrirCaja(Caja, Admin, 0m));
 

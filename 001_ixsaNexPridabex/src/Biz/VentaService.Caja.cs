@@ -574,8 +574,11 @@ namespace ixsaNex.Pridabex.Biz
             if (cajaKey == null)
                 cajaKey = new CajaRowKey();
             // Uses the latest shift's start and its closing date, or now while the shift is still
-            // open (no closing date or the 1900-01-01 placeholder).
+            // open (no closing date or the 1900-01-01 placeholder). A register never opened has no
+            // shift, so its stats cover the empty range from now to now.
             var ultCaja = this.GetUltimoCajaHistorico(cajaKey);
+            if (ultCaja == null)
+                return GetCajaInfo(cajaKey, DateTime.Now, DateTime.Now);
             return GetCajaInfo(cajaKey, ultCaja.FechaInicio, ultCaja.FechaCierre.HasValue && ultCaja.FechaCierre.Value.Date != new DateTime(1900, 1, 1) ? ultCaja.FechaCierre.Value : DateTime.Now);
         }
 
