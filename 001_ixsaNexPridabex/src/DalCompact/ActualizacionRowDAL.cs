@@ -10,6 +10,7 @@ using System;
 using System.Collections;
 using System.Data;
 using System.Data.Common;
+using System.Transactions;
 using ixsaNex.Pridabex.Data.Entities;
 using ixsaNex.Pridabex.Biz.Data;
 
@@ -162,12 +163,16 @@ namespace ixsaNex.Pridabex.DalCompact
 				DatabaseObj.Current.AddParameter(cmdInsert,"@versionservidor", DbType.String , 25, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.VersionServidor );
 				DatabaseObj.Current.AddParameter(cmdInsert,"@fechaservidor", DbType.DateTime , 0, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.FechaServidor ?? (object)DBNull.Value  );
 
-				int result = DatabaseObj.Current.ExecuteNonQuery(cmdInsert);
-				// The key of the new row is read back as the largest ActualizacionID in the table,
-				// which assumes each insert gets the highest key; as int? yields null if the scalar is
-				// not an Int32, and Value would then throw InvalidOperationException.
-				var identResult = DatabaseObj.Current.ExecuteScalar(System.Data.CommandType.Text, "SELECT MAX(ActualizacionID) FROM Actualizacion") as int?;
-				result = identResult.Value;
+				int result;
+				// Both commands share the scope's connection, so @@IDENTITY is this insert's key.
+				using (TransactionScope scope = new TransactionScope())
+				{
+					result = DatabaseObj.Current.ExecuteNonQuery(cmdInsert);
+					// The key of the new row is read back as the identity this insert generated.
+					var identResult = Convert.ToInt32(DatabaseObj.Current.ExecuteScalar(System.Data.CommandType.Text, "SELECT @@IDENTITY"));
+					result = identResult;
+					scope.Complete();
+				}
 				// Writing the key back lets the same object be passed to Update afterwards, because
 				// Update matches on ActualizacionID.
 				obj.ActualizacionID = result;
