@@ -2,7 +2,7 @@
  * Maps rows of the Agenda table to AgendaRow objects and back, through the shared
  * DatabaseObj.Current database. Read copies one reader row into an entity by column position, and
  * Get and GetList both select columns in that same order so that Read can serve both. Insert
- * writes every field except AgendaID and ausencia, then reads the largest AgendaID back into the
+ * writes every field except AgendaID and ausencia, then reads the generated AgendaID back into the
  * object. Update and Delete find the row by AgendaID and expect exactly one row to change. Each
  * method opens and disposes its own command and reader, so calls share no state beyond the
  * database itself.
@@ -15,6 +15,7 @@ using System.Data.Common;
 using ixsaNex.Pridabex.Data.Entities;
 using ixsaNex.Pridabex.Biz.Data;
 using System.Data.SqlServerCe;
+using System.Transactions;
 
 namespace ixsaNex.Pridabex.DalCompact {
 	internal class AgendaRowDAL {
@@ -107,13 +108,15 @@ namespace ixsaNex.Pridabex.DalCompact {
                 DatabaseObj.Current.AddParameter(dbCommand, "@ticketid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.TicketID.HasValue ? (object)obj.TicketID : DBNull.Value);//Guardamos el TicketID
                 DatabaseObj.Current.AddParameter(dbCommand, "@citaRecursivaID", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.CitaRecursivaID.HasValue ? (object)obj.CitaRecursivaID : DBNull.Value);
 
-				DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+				// Both commands share the scope's connection, so @@IDENTITY is this insert's key.
+				using (TransactionScope scope = new TransactionScope()) {
+					DatabaseObj.Current.ExecuteNonQuery(dbCommand);
 
-				// The new id is taken as the largest AgendaID in the table after the insert; for
-				// example, with rows 3 and 7 stored and the new row numbered 8, obj.AgendaID
-				// becomes 8. This runs as a separate statement, so it must come after
-				// ExecuteNonQuery.
-				id = ((int?)DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT MAX(AgendaID) FROM Agenda")).Value;
+					// The new id is read back as the identity this insert generated. This runs as a
+					// separate statement, so it must come after ExecuteNonQuery.
+					id = Convert.ToInt32(DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT @@IDENTITY"));
+					scope.Complete();
+				}
 
 				obj.AgendaID = id;
 			}
