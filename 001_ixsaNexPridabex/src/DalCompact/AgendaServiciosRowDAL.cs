@@ -1,7 +1,7 @@
 /*
  * Maps rows of the AgendaServicios table, one per service booked inside an appointment, to
  * AgendaServiciosRow objects and back through DatabaseObj.Current. Read copies a row by column
- * position, and Get and GetList select columns in that order. Insert takes the largest
+ * position, and Get and GetList select columns in that order. Insert takes the generated
  * AgendaServicioID as the new id, and Update and Delete require exactly one affected row. AgendaID
  * links each service to its Agenda row, but nothing here checks that the appointment exists.
  */
@@ -10,6 +10,7 @@ using System.Collections;
 using System.Data;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Data.Common;
+using System.Transactions;
 using ixsaNex.Pridabex.Data.Entities;
 using ixsaNex.Pridabex.Biz.Data;
 using ixsaNex.Pridabex.Data;
@@ -89,11 +90,14 @@ namespace ixsaNex.Pridabex.DalCompact {
 				DatabaseObj.Current.AddParameter(dbCommand, "@horainicio", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.HoraInicio);
 				DatabaseObj.Current.AddParameter(dbCommand, "@horafin", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.HoraFin);
 
-				DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+				// Both commands share the scope's connection, so @@IDENTITY is this insert's key.
+				using (TransactionScope scope = new TransactionScope()) {
+					DatabaseObj.Current.ExecuteNonQuery(dbCommand);
 
-				// Same id rule as for appointments: with ids 1 to 20 already stored and the new
-				// row numbered 21, obj.AgendaServicioID becomes 21.
-				id = ((int?)DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT MAX(AgendaServicioID) FROM AgendaServicios")).Value;
+					// Same id rule as for appointments.
+					id = Convert.ToInt32(DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT @@IDENTITY"));
+					scope.Complete();
+				}
 
 				obj.AgendaServicioID = id;
 			}
