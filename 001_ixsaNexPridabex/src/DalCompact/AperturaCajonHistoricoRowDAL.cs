@@ -3,13 +3,14 @@
  * time, an opening type, and optionally an employee and a reference. Read is the only place where
  * records become AperturaCajonHistoricoRow objects, and both Get and GetList use it. Read turns
  * NULL employee or reference columns into empty nullables, while Insert and Update turn those back
- * into DBNull. Insert lets the database assign the integer key and then reads the largest ID back
+ * into DBNull. Insert lets the database assign the integer key and then reads the generated ID back
  * into obj. Update and Delete work by that key and insist that exactly one row is affected.
  */
 using System;
 using System.Collections;
 using System.Data;
 using System.Data.Common;
+using System.Transactions;
 
 using ixsaNex.Pridabex.Biz.Data;
 using ixsaNex.Pridabex.Data.Entities;
@@ -129,17 +130,19 @@ namespace ixsaNex.Pridabex.DalCompact
                 #endregion
 				#endregion
 
-				// The affected count is not checked. A failing insert shows up only as the
-				// exception this call throws, and in that case the ID lookup below never runs.
-				DatabaseObj.Current.ExecuteNonQuery( cmd );
+				// Both commands share the scope's connection, so @@IDENTITY is this insert's key.
+				using (TransactionScope scope = new TransactionScope())
+				{
+					// The affected count is not checked. A failing insert shows up only as the
+					// exception this call throws, and in that case the ID lookup below never runs.
+					DatabaseObj.Current.ExecuteNonQuery( cmd );
 
-				#region Get Identity value
-				// Sets obj's key to the largest AperturaCajonHistoricoID now in the table, taking
-				// it as the ID of the row just added. For example, with existing IDs up to 41 and
-				// the new row at 42, obj gets 42. The unboxing cast requires the scalar to come
-				// back as an Int32.
-				obj.AperturaCajonHistoricoID = (int) DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT " + "MAX(AperturaCajonHistoricoID)" + " FROM AperturaCajonHistorico") ;
-				#endregion
+					#region Get Identity value
+					// Sets obj's key to the identity the insert generated.
+					obj.AperturaCajonHistoricoID = Convert.ToInt32(DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT @@IDENTITY")) ;
+					#endregion
+					scope.Complete();
+				}
 
 			}
 		}
