@@ -2,7 +2,7 @@
  * Moves BonoLinea rows between the embedded database and BonoLineaRow objects, using parameterized
  * SQL run on the shared DatabaseObj.Current instance. Get and GetList both pass each reader row
  * through Read, so the column order of their SELECT lists must match the ordinals Read uses.
- * Insert writes the row and then sets the object's key from the highest key in the table. Update
+ * Insert writes the row and then sets the object's key from the identity it generated. Update
  * and Delete throw DBConcurrencyException unless exactly one row is affected. Each method builds
  * its own command, so the calls can be made in any order.
  */
@@ -14,6 +14,7 @@ namespace ixsaNex.Pridabex.DalCompact {
 	using System.Data;
 	using System.Data.Common;
 	using System.Data.SqlServerCe;
+	using System.Transactions;
 
 	using ixsaNex.Pridabex.Biz.Data;
 	using ixsaNex.Pridabex.Data.Entities;
@@ -126,12 +127,15 @@ namespace ixsaNex.Pridabex.DalCompact {
 				#endregion
 
 				int result;
-				// The insert must run before the MAX query below, which would otherwise return the
-				// previous key.
-				result = DatabaseObj.Current.ExecuteNonQuery(dbCmd);
+				// Both commands share the scope's connection, so @@IDENTITY is this insert's key.
+				using (TransactionScope scope = new TransactionScope()) {
+					// The insert must run before the @@IDENTITY query below, which reads its key.
+					result = DatabaseObj.Current.ExecuteNonQuery(dbCmd);
 
-				// get back the primary key value
-				result = (int) DatabaseObj.Current.ExecuteScalar(System.Data.CommandType.Text, "SELECT MAX(BonoLineaID) FROM BonoLinea");
+					// get back the primary key value
+					result = Convert.ToInt32(DatabaseObj.Current.ExecuteScalar(System.Data.CommandType.Text, "SELECT @@IDENTITY"));
+					scope.Complete();
+				}
 				obj.BonoLineaID = result;
 			}
 		}
