@@ -15,6 +15,7 @@ namespace ixsaNex.Pridabex.DalCompact
 	using System.Data;
 	using System.Data.Common;
 	using System.Collections;
+	using System.Transactions;
 	using ixsaNex.Pridabex.Biz;
 	using ixsaNex.Pridabex.Biz.Data;
 	using ixsaNex.Pridabex.Data.Entities;
@@ -258,10 +259,16 @@ namespace ixsaNex.Pridabex.DalCompact
 				DatabaseObj.Current.AddParameter(cmd, "@totalinvitaciones", DbType.Currency, 0, System.Data.ParameterDirection.Input, true, ((System.Byte)(19)), ((System.Byte)(4)), null, System.Data.DataRowVersion.Current, obj.TotalInvitaciones == null ? System.DBNull.Value : (Object)obj.TotalInvitaciones);
 				DatabaseObj.Current.AddParameter(cmd, "@totalpuntos", DbType.Currency, 0, System.Data.ParameterDirection.Input, true, ((System.Byte)(19)), ((System.Byte)(4)), null, System.Data.DataRowVersion.Current, obj.TotalPuntos == null ? System.DBNull.Value : (Object)obj.TotalPuntos);
 
-				int result = DatabaseObj.Current.ExecuteNonQuery(cmd);
-				// The new key is read back as the largest CajaHistoricoID in the table. This query
-				// runs right after the insert, and the cast to int throws if MAX returns NULL.
-				result = (int)DatabaseObj.Current.ExecuteScalar(CommandType.Text, @"SELECT MAX(CajaHistoricoID) FROM CajaHistorico");
+				int result;
+				// Both commands share the scope's connection, so @@IDENTITY is this insert's key.
+				using (TransactionScope scope = new TransactionScope())
+				{
+					result = DatabaseObj.Current.ExecuteNonQuery(cmd);
+					// The new key is read back as the identity this insert generated. This query
+					// runs right after the insert, and the conversion to int throws if it is NULL.
+					result = Convert.ToInt32(DatabaseObj.Current.ExecuteScalar(CommandType.Text, @"SELECT @@IDENTITY"));
+					scope.Complete();
+				}
 				// Writing the key onto the same object lets the caller pass it straight to Update, or
 				// build a key for Get or Delete, without reloading it.
 				obj.CajaHistoricoID = result;
