@@ -9,6 +9,7 @@ using System;
 using System.Collections;
 using System.Data;
 using System.Data.Common;
+using System.Transactions;
 using ixsaNex.Pridabex.Data.Entities;
 using ixsaNex.Pridabex.Biz.Data;
 
@@ -133,12 +134,16 @@ namespace ixsaNex.Pridabex.DalCompact
 				DatabaseObj.Current.AddParameter(cmdInsert,"@nombre", DbType.String , 100, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.Nombre );
 				DatabaseObj.Current.AddParameter(cmdInsert,"@ingreso", DbType.Boolean , 0, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.Ingreso );
 
-				int result = DatabaseObj.Current.ExecuteNonQuery(cmdInsert);
-				// The key of the inserted row is taken as the largest CajaMovimientoConceptoID in the
-				// table, which assumes new keys are the highest; Value throws if the scalar is not a
-				// non-null Int32.
-				var identResult = DatabaseObj.Current.ExecuteScalar(System.Data.CommandType.Text, "SELECT MAX(CajaMovimientoConceptoID) FROM CajaMovimientoConcepto") as int?;
-				result = identResult.Value;
+				int result;
+				// Both commands share the scope's connection, so @@IDENTITY is this insert's key.
+				using (TransactionScope scope = new TransactionScope())
+				{
+					result = DatabaseObj.Current.ExecuteNonQuery(cmdInsert);
+					// The key of the inserted row is taken as the identity this insert generated.
+					var identResult = Convert.ToInt32(DatabaseObj.Current.ExecuteScalar(System.Data.CommandType.Text, "SELECT @@IDENTITY"));
+					result = identResult;
+					scope.Complete();
+				}
 				// The object now carries its database key, which Update and Delete need in order to
 				// find the row.
 				obj.CajaMovimientoConceptoID = result;
