@@ -2,7 +2,7 @@
  * Moves CajaMovimiento rows between the database and CajaMovimientoRow objects, and each method
  * runs its own command on the shared DatabaseObj.Current database. Get and GetList both feed
  * records from the same eight-column SELECT into Read, which maps them by position. Insert writes
- * a movement and then sets the object's key from the table's highest cajaMovimientoID. Update
+ * a movement and then sets the object's key from the identity it generated. Update
  * rewrites all columns of one movement and Delete removes one, and both treat any affected-row
  * count other than one as a DBConcurrencyException. Only factorconversion is nullable end to end:
  * a decimal? on the object and DBNull in parameters.
@@ -11,6 +11,7 @@ using System;
 using System.Text;
 using System.Data;
 using System.Data.Common;
+using System.Transactions;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using ixsaNex.Pridabex.Data;
 using ixsaNex.Pridabex.Data.Entities;
@@ -126,16 +127,18 @@ namespace ixsaNex.Pridabex.DalCompact
                 DatabaseObj.Current.AddParameter(cmd, "@factorconversion", DbType.Currency, 0, ParameterDirection.Input, true, 19, 4, null, DataRowVersion.Current, (obj.FactorConversion.HasValue?(object)obj.FactorConversion:DBNull.Value));	
 
 				int ret;
-                // The affected-row count is discarded when ret is reassigned below.
-                ret = DatabaseObj.Current.ExecuteNonQuery(cmd);
+                // Both commands share the scope's connection, so @@IDENTITY is this insert's key.
+                using (TransactionScope scope = new TransactionScope())
+                {
+                    // The affected-row count is discarded when ret is reassigned below.
+                    ret = DatabaseObj.Current.ExecuteNonQuery(cmd);
 
-                // Obtenemos la PK insertada
-                ret = ((int?)DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT MAX(CajaMovimientoID) FROM CajaMovimiento")).Value;
+                    // Obtenemos la PK insertada
+                    ret = Convert.ToInt32(DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT @@IDENTITY"));
+                    scope.Complete();
+                }
 
 
-                // ret is MAX(CajaMovimientoID) read just after the insert, so with keys up to 41 and
-                // the new movement stored as 42, obj.CajaMovimientoID becomes 42; the direct (int?)
-                // cast throws InvalidCastException if the scalar is DBNull.
                 obj.CajaMovimientoID = ret;
             }
         }
