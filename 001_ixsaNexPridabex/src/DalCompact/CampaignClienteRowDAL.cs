@@ -14,6 +14,7 @@ namespace ixsaNex.Pridabex.DalCompact {
     using System.Data;
     using System.Data.Common;
     using System.Collections;
+    using System.Transactions;
     using ixsaNex.Pridabex.Data.Entities;
     
     /// <summary>
@@ -104,29 +105,32 @@ namespace ixsaNex.Pridabex.DalCompact {
             // The id column is left out of the column list so the database assigns it; COALESCE
             // puts a default in the four required columns when their parameter is NULL.
             string commandString = @"INSERT INTO CampaignCliente (campaignid, clienteid, clientenombre, clienteapellidos, clienteemail, clientemovil, fechaejecucion, huboerror, textoerror, clientefacebookid, clientetwitterid) VALUES (COALESCE(@campaignid, '0'), COALESCE(@clienteid, ''), COALESCE(@clientenombre, ''), COALESCE(@clienteapellidos, ''), @clienteemail, @clientemovil, @fechaejecucion, @huboerror, @textoerror, @clientefacebookid, @clientetwitterid)";
-            using (DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(commandString)) {
-                DatabaseObj.Current.AddParameter(dbCommand, "@campaignid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.CampaignID);
-                DatabaseObj.Current.AddParameter(dbCommand, "@clienteid", DbType.Guid, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.ClienteID);
-                // The size arguments set the string parameter lengths: 50 for the name, 100 for
-                // surnames and email, 10 for the mobile, 50 for the social ids and 2000 for the error
-                // text.
-                DatabaseObj.Current.AddParameter(dbCommand, "@clientenombre", DbType.String, 50, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.ClienteNombre);
-                DatabaseObj.Current.AddParameter(dbCommand, "@clienteapellidos", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.ClienteApellidos);
-                // Optional properties become DBNull.Value when null or without a value, so the
-                // parameter writes SQL NULL instead of being treated as missing.
-                DatabaseObj.Current.AddParameter(dbCommand, "@clienteemail", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, ((obj.ClienteEmail == null)?(object)System.DBNull.Value:obj.ClienteEmail));
-                DatabaseObj.Current.AddParameter(dbCommand, "@clientemovil", DbType.String, 10, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, ((obj.ClienteMovil == null)?(object)System.DBNull.Value:obj.ClienteMovil));
-                DatabaseObj.Current.AddParameter(dbCommand, "@fechaejecucion", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, ((!obj.FechaEjecucion.HasValue)?(object)System.DBNull.Value:obj.FechaEjecucion));
-                DatabaseObj.Current.AddParameter(dbCommand, "@huboerror", DbType.Boolean, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, ((!obj.HuboError.HasValue)?(object)System.DBNull.Value:obj.HuboError));
-                DatabaseObj.Current.AddParameter(dbCommand, "@textoerror", DbType.String, 2000, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, ((obj.TextoError == null)?(object)System.DBNull.Value:obj.TextoError));
-                DatabaseObj.Current.AddParameter(dbCommand, "@clientefacebookid", DbType.String, 50, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, ((obj.ClienteFacebookID == null)?(object)System.DBNull.Value:obj.ClienteFacebookID));
-                DatabaseObj.Current.AddParameter(dbCommand, "@clientetwitterid", DbType.String, 50, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, ((obj.ClienteTwitterID == null)?(object)System.DBNull.Value:obj.ClienteTwitterID));
-                DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+            // Both commands share the scope's connection, so @@IDENTITY is this insert's key.
+            using (TransactionScope scope = new TransactionScope()) {
+                using (DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(commandString)) {
+                    DatabaseObj.Current.AddParameter(dbCommand, "@campaignid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.CampaignID);
+                    DatabaseObj.Current.AddParameter(dbCommand, "@clienteid", DbType.Guid, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.ClienteID);
+                    // The size arguments set the string parameter lengths: 50 for the name, 100 for
+                    // surnames and email, 10 for the mobile, 50 for the social ids and 2000 for the error
+                    // text.
+                    DatabaseObj.Current.AddParameter(dbCommand, "@clientenombre", DbType.String, 50, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.ClienteNombre);
+                    DatabaseObj.Current.AddParameter(dbCommand, "@clienteapellidos", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.ClienteApellidos);
+                    // Optional properties become DBNull.Value when null or without a value, so the
+                    // parameter writes SQL NULL instead of being treated as missing.
+                    DatabaseObj.Current.AddParameter(dbCommand, "@clienteemail", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, ((obj.ClienteEmail == null)?(object)System.DBNull.Value:obj.ClienteEmail));
+                    DatabaseObj.Current.AddParameter(dbCommand, "@clientemovil", DbType.String, 10, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, ((obj.ClienteMovil == null)?(object)System.DBNull.Value:obj.ClienteMovil));
+                    DatabaseObj.Current.AddParameter(dbCommand, "@fechaejecucion", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, ((!obj.FechaEjecucion.HasValue)?(object)System.DBNull.Value:obj.FechaEjecucion));
+                    DatabaseObj.Current.AddParameter(dbCommand, "@huboerror", DbType.Boolean, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, ((!obj.HuboError.HasValue)?(object)System.DBNull.Value:obj.HuboError));
+                    DatabaseObj.Current.AddParameter(dbCommand, "@textoerror", DbType.String, 2000, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, ((obj.TextoError == null)?(object)System.DBNull.Value:obj.TextoError));
+                    DatabaseObj.Current.AddParameter(dbCommand, "@clientefacebookid", DbType.String, 50, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, ((obj.ClienteFacebookID == null)?(object)System.DBNull.Value:obj.ClienteFacebookID));
+                    DatabaseObj.Current.AddParameter(dbCommand, "@clientetwitterid", DbType.String, 50, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, ((obj.ClienteTwitterID == null)?(object)System.DBNull.Value:obj.ClienteTwitterID));
+                    DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+                }
+                // The new row's id is taken as the identity the insert generated, and that value is
+                // written back into obj.
+                obj.CampaignClienteId = Convert.ToInt32(DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT @@IDENTITY"));
+                scope.Complete();
             }
-            // The new row's id is taken as the largest CampaignClienteId after the insert. For
-            // example, if the highest id was 41 and the database numbered the new row 42, MAX
-            // returns 42, and that value is written back into obj.
-            obj.CampaignClienteId = ((int?)DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT MAX(CampaignClienteId) FROM CampaignCliente")).Value;
         }
 
         /// <summary>
