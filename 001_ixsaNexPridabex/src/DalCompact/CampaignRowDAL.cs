@@ -2,13 +2,14 @@
  * Maps one table of campaign records to CampaignRow objects through static calls on
  * DatabaseObj.Current, with SQL text and typed parameters. Read is the shared step that copies one
  * result row into an object; Get and GetList both depend on it, so their SELECT lists must keep
- * its column order. Insert writes a row and then reads the highest CampaignID back into the
+ * its column order. Insert writes a row and then reads the generated CampaignID back into the
  * object. Update and Delete act on a single row by CampaignID and throw DBConcurrencyException
  * unless exactly one row was changed.
  */
 using System;
 using System.Collections;
 using System.Data;
+using System.Transactions;
 
 using ixsaNex.Pridabex.Biz.Data;
 using ixsaNex.Pridabex.Data.Entities;
@@ -138,14 +139,18 @@ namespace ixsaNex.Pridabex.DalCompact
 				DatabaseObj.Current.AddParameter(cm, "@fechafinalizacion", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.Fechafinalizacion == null)? (object) DBNull.Value : (object) obj.Fechafinalizacion);
 				DatabaseObj.Current.AddParameter(cm, "@machineid", DbType.String, 150, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.MachineID == null)? (object) DBNull.Value : (object) obj.MachineID);
 		
-				// The affected-row count is kept only until the next line overwrites it, so a zero-row
-				// insert is not detected here.
-				int result = DatabaseObj.Current.ExecuteNonQuery(cm);
+				int result;
+				// Both commands share the scope's connection, so @@IDENTITY is this insert's key.
+				using (TransactionScope scope = new TransactionScope())
+				{
+					// The affected-row count is kept only until the next line overwrites it, so a zero-row
+					// insert is not detected here.
+					result = DatabaseObj.Current.ExecuteNonQuery(cm);
 			
-				// The new number is taken as the largest CampaignID in the table. For example, if the
-				// highest ID after the insert is 8, obj.CampaignID becomes 8. The as int? cast
-				// followed by .Value throws if the scalar is not an int.
-				result = (DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT MAX(CampaignID) FROM Campaign") as int?).Value;
+					// The new number is taken as the identity the insert generated.
+					result = Convert.ToInt32(DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT @@IDENTITY"));
+					scope.Complete();
+				}
 				obj.CampaignID = result;
 			}
 		}
