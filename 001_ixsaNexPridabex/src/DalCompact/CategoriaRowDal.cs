@@ -9,6 +9,7 @@ using System;
 using System.Collections;
 using System.Data;
 using System.Data.Common;
+using System.Transactions;
 using ixsaNex.Pridabex.Biz.Data;
 using ixsaNex.Pridabex.Data.Entities;
 namespace ixsaNex.Pridabex.DalCompact
@@ -88,17 +89,19 @@ namespace ixsaNex.Pridabex.DalCompact
 			text = "INSERT INTO Categoria " +
 				"(departamentoid, nombre, foto) VALUES " +
 				"(@departamentoid, COALESCE(@nombre, ''), @foto)";
-			using (DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(text))
+			// Both commands share the scope's connection, so @@IDENTITY is this insert's key.
+			using (TransactionScope scope = new TransactionScope())
 			{
-				DatabaseObj.Current.AddParameter(dbCommand, "@departamentoid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.DepartamentoID.HasValue ? ((object)obj.DepartamentoID) : System.DBNull.Value);
-				DatabaseObj.Current.AddParameter(dbCommand, "@nombre", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Nombre);
-				DatabaseObj.Current.AddParameter(dbCommand, "@foto", DbType.Binary, Biz.Consts.MAX_IMAGE_SIZE, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.Foto == null)?System.DBNull.Value:((object)obj.Foto)   );
-				result=DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+				using (DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(text))
+				{
+					DatabaseObj.Current.AddParameter(dbCommand, "@departamentoid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.DepartamentoID.HasValue ? ((object)obj.DepartamentoID) : System.DBNull.Value);
+					DatabaseObj.Current.AddParameter(dbCommand, "@nombre", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Nombre);
+					DatabaseObj.Current.AddParameter(dbCommand, "@foto", DbType.Binary, Biz.Consts.MAX_IMAGE_SIZE, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.Foto == null)?System.DBNull.Value:((object)obj.Foto)   );
+					result=DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+				}
+				result = Convert.ToInt32(DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT @@IDENTITY"));
+				scope.Complete();
 			}
-			// The new key is the highest CategoriaID after the insert, which is the inserted row
-			// only if keys increase with each insert and no other insert intervenes; .Value throws
-			// if the scalar is not a boxed int.
-			result = (DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT MAX(CategoriaID) FROM Categoria") as int?).Value;
 			obj.CategoriaID = result;
 		}
 
