@@ -9,6 +9,7 @@ using System;
 using System.Collections;
 using System.Data;
 using System.Data.Common;
+using System.Transactions;
 using ixsaNex.Pridabex.Biz.Data;
 using ixsaNex.Pridabex.Data.Entities;
 namespace ixsaNex.Pridabex.DalCompact
@@ -87,17 +88,19 @@ namespace ixsaNex.Pridabex.DalCompact
 			text = "INSERT INTO Clase " +
 				"(categoriaid, nombre, foto) VALUES " +
 				"(@categoriaid, COALESCE(@nombre, ''), @foto)";
-			using (DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(text))
+			// Both commands share the scope's connection, so @@IDENTITY is this insert's key.
+			using (TransactionScope scope = new TransactionScope())
 			{
-				DatabaseObj.Current.AddParameter(dbCommand, "@categoriaid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.CategoriaID.HasValue ? ((object)obj.CategoriaID) : System.DBNull.Value);
-				DatabaseObj.Current.AddParameter(dbCommand, "@nombre", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Nombre);
-				DatabaseObj.Current.AddParameter(dbCommand, "@foto", DbType.Binary, Biz.Consts.MAX_IMAGE_SIZE, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.Foto == null)?System.DBNull.Value:((object)obj.Foto)   );
-				result=DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+				using (DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(text))
+				{
+					DatabaseObj.Current.AddParameter(dbCommand, "@categoriaid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.CategoriaID.HasValue ? ((object)obj.CategoriaID) : System.DBNull.Value);
+					DatabaseObj.Current.AddParameter(dbCommand, "@nombre", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Nombre);
+					DatabaseObj.Current.AddParameter(dbCommand, "@foto", DbType.Binary, Biz.Consts.MAX_IMAGE_SIZE, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, (obj.Foto == null)?System.DBNull.Value:((object)obj.Foto)   );
+					result=DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+				}
+				result = Convert.ToInt32(DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT @@IDENTITY"));
+				scope.Complete();
 			}
-			// The key is read back as the largest ClaseID, which identifies the new row only if
-			// keys grow with each insert and nothing else inserts in between; a scalar that is not
-			// a boxed int makes .Value throw.
-			result = (DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT MAX(ClaseID) FROM Clase") as int?).Value;
 			obj.ClaseID = result;
 		}
 
