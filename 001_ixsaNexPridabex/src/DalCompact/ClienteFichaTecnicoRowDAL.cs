@@ -13,6 +13,7 @@ namespace ixsaNex.Pridabex.DalCompact
 	using System.Data;
 	using System.Data.Common;
 	using System.Collections;
+	using System.Transactions;
 	using ixsaNex.Pridabex.Biz;
 	using ixsaNex.Pridabex.Biz.Data;
 	using ixsaNex.Pridabex.Data.Entities;
@@ -142,23 +143,28 @@ namespace ixsaNex.Pridabex.DalCompact
 				"VALUES (COALESCE(@clienteid, ''), @fichatecnicoconceptoid, COALESCE(@concepto, ''), COALESCE(@valor, ''))";
 
 			int result;
-			using (var cmd = DatabaseObj.Current.GetSqlStringCommand(SQL))
+			// Both commands share the scope's connection, so @@IDENTITY is this insert's key.
+			using (TransactionScope scope = new TransactionScope())
 			{
-				DatabaseObj.Current.AddParameter(cmd, "@clienteid", DbType.Guid, 0, System.Data.ParameterDirection.Input, true, ((System.Byte)(0)), ((System.Byte)(0)), null, System.Data.DataRowVersion.Current, obj.ClienteID);
-				// A null FichaTecnicoConceptoID is converted to DBNull.Value because ADO.NET sends SQL
-				// NULL only for that value.
-				DatabaseObj.Current.AddParameter(cmd, "@fichatecnicoconceptoid", DbType.Int32, 0, System.Data.ParameterDirection.Input, true, ((System.Byte)(10)), ((System.Byte)(0)), null, System.Data.DataRowVersion.Current, obj.FichaTecnicoConceptoID == null ? System.DBNull.Value : (Object)obj.FichaTecnicoConceptoID);
-				// Concepto is declared with size 100 and Valor with 1073741823. These sizes describe
-				// the parameters sent to the provider, not any length check done in this code.
-				DatabaseObj.Current.AddParameter(cmd, "@concepto", DbType.String, 100, System.Data.ParameterDirection.Input, true, ((System.Byte)(0)), ((System.Byte)(0)), null, System.Data.DataRowVersion.Current, obj.Concepto);
-				DatabaseObj.Current.AddParameter(cmd, "@valor", DbType.String, 1073741823, System.Data.ParameterDirection.Input, true, ((System.Byte)(0)), ((System.Byte)(0)), null, System.Data.DataRowVersion.Current, obj.Valor);
+				using (var cmd = DatabaseObj.Current.GetSqlStringCommand(SQL))
+				{
+					DatabaseObj.Current.AddParameter(cmd, "@clienteid", DbType.Guid, 0, System.Data.ParameterDirection.Input, true, ((System.Byte)(0)), ((System.Byte)(0)), null, System.Data.DataRowVersion.Current, obj.ClienteID);
+					// A null FichaTecnicoConceptoID is converted to DBNull.Value because ADO.NET sends SQL
+					// NULL only for that value.
+					DatabaseObj.Current.AddParameter(cmd, "@fichatecnicoconceptoid", DbType.Int32, 0, System.Data.ParameterDirection.Input, true, ((System.Byte)(10)), ((System.Byte)(0)), null, System.Data.DataRowVersion.Current, obj.FichaTecnicoConceptoID == null ? System.DBNull.Value : (Object)obj.FichaTecnicoConceptoID);
+					// Concepto is declared with size 100 and Valor with 1073741823. These sizes describe
+					// the parameters sent to the provider, not any length check done in this code.
+					DatabaseObj.Current.AddParameter(cmd, "@concepto", DbType.String, 100, System.Data.ParameterDirection.Input, true, ((System.Byte)(0)), ((System.Byte)(0)), null, System.Data.DataRowVersion.Current, obj.Concepto);
+					DatabaseObj.Current.AddParameter(cmd, "@valor", DbType.String, 1073741823, System.Data.ParameterDirection.Input, true, ((System.Byte)(0)), ((System.Byte)(0)), null, System.Data.DataRowVersion.Current, obj.Valor);
 
-				result = DatabaseObj.Current.ExecuteNonQuery(cmd);
+					result = DatabaseObj.Current.ExecuteNonQuery(cmd);
+				}
+				// The new key is taken as the identity the insert generated and
+				// is written onto obj. That lets the caller pass the object straight to Update, or
+				// build a key for Get or Delete.
+				result = Convert.ToInt32(DatabaseObj.Current.ExecuteScalar(CommandType.Text, @"SELECT @@IDENTITY"));
+				scope.Complete();
 			}
-			// The new key is taken as the largest ClienteFichaTecnicoID right after the insert and
-			// is written onto obj. That lets the caller pass the object straight to Update, or
-			// build a key for Get or Delete.
-			result = (int)DatabaseObj.Current.ExecuteScalar(CommandType.Text, @"SELECT MAX(ClienteFichaTecnicoID) FROM ClienteFichaTecnico");
 			obj.ClienteFichaTecnicoID = result;
 		}
 
