@@ -2,13 +2,14 @@
  * Maps rows of the ClienteFoto table to ClienteFotoRow objects and back, and every method opens
  * its own command on the shared DatabaseObj.Current database. Get and GetList run the same
  * four-column SELECT and pass each record to Read, so the column order in those queries must match
- * the ordinals Read uses. Insert writes the row and then reads the table's highest clienteFotoID
+ * the ordinals Read uses. Insert writes the row and then reads the identity it generated
  * back into the object. Update and Delete accept only exactly one affected row and raise
  * DBConcurrencyException in every other case.
  */
 using System;
 using System.Data;
 using System.Data.Common;
+using System.Transactions;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using ixsaNex.Pridabex.Data;
 using ixsaNex.Pridabex.Data.Entities;
@@ -118,16 +119,17 @@ namespace ixsaNex.Pridabex.DalCompact
                 DatabaseObj.Current.AddParameter(cmd, "@foto", DbType.Binary, Biz.Consts.MAX_IMAGE_SIZE,  ParameterDirection.Input, true, 0, 0, null,DataRowVersion.Current, (obj.Foto==null?DBNull.Value:(object)obj.Foto));	
 
 				int ret;
-                ret = DatabaseObj.Current.ExecuteNonQuery(cmd);
+                // Both commands share the scope's connection, so @@IDENTITY is this insert's key.
+                using (TransactionScope scope = new TransactionScope())
+                {
+                    ret = DatabaseObj.Current.ExecuteNonQuery(cmd);
 
-                // Obtenemos la PK insertada
-                ret = (DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT MAX(ClienteFotoID) FROM ClienteFoto") as int?).Value;
+                    // Obtenemos la PK insertada
+                    ret = Convert.ToInt32(DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT @@IDENTITY"));
+                    scope.Complete();
+                }
 
 
-                // ret holds the largest ClienteFotoID read right after the insert, so if the table
-                // held keys up to 7 and the new row got 8, obj.ClienteFotoID becomes 8; the as int?
-                // cast gives null for a DBNull result and .Value then throws
-                // InvalidOperationException.
                 obj.ClienteFotoID = ret;
             }
 
