@@ -11,6 +11,7 @@ using System.Collections;
 using System.Data.SqlTypes;
 using System.Data;
 using System.Data.Common;
+using System.Transactions;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using ixsaNex.Pridabex.Data.Entities;
 using ixsaNex.Pridabex.Biz.Data;
@@ -101,10 +102,14 @@ namespace ixsaNex.Pridabex.DalCompact
                 DatabaseObj.Current.AddParameter(dbCommand, "@ispuntoscaducados", DbType.Boolean, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.IsPuntosCaducados);
                 DatabaseObj.Current.AddParameter(dbCommand, "@fechacaducado", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.FechaCaducado.HasValue ? (object)obj.FechaCaducado.Value : DBNull.Value);
 
-                int recordsAffected = DatabaseObj.Current.ExecuteNonQuery(dbCommand);
-                // The new key is read back as the table's largest key, which matches the inserted row
-                // only if keys grow and no other insert happens in between.
-                recordsAffected = (int)DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT MAX(ClientePuntosMovimientoID) FROM ClientePuntosMovimiento");
+                int recordsAffected;
+                // Both commands share the scope's connection, so @@IDENTITY is this insert's key.
+                using (TransactionScope scope = new TransactionScope())
+                {
+                    recordsAffected = DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+                    recordsAffected = Convert.ToInt32(DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT @@IDENTITY"));
+                    scope.Complete();
+                }
                 obj.ClientePuntosMovimientoID = recordsAffected;
             }
 		}
