@@ -11,6 +11,7 @@ using System.Collections;
 using System.Data.SqlTypes;
 using System.Data;
 using System.Data.Common;
+using System.Transactions;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using ixsaNex.Pridabex.Data.Entities;
 using ixsaNex.Pridabex.Biz.Data;
@@ -96,11 +97,14 @@ namespace ixsaNex.Pridabex.DalCompact
                 DatabaseObj.Current.AddParameter(dbCommand, "@importe", DbType.Currency, 0, ParameterDirection.Input, true, 19, 4, null, DataRowVersion.Current, obj.Importe);
                 DatabaseObj.Current.AddParameter(dbCommand, "@cambio", DbType.Currency, 0, ParameterDirection.Input, true, 19, 4, null, DataRowVersion.Current, obj.Cambio);
 
-                int recordsAffected = DatabaseObj.Current.ExecuteNonQuery(dbCommand);
-                // The key is taken as the largest value in the table after the insert, which is the
-                // new row's key only when keys increase and no other insert lands between the two
-                // statements.
-                recordsAffected = (int)DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT MAX(ClienteSaldoMovimientoPago) FROM ClienteSaldoMovimientoPago");
+                int recordsAffected;
+                // Both commands share the scope's connection, so @@IDENTITY is this insert's key.
+                using (TransactionScope scope = new TransactionScope())
+                {
+                    recordsAffected = DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+                    recordsAffected = Convert.ToInt32(DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT @@IDENTITY"));
+                    scope.Complete();
+                }
                 obj.ClienteSaldoMovimientoPagoID = recordsAffected;
             }
 		}
