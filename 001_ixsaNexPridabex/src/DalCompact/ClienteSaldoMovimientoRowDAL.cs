@@ -2,14 +2,15 @@
  * Stores and loads movements of a customer's balance, each with a customer GUID, a timestamp, an
  * amount, a Concepto string and an optional ticket reference. Get and GetList run SELECTs whose
  * column order matches the ordinals Read uses, and fill ClienteSaldoMovimientoRow objects from
- * them. Insert adds the row and sets the object's key to the highest ClienteSaldoMovimientoID
- * afterwards. Update and Delete demand exactly one affected row. Only the ticket reference is
+ * them. Insert adds the row and sets the object's key to the identity it generated.
+ * Update and Delete demand exactly one affected row. Only the ticket reference is
  * treated as nullable, both when reading and when writing.
  */
 using System;
 using System.Data;
 using System.Data.Common;
 using System.Collections;
+using System.Transactions;
 
 using Microsoft.Practices.EnterpriseLibrary.Data;
 
@@ -89,12 +90,17 @@ namespace ixsaNex.Pridabex.DalCompact
 				DatabaseObj.Current.AddParameter( cmdInsert, "@importe", DbType.Currency, 0, ParameterDirection.Input, true, 19, 4, "", DataRowVersion.Current, obj.Importe );
 				DatabaseObj.Current.AddParameter( cmdInsert, "@concepto", DbType.String, 0, ParameterDirection.Input, true, 19, 4, "", DataRowVersion.Current, obj.Concepto );
 				DatabaseObj.Current.AddParameter( cmdInsert, "@ticketid", DbType.Int32, 0, ParameterDirection.Input, true, 38, 0, "", DataRowVersion.Current,(obj.TicketID==null)?DBNull.Value:(object)obj.TicketID );
-				// The row count from the insert is discarded, and ret is reused for the key.
-				int ret = DatabaseObj.Current.ExecuteNonQuery( cmdInsert);
-				// The new key is the largest ClienteSaldoMovimientoID once the row exists, and it is
-				// assigned back into obj. For example, if that maximum is 120,
-				// obj.ClienteSaldoMovimientoID becomes 120.
-				ret = (int)DatabaseObj.Current.ExecuteScalar(System.Data.CommandType.Text, "SELECT MAX(ClienteSaldoMovimientoID) FROM ClienteSaldoMovimiento");			obj.ClienteSaldoMovimientoID = ret;
+				int ret;
+				// Both commands share the scope's connection, so @@IDENTITY is this insert's key.
+				using (TransactionScope scope = new TransactionScope())
+				{
+					// The row count from the insert is discarded, and ret is reused for the key.
+					ret = DatabaseObj.Current.ExecuteNonQuery( cmdInsert);
+					// The new key is the identity the insert generated, and it is
+					// assigned back into obj.
+					ret = Convert.ToInt32(DatabaseObj.Current.ExecuteScalar(System.Data.CommandType.Text, "SELECT @@IDENTITY"));			obj.ClienteSaldoMovimientoID = ret;
+					scope.Complete();
+				}
 			}
 		}
 
