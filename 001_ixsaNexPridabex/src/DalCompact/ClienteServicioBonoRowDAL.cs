@@ -11,6 +11,7 @@ using System.Collections;
 using System.Data.SqlTypes;
 using System.Data;
 using System.Data.Common;
+using System.Transactions;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using ixsaNex.Pridabex.Data.Entities;
 using ixsaNex.Pridabex.Biz.Data;
@@ -104,10 +105,14 @@ namespace ixsaNex.Pridabex.DalCompact
                 DatabaseObj.Current.AddParameter(dbCommand, "@fechacaducidad", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.FechaCaducidad.HasValue ? (object)obj.FechaCaducidad : DBNull.Value);
                 DatabaseObj.Current.AddParameter(dbCommand, "@ticketlineaid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.TicketLineaID.HasValue ? (object)obj.TicketLineaID : DBNull.Value);
 
-                int recordsAffected = DatabaseObj.Current.ExecuteNonQuery(dbCommand);
-                // The key written back is the table's largest key after the insert, which is the new
-                // voucher's key only if keys grow and no other insert runs in between.
-                recordsAffected = (int)DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT MAX(ClienteServicioBonoID) FROM ClienteServicioBono");
+                int recordsAffected;
+                // Both commands share the scope's connection, so @@IDENTITY is this insert's key.
+                using (TransactionScope scope = new TransactionScope())
+                {
+                    recordsAffected = DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+                    recordsAffected = Convert.ToInt32(DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT @@IDENTITY"));
+                    scope.Complete();
+                }
                 obj.ClienteServicioBonoID = recordsAffected;
             }
 		}
