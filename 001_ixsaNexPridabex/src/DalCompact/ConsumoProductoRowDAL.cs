@@ -2,13 +2,14 @@
  * Reads and writes ConsumoProducto rows, each holding an employee GUID, a timestamp, a 64-bit
  * product ID and a quantity. Read turns a reader row into a ConsumoProductoRow by column position,
  * and Get and GetList feed it from SELECTs with the matching column order. Insert adds the row and
- * takes the highest ConsumoProductoID as the new key. Update and Delete both require exactly one
+ * takes the identity it generated as the new key. Update and Delete both require exactly one
  * affected row and throw DBConcurrencyException otherwise.
  */
 using System;
 using System.Data;
 using System.Data.Common;
 using System.Collections;
+using System.Transactions;
 
 using Microsoft.Practices.EnterpriseLibrary.Data;
 
@@ -86,10 +87,15 @@ namespace ixsaNex.Pridabex.DalCompact
 				DatabaseObj.Current.AddParameter( cmdInsert, "@fechahora", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, "", DataRowVersion.Current, obj.FechaHora );
 				DatabaseObj.Current.AddParameter( cmdInsert, "@productoid", DbType.Int64, 0, ParameterDirection.Input, true, 19, 0, "", DataRowVersion.Current, obj.ProductoID );
 				DatabaseObj.Current.AddParameter( cmdInsert, "@cantidad", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, "", DataRowVersion.Current, obj.Cantidad );
-				int ret = DatabaseObj.Current.ExecuteNonQuery( cmdInsert);
-				// After the insert, the largest ConsumoProductoID becomes the object's key. For
-				// example, if that maximum is 42, obj.ConsumoProductoID is set to 42.
-				ret = (int)DatabaseObj.Current.ExecuteScalar(System.Data.CommandType.Text, "SELECT MAX(ConsumoProductoID) FROM ConsumoProducto");			obj.ConsumoProductoID = ret;
+				int ret;
+				// Both commands share the scope's connection, so @@IDENTITY is this insert's key.
+				using (TransactionScope scope = new TransactionScope())
+				{
+					ret = DatabaseObj.Current.ExecuteNonQuery( cmdInsert);
+					// After the insert, the identity it generated becomes the object's key.
+					ret = Convert.ToInt32(DatabaseObj.Current.ExecuteScalar(System.Data.CommandType.Text, "SELECT @@IDENTITY"));			obj.ConsumoProductoID = ret;
+					scope.Complete();
+				}
 			}
 		}
 
