@@ -8,6 +8,7 @@ using System;
 using System.Data;
 using System.Data.Common;
 using System.Collections;
+using System.Transactions;
 using ixsaNex.Pridabex.Biz.Data;
 using ixsaNex.Pridabex.Data.Entities;
 
@@ -93,12 +94,17 @@ namespace ixsaNex.Pridabex.DalCompact
 				// DBNull.
 				DatabaseObj.Current.AddParameter( cmd, "@nombre", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Nombre );
                 DatabaseObj.Current.AddParameter(cmd, "@foto", DbType.Binary, Biz.Consts.MAX_IMAGE_SIZE, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Foto != null ? (object)obj.Foto : DBNull.Value);
-				int result = DatabaseObj.Current.ExecuteNonQuery( cmd );
+				int result;
+				int id;
+				// Both commands share the scope's connection, so @@IDENTITY is this insert's key.
+				using (TransactionScope scope = new TransactionScope())
+				{
+					result = DatabaseObj.Current.ExecuteNonQuery( cmd );
 
-				// Mas tarde si procede trataremos el auto-generado
-				int id = (int)(DatabaseObj.Current.ExecuteScalar( System.Data.CommandType.Text, "SELECT MAX(DepartamentoID) FROM Departamento" ));
-				// That id is the largest DepartamentoID in the table, which is the new row's key
-				// only if the new key is the highest present.
+					// Mas tarde si procede trataremos el auto-generado
+					id = Convert.ToInt32(DatabaseObj.Current.ExecuteScalar( System.Data.CommandType.Text, "SELECT @@IDENTITY" ));
+					scope.Complete();
+				}
 				obj.DepartamentoID = id;
 			}
 		}
