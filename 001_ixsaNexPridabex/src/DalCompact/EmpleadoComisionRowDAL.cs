@@ -2,12 +2,13 @@
  * Reads and writes employee commission rows in the EmpleadoComision table: an employee, an
  * optional department, an optional minimum amount, and separate product and service percentages.
  * Each static method builds a SQL text command on DatabaseObj.Current. Get and GetList hand every
- * reader record to Read. Insert queries the table's highest ID afterwards to set the object's key,
+ * reader record to Read. Insert reads back the identity it generated to set the object's key,
  * and Update and Delete require exactly one affected row or throw DBConcurrencyException.
  */
 using System;
 using System.Data;
 using System.Data.Common;
+using System.Transactions;
 using ixsaNex.Pridabex.Data.Entities;
 using ixsaNex.Pridabex.Biz.Data;
 
@@ -76,7 +77,7 @@ namespace ixsaNex.Pridabex.DalCompact
         }
 
         /// <summary>
-        /// Inserts without the ID column and then sets obj's key from the table's maximum ID.
+        /// Inserts without the ID column and then sets obj's key from the generated identity.
         /// EmpleadoID is bound as it is, while the four optional values are mapped to DBNull.Value
         /// when null so the database receives SQL NULL.
         /// </summary>
@@ -85,22 +86,25 @@ namespace ixsaNex.Pridabex.DalCompact
             string sql =
                 "INSERT INTO EmpleadoComision (empleadoid, departamentoid, importeminimo, porcproducto, porcservicio) VALUES (COALESCE(@empleadoid, ''), @departamentoid, @importeminimo, @porcproducto, @porcservicio)";
             DbCommand cmd;
-            using (cmd = DatabaseObj.Current.GetSqlStringCommand(sql))
-            {
-                DatabaseObj.Current.AddParameter(cmd, "@empleadoid", DbType.Guid, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.EmpleadoID);
-                DatabaseObj.Current.AddParameter(cmd, "@departamentoid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.DepartamentoID == null ? DBNull.Value : (object) obj.DepartamentoID);
-                // ImporteMinimo is described as Currency with precision 19 and scale 4, meaning up to
-                // 19 digits with 4 after the decimal point.
-                DatabaseObj.Current.AddParameter(cmd, "@importeminimo", DbType.Currency, 0, ParameterDirection.Input, true, 19, 4, null, DataRowVersion.Current, obj.ImporteMinimo == null ? DBNull.Value : (object) obj.ImporteMinimo);
-                DatabaseObj.Current.AddParameter(cmd, "@porcproducto", DbType.Double, 0, ParameterDirection.Input, true, 38, 0, null, DataRowVersion.Current, obj.PorcProducto == null ? DBNull.Value : (object) obj.PorcProducto);
-                DatabaseObj.Current.AddParameter(cmd, "@porcservicio", DbType.Double, 0, ParameterDirection.Input, true, 38, 0, null, DataRowVersion.Current, obj.PorcServicio == null ? DBNull.Value : (object) obj.PorcServicio);
-                var result = DatabaseObj.Current.ExecuteNonQuery(cmd);
-            }
-
             int lastId;
-            // Takes the highest EmpleadoComisionID in the table as the new row's key. For example,
-            // with existing IDs 1 to 5 and the new row as 6, obj.EmpleadoComisionID becomes 6.
-            lastId = (Int32)DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT MAX(EmpleadoComisionID) FROM EmpleadoComision");
+            // Both commands share the scope's connection, so @@IDENTITY is this insert's key.
+            using (TransactionScope scope = new TransactionScope())
+            {
+                using (cmd = DatabaseObj.Current.GetSqlStringCommand(sql))
+                {
+                    DatabaseObj.Current.AddParameter(cmd, "@empleadoid", DbType.Guid, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.EmpleadoID);
+                    DatabaseObj.Current.AddParameter(cmd, "@departamentoid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.DepartamentoID == null ? DBNull.Value : (object) obj.DepartamentoID);
+                    // ImporteMinimo is described as Currency with precision 19 and scale 4, meaning up to
+                    // 19 digits with 4 after the decimal point.
+                    DatabaseObj.Current.AddParameter(cmd, "@importeminimo", DbType.Currency, 0, ParameterDirection.Input, true, 19, 4, null, DataRowVersion.Current, obj.ImporteMinimo == null ? DBNull.Value : (object) obj.ImporteMinimo);
+                    DatabaseObj.Current.AddParameter(cmd, "@porcproducto", DbType.Double, 0, ParameterDirection.Input, true, 38, 0, null, DataRowVersion.Current, obj.PorcProducto == null ? DBNull.Value : (object) obj.PorcProducto);
+                    DatabaseObj.Current.AddParameter(cmd, "@porcservicio", DbType.Double, 0, ParameterDirection.Input, true, 38, 0, null, DataRowVersion.Current, obj.PorcServicio == null ? DBNull.Value : (object) obj.PorcServicio);
+                    var result = DatabaseObj.Current.ExecuteNonQuery(cmd);
+                }
+
+                lastId = Convert.ToInt32(DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT @@IDENTITY"));
+                scope.Complete();
+            }
             obj.EmpleadoComisionID = lastId;
         }
 
