@@ -2,12 +2,13 @@
  * Maps the EmpleadoHorario table to EmpleadoHorarioRow objects with static methods that each build
  * a SQL text command on DatabaseObj.Current, bind parameters and run it. Get and GetList pass each
  * reader record to Read, so their SELECT column order must match the ordinals Read uses. Insert
- * writes the row and then queries the table's highest ID to fill in the object's key. Update and
+ * writes the row and then reads back its identity to fill in the object's key. Update and
  * Delete throw DBConcurrencyException unless exactly one row is affected.
  */
 using System;
 using System.Data;
 using System.Data.Common;
+using System.Transactions;
 using ixsaNex.Pridabex.Data.Entities;
 using ixsaNex.Pridabex.Biz.Data;
 
@@ -94,24 +95,27 @@ namespace ixsaNex.Pridabex.DalCompact
         {
             string sql =
                 "INSERT INTO EmpleadoHorario (empleadoid, dia, horainicio, horafin, horainicio2, horafin2) VALUES (@empleadoid, COALESCE(@dia, '0'), COALESCE(@horainicio, ''), COALESCE(@horafin, ''), @horainicio2, @horafin2)";
-            using (DbCommand cmd = DatabaseObj.Current.GetSqlStringCommand(sql))
-            {
-                // A null EmpleadoID is sent as DBNull.Value because an ADO.NET parameter whose Value
-                // is null is not sent as SQL NULL. The second start and end below use the same
-                // mapping.
-                DatabaseObj.Current.AddParameter(cmd, "@empleadoid", DbType.Guid, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.EmpleadoID == null ? DBNull.Value : (object) obj.EmpleadoID);
-                DatabaseObj.Current.AddParameter(cmd, "@dia", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.Dia);
-                DatabaseObj.Current.AddParameter(cmd, "@horainicio", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.HoraInicio);
-                DatabaseObj.Current.AddParameter(cmd, "@horafin", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.HoraFin);
-                DatabaseObj.Current.AddParameter(cmd, "@horainicio2", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.HoraInicio2 == null ? DBNull.Value : (object) obj.HoraInicio2);
-                DatabaseObj.Current.AddParameter(cmd, "@horafin2", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.HoraFin2 == null ? DBNull.Value : (object) obj.HoraFin2);
-                var result = DatabaseObj.Current.ExecuteNonQuery(cmd);
-            }
-
             int lastId;
-            // The new key is taken as the table's current maximum ID. For example, if rows 3 and 8
-            // exist and the insert adds 9, obj gets 9. The cast expects the scalar to be an Int32.
-            lastId = (Int32)DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT MAX(EmpleadoHorarioID) FROM EmpleadoHorario");
+            // Both commands share the scope's connection, so @@IDENTITY is this insert's key.
+            using (TransactionScope scope = new TransactionScope())
+            {
+                using (DbCommand cmd = DatabaseObj.Current.GetSqlStringCommand(sql))
+                {
+                    // A null EmpleadoID is sent as DBNull.Value because an ADO.NET parameter whose Value
+                    // is null is not sent as SQL NULL. The second start and end below use the same
+                    // mapping.
+                    DatabaseObj.Current.AddParameter(cmd, "@empleadoid", DbType.Guid, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.EmpleadoID == null ? DBNull.Value : (object) obj.EmpleadoID);
+                    DatabaseObj.Current.AddParameter(cmd, "@dia", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.Dia);
+                    DatabaseObj.Current.AddParameter(cmd, "@horainicio", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.HoraInicio);
+                    DatabaseObj.Current.AddParameter(cmd, "@horafin", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.HoraFin);
+                    DatabaseObj.Current.AddParameter(cmd, "@horainicio2", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.HoraInicio2 == null ? DBNull.Value : (object) obj.HoraInicio2);
+                    DatabaseObj.Current.AddParameter(cmd, "@horafin2", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.HoraFin2 == null ? DBNull.Value : (object) obj.HoraFin2);
+                    var result = DatabaseObj.Current.ExecuteNonQuery(cmd);
+                }
+
+                lastId = Convert.ToInt32(DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT @@IDENTITY"));
+                scope.Complete();
+            }
             obj.EmpleadoHorarioID = lastId;
         }
 
