@@ -1,12 +1,13 @@
 /*
  * Stores employees' vacation days in the EmpleadoVacacion table, one row per employee GUID and
  * date. It offers single-row Get, Insert, Update and Delete through SQL text commands on
- * DatabaseObj.Current, but no list method. Insert reads the table's highest ID back into the
+ * DatabaseObj.Current, but no list method. Insert reads its generated identity back into the
  * object, and Update and Delete require exactly one affected row.
  */
 using System;
 using System.Data;
 using System.Data.Common;
+using System.Transactions;
 using ixsaNex.Pridabex.Data.Entities;
 using ixsaNex.Pridabex.Biz.Data;
 
@@ -55,17 +56,20 @@ namespace ixsaNex.Pridabex.DalCompact
         {
             string sql =
                 "INSERT INTO EmpleadoVacacion (empleadoid, fecha) VALUES (COALESCE(@empleadoid, ''), COALESCE(@fecha, ''))";
-            using (DbCommand cmd = DatabaseObj.Current.GetSqlStringCommand(sql))
-            {
-                DatabaseObj.Current.AddParameter(cmd, "@empleadoid", DbType.Guid, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.EmpleadoID);
-                DatabaseObj.Current.AddParameter(cmd, "@fecha", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Fecha);
-                var result = DatabaseObj.Current.ExecuteNonQuery(cmd);
-            }
-
             int lastId;
-            // The table's maximum ID becomes obj's key. For example, if the insert created ID 15
-            // and no higher ID exists, obj.EmpleadoVacacionID is 15.
-            lastId = (Int32)DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT MAX(EmpleadoVacacionID) FROM EmpleadoVacacion");
+            // Both commands share the scope's connection, so @@IDENTITY is this insert's key.
+            using (TransactionScope scope = new TransactionScope())
+            {
+                using (DbCommand cmd = DatabaseObj.Current.GetSqlStringCommand(sql))
+                {
+                    DatabaseObj.Current.AddParameter(cmd, "@empleadoid", DbType.Guid, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.EmpleadoID);
+                    DatabaseObj.Current.AddParameter(cmd, "@fecha", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Fecha);
+                    var result = DatabaseObj.Current.ExecuteNonQuery(cmd);
+                }
+
+                lastId = Convert.ToInt32(DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT @@IDENTITY"));
+                scope.Complete();
+            }
             obj.EmpleadoVacacionID = lastId;
         }
 
