@@ -9,6 +9,7 @@ using System;
 using System.Collections;
 using System.Data;
 using System.Data.Common;
+using System.Transactions;
 using ixsaNex.Pridabex.Biz.Data;
 using ixsaNex.Pridabex.Biz;
 using ixsaNex.Pridabex.Data.Entities;
@@ -89,10 +90,13 @@ namespace ixsaNex.Pridabex.DalCompact
 				DatabaseObj.Current.AddParameter(dbCommand, "@nombre", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, System.Data.DataRowVersion.Current, obj.Nombre);
 
 				int result;
-				result = DatabaseObj.Current.ExecuteNonQuery(dbCommand);
-				// Reads back the new ID as the largest concept ID present. For example, with concepts
-				// 1 to 5 already stored and the new one given 6, MAX yields 6 and obj receives it.
-				result = ((int?)DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT MAX(EmpleadoSaldoMovimientoConceptoID) FROM EmpleadoSaldoMovimientoConcepto")).Value;
+				// Both commands share the scope's connection, so @@IDENTITY is this insert's key.
+				using (TransactionScope scope = new TransactionScope())
+				{
+					result = DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+					result = Convert.ToInt32(DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT @@IDENTITY"));
+					scope.Complete();
+				}
 				obj.EmpleadoSaldoMovimientoConceptoID = result;
 			}
         }
