@@ -9,6 +9,7 @@ using System;
 using System.Collections;
 using System.Data;
 using System.Data.Common;
+using System.Transactions;
 using ixsaNex.Pridabex.Biz.Data;
 using ixsaNex.Pridabex.Biz;
 using ixsaNex.Pridabex.Data.Entities;
@@ -111,11 +112,13 @@ namespace ixsaNex.Pridabex.DalCompact
 				DatabaseObj.Current.AddParameter(dbCommand, "@ticketID", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, System.Data.DataRowVersion.Current, obj.TicketID.HasValue ? (object)obj.TicketID.Value : System.DBNull.Value);
 
 				int result;
-				result = DatabaseObj.Current.ExecuteNonQuery(dbCommand);
-				// The new ID is taken as the highest ID in the table after the insert. For example, if
-				// the largest existing ID was 41 and the new row received 42, MAX returns 42 and that
-				// value is stored on obj.
-				result = ((int?)DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT MAX(EmpleadoSaldoMovimientoID) FROM EmpleadoSaldoMovimiento")).Value;
+				// Both commands share the scope's connection, so @@IDENTITY is this insert's key.
+				using (TransactionScope scope = new TransactionScope())
+				{
+					result = DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+					result = Convert.ToInt32(DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT @@IDENTITY"));
+					scope.Complete();
+				}
 				obj.EmpleadoSaldoMovimientoID = result;
 			}
         }
