@@ -12,6 +12,7 @@ using System.Data;
 using System.Data.Common;
 using System.Collections;
 using System.Collections.Generic;
+using System.Transactions;
 using ixsaNex.Pridabex.Data.Entities;
 using ixsaNex.Pridabex.Biz.Data;
 
@@ -117,7 +118,7 @@ namespace ixsaNex.Pridabex.DalCompact
 		{
 			// After the insert, this reads back the new key, because FacturaLineaID is not among
 			// the inserted columns and the database assigns it.
-			const string commandStrId = "SELECT MAX(FacturaLineaID) FROM FacturaLinea";
+			const string commandStrId = "SELECT @@IDENTITY";
 			// Numeric parameters fall back to 0 through COALESCE, while the three link IDs and
 			// itemName have no COALESCE, so a NULL given for them is stored as NULL.
 			const string commandStr = "INSERT INTO FacturaLinea (facturaID, ticketLineaID, cantidad, bonificacion, descuento, totalLinea, totalImpuesto, porcImpuesto, pu, productoID, servicioID, bonoID, itemName, TotalBase) VALUES (COALESCE(@facturaid, 0), COALESCE(@ticketlineaid, 0), COALESCE(@cantidad, 0), COALESCE(@bonificacion, 0), COALESCE(@descuento, 0), COALESCE(@totallinea, 0), COALESCE(@totalimpuesto, 0), COALESCE(@porcimpuesto, 0), COALESCE(@pu, 0), @productoid, @servicioid, @bonoid, @itemname, COALESCE(@totalbase, 0))";
@@ -145,12 +146,15 @@ namespace ixsaNex.Pridabex.DalCompact
 				DatabaseObj.Current.AddParameter(cmd, "@itemname", DbType.String, 100,ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current,obj.ItemName);
 				DatabaseObj.Current.AddParameter(cmd, "@totalbase", DbType.Currency, 0,ParameterDirection.Input, true, 19, 4, null, DataRowVersion.Current,obj.TotalBase);
 				
-				// execute the query and set the new identifier returned
-				int _ret = DatabaseObj.Current.ExecuteNonQuery(cmd);
-				// This statement runs after the insert: if the largest key before it was 99 and
-				// the new line got 100, MAX returns 100, which is cast to int and stored in
-				// obj.FacturaLineaID.
-				_ret = (int) DatabaseObj.Current.ExecuteScalar(CommandType.Text, commandStrId);
+				int _ret;
+				// Both commands share the scope's connection, so @@IDENTITY is this insert's key.
+				using (TransactionScope scope = new TransactionScope())
+				{
+					// execute the query and set the new identifier returned
+					_ret = DatabaseObj.Current.ExecuteNonQuery(cmd);
+					_ret = Convert.ToInt32(DatabaseObj.Current.ExecuteScalar(CommandType.Text, commandStrId));
+					scope.Complete();
+				}
 				obj.FacturaLineaID = _ret;
 			}
 		}
