@@ -12,6 +12,7 @@ using System.Data;
 using System.Data.Common;
 using System.Collections;
 using System.Collections.Generic;
+using System.Transactions;
 using ixsaNex.Pridabex.Data.Entities;
 using ixsaNex.Pridabex.Biz.Data;
 
@@ -111,7 +112,7 @@ namespace ixsaNex.Pridabex.DalCompact
 		{
 			// After the insert, this reads back the key the database gave the row, since facturaID
 			// is not among the inserted columns.
-			const string commandStrId = "SELECT MAX(FacturaID) FROM Factura";
+			const string commandStrId = "SELECT @@IDENTITY";
 			// Each COALESCE replaces a null parameter with a default, '' for text and '0' for the
 			// two amounts, so no inserted column is NULL.
 			const string commandStr = "INSERT INTO Factura (facturaCode, clienteID, clienteNombreApellidos, clienteNif, clienteDomicilio, clienteCP, clienteProvincia, clientePoblacion, empleadoID, fechaHora, importeImpuesto, total) VALUES (COALESCE(@facturacode, ''), COALESCE(@clienteid, ''), COALESCE(@clienteNombreApellidos, ''), COALESCE(@clientenif, ''), COALESCE(@clientedomicilio, ''), COALESCE(@clientecp, ''), COALESCE(@clienteprovincia, ''), COALESCE(@clientepoblacion, ''), COALESCE(@empleadoid, ''), COALESCE(@fechahora, ''), COALESCE(@importeimpuesto, '0'), COALESCE(@total, '0'))";
@@ -135,11 +136,15 @@ namespace ixsaNex.Pridabex.DalCompact
 				DatabaseObj.Current.AddParameter(cmd, "@importeimpuesto", DbType.Currency, 0,ParameterDirection.Input, true, 19, 4, null, DataRowVersion.Current,obj.ImporteImpuesto);
 				DatabaseObj.Current.AddParameter(cmd, "@total", DbType.Currency, 0,ParameterDirection.Input, true, 19, 4, null, DataRowVersion.Current,obj.Total);
 				
-				// execute the query and set the new identifier returned
-				int _ret = DatabaseObj.Current.ExecuteNonQuery(cmd);
-				// This is a separate statement run after the insert: with rows 1 to 41 stored and
-				// the new row given 42, MAX returns 42, which is copied back into obj.FacturaID.
-				_ret = (int) DatabaseObj.Current.ExecuteScalar(CommandType.Text, commandStrId);
+				int _ret;
+				// Both commands share the scope's connection, so @@IDENTITY is this insert's key.
+				using (TransactionScope scope = new TransactionScope())
+				{
+					// execute the query and set the new identifier returned
+					_ret = DatabaseObj.Current.ExecuteNonQuery(cmd);
+					_ret = Convert.ToInt32(DatabaseObj.Current.ExecuteScalar(CommandType.Text, commandStrId));
+					scope.Complete();
+				}
 				obj.FacturaID = _ret;
 			}
 		}
