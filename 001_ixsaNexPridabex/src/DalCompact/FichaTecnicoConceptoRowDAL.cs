@@ -2,8 +2,8 @@
  * Maps rows of the FichaTecnicoConcepto table to FichaTecnicoConceptoRow objects and back through
  * parameterised SQL run on the shared DatabaseObj.Current database. Read is the single place that
  * turns a record into an object, and Get and GetList both call it on readers whose column order
- * matches its ordinals. Insert lets the database assign the numeric key and then reads it back
- * with MAX. Update and Delete insist on exactly one affected row, and the nullable Automatico flag
+ * matches its ordinals. Insert lets the database assign the numeric key and then reads it back.
+ * Update and Delete insist on exactly one affected row, and the nullable Automatico flag
  * travels as NULL in both directions.
  */
 namespace ixsaNex.Pridabex.DalCompact
@@ -12,6 +12,7 @@ namespace ixsaNex.Pridabex.DalCompact
     using System.Collections;
     using System.Data;
     using System.Data.Common;
+    using System.Transactions;
     using ixsaNex.Pridabex.Data.Entities;
     using ixsaNex.Pridabex.Biz.Data;
 
@@ -100,30 +101,32 @@ namespace ixsaNex.Pridabex.DalCompact
             int lastInserted;            
             const string commandText = @"INSERT INTO FichaTecnicoConcepto (nombre, automatico) VALUES (COALESCE(@nombre, ''), @automatico)";
             
-            using (cmd = DatabaseObj.Current.GetSqlStringCommand(commandText))
+            // Both commands share the scope's connection, so @@IDENTITY is this insert's key.
+            using (TransactionScope scope = new TransactionScope())
             {
-                DatabaseObj.Current.AddParameter( cmd, "@nombre", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Nombre );
+                using (cmd = DatabaseObj.Current.GetSqlStringCommand(commandText))
+                {
+                    DatabaseObj.Current.AddParameter( cmd, "@nombre", DbType.String, 100, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Nombre );
             
-                // A null Automatico is sent as DBNull so the column stores NULL, which Read turns back
-                // into null.
-                if ( obj.Automatico == null ) 
-                {
-                    dbObj = DBNull.Value;
-                }
-                else
-                {
-                    dbObj = obj.Automatico;
-                }
-                DatabaseObj.Current.AddParameter( cmd, "@automatico", DbType.Boolean, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, dbObj );
+                    // A null Automatico is sent as DBNull so the column stores NULL, which Read turns back
+                    // into null.
+                    if ( obj.Automatico == null ) 
+                    {
+                        dbObj = DBNull.Value;
+                    }
+                    else
+                    {
+                        dbObj = obj.Automatico;
+                    }
+                    DatabaseObj.Current.AddParameter( cmd, "@automatico", DbType.Boolean, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, dbObj );
                 
-                // Ejecutamos y obtenemos nuevo ID
-                DatabaseObj.Current.ExecuteNonQuery(cmd);
+                    // Ejecutamos y obtenemos nuevo ID
+                    DatabaseObj.Current.ExecuteNonQuery(cmd);
+                }
+                string stringMaxCommand = "SELECT @@IDENTITY";
+                lastInserted = Convert.ToInt32(DatabaseObj.Current.ExecuteScalar(CommandType.Text, stringMaxCommand));
+                scope.Complete();
             }
-            // The new key is taken as the largest ID after the insert, so this relies on the new
-            // row having the highest ID: with rows 1 and 2 present and a new row 3, MAX returns 3
-            // and obj gets 3.
-            string stringMaxCommand = "SELECT MAX(FichaTecnicoConceptoID) FROM FichaTecnicoConcepto";
-            lastInserted = (int)(DatabaseObj.Current.ExecuteScalar(CommandType.Text, stringMaxCommand) as System.Nullable<Int32>);
             
             obj.FichaTecnicoConceptoID = lastInserted;
         }
