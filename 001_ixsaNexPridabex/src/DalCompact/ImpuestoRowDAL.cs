@@ -9,6 +9,7 @@ using System;
 using System.Collections;
 using System.Data;
 using System.Data.Common;
+using System.Transactions;
 using ixsaNex.Pridabex.Data.Entities;
 using ixsaNex.Pridabex.Biz.Data;
 
@@ -137,11 +138,15 @@ namespace ixsaNex.Pridabex.DalCompact
 				DatabaseObj.Current.AddParameter(cmdInsert,"@porciva", DbType.Double , 0, ParameterDirection.Input, true, ((byte)(38)), ((byte)(0)), null, DataRowVersion.Current, obj.PorcIVA );
 				DatabaseObj.Current.AddParameter(cmdInsert,"@porcre", DbType.Double , 0, ParameterDirection.Input, true, ((byte)(38)), ((byte)(0)), null, DataRowVersion.Current, obj.PorcRE );
 
-				int result = DatabaseObj.Current.ExecuteNonQuery(cmdInsert);
-				// The new key is read back as the largest ImpuestoID, which assumes keys increase with
-				// each insert; Value throws InvalidOperationException if no Int32 comes back.
-				var identResult = DatabaseObj.Current.ExecuteScalar(System.Data.CommandType.Text, "SELECT MAX(ImpuestoID) FROM Impuesto") as int?;
-				result = identResult.Value;
+				int result;
+				// Both commands share the scope's connection, so @@IDENTITY is this insert's key.
+				using (TransactionScope scope = new TransactionScope())
+				{
+					result = DatabaseObj.Current.ExecuteNonQuery(cmdInsert);
+					var identResult = Convert.ToInt32(DatabaseObj.Current.ExecuteScalar(System.Data.CommandType.Text, "SELECT @@IDENTITY"));
+					result = identResult;
+					scope.Complete();
+				}
 				// Writing the key back lets this object be used with Update, whose WHERE clause
 				// matches on ImpuestoID.
 				obj.ImpuestoID = result;
