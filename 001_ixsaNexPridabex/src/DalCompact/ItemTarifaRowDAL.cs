@@ -2,7 +2,7 @@
  * Maps ItemTarifa rows, each pairing an item with a price list and a price, to ItemTarifaRow
  * objects using parameterized SQL on DatabaseObj.Current. Read turns one reader row into an object
  * and serves both Get, which expects a match for one key, and GetList, which loads the whole
- * table. Insert reads back the new key from the table's highest ItemTarifaID. Update and Delete
+ * table. Insert reads back the identity it generated. Update and Delete
  * require exactly one affected row and otherwise throw DBConcurrencyException.
  */
 #pragma warning disable 1591
@@ -13,6 +13,7 @@ namespace ixsaNex.Pridabex.DalCompact {
 	using System.Data;
 	using System.Data.Common;
 	using System.Data.SqlServerCe;
+	using System.Transactions;
 
 	using ixsaNex.Pridabex.Biz.Data;
 	using ixsaNex.Pridabex.Data.Entities;
@@ -114,14 +115,14 @@ namespace ixsaNex.Pridabex.DalCompact {
 				#endregion
 
 				int result;
-				// The new row must exist before the MAX query below runs, or the previous key would be
-				// read back.
-				result = DatabaseObj.Current.ExecuteNonQuery(dbCmd);
+				// Both commands share the scope's connection, so @@IDENTITY is this insert's key.
+				using (TransactionScope scope = new TransactionScope()) {
+					result = DatabaseObj.Current.ExecuteNonQuery(dbCmd);
 
-				// get back the primary key value
-				result = (int) DatabaseObj.Current.ExecuteScalar(System.Data.CommandType.Text, "SELECT MAX(ItemTarifaID) FROM ItemTarifa");
-				// The new key is taken to be the largest in the table. For example, with prices 1 to
-				// 40 stored, the insert creates 41 and that value is set on obj.
+					// get back the primary key value
+					result = Convert.ToInt32(DatabaseObj.Current.ExecuteScalar(System.Data.CommandType.Text, "SELECT @@IDENTITY"));
+					scope.Complete();
+				}
 				obj.ItemTarifaID = result;
 			}
 		}
