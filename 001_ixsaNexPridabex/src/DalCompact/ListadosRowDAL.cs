@@ -2,13 +2,14 @@
  * Moves Listados rows between the database and ListadosRow objects, and every read goes through
  * Read, so the SELECT column order must match its ordinals. Unlike brands, listing keys are
  * integers the database assigns. Insert leaves ListadoID out of the statement and afterwards
- * queries the largest ListadoID to set it on obj. Update and Delete find the row by ListadoID and
+ * queries the generated ListadoID to set it on obj. Update and Delete find the row by ListadoID and
  * require exactly one affected row.
  */
 using System;
 using System.Collections;
 using System.Data;
 using System.Data.Common;
+using System.Transactions;
 
 using ixsaNex.Pridabex.Biz.Data;
 using ixsaNex.Pridabex.Data.Entities;
@@ -105,14 +106,18 @@ namespace ixsaNex.Pridabex.DalCompact
                 #endregion
 				#endregion
 
-				DatabaseObj.Current.ExecuteNonQuery( cmd );
+				// Both commands share the scope's connection, so @@IDENTITY is this insert's key.
+				using (TransactionScope scope = new TransactionScope())
+				{
+					DatabaseObj.Current.ExecuteNonQuery( cmd );
 
-				#region Get Identity value
-				// The new key is taken as the largest ListadoID in the table, read by a separate
-				// command once the insert has finished. For example, if the table held IDs 1 to 4
-				// and the new row got 5, MAX returns 5 and obj.ListadoID becomes 5.
-				obj.ListadoID = (int) DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT " + "MAX(ListadoID)" + " FROM Listados") ;
-				#endregion
+					#region Get Identity value
+					// The new key is the identity the insert generated, read by a separate
+					// command once the insert has finished.
+					obj.ListadoID = Convert.ToInt32(DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT @@IDENTITY")) ;
+					#endregion
+					scope.Complete();
+				}
 
 			}
 		}
