@@ -8,6 +8,7 @@ using System;
 using System.Collections;
 using System.Data;
 using System.Data.Common;
+using System.Transactions;
 using ixsaNex.Pridabex.Data.Entities;
 using ixsaNex.Pridabex.Biz.Data;
 
@@ -122,11 +123,16 @@ namespace ixsaNex.Pridabex.DalCompact
 				// The name parameter is sized to 50 characters.
 				DatabaseObj.Current.AddParameter(cmdInsert,"@nombre", DbType.String , 50, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.Nombre );
 
-				int result = DatabaseObj.Current.ExecuteNonQuery(cmdInsert);
-				// The new key is taken as the largest PagoTipoID after the insert, which assumes keys
-				// increase; Value throws if the result is not a non-null Int32.
-				var identResult = DatabaseObj.Current.ExecuteScalar(System.Data.CommandType.Text, "SELECT MAX(PagoTipoID) FROM PagoTipo") as int?;
-				result = identResult.Value;
+				int result;
+				// Both commands share the scope's connection, so @@IDENTITY is this insert's key.
+				using (TransactionScope scope = new TransactionScope())
+				{
+					result = DatabaseObj.Current.ExecuteNonQuery(cmdInsert);
+					// The new key is the identity the insert generated.
+					var identResult = Convert.ToInt32(DatabaseObj.Current.ExecuteScalar(System.Data.CommandType.Text, "SELECT @@IDENTITY"));
+					result = identResult;
+					scope.Complete();
+				}
 				// With its key set, the object can go straight to Update, whose WHERE clause matches
 				// on PagoTipoID.
 				obj.PagoTipoID = result;
