@@ -12,6 +12,7 @@ namespace ixsaNex.Pridabex.DalCompact
     using System.Collections;
     using System.Data;
     using System.Data.Common;
+    using System.Transactions;
 
     internal class PedidoProveedorEntradaEstadoRowDAL
     {
@@ -76,13 +77,18 @@ namespace ixsaNex.Pridabex.DalCompact
             DbCommand sqlStringCommand;
             int newID;
             string commandText = "INSERT INTO PedidoProveedorEntradaEstado (estado) VALUES (COALESCE(@estado, ''))";
-            using (sqlStringCommand = DatabaseObj.Current.GetSqlStringCommand(commandText))
+            // Both commands share the scope's connection, so @@IDENTITY is this insert's key.
+            using (TransactionScope scope = new TransactionScope())
             {
-                DatabaseObj.Current.AddParameter(sqlStringCommand, "@estado", DbType.String, 10, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Estado);
-                newID = DatabaseObj.Current.ExecuteNonQuery(sqlStringCommand);
+                using (sqlStringCommand = DatabaseObj.Current.GetSqlStringCommand(commandText))
+                {
+                    DatabaseObj.Current.AddParameter(sqlStringCommand, "@estado", DbType.String, 10, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Estado);
+                    newID = DatabaseObj.Current.ExecuteNonQuery(sqlStringCommand);
+                }
+                // Reads the generated identity back as the new row's key and stores it in obj.
+                newID = Convert.ToInt32(DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT @@IDENTITY"));
+                scope.Complete();
             }
-            // Reads the largest id back as the new row's key and stores it in obj.
-            newID = (DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT MAX(PedidoProveedorEntradaEstadoID) FROM PedidoProveedorEntradaEstado") as int?).Value;
             obj.PedidoProveedorEntradaEstadoID = newID;
         }
         /// <summary>
