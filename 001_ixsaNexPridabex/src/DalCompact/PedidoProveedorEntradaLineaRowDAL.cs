@@ -13,6 +13,7 @@ namespace ixsaNex.Pridabex.DalCompact
     using System.Collections;
     using System.Data;
     using System.Data.Common;
+    using System.Transactions;
 
     #pragma warning disable 1591
 
@@ -135,13 +136,15 @@ namespace ixsaNex.Pridabex.DalCompact
                 ixsaNex.Pridabex.Biz.Data.DatabaseObj.Current.AddParameter(insertCmd, "@porcre", DbType.Double, 0, ParameterDirection.Input, true, 38, 0, null, DataRowVersion.Current, obj.PorcRE);
                 ixsaNex.Pridabex.Biz.Data.DatabaseObj.Current.AddParameter(insertCmd, "@descuento", DbType.Double, 0, ParameterDirection.Input, true, 38, 0, null, DataRowVersion.Current, obj.Descuento);
                 ixsaNex.Pridabex.Biz.Data.DatabaseObj.Current.AddParameter(insertCmd, "@subtotal", DbType.Currency, 0, ParameterDirection.Input, true, 19, 4, null, DataRowVersion.Current, obj.SubTotal);
-                int resultado = ixsaNex.Pridabex.Biz.Data.DatabaseObj.Current.ExecuteNonQuery(insertCmd);
-                // The new key is taken as the largest pedidoEntradaLineaID after the insert. That is
-                // the inserted row's ID only while new IDs are always the highest and no other insert
-                // runs between the two commands. For example, if the highest ID was 41 and the
-                // database gave the new row 42, the query returns 42. The as int? cast followed by
-                // .Value throws if the scalar is not an int.
-                resultado = (ixsaNex.Pridabex.Biz.Data.DatabaseObj.Current.ExecuteScalar(CommandType.Text, @"SELECT MAX(PedidoEntradaLineaID) FROM PedidoProveedorEntradaLinea") as int?).Value;
+                int resultado;
+                // Both commands share the scope's connection, so @@IDENTITY is this insert's key.
+                using (TransactionScope scope = new TransactionScope())
+                {
+                    resultado = ixsaNex.Pridabex.Biz.Data.DatabaseObj.Current.ExecuteNonQuery(insertCmd);
+                    // The new key is the identity the insert generated.
+                    resultado = Convert.ToInt32(ixsaNex.Pridabex.Biz.Data.DatabaseObj.Current.ExecuteScalar(CommandType.Text, @"SELECT @@IDENTITY"));
+                    scope.Complete();
+                }
 
                 // The key is written back into obj so later Update, Delete or Get calls can address
                 // the stored row.
