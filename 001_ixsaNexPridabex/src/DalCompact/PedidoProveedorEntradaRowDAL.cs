@@ -14,6 +14,7 @@ namespace ixsaNex.Pridabex.DalCompact
     using System.Collections;
     using System.Data;
     using System.Data.Common;
+    using System.Transactions;
 
     internal class PedidoProveedorEntradaRowDAL
     {
@@ -93,23 +94,28 @@ namespace ixsaNex.Pridabex.DalCompact
             DbCommand sqlStringCommand;
             int newID;
             string commandText = "INSERT INTO PedidoProveedorEntrada (proveedorid, fecha, numfactura, descuento, baseimponible, totalimpuesto, total, estado) VALUES (COALESCE(@proveedorid, ''), COALESCE(@fecha, ''), COALESCE(@numfactura, ''), @descuento, COALESCE(@baseimponible, '0'), COALESCE(@totalimpuesto, '0'), COALESCE(@total, '0'), COALESCE(@estado, '0'))";
-            using (sqlStringCommand = DatabaseObj.Current.GetSqlStringCommand(commandText))
+            // Both commands share the scope's connection, so @@IDENTITY is this insert's key.
+            using (TransactionScope scope = new TransactionScope())
             {
-                DatabaseObj.Current.AddParameter(sqlStringCommand, "@proveedorid", DbType.Guid, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.ProveedorID);
-                DatabaseObj.Current.AddParameter(sqlStringCommand, "@fecha", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Fecha);
-                DatabaseObj.Current.AddParameter(sqlStringCommand, "@numfactura", DbType.String, 50, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.NumFactura);
-                // A null Descuento is sent as DBNull.Value, which matches the IsDBNull check in Read.
-                // Otherwise the boxed nullable carries the double.
-                DatabaseObj.Current.AddParameter(sqlStringCommand, "@descuento", DbType.Double, 0, ParameterDirection.Input, true, 0x26, 0, null, DataRowVersion.Current, obj.Descuento.HasValue ? ((object) obj.Descuento) : DBNull.Value);
-                DatabaseObj.Current.AddParameter(sqlStringCommand, "@baseimponible", DbType.Currency, 0, ParameterDirection.Input, true, 0x13, 4, null, DataRowVersion.Current, obj.BaseImponible);
-                DatabaseObj.Current.AddParameter(sqlStringCommand, "@totalimpuesto", DbType.Currency, 0, ParameterDirection.Input, true, 0x13, 4, null, DataRowVersion.Current, obj.TotalImpuesto);
-                DatabaseObj.Current.AddParameter(sqlStringCommand, "@total", DbType.Currency, 0, ParameterDirection.Input, true, 0x13, 4, null, DataRowVersion.Current, obj.Total);
-                DatabaseObj.Current.AddParameter(sqlStringCommand, "@estado", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.Estado);
-                newID = DatabaseObj.Current.ExecuteNonQuery(sqlStringCommand);
+                using (sqlStringCommand = DatabaseObj.Current.GetSqlStringCommand(commandText))
+                {
+                    DatabaseObj.Current.AddParameter(sqlStringCommand, "@proveedorid", DbType.Guid, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.ProveedorID);
+                    DatabaseObj.Current.AddParameter(sqlStringCommand, "@fecha", DbType.DateTime, 0, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Fecha);
+                    DatabaseObj.Current.AddParameter(sqlStringCommand, "@numfactura", DbType.String, 50, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.NumFactura);
+                    // A null Descuento is sent as DBNull.Value, which matches the IsDBNull check in Read.
+                    // Otherwise the boxed nullable carries the double.
+                    DatabaseObj.Current.AddParameter(sqlStringCommand, "@descuento", DbType.Double, 0, ParameterDirection.Input, true, 0x26, 0, null, DataRowVersion.Current, obj.Descuento.HasValue ? ((object) obj.Descuento) : DBNull.Value);
+                    DatabaseObj.Current.AddParameter(sqlStringCommand, "@baseimponible", DbType.Currency, 0, ParameterDirection.Input, true, 0x13, 4, null, DataRowVersion.Current, obj.BaseImponible);
+                    DatabaseObj.Current.AddParameter(sqlStringCommand, "@totalimpuesto", DbType.Currency, 0, ParameterDirection.Input, true, 0x13, 4, null, DataRowVersion.Current, obj.TotalImpuesto);
+                    DatabaseObj.Current.AddParameter(sqlStringCommand, "@total", DbType.Currency, 0, ParameterDirection.Input, true, 0x13, 4, null, DataRowVersion.Current, obj.Total);
+                    DatabaseObj.Current.AddParameter(sqlStringCommand, "@estado", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.Estado);
+                    newID = DatabaseObj.Current.ExecuteNonQuery(sqlStringCommand);
+                }
+                // The key is read back as the identity the insert generated. It is then stored
+                // in obj so that it can be passed to Update or Delete later.
+                newID = Convert.ToInt32(DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT @@IDENTITY"));
+                scope.Complete();
             }
-            // The key is read back as the largest pedidoEntradaID in the table. It is then stored
-            // in obj so that it can be passed to Update or Delete later.
-            newID = (DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT MAX(PedidoEntradaID) FROM PedidoProveedorEntrada") as int?).Value;
             obj.PedidoEntradaID = newID;
         }
         /// <summary>
