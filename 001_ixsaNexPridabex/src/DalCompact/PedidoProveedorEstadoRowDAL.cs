@@ -11,6 +11,7 @@ namespace ixsaNex.Pridabex.DalCompact
     using System.Collections;
     using System.Data;
     using System.Data.Common;
+    using System.Transactions;
 
     #pragma warning disable 1591
 
@@ -109,11 +110,15 @@ namespace ixsaNex.Pridabex.DalCompact
                 // Size 10 declares the parameter as text of at most ten characters. Precision and
                 // scale are 0 because they do not apply to strings.
                 ixsaNex.Pridabex.Biz.Data.DatabaseObj.Current.AddParameter(insertCmd, "@estado", DbType.String, 10, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Estado);
-                int resultado = ixsaNex.Pridabex.Biz.Data.DatabaseObj.Current.ExecuteNonQuery(insertCmd);
-                // The new ID is read as the table's highest PedidoProveedorEstadoID. That is the
-                // inserted row's ID only while new IDs are always the highest and no other insert runs
-                // in between. .Value throws if the scalar is not an int.
-                resultado = (ixsaNex.Pridabex.Biz.Data.DatabaseObj.Current.ExecuteScalar(CommandType.Text, @"SELECT MAX(PedidoProveedorEstadoID) FROM PedidoProveedorEstado") as int?).Value;
+                int resultado;
+                // Both commands share the scope's connection, so @@IDENTITY is this insert's key.
+                using (TransactionScope scope = new TransactionScope())
+                {
+                    resultado = ixsaNex.Pridabex.Biz.Data.DatabaseObj.Current.ExecuteNonQuery(insertCmd);
+                    // The new ID is read as the identity the insert generated.
+                    resultado = Convert.ToInt32(ixsaNex.Pridabex.Biz.Data.DatabaseObj.Current.ExecuteScalar(CommandType.Text, @"SELECT @@IDENTITY"));
+                    scope.Complete();
+                }
 
                 // The assigned ID is written back so the object can be used with Get, Update or
                 // Delete.
