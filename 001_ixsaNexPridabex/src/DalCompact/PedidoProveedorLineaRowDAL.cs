@@ -14,6 +14,7 @@ namespace ixsaNex.Pridabex.DalCompact
     using System.Collections;
     using System.Data;
     using System.Data.Common;
+    using System.Transactions;
 
     internal class PedidoProveedorLineaRowDAL
     {
@@ -92,25 +93,29 @@ namespace ixsaNex.Pridabex.DalCompact
             DbCommand sqlStringCommand;
             int newID;
             string commandText = "INSERT INTO PedidoProveedorLinea (pedidoproveedorid, productoid, cantidad, coste, porciva, porcre, descuento, subtotal) VALUES (COALESCE(@pedidoproveedorid, '0'), COALESCE(@productoid, '0'), COALESCE(@cantidad, '0'), COALESCE(@coste, '0'), COALESCE(@porciva, '0'), COALESCE(@porcre, '0'), COALESCE(@descuento, '0'), COALESCE(@subtotal, '0'))";
-            using (sqlStringCommand = DatabaseObj.Current.GetSqlStringCommand(commandText))
+            // Both commands share the scope's connection, so @@IDENTITY is this insert's key.
+            using (TransactionScope scope = new TransactionScope())
             {
-                // In these AddParameter calls the two arguments after the nullable flag are precision
-                // and scale. Only the Currency parameters carry a scale of 4, which keeps four decimal
-                // places.
-                DatabaseObj.Current.AddParameter(sqlStringCommand, "@pedidoproveedorid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.PedidoProveedorID);
-                DatabaseObj.Current.AddParameter(sqlStringCommand, "@productoid", DbType.Int64, 0, ParameterDirection.Input, true, 0x13, 0, null, DataRowVersion.Current, obj.ProductoID);
-                DatabaseObj.Current.AddParameter(sqlStringCommand, "@cantidad", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.Cantidad);
-                DatabaseObj.Current.AddParameter(sqlStringCommand, "@coste", DbType.Currency, 0, ParameterDirection.Input, true, 0x13, 4, null, DataRowVersion.Current, obj.Coste);
-                DatabaseObj.Current.AddParameter(sqlStringCommand, "@porciva", DbType.Double, 0, ParameterDirection.Input, true, 0x26, 0, null, DataRowVersion.Current, obj.PorcIva);
-                DatabaseObj.Current.AddParameter(sqlStringCommand, "@porcre", DbType.Double, 0, ParameterDirection.Input, true, 0x26, 0, null, DataRowVersion.Current, obj.PorcRE);
-                DatabaseObj.Current.AddParameter(sqlStringCommand, "@descuento", DbType.Double, 0, ParameterDirection.Input, true, 0x26, 0, null, DataRowVersion.Current, obj.Descuento);
-                DatabaseObj.Current.AddParameter(sqlStringCommand, "@subtotal", DbType.Currency, 0, ParameterDirection.Input, true, 0x13, 4, null, DataRowVersion.Current, obj.SubTotal);
-                newID = DatabaseObj.Current.ExecuteNonQuery(sqlStringCommand);
+                using (sqlStringCommand = DatabaseObj.Current.GetSqlStringCommand(commandText))
+                {
+                    // In these AddParameter calls the two arguments after the nullable flag are precision
+                    // and scale. Only the Currency parameters carry a scale of 4, which keeps four decimal
+                    // places.
+                    DatabaseObj.Current.AddParameter(sqlStringCommand, "@pedidoproveedorid", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.PedidoProveedorID);
+                    DatabaseObj.Current.AddParameter(sqlStringCommand, "@productoid", DbType.Int64, 0, ParameterDirection.Input, true, 0x13, 0, null, DataRowVersion.Current, obj.ProductoID);
+                    DatabaseObj.Current.AddParameter(sqlStringCommand, "@cantidad", DbType.Int32, 0, ParameterDirection.Input, true, 10, 0, null, DataRowVersion.Current, obj.Cantidad);
+                    DatabaseObj.Current.AddParameter(sqlStringCommand, "@coste", DbType.Currency, 0, ParameterDirection.Input, true, 0x13, 4, null, DataRowVersion.Current, obj.Coste);
+                    DatabaseObj.Current.AddParameter(sqlStringCommand, "@porciva", DbType.Double, 0, ParameterDirection.Input, true, 0x26, 0, null, DataRowVersion.Current, obj.PorcIva);
+                    DatabaseObj.Current.AddParameter(sqlStringCommand, "@porcre", DbType.Double, 0, ParameterDirection.Input, true, 0x26, 0, null, DataRowVersion.Current, obj.PorcRE);
+                    DatabaseObj.Current.AddParameter(sqlStringCommand, "@descuento", DbType.Double, 0, ParameterDirection.Input, true, 0x26, 0, null, DataRowVersion.Current, obj.Descuento);
+                    DatabaseObj.Current.AddParameter(sqlStringCommand, "@subtotal", DbType.Currency, 0, ParameterDirection.Input, true, 0x13, 4, null, DataRowVersion.Current, obj.SubTotal);
+                    newID = DatabaseObj.Current.ExecuteNonQuery(sqlStringCommand);
+                }
+                // The new key is taken as the identity the insert generated. It is written back
+                // into obj so the caller can later pass it to Update or Delete.
+                newID = Convert.ToInt32(DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT @@IDENTITY"));
+                scope.Complete();
             }
-            // The new key is taken as the largest PedidoProveedorLineaID in the table after the
-            // insert. It is written back into obj so the caller can later pass it to Update or
-            // Delete.
-            newID = ((int?) DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT MAX(PedidoProveedorLineaID) FROM PedidoProveedorLinea")).Value;
             obj.PedidoProveedorLineaID = newID;
         }
         /// <summary>
