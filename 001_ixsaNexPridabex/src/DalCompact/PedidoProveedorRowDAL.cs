@@ -2,7 +2,7 @@
  * Maps rows of the PedidoProveedor table to PedidoProveedorRow objects through
  * DatabaseObj.Current. Get and GetList pass their readers to Read, which depends on the column
  * order of their SELECT lists. Orders are keyed by an Int32 that Insert never sends: after the
- * insert, Insert reads back the largest PedidoProveedorID and stores it in obj. FechaEnvio is the
+ * insert, Insert reads back the identity it generated and stores it in obj. FechaEnvio is the
  * only nullable column and is mapped between null and DBNull in both directions. Update and Delete
  * throw DBConcurrencyException unless exactly one row is affected.
  */
@@ -12,6 +12,7 @@ namespace ixsaNex.Pridabex.DalCompact
     using System.Data.SqlServerCe;
     using System.Data.Common;
     using System.Collections;
+    using System.Transactions;
     using ixsaNex.Pridabex.Data.Entities;
     using ixsaNex.Pridabex.Biz.Data;
     using Microsoft.Practices.EnterpriseLibrary.Data;
@@ -102,13 +103,17 @@ namespace ixsaNex.Pridabex.DalCompact
                 // The cast to object lets both branches share a type: a null FechaEnvio becomes
                 // DBNull.Value and is stored as NULL, otherwise the boxed date is sent.
                 DatabaseObj.Current.AddParameter(dbCommand, "@fechaenvio", DbType.DateTime, 0, ParameterDirection.Input, true, ((byte)(0)), ((byte)(0)), null, DataRowVersion.Current, obj.FechaEnvio == null ? (object)System.DBNull.Value : obj.FechaEnvio);
-                int ret = DatabaseObj.Current.ExecuteNonQuery(dbCommand);
-                // The highest PedidoProveedorID in the table is taken as the id of the row just
-                // inserted and written back into obj, so the caller can then pass obj to Update or
-                // build a key for Delete. For example, if the new row received 42 and no higher id
-                // exists, obj.PedidoProveedorID becomes 42. The "as int?" gives null for a result that
-                // is not an Int32, and the cast to int then throws.
-                ret = (int)(DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT MAX(PedidoProveedorID) FROM PedidoProveedor") as int?);
+                int ret;
+                // Both commands share the scope's connection, so @@IDENTITY is this insert's key.
+                using (TransactionScope scope = new TransactionScope())
+                {
+                    ret = DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+                    // The identity the insert generated is taken as the id of the row just
+                    // inserted and written back into obj, so the caller can then pass obj to Update or
+                    // build a key for Delete.
+                    ret = System.Convert.ToInt32(DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT @@IDENTITY"));
+                    scope.Complete();
+                }
                 obj.PedidoProveedorID = ret;
             }
         }
