@@ -1,13 +1,14 @@
 /*
  * Persists security profiles, each an integer key plus a name, between the PerfilSeguridad table
  * and PerfilSeguridadRow objects. Get and GetList share Read for the mapping. Insert lets the
- * database assign the key and reads the largest one back into obj. Update and Delete address a
+ * database assign the key and reads the generated one back into obj. Update and Delete address a
  * profile by that key and require exactly one affected row.
  */
 using System;
 using System.Collections;
 using System.Data;
 using System.Data.Common;
+using System.Transactions;
 
 using ixsaNex.Pridabex.Biz.Data;
 using ixsaNex.Pridabex.Data.Entities;
@@ -94,13 +95,17 @@ namespace ixsaNex.Pridabex.DalCompact
                 #endregion
 				#endregion
 
-				DatabaseObj.Current.ExecuteNonQuery( cmd );
+				// Both commands share the scope's connection, so @@IDENTITY is this insert's key.
+				using (TransactionScope scope = new TransactionScope())
+				{
+					DatabaseObj.Current.ExecuteNonQuery( cmd );
 
-				#region Get Identity value
-				// obj.PerfilSeguridadID is set from the largest key after the insert. With
-				// profiles 1 to 3 stored and the new one given 4, obj receives 4.
-				obj.PerfilSeguridadID = (int) DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT " + "MAX(PerfilSeguridadID)" + " FROM PerfilSeguridad") ;
-				#endregion
+					#region Get Identity value
+					// obj.PerfilSeguridadID is set from the identity the insert generated.
+					obj.PerfilSeguridadID = Convert.ToInt32(DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT @@IDENTITY")) ;
+					#endregion
+					scope.Complete();
+				}
 
 			}
 		}
