@@ -3,7 +3,7 @@
  * the shared DatabaseObj.Current database. Each line points at its header through PresupuestoID
  * and may reference a product, a service and a voucher through three optional Int64 columns. Get
  * reads one line by key and passes the reader to Read, which depends on the SELECT column order.
- * Insert lets the database assign the key and reads back the largest PresupuestoLineaID, so a line
+ * Insert lets the database assign the key and reads back the identity it generated, so a line
  * attached to a header that was just created needs the PresupuestoID that PresupuestoRowDAL.Insert
  * wrote back. Update and Delete act on one line by key and raise DBConcurrencyException unless
  * exactly one row was affected.
@@ -15,6 +15,7 @@ namespace ixsaNex.Pridabex.DalCompact
 	using System;
 	using System.Data;
 	using System.Data.Common;
+	using System.Transactions;
 	using ixsaNex.Pridabex.Biz.Data;
 	using ixsaNex.Pridabex.Data.Entities;
 	
@@ -101,11 +102,16 @@ namespace ixsaNex.Pridabex.DalCompact
 			DatabaseObj.Current.AddParameter(dbCommand, "@productoid", DbType.Int64, 0, System.Data.ParameterDirection.Input, true, (Byte)19, (Byte)0, null, DataRowVersion.Current, obj.ProductoID.HasValue ? (object)obj.ProductoID : System.DBNull.Value);
 			DatabaseObj.Current.AddParameter(dbCommand, "@servicioid", DbType.Int64, 0, System.Data.ParameterDirection.Input, true, (Byte)19, (Byte)0, null, DataRowVersion.Current, obj.ServicioID.HasValue ? (object)obj.ServicioID : System.DBNull.Value);
 			DatabaseObj.Current.AddParameter(dbCommand, "@bonoid", DbType.Int64, 0, System.Data.ParameterDirection.Input, true, (Byte)19, (Byte)0, null, DataRowVersion.Current, obj.BonoID.HasValue ? (object)obj.BonoID : System.DBNull.Value);
-			int result = DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+			int result;
+			// Both commands share the scope's connection, so @@IDENTITY is this insert's key.
+			using (TransactionScope scope = new TransactionScope())
+			{
+				result = DatabaseObj.Current.ExecuteNonQuery(dbCommand);
 				
-			// Takes the largest PresupuestoLineaID in the table as the new key, which holds only
-			// while the line just inserted has the highest key.
-			result = (int)DatabaseObj.Current.ExecuteScalar(System.Data.CommandType.Text, "SELECT MAX(PresupuestoLineaID) FROM PresupuestoLinea");
+				// Takes the identity this insert generated as the new key.
+				result = Convert.ToInt32(DatabaseObj.Current.ExecuteScalar(System.Data.CommandType.Text, "SELECT @@IDENTITY"));
+				scope.Complete();
+			}
 			obj.PresupuestoLineaID = result;
 			}
 		}
