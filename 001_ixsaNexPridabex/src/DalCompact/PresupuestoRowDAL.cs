@@ -3,7 +3,7 @@
  * commands run on the shared DatabaseObj.Current database. Get selects one row by key and hands
  * the positioned reader to Read, which copies columns by ordinal, so the SELECT column order and
  * Read's indices must stay in step. Insert writes every column except the key and then reads the
- * highest PresupuestoID back into the object. Update and Delete act on one row by key and raise
+ * identity it generated back into the object. Update and Delete act on one row by key and raise
  * DBConcurrencyException unless exactly one row was affected. The class keeps no state; every call
  * builds and runs its own command.
  */
@@ -14,6 +14,7 @@ namespace ixsaNex.Pridabex.DalCompact
 	using System;
 	using System.Data;
 	using System.Data.Common;
+	using System.Transactions;
 	using ixsaNex.Pridabex.Biz.Data;
 	using ixsaNex.Pridabex.Data.Entities;
 	
@@ -93,11 +94,16 @@ namespace ixsaNex.Pridabex.DalCompact
 			DatabaseObj.Current.AddParameter(dbCommand, "@empleadoticketid", DbType.Guid, 0, System.Data.ParameterDirection.Input, true, (Byte)0, (Byte)0, null, DataRowVersion.Current, obj.EmpleadoTicketID.HasValue ? (object)obj.EmpleadoTicketID : System.DBNull.Value);
 			DatabaseObj.Current.AddParameter(dbCommand, "@descuentogeneral", DbType.Double, 0, System.Data.ParameterDirection.Input, true, (Byte)38, (Byte)0, null, DataRowVersion.Current, obj.DescuentoGeneral);
 			DatabaseObj.Current.AddParameter(dbCommand, "@ticketid", DbType.Int32, 0, System.Data.ParameterDirection.Input, true, (Byte)10, (Byte)0, null, DataRowVersion.Current, obj.TicketID);
-			int result = DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+			int result;
+			// Both commands share the scope's connection, so @@IDENTITY is this insert's key.
+			using (TransactionScope scope = new TransactionScope())
+			{
+				result = DatabaseObj.Current.ExecuteNonQuery(dbCommand);
 				
-			// Takes the largest PresupuestoID in the table as the new row's key, which holds only
-			// while the row just inserted has the highest key.
-			result = (int)DatabaseObj.Current.ExecuteScalar(System.Data.CommandType.Text, "SELECT MAX(PresupuestoID) FROM Presupuesto");
+				// Takes the identity this insert generated as the new row's key.
+				result = Convert.ToInt32(DatabaseObj.Current.ExecuteScalar(System.Data.CommandType.Text, "SELECT @@IDENTITY"));
+				scope.Complete();
+			}
 			obj.PresupuestoID = result;
 			}
 		}
