@@ -10,6 +10,7 @@ using System;
 using System.Collections;
 using System.Data;
 using System.Data.Common;
+using System.Transactions;
 using ixsaNex.Pridabex.Biz.Data;
 using ixsaNex.Pridabex.Data.Entities;
 namespace ixsaNex.Pridabex.DalCompact
@@ -88,18 +89,20 @@ namespace ixsaNex.Pridabex.DalCompact
 				"(servicioid, productoid, consumodosis) " +
 				"VALUES " +
 				"(COALESCE(@servicioid, '0'), COALESCE(@productoid, '0'), @consumodosis)";
-			using (DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(text))
+			// Both commands share the scope's connection, so @@IDENTITY is this insert's key.
+			using (TransactionScope scope = new TransactionScope())
 			{
-				DatabaseObj.Current.AddParameter(dbCommand, "@servicioid", DbType.Int64, 0, ParameterDirection.Input, true, 19, 0, null, DataRowVersion.Current, obj.ServicioID);
-				DatabaseObj.Current.AddParameter(dbCommand, "@productoid", DbType.Int64, 0, ParameterDirection.Input, true, 19, 0, null, DataRowVersion.Current, obj.ProductoID);
-				DatabaseObj.Current.AddParameter(dbCommand, "@consumodosis", DbType.Double, 0, ParameterDirection.Input, true, 38, 0, null, DataRowVersion.Current, obj.ConsumoDosis.HasValue ? ((object)obj.ConsumoDosis) : System.DBNull.Value);
-				result=DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+				using (DbCommand dbCommand = DatabaseObj.Current.GetSqlStringCommand(text))
+				{
+					DatabaseObj.Current.AddParameter(dbCommand, "@servicioid", DbType.Int64, 0, ParameterDirection.Input, true, 19, 0, null, DataRowVersion.Current, obj.ServicioID);
+					DatabaseObj.Current.AddParameter(dbCommand, "@productoid", DbType.Int64, 0, ParameterDirection.Input, true, 19, 0, null, DataRowVersion.Current, obj.ProductoID);
+					DatabaseObj.Current.AddParameter(dbCommand, "@consumodosis", DbType.Double, 0, ParameterDirection.Input, true, 38, 0, null, DataRowVersion.Current, obj.ConsumoDosis.HasValue ? ((object)obj.ConsumoDosis) : System.DBNull.Value);
+					result=DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+				}
+				// The new key is taken as the identity this insert generated.
+				result = Convert.ToInt32(DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT @@IDENTITY"));
+				scope.Complete();
 			}
-			// The new key is taken as the largest ProductosServicioID after the insert, so it
-			// names the inserted row only when keys grow with each insert and no other insert runs
-			// between the two statements; the as int? cast gives null if the scalar is not a boxed
-			// int, and .Value then throws InvalidOperationException.
-			result = (DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT MAX(ProductosServicioID) FROM ProductosServicio") as int?).Value;
 			obj.ProductosServicioID = result;
 		}
 
