@@ -14,6 +14,7 @@ using ixsaNex.Pridabex.Data.Entities;
 using ixsaNex.Pridabex.Biz.Data;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Data.Common;
+using System.Transactions;
 namespace ixsaNex.Pridabex.DalCompact
 {
     /// <summary>
@@ -90,7 +91,7 @@ namespace ixsaNex.Pridabex.DalCompact
             }
         }
         /// <summary>
-        /// After the INSERT runs, the highest ProveedorProductoID now in the table is taken as the
+        /// After the INSERT runs, the identity it generated is taken as the
         /// new row's key and written to obj.ProveedorProductoID.
         /// </summary>
         public static void Insert(ProveedorProductoRow obj)
@@ -109,11 +110,17 @@ namespace ixsaNex.Pridabex.DalCompact
                 // Reference is sent with size 15, and a null reference becomes DBNull.
                 DatabaseObj.Current.AddParameter(cmd, "@referencia", DbType.String, 15, ParameterDirection.Input, true, 0, 0, null, DataRowVersion.Current, obj.Referencia != null ? (object)obj.Referencia : DBNull.Value);
 
-                // Execute the command
-                int i = DatabaseObj.Current.ExecuteNonQuery(cmd);
+                int i;
+                // Both commands share the scope's connection, so @@IDENTITY is this insert's key.
+                using (TransactionScope scope = new TransactionScope())
+                {
+                    // Execute the command
+                    i = DatabaseObj.Current.ExecuteNonQuery(cmd);
 
-                // Retrieve the key value of the record just inserted
-                i = (DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT MAX(ProveedorProductoID) FROM ProveedorProducto") as int?).Value;
+                    // Retrieve the key value of the record just inserted
+                    i = Convert.ToInt32(DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT @@IDENTITY"));
+                    scope.Complete();
+                }
                 obj.ProveedorProductoID = i;
             }
         }
