@@ -2,7 +2,7 @@
  * Reads and writes TarifaPeriodo rows as TarifaPeriodoRow objects; each row ties a price list to a
  * day and to a start and end hour stored as text. Get and GetList share Read to turn reader rows
  * into objects, so their column order must agree with its ordinals. Insert adds the row and then
- * fills in the object's key from the largest TarifaPeriodoID. Update rewrites every column of one
+ * fills in the object's key from the identity it generated. Update rewrites every column of one
  * row by key, and Delete removes one row. Both throw DBConcurrencyException unless exactly one row
  * changes.
  */
@@ -16,6 +16,7 @@ namespace ixsaNex.Pridabex.DalCompact {
 	using System.Data.Common;
 	using System.Data.SqlServerCe;
 	using System.Text;
+	using System.Transactions;
 
 	using ixsaNex.Pridabex.Biz.Data;
 	using ixsaNex.Pridabex.Data.Entities;
@@ -120,14 +121,16 @@ namespace ixsaNex.Pridabex.DalCompact {
 				#endregion
 
 				int result;
-				// The insert must complete before the MAX query below, which would otherwise return
-				// the previous key.
-				result = DatabaseObj.Current.ExecuteNonQuery(dbCmd);
+				// Both commands share the scope's connection, so @@IDENTITY is this insert's key.
+				using (TransactionScope scope = new TransactionScope()) {
+					// The insert must complete before the @@IDENTITY query below, which would otherwise return
+					// an earlier key or none.
+					result = DatabaseObj.Current.ExecuteNonQuery(dbCmd);
 
-				// get back the primary key value
-				result = (int) DatabaseObj.Current.ExecuteScalar(System.Data.CommandType.Text, "SELECT MAX(TarifaPeriodoID) FROM TarifaPeriodo");
-				// This relies on the new row holding the largest key. For example, with periods 1 to
-				// 12 stored, the insert creates 13 and obj receives 13.
+					// get back the primary key value
+					result = Convert.ToInt32(DatabaseObj.Current.ExecuteScalar(System.Data.CommandType.Text, "SELECT @@IDENTITY"));
+					scope.Complete();
+				}
 				obj.TarifaPeriodoID = result;
 			}
 		}
