@@ -2,7 +2,7 @@
  * Maps rows of the TicketComentario table, comments tied to a ticket line, to TicketComentarioRow
  * objects and back through the shared DatabaseObj.Current database. Get and GetList select the
  * same six columns in the same order and pass each row to Read, which loads them by position.
- * Insert binds the object's fields and reads the highest key back into it, and Update rewrites
+ * Insert binds the object's fields and reads the generated key back into it, and Update rewrites
  * every column by key. Update and Delete throw DBConcurrencyException unless exactly one row
  * changed, and Get throws ArgumentException when the key is absent.
  */
@@ -18,6 +18,7 @@ using ixsaNex.Pridabex.Data.Entities;
 using ixsaNex.Pridabex.Biz.Data;
 using ixsaNex.Pridabex.Biz;
 using System.Data.SqlServerCe;
+using System.Transactions;
 
 // Dal class for table: TicketComentario
 namespace ixsaNex.Pridabex.DalCompact
@@ -110,20 +111,24 @@ namespace ixsaNex.Pridabex.DalCompact
 			string sInsertQuery = "INSERT INTO TicketComentario (ticketlineaID, fecha, empleadoID, comentario, eliminado) VALUES (COALESCE(@ticketlineaID, '0'), @fecha, COALESCE(@empleadoid, ''), @comentario, @eliminado)";
 
 			
-			using (dbCommand = DatabaseObj.Current.GetSqlStringCommand(sInsertQuery))
+			// Both commands share the scope's connection, so @@IDENTITY is this insert's key.
+			using (TransactionScope scope = new TransactionScope())
 			{
-				DatabaseObj.Current.AddParameter(dbCommand, "@ticketlineaID", DbType.Int32, 0, ParameterDirection.Input, true, (System.Byte)10, (System.Byte)0, null, DataRowVersion.Current, obj.TicketLineaID);
-				DatabaseObj.Current.AddParameter(dbCommand, "@fecha", DbType.DateTime, 0, ParameterDirection.Input, true, (System.Byte)19, (System.Byte)4, null, DataRowVersion.Current, obj.Fecha);
-				DatabaseObj.Current.AddParameter(dbCommand, "@empleadoid", DbType.Guid, 0, ParameterDirection.Input, true, (System.Byte)0, (System.Byte)0, null, DataRowVersion.Current, obj.EmpleadoID);
-				DatabaseObj.Current.AddParameter(dbCommand, "@comentario", DbType.String, 0, ParameterDirection.Input, true, (System.Byte)19, (System.Byte)4, null, DataRowVersion.Current, obj.Comentario);
-				DatabaseObj.Current.AddParameter(dbCommand, "@eliminado", DbType.Boolean, 0, ParameterDirection.Input, true, (System.Byte)10, (System.Byte)0, null, DataRowVersion.Current, obj.Eliminado);
+				using (dbCommand = DatabaseObj.Current.GetSqlStringCommand(sInsertQuery))
+				{
+					DatabaseObj.Current.AddParameter(dbCommand, "@ticketlineaID", DbType.Int32, 0, ParameterDirection.Input, true, (System.Byte)10, (System.Byte)0, null, DataRowVersion.Current, obj.TicketLineaID);
+					DatabaseObj.Current.AddParameter(dbCommand, "@fecha", DbType.DateTime, 0, ParameterDirection.Input, true, (System.Byte)19, (System.Byte)4, null, DataRowVersion.Current, obj.Fecha);
+					DatabaseObj.Current.AddParameter(dbCommand, "@empleadoid", DbType.Guid, 0, ParameterDirection.Input, true, (System.Byte)0, (System.Byte)0, null, DataRowVersion.Current, obj.EmpleadoID);
+					DatabaseObj.Current.AddParameter(dbCommand, "@comentario", DbType.String, 0, ParameterDirection.Input, true, (System.Byte)19, (System.Byte)4, null, DataRowVersion.Current, obj.Comentario);
+					DatabaseObj.Current.AddParameter(dbCommand, "@eliminado", DbType.Boolean, 0, ParameterDirection.Input, true, (System.Byte)10, (System.Byte)0, null, DataRowVersion.Current, obj.Eliminado);
 
-				iRowsAffected = DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+					iRowsAffected = DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+				}
+				// The new key is read back as the identity this insert generated and stored in the
+				// object, the same way the line insert does.
+				iRowsAffected = Convert.ToInt32(DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT @@IDENTITY"));
+				scope.Complete();
 			}
-			// The new key is read back as the table's highest TicketComentarioID and stored in the
-			// object, the same way the line insert does. For example, if the new row is stored as
-			// 12 and is the highest, obj.TicketComentarioID becomes 12.
-			iRowsAffected = (int)DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT MAX(TicketComentarioID) FROM TicketComentario");
 
 			obj.TicketComentarioID = iRowsAffected;
 		}
