@@ -3,7 +3,7 @@
  * through the shared DatabaseObj.Current database. Get and GetList select the same nineteen
  * columns in the same order and pass each reader row to Read, which fills the object by column
  * position. Insert and Update bind every field of the object as a parameter and send empty
- * nullable ids as DBNull. Insert then reads the highest key back into the object. Get signals a
+ * nullable ids as DBNull. Insert then reads the generated key back into the object. Get signals a
  * missing row with ArgumentException, while Update and Delete raise DBConcurrencyException unless
  * exactly one row changed.
  */
@@ -18,6 +18,7 @@ using ixsaNex.Pridabex.Data.Entities;
 using ixsaNex.Pridabex.Biz.Data;
 using ixsaNex.Pridabex.Biz;
 using System.Data.SqlServerCe;
+using System.Transactions;
 
 // Dal class for table: TicketLinea
 namespace ixsaNex.Pridabex.DalCompact
@@ -138,38 +139,41 @@ namespace ixsaNex.Pridabex.DalCompact
 			string sInsertQuery = "INSERT INTO TicketLinea (ticketid, empleadoid, coste, cantidad, bonificacion, descuento, totallinea, totalimpuesto, porcimpuesto, pvp, productoid, servicioid, bonoid, clienteserviciobonoid, ticketlineaoriginalID, empleadoSecundarioID, porcComisionEmpPrincipal, totalLineaOriginal) VALUES (COALESCE(@ticketid, '0'), COALESCE(@empleadoid, ''), COALESCE(@coste, '0'), COALESCE(@cantidad, '0'), COALESCE(@bonificacion, '0'), COALESCE(@descuento, '0'), COALESCE(@totallinea, '0'), COALESCE(@totalimpuesto, '0'), COALESCE(@porcimpuesto, '0'), COALESCE(@pvp, '0'), @productoid, @servicioid, @bonoid, @clienteserviciobonoid, @ticketlineaoriginalid, @empleadosecundarioid, COALESCE(@porccomisionempprincipal, 100), @totallineaoriginal)";
 
 			
-			using (dbCommand = DatabaseObj.Current.GetSqlStringCommand(sInsertQuery))
+			// Both commands share the scope's connection, so @@IDENTITY is this insert's key.
+			using (TransactionScope scope = new TransactionScope())
 			{
-				// Each AddParameter call fixes the type, precision and scale of one column. Money
-				// columns use Currency with precision 19 and scale 4, and percentages use Double.
-				DatabaseObj.Current.AddParameter(dbCommand, "@ticketid", DbType.Int32, 0, ParameterDirection.Input, true, (System.Byte)10, (System.Byte)0, null, DataRowVersion.Current, obj.TicketID);
-				DatabaseObj.Current.AddParameter(dbCommand, "@empleadoid", DbType.Guid, 0, ParameterDirection.Input, true, (System.Byte)0, (System.Byte)0, null, DataRowVersion.Current, obj.EmpleadoID);
-				DatabaseObj.Current.AddParameter(dbCommand, "@coste", DbType.Currency, 0, ParameterDirection.Input, true, (System.Byte)19, (System.Byte)4, null, DataRowVersion.Current, obj.Coste);
-				DatabaseObj.Current.AddParameter(dbCommand, "@cantidad", DbType.Int32, 0, ParameterDirection.Input, true, (System.Byte)10, (System.Byte)0, null, DataRowVersion.Current, obj.Cantidad);
-				DatabaseObj.Current.AddParameter(dbCommand, "@bonificacion", DbType.Int32, 0, ParameterDirection.Input, true, (System.Byte)10, (System.Byte)0, null, DataRowVersion.Current, obj.Bonificacion);
-				DatabaseObj.Current.AddParameter(dbCommand, "@descuento", DbType.Double, 0, ParameterDirection.Input, true, (System.Byte)38, (System.Byte)0, null, DataRowVersion.Current, obj.Descuento);
-				DatabaseObj.Current.AddParameter(dbCommand, "@totallinea", DbType.Currency, 0, ParameterDirection.Input, true, (System.Byte)19, (System.Byte)4, null, DataRowVersion.Current, obj.TotalLinea);
-				DatabaseObj.Current.AddParameter(dbCommand, "@totalimpuesto", DbType.Currency, 0, ParameterDirection.Input, true, (System.Byte)19, (System.Byte)4, null, DataRowVersion.Current, obj.TotalImpuesto);
-				DatabaseObj.Current.AddParameter(dbCommand, "@porcimpuesto", DbType.Double, 0, ParameterDirection.Input, true, (System.Byte)38, (System.Byte)0, null, DataRowVersion.Current, obj.PorcImpuesto);
-				DatabaseObj.Current.AddParameter(dbCommand, "@pvp", DbType.Currency, 0, ParameterDirection.Input, true, (System.Byte)19, (System.Byte)4, null, DataRowVersion.Current, obj.Pvp);
-				// An id without a value is sent as DBNull.Value so the column stays NULL, which Read
-				// turns back into a null property.
-				DatabaseObj.Current.AddParameter(dbCommand, "@productoid", DbType.Int64, 0, ParameterDirection.Input, true, (System.Byte)19, (System.Byte)0, null, DataRowVersion.Current, obj.ProductoID.HasValue ? (object)obj.ProductoID : System.DBNull.Value);
-				DatabaseObj.Current.AddParameter(dbCommand, "@servicioid", DbType.Int64, 0, ParameterDirection.Input, true, (System.Byte)19, (System.Byte)0, null, DataRowVersion.Current, obj.ServicioID.HasValue ? (object)obj.ServicioID : System.DBNull.Value);
-				DatabaseObj.Current.AddParameter(dbCommand, "@bonoid", DbType.Int64, 0, ParameterDirection.Input, true, (System.Byte)19, (System.Byte)0, null, DataRowVersion.Current, obj.BonoID.HasValue ? (object)obj.BonoID : System.DBNull.Value);
-				DatabaseObj.Current.AddParameter(dbCommand, "@clienteserviciobonoid", DbType.Int32, 0, ParameterDirection.Input, true, (System.Byte)10, (System.Byte)0, null, DataRowVersion.Current, obj.ClienteServicioBonoID.HasValue ? (object)obj.ClienteServicioBonoID : System.DBNull.Value);
-				DatabaseObj.Current.AddParameter(dbCommand, "@ticketlineaoriginalid", DbType.Int32, 0, ParameterDirection.Input, true, (System.Byte)10, (System.Byte)0, null, DataRowVersion.Current, obj.TicketLineaOriginalID.HasValue ? (object)obj.TicketLineaOriginalID : System.DBNull.Value);
-				DatabaseObj.Current.AddParameter(dbCommand, "@empleadosecundarioid", DbType.Guid, 0, ParameterDirection.Input, true, (System.Byte)0, (System.Byte)0, null, DataRowVersion.Current, obj.EmpleadoSecundarioID.HasValue ? (object)obj.EmpleadoSecundarioID : System.DBNull.Value);
-				DatabaseObj.Current.AddParameter(dbCommand, "@porccomisionempprincipal", DbType.Double, 0, ParameterDirection.Input, true, (System.Byte)38, (System.Byte)0, null, DataRowVersion.Current, obj.PorcComisionEmpPrincipal);
-                DatabaseObj.Current.AddParameter(dbCommand, "@totallineaoriginal", DbType.Currency, 0, ParameterDirection.Input, true, (System.Byte)19, (System.Byte)4, null, DataRowVersion.Current, obj.TotalLineaOriginal);
+				using (dbCommand = DatabaseObj.Current.GetSqlStringCommand(sInsertQuery))
+				{
+					// Each AddParameter call fixes the type, precision and scale of one column. Money
+					// columns use Currency with precision 19 and scale 4, and percentages use Double.
+					DatabaseObj.Current.AddParameter(dbCommand, "@ticketid", DbType.Int32, 0, ParameterDirection.Input, true, (System.Byte)10, (System.Byte)0, null, DataRowVersion.Current, obj.TicketID);
+					DatabaseObj.Current.AddParameter(dbCommand, "@empleadoid", DbType.Guid, 0, ParameterDirection.Input, true, (System.Byte)0, (System.Byte)0, null, DataRowVersion.Current, obj.EmpleadoID);
+					DatabaseObj.Current.AddParameter(dbCommand, "@coste", DbType.Currency, 0, ParameterDirection.Input, true, (System.Byte)19, (System.Byte)4, null, DataRowVersion.Current, obj.Coste);
+					DatabaseObj.Current.AddParameter(dbCommand, "@cantidad", DbType.Int32, 0, ParameterDirection.Input, true, (System.Byte)10, (System.Byte)0, null, DataRowVersion.Current, obj.Cantidad);
+					DatabaseObj.Current.AddParameter(dbCommand, "@bonificacion", DbType.Int32, 0, ParameterDirection.Input, true, (System.Byte)10, (System.Byte)0, null, DataRowVersion.Current, obj.Bonificacion);
+					DatabaseObj.Current.AddParameter(dbCommand, "@descuento", DbType.Double, 0, ParameterDirection.Input, true, (System.Byte)38, (System.Byte)0, null, DataRowVersion.Current, obj.Descuento);
+					DatabaseObj.Current.AddParameter(dbCommand, "@totallinea", DbType.Currency, 0, ParameterDirection.Input, true, (System.Byte)19, (System.Byte)4, null, DataRowVersion.Current, obj.TotalLinea);
+					DatabaseObj.Current.AddParameter(dbCommand, "@totalimpuesto", DbType.Currency, 0, ParameterDirection.Input, true, (System.Byte)19, (System.Byte)4, null, DataRowVersion.Current, obj.TotalImpuesto);
+					DatabaseObj.Current.AddParameter(dbCommand, "@porcimpuesto", DbType.Double, 0, ParameterDirection.Input, true, (System.Byte)38, (System.Byte)0, null, DataRowVersion.Current, obj.PorcImpuesto);
+					DatabaseObj.Current.AddParameter(dbCommand, "@pvp", DbType.Currency, 0, ParameterDirection.Input, true, (System.Byte)19, (System.Byte)4, null, DataRowVersion.Current, obj.Pvp);
+					// An id without a value is sent as DBNull.Value so the column stays NULL, which Read
+					// turns back into a null property.
+					DatabaseObj.Current.AddParameter(dbCommand, "@productoid", DbType.Int64, 0, ParameterDirection.Input, true, (System.Byte)19, (System.Byte)0, null, DataRowVersion.Current, obj.ProductoID.HasValue ? (object)obj.ProductoID : System.DBNull.Value);
+					DatabaseObj.Current.AddParameter(dbCommand, "@servicioid", DbType.Int64, 0, ParameterDirection.Input, true, (System.Byte)19, (System.Byte)0, null, DataRowVersion.Current, obj.ServicioID.HasValue ? (object)obj.ServicioID : System.DBNull.Value);
+					DatabaseObj.Current.AddParameter(dbCommand, "@bonoid", DbType.Int64, 0, ParameterDirection.Input, true, (System.Byte)19, (System.Byte)0, null, DataRowVersion.Current, obj.BonoID.HasValue ? (object)obj.BonoID : System.DBNull.Value);
+					DatabaseObj.Current.AddParameter(dbCommand, "@clienteserviciobonoid", DbType.Int32, 0, ParameterDirection.Input, true, (System.Byte)10, (System.Byte)0, null, DataRowVersion.Current, obj.ClienteServicioBonoID.HasValue ? (object)obj.ClienteServicioBonoID : System.DBNull.Value);
+					DatabaseObj.Current.AddParameter(dbCommand, "@ticketlineaoriginalid", DbType.Int32, 0, ParameterDirection.Input, true, (System.Byte)10, (System.Byte)0, null, DataRowVersion.Current, obj.TicketLineaOriginalID.HasValue ? (object)obj.TicketLineaOriginalID : System.DBNull.Value);
+					DatabaseObj.Current.AddParameter(dbCommand, "@empleadosecundarioid", DbType.Guid, 0, ParameterDirection.Input, true, (System.Byte)0, (System.Byte)0, null, DataRowVersion.Current, obj.EmpleadoSecundarioID.HasValue ? (object)obj.EmpleadoSecundarioID : System.DBNull.Value);
+					DatabaseObj.Current.AddParameter(dbCommand, "@porccomisionempprincipal", DbType.Double, 0, ParameterDirection.Input, true, (System.Byte)38, (System.Byte)0, null, DataRowVersion.Current, obj.PorcComisionEmpPrincipal);
+	                DatabaseObj.Current.AddParameter(dbCommand, "@totallineaoriginal", DbType.Currency, 0, ParameterDirection.Input, true, (System.Byte)19, (System.Byte)4, null, DataRowVersion.Current, obj.TotalLineaOriginal);
 
-				iRowsAffected = DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+					iRowsAffected = DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+				}
+				// The new key is taken as the identity the insert generated. That key, not a row
+				// count despite the variable's name, is what gets stored.
+				iRowsAffected = Convert.ToInt32(DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT @@IDENTITY"));
+				scope.Complete();
 			}
-			// The new key is taken as the largest TicketLineaID in the table once the insert has
-			// run. For example, with keys up to 40 present and the new row stored as 41, the
-			// scalar returns 41. That key, not a row count despite the variable's name, is what
-			// gets stored.
-			iRowsAffected = (int)DatabaseObj.Current.ExecuteScalar(CommandType.Text, "SELECT MAX(TicketLineaID) FROM TicketLinea");
 
 			// Writing the key back lets later Update or Delete calls on this same object target
 			// the inserted row.
