@@ -2,7 +2,7 @@
  * Maps rows of the TicketPago table to TicketPagoRow objects and back, with one static method each
  * for fetch by key, fetch all, insert, update and delete. Get and GetList both pass every reader
  * row to Read, which picks fields by position, so their SELECT column lists must keep the order
- * Read expects. Insert writes the row and then reads the highest key in the table back into the
+ * Read expects. Insert writes the row and then reads the identity it generated back into the
  * object, while Update insists on exactly one affected row. Every call goes through
  * DatabaseObj.Current.
  */
@@ -10,6 +10,7 @@ using System;
 using System.Data;
 using System.Data.Common;
 using System.Collections;
+using System.Transactions;
 
 using Microsoft.Practices.EnterpriseLibrary.Data;
 
@@ -101,12 +102,16 @@ namespace ixsaNex.Pridabex.DalCompact
 				DatabaseObj.Current.AddParameter( cmdInsert, "@dato1", DbType.String, 100, ParameterDirection.Input, true, 0, 0, "", DataRowVersion.Current,(obj.Dato1==null)?DBNull.Value:(object)obj.Dato1 );
 				DatabaseObj.Current.AddParameter( cmdInsert, "@dato2", DbType.String, 100, ParameterDirection.Input, true, 0, 0, "", DataRowVersion.Current,(obj.Dato2==null)?DBNull.Value:(object)obj.Dato2 );
 				DatabaseObj.Current.AddParameter( cmdInsert, "@factorconversion", DbType.Currency, 0, ParameterDirection.Input, true, 19, 4, "", DataRowVersion.Current,(obj.FactorConversion==null)?DBNull.Value:(object)obj.FactorConversion );
-				// The affected-row count is not checked, and ret is reused below for the new key.
-				int ret = DatabaseObj.Current.ExecuteNonQuery( cmdInsert);
-				// The new key is the largest TicketPagoID after the insert, and it is written back
-				// into obj. For example, if that maximum is 8, obj.TicketPagoID becomes 8. The table
-				// holds at least the row just added, so the scalar is never empty here.
-				ret = (int)DatabaseObj.Current.ExecuteScalar(System.Data.CommandType.Text, "SELECT MAX(TicketPagoID) FROM TicketPago");			obj.TicketPagoID = ret;
+				int ret;
+				// Both commands share the scope's connection, so @@IDENTITY is this insert's key.
+				using( TransactionScope scope = new TransactionScope() )
+				{
+					// The affected-row count is not checked, and ret is reused below for the new key.
+					ret = DatabaseObj.Current.ExecuteNonQuery( cmdInsert);
+					// The new key is the identity this insert generated, and it is written back into obj.
+					ret = Convert.ToInt32(DatabaseObj.Current.ExecuteScalar(System.Data.CommandType.Text, "SELECT @@IDENTITY"));			obj.TicketPagoID = ret;
+					scope.Complete();
+				}
 			}
 		}
 
