@@ -12,6 +12,7 @@ using System.Data.Common;
 using System.Collections;
 using System.Text;
 using System.Data.SqlClient;
+using System.Transactions;
 using ixsaNex.Pridabex.Data;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using ixsaNex.Pridabex.Data.Entities;
@@ -133,12 +134,16 @@ namespace ixsaNex.Pridabex.DalCompact
 				DatabaseObj.Current.AddParameter(dbCommand, "@horainicio2", DbType.String, 50, ParameterDirection.Input, true, 0, 0, "", DataRowVersion.Current, obj.HoraInicio2 == null ? DBNull.Value : (object) obj.HoraInicio2);
 				DatabaseObj.Current.AddParameter(dbCommand, "@horafin2", DbType.String, 50, ParameterDirection.Input, true, 0, 0, "", DataRowVersion.Current, obj.HoraFin2 == null ? DBNull.Value : (object) obj.HoraFin2);
 				DatabaseObj.Current.AddParameter(dbCommand, "@predeterminado", DbType.Boolean, 0, ParameterDirection.Input, true, 0, 0, "", DataRowVersion.Current, obj.Predeterminado);
-				int result = DatabaseObj.Current.ExecuteNonQuery(dbCommand);
-				// The affected-row count from the insert is replaced by the highest TipoHorarioID in
-				// the table, which is taken as the new row's key. For example, with rows 1, 2 and 7
-				// before the insert and the new row given 8, MAX returns 8 and obj.TipoHorarioID
-				// becomes 8.
-				result = ((int?)DatabaseObj.Current.ExecuteScalar(System.Data.CommandType.Text, @"SELECT MAX(TipoHorarioID) FROM TipoHorario")).Value;
+				int result;
+				// Both commands share the scope's connection, so @@IDENTITY is this insert's key.
+				using(TransactionScope scope = new TransactionScope())
+				{
+					result = DatabaseObj.Current.ExecuteNonQuery(dbCommand);
+					// The affected-row count from the insert is replaced by the identity it generated,
+					// which is taken as the new row's key.
+					result = Convert.ToInt32(DatabaseObj.Current.ExecuteScalar(System.Data.CommandType.Text, @"SELECT @@IDENTITY"));
+					scope.Complete();
+				}
 				obj.TipoHorarioID = result;
 			}
 		}
