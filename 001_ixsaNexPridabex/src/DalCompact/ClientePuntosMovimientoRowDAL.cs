@@ -4,7 +4,7 @@
  * Read maps one result row by position and turns database NULLs in the ticket and expiry date
  * columns into null. Get and GetList feed rows to Read, while Insert and Update do the reverse and
  * turn null into DBNull.Value. Every call uses the shared DatabaseObj.Current and runs as its own
- * statement.
+ * statement; Insert reads its new key in one transaction with the insert.
  */
 using System;
 using System.Collections;

@@ -4,7 +4,7 @@
  * and GetList both run a SELECT and pass each row to Read, so their column order must stay in step
  * with Read. Insert, Update and Delete bind entity properties as parameters. Every method goes
  * through the shared DatabaseObj.Current and runs its statement on its own, with no transaction
- * around them.
+ * around them, except that Insert reads its new key in one with the insert.
  */
 using System;
 using System.Collections;
