@@ -121,6 +121,22 @@ namespace Pridabex.Tests
             }
         }
 
+        // InformeController.CajaYProduccion (clients by origin): only those created in the period.
+        [Fact]
+        public void ClientsByOriginListThoseCreatedInThePeriod()
+        {
+            using (new TestDatabase())
+            {
+                var venta = new VentaService();
+                int origen = venta.GetClienteProcedencias().First().ClienteProcedenciaID;
+                ClienteRowKey ck;
+                venta.AddCliente(new ClienteRow { ClienteID = Guid.NewGuid(), Nombre = "Nueva", Activo = true, FechaCreacion = DateTime.Now, ClienteProcedenciaID = origen }, out ck);
+                venta.AddCliente(new ClienteRow { ClienteID = Guid.NewGuid(), Nombre = "Antigua", Activo = true, FechaCreacion = DateTime.Now.AddMonths(-2), ClienteProcedenciaID = origen }, out ck);
+
+                Assert.Equal("Nueva", venta.GetClientesProcedencias(origen, Desde, Desde).Single().Nombre);
+            }
+        }
+
         // InformeController.RankingsYTickets (sales forecast from the diary): an appointment kept without a client.
         [Fact]
         public void TheForecastFromAppointmentsListsOneWithoutAClient()

@@ -83,14 +83,14 @@ ORDER BY Cliente.nombre, Cliente.apellidos");
         {
             List<ClienteRow> clientes = new List<ClienteRow>();
 
-            // Selects the client columns that ClienteRowDAL.Read maps, filtered only by the
-            // referral source id. With no ORDER BY, rows come back in whatever order the database
-            // returns them.
+            // Selects the client columns that ClienteRowDAL.Read maps, filtered by the referral
+            // source id and the creation date. With no ORDER BY, rows come back in whatever order
+            // the database returns them.
             DbCommand cmd = DatabaseObj.Current.GetSqlStringCommand(@"SELECT clienteID, nombre, apellidos, nif, fechaNacimiento, telefonoFijo, telefonoMovil, email, domicilio, poblacion, cp, provincia, saldo, deseaComunicacion,
                     observaciones, accesoWeb, porcDescuentoProducto, porcDescuentoServicio, puntos, codigo, activo, eliminado, sexo, FacebookID, FacebookLinked, FacebookInvitation,
                     TwitterID, TwitterLinked, TwitterInvitation, LimiteCredito, FechaCreacion, Puntuacion, ClienteGrupoID, enviarEmail, enviarSMS, clienteProcedenciaID,
                     fechaActualizacionPuntos, recomendadoPor FROM Cliente 
-                    WHERE  Cliente.clienteProcedenciaID = @idProcedencia ");
+                    WHERE  Cliente.clienteProcedenciaID = @idProcedencia AND Cliente.FechaCreacion BETWEEN @fechaInicial AND @fechaFinal");
 
             DatabaseObj.Current.AddInParameter(cmd, "@idProcedencia", DbType.Int32, idProcedencia);
             DatabaseObj.Current.AddInParameter(cmd, "@fechaInicial", DbType.DateTime, fechaInicial.Date);
