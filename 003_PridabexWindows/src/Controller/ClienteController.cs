@@ -620,9 +620,9 @@ namespace Pridabex.Windows.Controller
         {
             if (_historialCliente.dtFechaFin.SelectedDate != null)
             {
-                // Extends the picked day to its last millisecond: a day at 00:00 becomes the same
-                // day at 23:59:59.999. This keeps the whole day in range.
-                _fechaFinal = ((DateTime)_historialCliente.dtFechaFin.SelectedDate).AddDays(1).AddMilliseconds(-1);
+                // This picker holds the earlier bound, so the picked day is kept at its start and
+                // the whole day stays in range.
+                _fechaFinal = (DateTime)_historialCliente.dtFechaFin.SelectedDate;
             }
 
             // Same ordering rule as the start picker. A later bound not after the earlier one is
