@@ -1936,9 +1936,9 @@ namespace Pridabex.Windows.Controller
 
                     _historialMode = HistoryTabMode.Sales;
 
-                    // Reloads when the client changed, or when either bound differs from the last
-                    // sales load.
-                    if (_salesDateRange.FechaInicial != _fechaInicial || _salesDateRange.FechaFinal != _fechaFinal || _current.ClienteID != _salesDateRange.EntityID.ClienteID)
+                    // Reloads when no sales load is recorded yet, when the client changed, or when
+                    // either bound differs from the last sales load.
+                    if (_salesDateRange == null || _salesDateRange.FechaInicial != _fechaInicial || _salesDateRange.FechaFinal != _fechaFinal || _current.ClienteID != _salesDateRange.EntityID.ClienteID)
                     {
                         RefreshHistorial();
                     }
