@@ -537,7 +537,7 @@ namespace Pridabex.Windows.Controller
         private void DtFechaFinSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             if (_historialBono.dtFechaFin.SelectedDate.HasValue)
-                _fechaFinal = _historialBono.dtFechaFin.SelectedDate.Value.AddDays(1).AddMilliseconds(-1);
+                _fechaFinal = _historialBono.dtFechaFin.SelectedDate.Value;
                 
             // This is the same ordering rule as for dtFechaInicio. When the range is not ordered,
             // _fechaFinal is snapped to _fechaInicial and the user is warned once the event has

@@ -461,10 +461,9 @@ namespace Pridabex.Windows.Controller {
 
         private void DtFechaFinSelectionChanged(object sender, SelectionChangedEventArgs e) {
             if (_historialEmpleado.dtFechaFin.SelectedDate != null) {
-                // Stores the end of the picked day: 3 Mar becomes 3 Mar 23:59:59.999. With the
-                // check below, picking the day of the later bound, or any day after it, is
-                // rejected.
-                _fechaFinal = _historialEmpleado.dtFechaFin.SelectedDate.Value.AddDays(+1).AddMilliseconds(-1);
+                // Stores the start of the picked day, the earlier bound, so that day stays in
+                // range. With the check below, any day after the later bound is rejected.
+                _fechaFinal = _historialEmpleado.dtFechaFin.SelectedDate.Value;
             }
             if (_fechaFinal >= _fechaInicial) {
                 _historialEmpleado.dtFechaFin.SelectedDate = _historialEmpleado.dtFechaInicio.SelectedDate;

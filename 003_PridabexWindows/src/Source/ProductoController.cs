@@ -336,10 +336,9 @@ namespace Pridabex.Windows.Source
         {
             if (this._historialProducto.dtFechaFin.SelectedDate.HasValue)
             {
-                // The picked day is stretched to its last millisecond. For example, 3 March 00:00
-                // becomes 3 March 23:59:59.999. Because of this, the same day in both pickers
-                // already counts as overlapping in the check below.
-                this._fechaFinal = this._historialProducto.dtFechaFin.SelectedDate.Value.AddDays(1).AddMilliseconds(-1);
+                // The picked day is kept at its start, the earlier bound, so that day stays in
+                // range.
+                this._fechaFinal = this._historialProducto.dtFechaFin.SelectedDate.Value;
             }
 
             // Same ordering rule as for the start picker. If the range overlaps, the end picker is

@@ -239,10 +239,8 @@ namespace Pridabex.Windows.Source
 		{
 
 			if (_historialServicio.dtFechaFin.SelectedDate != null)
-				_fechaFinal = _historialServicio.dtFechaFin.SelectedDate.Value.AddDays(1).
-					AddMilliseconds(-1);
-			// The later bound covers the whole chosen day: the picked date plus one day, minus 1
-			// ms, giving 23:59:59.999.
+				_fechaFinal = _historialServicio.dtFechaFin.SelectedDate.Value;
+			// The earlier bound starts at the chosen day's midnight, so the whole day is in range.
 			if (_fechaFinal >= _fechaInicial)
 			{
 				_historialServicio.dtFechaFin.SelectedDate = _historialServicio.dtFechaInicio.SelectedDate.Value;
