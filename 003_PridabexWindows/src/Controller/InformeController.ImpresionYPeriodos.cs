@@ -655,17 +655,17 @@ namespace Pridabex.Windows.Controller
 						case TypeView.Trimestre:
 						{
 							bool inLastMonths = _firstDay.Month.Equals(DateTime.Today.AddMonths(-2).Month) || _firstDay.Month.Equals(DateTime.Today.AddMonths(-1).Month) || _firstDay.Month.Equals(DateTime.Today.Month);
-							if (inLastMonths && _firstDay.Year.Equals(DateTime.Today.Year))
+							if (inLastMonths && _firstDay.Year.Equals(DateTime.Today.Year) && _firstDay.Month <= DateTime.Today.Month)
 							{
 								e.CanExecute = false;
 							}
-							else if (_firstDay.Month.Equals(DateTime.Today.AddMonths(-1).Year))
+							else if (_firstDay.Month.Equals(DateTime.Today.AddMonths(-1).Month) && _firstDay.Year.Equals(DateTime.Today.AddMonths(-1).Year))
 							{
 								e.CanExecute = false;
 							}
 							else
 							{
-								e.CanExecute = !_firstDay.Month.Equals(DateTime.Today.Year);
+								e.CanExecute = !(_firstDay.Month.Equals(DateTime.Today.AddMonths(-2).Month) && _firstDay.Year.Equals(DateTime.Today.AddMonths(-2).Year));
 							}
 							break;
 						}
