@@ -58,7 +58,9 @@ namespace Pridabex.Windows{
                 foreach (var clientVenta in _clientesBackup) {
                     ThreadPool.QueueUserWorkItem(o => Service.Common.Update("Cliente", "puntuacion", clientVenta.Puntuacion, "ClienteID", clientVenta.ClienteID));
                 }
-            } catch { }
+            } catch (Exception ex) {
+                MessageBoxPridaBex.Show(ex.Message, "Pridabex", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
         }
 
         private void BckwrkChangePuntuacionDoWork(object sender, DoWorkEventArgs e){
@@ -122,9 +124,14 @@ namespace Pridabex.Windows{
 
         void BckwrkChangePuntuacionRunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e){
             // After an error or a cancel, the finish step is not shown and Siguiente stays
-            // disabled. A cancel restores the scores saved before the worker wrote any.
+            // disabled. A cancel restores the scores saved before the worker wrote any; an error
+            // is shown and the wizard closes.
             if (e.Cancelled)
                 RevertChanges();
+            if (e.Error != null) {
+                MessageBoxPridaBex.Show(e.Error.Message, "Pridabex", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                DialogResult = false;
+            }
             if (e.Error != null || e.Cancelled)
                 return;
             btnAnterior.IsEnabled = false;
