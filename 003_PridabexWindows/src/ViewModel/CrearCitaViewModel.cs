@@ -1559,7 +1559,7 @@ namespace Pridabex.Windows.ViewModel
             // With every field empty no query runs, and the empty list falls through to the
             // generic clients.
             if (!string.IsNullOrEmpty(param.Nombre) || !string.IsNullOrEmpty(param.Apellidos) || (!string.IsNullOrEmpty(param.Tlf) || !string.IsNullOrEmpty(param.Nif)) || !string.IsNullOrEmpty(param.Codigo))
-                customerSearchResult.Results = Service.Venta.SearchCliente(param.Nombre, param.Apellidos, param.Tlf, string.Empty, param.Nif, string.Empty, string.Empty, 0, new bool?(true), 0, 100);
+                customerSearchResult.Results = Service.Venta.SearchCliente(param.Nombre, param.Apellidos, param.Tlf, string.Empty, param.Nif, param.Codigo, string.Empty, 0, new bool?(true), 0, 100);
             else
                 customerSearchResult.Results = new List<ClienteSearchResult>();
             // When nothing matches, the two generic clients are offered so a client can still be
