@@ -357,7 +357,7 @@ namespace Pridabex.Windows.Controls
       Photo control = sender as Photo;
       if (control == null) return;
 
-      e.CanExecute = control.IsInPreview;
+      e.CanExecute = !control.IsInPreview;
     }
     // NOTE: END COMMANDS
     #endregion
