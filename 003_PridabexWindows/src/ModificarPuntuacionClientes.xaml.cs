@@ -124,9 +124,9 @@ namespace Pridabex.Windows{
 
         void BckwrkChangePuntuacionRunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e){
             // After an error or a cancel, the finish step is not shown and Siguiente stays
-            // disabled. A cancel restores the scores saved before the worker wrote any; an error
-            // is shown and the wizard closes.
-            if (e.Cancelled)
+            // disabled. A cancel or an error restores the scores saved before the worker wrote
+            // any; an error is shown and the wizard closes.
+            if (e.Cancelled || e.Error != null)
                 RevertChanges();
             if (e.Error != null) {
                 MessageBoxPridaBex.Show(e.Error.Message, "Pridabex", MessageBoxButtons.OK, MessageBoxIcon.Error);
