@@ -375,19 +375,13 @@ namespace Pridabex.Windows.Source
                 return DoInternalUpdate(fieldName, fieldValue);
             }
 
-            if (control is CheckBox)
+            if (control is CheckBox || control is RadioButton)
             {
                 fieldName = BindingOperations.GetBinding(control, ToggleButton.IsCheckedProperty).Path.Path;
                 fieldValue = control.GetValue(ToggleButton.IsCheckedProperty);
                 return DoInternalUpdate(fieldName, fieldValue);
             }
             
-            if (control is RadioButton)
-            {
-                fieldName = BindingOperations.GetBinding(control, ToggleButton.IsCheckedProperty).Path.Path;
-                fieldValue = control.GetValue(ToggleButton.IsCheckedProperty);
-                return DoInternalUpdate(fieldName, fieldValue);
-            }
 
             
 
