@@ -718,7 +718,7 @@ namespace Pridabex.Windows.Controller
                     break;
                 case HistoryTabTypeView.Trimestre:
                     _fechaFinal = _fechaFinal.AddMonths(-3);
-                    _fechaInicial = _fechaInicial.AddMonths(-3);
+                    _fechaInicial = _fechaInicial.AddDays(1).AddMonths(-3).AddDays(-1);
                     break;
                 case HistoryTabTypeView.Year:
                     _fechaFinal = _fechaFinal.AddMonths(-12);
@@ -769,7 +769,7 @@ namespace Pridabex.Windows.Controller
                     break;
                 case HistoryTabTypeView.Trimestre:
                     _fechaFinal = _fechaFinal.AddMonths(3);
-                    _fechaInicial = _fechaInicial.AddMonths(3);
+                    _fechaInicial = _fechaInicial.AddDays(1).AddMonths(3).AddDays(-1);
                     break;
                 case HistoryTabTypeView.Year:
                     _fechaFinal = _fechaFinal.AddMonths(12);

@@ -953,10 +953,10 @@ namespace Pridabex.Windows.Controller
                     break;
 
                 // Quarter navigation shifts both bounds by three months instead of recomputing the
-                // end.
+                // end. The end moves from the day after it, so a month end stays a month end.
                 case HistoryTabTypeView.Trimestre:
                     _fechaFinal = _fechaFinal.AddMonths(-3);
-                    _fechaInicial = _fechaInicial.AddMonths(-3);
+                    _fechaInicial = _fechaInicial.AddDays(1).AddMonths(-3).AddDays(-1);
                     break;
 
                 case HistoryTabTypeView.Year:
@@ -1011,7 +1011,7 @@ namespace Pridabex.Windows.Controller
 
                 case HistoryTabTypeView.Trimestre:
                     _fechaFinal = _fechaFinal.AddMonths(3);
-                    _fechaInicial = _fechaInicial.AddMonths(3);
+                    _fechaInicial = _fechaInicial.AddDays(1).AddMonths(3).AddDays(-1);
                     break;
 
                 case HistoryTabTypeView.Year:

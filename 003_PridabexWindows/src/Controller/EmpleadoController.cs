@@ -602,7 +602,7 @@ namespace Pridabex.Windows.Controller {
                     break;
                 case HistoryTabTypeView.Trimestre:
                     _fechaFinal = _fechaFinal.AddMonths(-3);
-                    _fechaInicial = _fechaInicial.AddMonths(-3);
+                    _fechaInicial = _fechaInicial.AddDays(1).AddMonths(-3).AddDays(-1);
                     break;
                 case HistoryTabTypeView.Year:
                     _fechaFinal = _fechaFinal.AddMonths(-12);
@@ -645,7 +645,7 @@ namespace Pridabex.Windows.Controller {
                     break;
                 case HistoryTabTypeView.Trimestre:
                     _fechaFinal = _fechaFinal.AddMonths(3);
-                    _fechaInicial = _fechaInicial.AddMonths(3);
+                    _fechaInicial = _fechaInicial.AddDays(1).AddMonths(3).AddDays(-1);
                     break;
                 case HistoryTabTypeView.Year:
                     _fechaFinal = _fechaFinal.AddMonths(12);

@@ -522,9 +522,10 @@ namespace Pridabex.Windows.Source
                     break;
                 case HistoryTabTypeView.Trimestre:
                     // A quarter step moves both bounds by three months and keeps the span
-                    // unchanged.
+                    // unchanged. The end moves from the day after it, so a month end stays a month
+                    // end.
                     this._fechaFinal = this._fechaFinal.AddMonths(-3);
-                    this._fechaInicial = this._fechaInicial.AddMonths(-3);
+                    this._fechaInicial = this._fechaInicial.AddDays(1).AddMonths(-3).AddDays(-1);
                     break;
                 case HistoryTabTypeView.Year:
                     // One year back from the earlier bound. The later bound is rebuilt from that
@@ -580,7 +581,7 @@ namespace Pridabex.Windows.Source
                     break;
                 case HistoryTabTypeView.Trimestre:
                     this._fechaFinal = this._fechaFinal.AddMonths(3);
-                    this._fechaInicial = this._fechaInicial.AddMonths(3);
+                    this._fechaInicial = this._fechaInicial.AddDays(1).AddMonths(3).AddDays(-1);
                     break;
                 case HistoryTabTypeView.Year:
                     this._fechaFinal = this._fechaFinal.AddMonths(12);

@@ -398,10 +398,11 @@ namespace Pridabex.Windows.Source
 					break;
 
 				// A quarter step shifts both bounds by exactly three months, so the width of a
-				// custom range is kept.
+				// custom range is kept. The end moves from the day after it, so a month end stays
+				// a month end.
 				case HistoryTabTypeView.Trimestre:
 					_fechaFinal = _fechaFinal.AddMonths(-3);
-					_fechaInicial = _fechaInicial.AddMonths(-3);
+					_fechaInicial = _fechaInicial.AddDays(1).AddMonths(-3).AddDays(-1);
 					break;
 				case HistoryTabTypeView.Year:
 					_fechaFinal = _fechaFinal.AddMonths(-12);
@@ -451,7 +452,7 @@ namespace Pridabex.Windows.Source
 
 				case HistoryTabTypeView.Trimestre:
 					_fechaFinal = _fechaFinal.AddMonths(3);
-					_fechaInicial = _fechaInicial.AddMonths(3);
+					_fechaInicial = _fechaInicial.AddDays(1).AddMonths(3).AddDays(-1);
 					break;
 				case HistoryTabTypeView.Year:
 					_fechaFinal = _fechaFinal.AddMonths(12);
